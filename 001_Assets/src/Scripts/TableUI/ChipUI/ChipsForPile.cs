@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Assets.Scripts.TableUI.ChipUI
+{
+    public class ChipsForPile : MonoBehaviour
+    {
+        public float ChipScale;
+        // Use this for initialization
+        void Awake()
+        {
+            transform.localScale = new Vector3(ChipScale, ChipScale);
+        }
+    }
+}

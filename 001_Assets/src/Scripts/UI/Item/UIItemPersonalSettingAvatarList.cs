@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Assets.Scripts.PrefabsSource.TwoAcePcPrefabsSource;
+
+namespace Assets.Scripts.UI.Item
+{
+    /// <summary>
+    /// List of PC avatar cells assigned in the inspector.
+    /// </summary>
+    public class UIItemPersonalSettingAvatarList : global::UnityEngine.MonoBehaviour
+    {
+        public List<UIItemPersonalSettingAvatarPc> AvatarItemList;
+    }
+}

@@ -1,0 +1,397 @@
+#pragma warning disable
+namespace Weltador.Common
+{
+
+	/// <summary>
+	/// Numeric values travel on the wire, so existing numbers must never be reused or renumbered;
+	/// gaps in the sequence are left as they are.
+	/// </summary>
+	[global::ProtoBuf.ProtoContract(ImplicitFields=global::ProtoBuf.ImplicitFields.AllFields)]
+    public enum ResultCode
+    {
+        /// <summary>
+        /// Zero is the only success value and also the default of an unset field, so a missing
+        /// result reads as success.
+        /// </summary>
+        Success = 0,
+        ErrorBadRequest = 3,
+        ErrorDeprecated = 4,
+        ErrorNotFound = 5,
+        ErrorDenied = 6,
+        ErrorInvalidProtocolVersion = 8,
+        ErrorChannelNotFound = 9,
+        ErrorInternal = 10,
+        ErrorShuttingDown = 11,
+        ErrorInvalidArgument = 12,
+        ErrorNotReady = 14,
+        ErrorUnableToConnectSessionService = 15,
+        ErrorAlreadyExists = 16,
+        ErrorExpired = 17,
+        ErrorNotSupported = 18,
+        ErrorBlockCountryCode = 19,
+        ErrorFindPlayerNotFound = 20,
+        ErrorTableTerminated = 21,
+        ErrorUnknownIPAddress = 22,
+        ErrorServerBusy = 23,
+        ErrorInvalidRequestId = 24,
+        ErrorTimeOut = 25,
+        ErrorMessageTooLong = 26,
+        ErrorLabelNotFound = 27,
+        ErrorInvalidCurrencyValue = 28,
+        ErrorCurrencyNotFound = 29,
+        ErrorNotProcessed = 30,
+        ErrorSecurityBlocked = 31,
+        ErrorSecurityInvestigating = 32,
+        /// <summary>
+        /// Codes from 41 to 51 sit apart from the general block starting at 3; new general codes
+        /// should avoid both ranges.
+        /// </summary>
+        ErrorUnauthorized = 41,
+        ErrorPaymentRequred = 42,
+        ErrorForbidden = 43,
+        ErrorMethodNotAllowed = 45,
+        ErrorNotAcceptable = 46,
+        ErrorRequestTimeout = 48,
+        ErrorConflict = 49,
+        ErrorGone = 50,
+        ErrorLimitExceeded = 51,
+        /// <summary>
+        /// Account, login, naming and avatar failures are grouped from 1001 upward.
+        /// </summary>
+        ErrorAccountNotFound = 1001,
+        ErrorAccountAlreadyExists = 1002,
+        ErrorAccountDuplicateLogin = 1004,
+        ErrorAccountNotLoggedIn = 1005,
+        ErrorAccountPasswordNotMatched = 1006,
+        ErrorAccountSpNotFound = 1007,
+        ErrorInsufficientFunds = 1009,
+        ErrorBuyInFailed = 1011,
+        ErrorCashOutFailed = 1012,
+        ErrorAlreadyCompleted = 1013,
+        ErrorAccountInviteeNotFound = 1014,
+        ErrorAccountWhisperNotFoundReceiver = 1015,
+        ErrorGetBalanceFailed = 1016,
+        ErrorRebuyInProcess = 1017,
+        ErrorBuyInCanceled = 1018,
+        ErrorCashOutPending = 1019,
+        ErrorCancelPending = 1020,
+        ErrorAccountWhisperDenied = 1024,
+        ErrorAccountUnknownPlatform = 1026,
+        ErrorAccountAuthFailed = 1027,
+        ErrorPlatformCreateTokenFailed = 1028,
+        /// <remarks>인증된 서비스 제공자와 다르다</remarks>
+        ErrorServiceProviderMismatch = 1030,
+        ErrorNameNotExists = 1031,
+        ErrorNameTooLong = 1033,
+        ErrorNameTooShort = 1034,
+        ErrorNameAlreadyUsed = 1035,
+        ErrorPlatformSetNameFailed = 1036,
+        ErrorNameNotAllowed = 1037,
+        ErrorDeductionPending = 1038,
+        ErrorAccountInviteDenied = 1039,
+        ErrorAccountLocked = 1040,
+        ErrorGGPointConversionInvalid = 1041,
+        ErrorImageLocked = 1045,
+        ErrorAccountBuddyDenied = 1048,
+        ErrorAccountBuddyPending = 1049,
+        ErrorUpdateAvatarIdFailed = 1052,
+        ErrorNameStartWithSpace = 1053,
+        ErrorCashOutInProcess = 1054,
+        ErrorNotAllowedIP = 1055,
+        ErrorNotAllowedChangeNickName = 1056,
+        ErrorAccountAccessDenied = 1057,
+        ErrorBuyInProcess = 1058,
+        ErrorGetJackpotHandHistoryFailed = 1059,
+        ErrorNotAllowedBuddy = 1060,
+        ErrorDuplicateMachineLogin = 1061,
+        ErrorPlatformAddSpecialAvatar = 1062,
+        ErrorPlatformGetSpecialAvatar = 1063,
+        ErrorPlatformGetDefaultAvatar = 1064,
+        ErrorSetAvatarFailed = 1070,
+        ErrorDeductFailed = 1071,
+        ErrorAccountGuestAccessDenied = 1072,
+        ErrorInvalidBrandId = 1073,
+        ErrorAccountSuspended = 1074,
+        ErrorLoginDisabledForMaintenance = 1075,
+        ErrorNickNameLength = 1076,
+        ErrorCreatePlayerContext = 1077,
+        ErrorNoTableUserContext = 1078,
+        ErrorConsumeTokenException = 1079,
+        ErrorSetDisconnectHandler = 1080,
+        ErrorBuddyMessageIndex = 1081,
+        ErrorBuddyMaxCount = 1082,
+        ErrorStripePurchaseFailed = 1083,
+        ErrorUnknown = 1084,
+        ErrorItemDoesNotFound = 1085,
+        ErrorBrandAffiliationNotFound = 1086,
+        ErrorBrandAffiliationSuspended = 1087,
+        /// <summary>
+        /// Table, seat, buy-in and waiting-list failures are grouped from 2001 upward.
+        /// </summary>
+        ErrorTableNotFound = 2001,
+        ErrorStakeNotFound = 2002,
+        ErrorInvalidSeatIndex = 2003,
+        ErrorSeatAlreadyTaken = 2004,
+        ErrorTablePlayerNotFound = 2005,
+        ErrorTablePlayerSeatNotTaken = 2006,
+        ErrorLessThanMinBuyIn = 2007,
+        ErrorMoreThanMaxBuyIn = 2008,
+        ErrorBadPlayerStatus = 2009,
+        ErrorDuplicatePlayer = 2010,
+        ErrorReservedSeatNotReserved = 2011,
+        ErrorReservedSeatNotOwnedByPlayer = 2012,
+        ErrorNotInWaitingList = 2013,
+        ErrorAlreadyInWaitingList = 2014,
+        ErrorAlreadyEntered = 2015,
+        ErrorAlreadyReserved = 2016,
+        ErrorUnableToCreateMorePrivateTable = 2017,
+        ErrorUnableToConnectTableService = 2018,
+        ErrorSecurityNegotiationFailed = 2019,
+        ErrorWaitingListFull = 2020,
+        ErrorPlayingGame = 2021,
+        ErrorLessThanLastSaveBalance = 2022,
+        ErrorLeaveSeatNotAllowed = 2023,
+        ErrorSitOutNotAllowed = 2024,
+        ErrorSitInNotAllowed = 2025,
+        ErrorSameAddressNotAllowed = 2026,
+        ErrorBuyInChangeNotAllowedAtTourney = 2027,
+        ErrorReEntryFrequencyLimit = 2028,
+        ErrorCashOutNotAllowedAtTourney = 2029,
+        ErrorTooManyBubbleMessage = 2030,
+        ErrorClientCannotReserveSeat = 2031,
+        ErrorAutoJoinFailed = 2032,
+        ErrorSeatNotAvailable = 2033,
+        ErrorHoleCardNotFound = 2034,
+        ErrorEnterTableNotPossible = 2035,
+        ErrorInvalidJoinCashGameArgument = 2036,
+        ErrorInvalidJoinGameEntryCount = 2037,
+        ErrorJoinGameEntryCountLessThanMin = 2038,
+        ErrorJoinGameEntryCountMoreThanMax = 2039,
+        ErrorTableNotFoundForJoinCashGame = 2040,
+        ErrorTableNotRunning = 2041,
+        ErrorIssueUserSessionId = 2042,
+        ErrorNotEnoughSitOutTimeBank = 2043,
+        ErrorEnterTableNotAllowed = 2044,
+        ErrorTableUserAlreadyRegistered = 2045,
+        ErrorTableUserAlreadyInvited = 2046,
+        ErrorTableUserAlreadyJoined = 2047,
+        ErrorGameTypeNotSupported = 2048,
+        ErrorTableBanned = 2049,
+        ErrorLengthExceeded = 2050,
+        ErrorCoverImageTooBig = 2051,
+        ErrorTableChatIndex = 2052,
+        ErrorNoChatMessage = 2053,
+        ErrorChatMessageLength = 2054,
+        ErrorTooManyChat = 2055,
+        ErrorNoRemainHands = 2056,
+        /// <summary>
+        /// In-hand action and bet-amount validation failures are grouped from 3002 upward.
+        /// </summary>
+        ErrorNotEnoughBalance = 3002,
+        ErrorActionNotAllowed = 3003,
+        ErrorGameNotFound = 3005,
+        ErrorActionNotFound = 3006,
+        ErrorBadActionType = 3007,
+        ErrorBadActionAmountBalanceLessThenBetAmount = 3008,
+        ErrorBadActionAmountBetAmountTooSmall = 3009,
+        ErrorBadActionAmountRaiseLessThanComittedAmount = 3010,
+        ErrorBadActionAmountBalanceLessThanRaiseAmount = 3011,
+        ErrorBadActionAmountActualRaiseAmountLessThanCallAmount = 3012,
+        ErrorBadActionAmountBalanceLessThanLastBetAmountOrMinBet = 3013,
+        ErrorBadActionAmountNotEnoughBalanceLessThanRaiseAmount = 3014,
+        /// <summary>
+        /// Platform, merchant and token failures are grouped from 4001 upward.
+        /// </summary>
+        ErrorInvalidToken = 4001,
+        ErrorPlatformInternal = 4002,
+        ErrorMerchantNotFound = 4003,
+        ErrorMerchantinternal = 4004,
+        ErrorPlatformInvalidRequest = 4005,
+        ErrorMerchantTimeout = 4006,
+        ErrorBrandNotResponding = 4007,
+        ErrorInvalidNickName = 4008,
+        ErrorInvalidAvatarType = 4009,
+        ErrorAvatarSuspended = 4010,
+        ErrorAvatarAlreadyOwned = 4011,
+        ErrorPlatformTransactionAlreadyExist = 4012,
+        ErrorPlatformTransactionAlreadyCancelled = 4013,
+        ErrorPlatformTransactionNotFound = 4014,
+        ErrorTokenExpired = 4015,
+        ErrorNickNameNotFound = 4016,
+        ErrorAvatarNotFound = 4017,
+        ErrorPlatformAccessDenied = 4018,
+        ErrorPlatformAccountNotFound = 4019,
+        ErrorPlatformBusy = 4020,
+        ErrorPlatformGetAccountFailed = 4021,
+        /// <summary>
+        /// Failures in the Jump game flow are grouped from 5001 upward.
+        /// </summary>
+        ErrorJumpTooManyEntries = 5001,
+        ErrorJumpEntryNotFound = 5002,
+        ErrorJumpFindEntryByUserNotFound = 5003,
+        ErrorJumpFindUserEntryNotFound = 5004,
+        ErrorJumpAlreadyAddedSubscriber = 5005,
+        ErrorJumpRegistSubscriberFailed = 5006,
+        ErrorJumpUnRegistSubscriberFailed = 5007,
+        ErrorJumpChangeUserStateFailed = 5008,
+        ErrorJumpGetTableInformationFailed = 5009,
+        ErrorJumpGetUserEntriesFailed = 5010,
+        ErrorJumpAddUserEntryFailed = 5011,
+        ErrorJumpTableNotFound = 5012,
+        ErrorJumpNotEnoughBalance = 5013,
+        /// <summary>
+        /// Tournament registration, rebuy, add-on and ticket failures are grouped from 6001 upward.
+        /// </summary>
+        ErrorTourneyUserAlreadyRegistered = 6001,
+        ErrorTourneyUserNotRegistered = 6002,
+        ErrorTourneyRegisterNotAllowed = 6005,
+        ErrorTourneyUnregisterNotAllowed = 6006,
+        ErrorTourneyNotFound = 6007,
+        ErrorTourneyTableNotFound = 6008,
+        ErrorTourneyRegisterMaxPlayersExceeded = 6009,
+        ErrorTourneyPlayerAlreadyAddedOn = 6010,
+        ErrorTourneyPlayerNoRemainingRebuy = 6012,
+        ErrorTourneyIsNotAddonPeriod = 6013,
+        ErrorTourneyTooManyChipsRebuyNotAllowed = 6014,
+        ErrorTourneyAlreadyExistingPendingRebuy = 6015,
+        ErrorTourneyTicketNotFound = 6016,
+        ErrorTourneyInvalidUserRank = 6017,
+        ErrorTourneyInvalidServiceProvider = 6018,
+        ErrorTourneyAlreadyCreated = 6023,
+        ErrorTourneyTicketDiscountTimeOver = 6025,
+        ErrorTourneyTicketAlreadyDiscountPurchase = 6026,
+        ErrorTourneyIsNotProgressive = 6027,
+        ErrorTourneyAlreadyInTheMoney = 6028,
+        ErrorTourneyAddOnNotAllowed = 6029,
+        ErrorTourneyIsNotRebuyPeriod = 6030,
+        ErrorTourneyMegaSpinRegisterMaxExceeded = 6031,
+        ErrorStopMegaSpinRegistration = 6032,
+        ErrorTourneyNotAllowedBuyinType = 6033,
+        ErrorTourneyPlayerInsert = 6036,
+        ErrorTourneyRegistrationInsert = 6037,
+        ErrorTourneyHasOtherImmigrationPlan = 6038,
+        ErrorTourneyNotRunning = 6039,
+        ErrorTourneyO2OCantNormalRegister = 6040,
+        ErrorNotEnoughRuby = 6041,
+        /// <summary>
+        /// Database transaction, point and buddy failures are grouped from 7001 upward.
+        /// </summary>
+        ErrorDbTransactionAlreadyExists = 7001,
+        ErrorNotEnoughGGPoint = 7002,
+        ErrorInvalidParmeter = 7003,
+        ErrorBuddyAlreadyExists = 7004,
+        ErrorUserOptionChanged = 7005,
+        /// <summary>
+        /// Lobby failures use 8001 and up; private room and private tourney failures use 8104 and
+        /// up.
+        /// </summary>
+        ErrorLobbyNotExistsLobby = 8001,
+        ErrorLobbyNotExistsGameLobby = 8003,
+        ErrorPrivateRoomNotFound = 8104,
+        ErrorUserContextNotFound = 8105,
+        ErrorRoomMemberAlreadyRegistered = 8106,
+        ErrorRoomMemberAlreadyInvited = 8107,
+        ErrorRoomMemberAlreadyJoined = 8108,
+        ErrorPrivateTourneyAlreadyCreated = 8109,
+        ErrorCreatePrivateTourneyCrmDb = 8110,
+        ErrorNeedPrivateRoomOwner = 8111,
+        ErrorNotPrivateRoomMember = 8112,
+        ErrorUnknownTourneyTemplateId = 8113,
+        ErrorWaitingForCreatePrivateTourney = 8114,
+        ErrorUsePrivateTourneyCrmDb = 8115,
+        ErrorUsePrivateTourneyDb = 8116,
+        ErrorPrivateTourneyNotFound = 8117,
+        ErrorPrivateTourneyInvalidMaster = 8118,
+        ErrorInvalidTourneyId = 8119,
+        /// <summary>
+        /// Open-table limit and table type failures are grouped from 9001 upward.
+        /// </summary>
+        ErrorMaxOpenTableExceeded = 9001,
+        ErrorTableTypeNotFound = 9002,
+        /// <summary>
+        /// Protocol dispatch, version and serialization failures are grouped from 10001 upward.
+        /// </summary>
+        ErrorNotFoundProxyProtocol = 10001,
+        ErrorDispatchExceptionOccured = 10002,
+        /// <summary>
+        /// The three version codes name which part of the version was too low: major, minor or
+        /// patch.
+        /// </summary>
+        ErrorLowVersionMajor = 10003,
+        ErrorLowVersionMinor = 10004,
+        ErrorLowVersionPatch = 10005,
+        ErrorProtocolNotMatched = 10006,
+        ErrorServiceChannelNotFound = 10007,
+        ErrorCallbackServiceChannelNotFound = 10008,
+        ErrorPacketBodyIsNull = 10009,
+        ErrorSerialize = 10010,
+        ErrorDispatchProtocol = 10011,
+        ErrorDispatchProtocolSetResponse = 10012,
+        ErrorResponsePacketIsNull = 10013,
+        ErrorResponseCastingFailed = 10014,
+        ErrorResponseTaskCanceled = 10015,
+        ErrorDispatchProtocolUnobservedTaskException = 10016,
+        /// <summary>
+        /// Table password and Dump table failures are grouped from 20001 upward.
+        /// </summary>
+        ErrorTablePasswordNotCorrect = 20001,
+        ErrorEmptyDumpTableNotExist = 20002,
+        ErrorDumpTableLessThanMinBuyIn = 20003,
+        ErrorDumpTableMoreThanMaxBuyIn = 20004,
+        ErrorDumpTableInvalidDumpBuyInType = 20005,
+        ErrorDumpTableInvalidPassword = 20006,
+        ErrorDumpTablePasswordNotNumeric = 20007,
+        ErrorDumpTablePasswordTooShort = 20008,
+        ErrorDumpTablePasswordTooLong = 20009,
+        ErrorDumpTableInvalidDecryptedPassword = 20010,
+        ErrorDumpTableAccessOnlyPersonalMerchant = 20011,
+        ErrorDumpTableException = 20012,
+        /// <summary>
+        /// Player level and experience results are grouped from 21000 upward.
+        /// </summary>
+        ErrorDbUpdatePlayerLevel = 21000,
+        ErrorDbUpdatePlayerExp = 21001,
+        /// <summary>
+        /// This and the next value are non-error outcomes despite sitting inside an error block;
+        /// callers must not treat every nonzero code as a failure.
+        /// </summary>
+        UpdatePlayerExpIgnore = 21002,
+        UpdatePlayerExpLevelUp = 21003,
+        ErrorUpdatePlayerExpNoCacheData = 21004,
+        ErrorUpdatePlayerExpException = 21005,
+        ErrorPrepareLevelUpReward = 21006,
+        ErrorPlatformRewardFailed = 21007,
+        /// <remarks>배열에 저장된 Item Id가 없다.</remarks>
+        ErrorDbUpdateItemOptionNoItem = 22000,
+        /// <summary>
+        /// Item purchase and use failures are grouped from 22000 upward; megaphone item failures
+        /// start at 22101.
+        /// </summary>
+        ErrorUseItemException = 22001,
+        /// <remarks>디비에 해당 아이템 id가 없다.</remarks>
+        ErrorInvalidItemId = 22002,
+        /// <remarks>가지고있지 않은 아이템 사용</remarks>
+        ErrorDoNotHaveItem = 22003,
+        ErrorNotEnoughItemStock = 22004,
+        /// <remarks>아이템을 이미 구입</remarks>
+        ErrorBuyItemAlreadyExist = 22005,
+        ErrorBuyItemException = 22006,
+        /// <remarks>Platform에서의 예외처리</remarks>
+        ErrorBuyItemPlatform = 22007,
+        ErrorChangeAvatarPlatform = 22008,
+        ErrorBuyItemAccessDenied = 22009,
+        ErrorGetMegaPhoneUseHistoryExceptionAtClientChannel = 22101,
+        ErrorGetMegaPhoneUseHistoryExceptionAtClientChannelInner = 22102,
+        ErrorGetMegaPhoneUseHistoryExceptionAtAccountChannel = 22103,
+        ErrorGetMegaPhoneUseHistoryExceptionAtAccountChannelInner = 22104,
+        ErrorUseItemMegaPhoneException = 22105,
+        ErrorUseItemMegaPhoneMessageTooShort = 22106,
+        ErrorUseItemMegaPhoneMessageTooLong = 22107,
+        ErrorUseItemMegaPhone = 22108,
+        ErrorUseItemMegaPhoneCreateHistory = 22109,
+        ErrorUseItemMegaPhoneDbupdate = 22110,
+        /// <remarks>소모성이 아이템의 사용회수가 0일때</remarks>
+        ErrorExpendableItemNotUsed = 22111,
+    }
+
+}

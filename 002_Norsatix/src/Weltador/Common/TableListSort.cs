@@ -1,0 +1,15 @@
+#pragma warning disable
+namespace Weltador.Common
+{
+	 
+    [global::ProtoBuf.ProtoContract(ImplicitFields=global::ProtoBuf.ImplicitFields.AllFields)]
+    public enum TableListSort
+    {
+        /// <summary>
+        /// Zero sorts by sequence and is the default when unset.
+        /// </summary>
+        Sequence = 0,
+        MemberCount = 1,
+    }
+
+}

@@ -1,0 +1,17 @@
+#pragma warning disable
+namespace Weltador.Common
+{
+
+	
+    [global::ProtoBuf.ProtoContract(ImplicitFields=global::ProtoBuf.ImplicitFields.AllFields)]
+    public enum TableTerminationType
+    {
+        /// <summary>
+        /// Zero is Abnormal, so an unset termination type reads as abnormal.
+        /// </summary>
+        Abnormal = 0,
+        Normal = 1,
+        PrepareEmmigration = 2,
+    }
+
+}
