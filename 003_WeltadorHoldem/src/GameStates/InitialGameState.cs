@@ -135,6 +135,22 @@ namespace Weltador.Holdem.GameStates
             return 0;
         }
 
+        /// <summary>
+        /// No event has happened yet, the snapshot does not tell who acts next, and the first
+        /// raise must be at least the big blind.
+        /// </summary>
+        public override HoldemTableTreeEvent GetLastEvent() {
+            return null;
+        }
+
+        public override PlayerId GetNextToAct() {
+            return null;
+        }
+
+        public override long GetMinNextRaise() {
+            return _table.TableConfiguration.BigBlind;
+        }
+
         public override int GetNbPlayers() {
             return _seatMap.Count;
         }

@@ -124,6 +124,15 @@ namespace Weltador.Holdem.Elements.Hands
             get { return HandRanks.GetInstance().GetShortDescription(this); }
         }
 
+        /// <summary>
+        /// The category code of the best five cards (RF, SF, 4K, FH, F, S, 3K, 2P, 1P, HC), or of
+        /// the hole cards alone; a string-table key.
+        /// </summary>
+        public string RankString()
+        {
+            return (_cards.Count > 5 ? GetBestFive() : this).ShortDescription;
+        }
+
         public bool IsFull
         {
             get { return (_cards.Count == MAX_CARDS); }

@@ -46,7 +46,7 @@ namespace Weltador.Holdem.Elements.Hands
 
 					int handHashCode = Hand.GetHandHashCode(handRank, false);
 
-					HandRanks.AddHoleCardRank(handHashCode, handStrength, handCategory, handDescription);
+					AddHoleCardRank(handHashCode, handStrength, handCategory, handDescription);
 				}
 			}
 			catch (Exception ex)

@@ -66,7 +66,7 @@ namespace Weltador.Holdem.Elements.Player
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return _id == null ? 0 : _id.GetHashCode();
 		}
 	}
 }

@@ -102,6 +102,7 @@ namespace Weltador.Holdem.Elements.Player
 					var param = new SeatedPlayerParameters
 					{
 						Id = Id,
+						Name = _player.Name,
 						SeatId = SeatId,
 						StackValue = Stack.Value,
 						BetChipsValue = BetChips.Value,

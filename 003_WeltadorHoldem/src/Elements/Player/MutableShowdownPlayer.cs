@@ -107,7 +107,7 @@ namespace Weltador.Holdem.Elements.Player
 					return false;
 				}
 			}
-			else if (this.BestHand != other.BestHand)
+			else if (!this.BestHand.Equals(other.BestHand))
 			{
 				return false;
 			}

@@ -83,7 +83,7 @@ namespace Weltador.Holdem.Elements.Table
 					return false;
 				}
 			}
-			else if (_id != other._id)
+			else if (!_id.Equals(other._id))
 			{
 				return false;
 			}

@@ -40,7 +40,7 @@ namespace Weltador.Holdem.Event.Table
 
         public override String ToString()
         {
-            return PlayerId + " bets the big blind of " + Amount + " chips.";
+            return PlayerId + " pays a fee of " + Amount + " chips.";
         }
 
         public override void Dispatch(HoldemTableListener holdemTableListener)

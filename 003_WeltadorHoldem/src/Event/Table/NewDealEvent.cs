@@ -47,7 +47,7 @@ namespace Weltador.Holdem.Event.Table
             _dealerId = null;
         }
 
-        public NewDealEvent(Guid tableId, IEnumerable<SeatedPlayer> players, Player.Player dealer, long handId)
+        public NewDealEvent(Guid tableId, IEnumerable<SeatedPlayer> players, Elements.Player.Player dealer, long handId)
             : this(tableId, players, dealer.Id, handId)
         {
         }

@@ -36,6 +36,10 @@ namespace Weltador.Holdem.Event.Table
             _isOnRitt = isOnRitt;
         }
 
+        public NewRoundEvent(Guid tableId, Round round, Pots pots) : this(tableId, round, pots, false)
+        {
+        }
+
         //For serialisation purposes only
         protected NewRoundEvent()
         {
