@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using Weltador.Common.Utilities;
+using static Weltador.Common.Utilities.GuidHelper;
 using Weltador.Common.Attributes;
 
 namespace Weltador.Common

@@ -7,9 +7,9 @@ namespace Weltador.Common
 	/// </summary>
 	public enum RittOptionFlag
 	{
-		RittDecision = 0,
-		RittAccept = 1,
-		RittDecline = 2,
+		Manual = 0,
+		RequireRun = 1,
+		Off = 2,
 	}
 
 }

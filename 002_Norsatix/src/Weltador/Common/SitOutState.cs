@@ -6,7 +6,7 @@ namespace Weltador.Common
     public enum SitOutState
     {
         //SitOut reason
-        Default = 0,
+        StandUp = 0,
         /// <summary>
         /// Each reason is its own bit, so several reasons can be combined; zero is no reason.
         /// </summary>

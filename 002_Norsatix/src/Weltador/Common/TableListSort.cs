@@ -8,8 +8,8 @@ namespace Weltador.Common
         /// <summary>
         /// Zero sorts by sequence and is the default when unset.
         /// </summary>
-        Sequence = 0,
-        MemberCount = 1,
+        Default = 0,
+        PlayerCount = 1,
     }
 
 }

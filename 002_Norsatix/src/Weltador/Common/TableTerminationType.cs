@@ -10,8 +10,8 @@ namespace Weltador.Common
         /// Zero is Abnormal, so an unset termination type reads as abnormal.
         /// </summary>
         Abnormal = 0,
-        Normal = 1,
-        PrepareEmmigration = 2,
+        GeneralTermination = 1,
+        Immigration = 2,
     }
 
 }

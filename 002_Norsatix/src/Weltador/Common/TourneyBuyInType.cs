@@ -10,7 +10,7 @@ namespace Weltador.Common
     public enum TourneyBuyInType
     {
         None = 0,
-        Money = 1 << 0,
+        Cash = 1 << 0,
         Satellite = 1 << 1,
         Ticket = 1 << 2,
         TourneyMoney = 1 << 3,

@@ -43,6 +43,9 @@ namespace Weltador.Common
         CREDIT_DUMP_CASHOUT,                    //dump reward cashout   
 
         DEBIT_PRIVATE_TOURNAMENT_PAY,        // 게임 종료후 돈 냈을 경우
-        CREDIT_PRIVATE_TOURNAMENT_PAY_REFUND        // 사전 정산받은 chips 돌려받기
+        CREDIT_PRIVATE_TOURNAMENT_PAY_REFUND,       // 사전 정산받은 chips 돌려받기
+
+        /// <summary>A buy-in refused because it passes the player's limit.</summary>
+        PreBuyInLimitExceeded
     }
 }

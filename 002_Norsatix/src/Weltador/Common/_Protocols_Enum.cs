@@ -32,7 +32,10 @@ namespace Weltador.Common
 
         Manual,
 
-        Temp
+        Temp,
+
+        /// <summary>A tourney table, seated by the tourney.</summary>
+        Tourney
     }
 	
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
@@ -160,8 +163,8 @@ namespace Weltador.Common
     }
 
     /// <summary>
-    /// Unknown = 0 is the empty set. Normal and AllInOrFold are separate bits and can be set
-    /// together as 0x3.
+    /// Unknown = 0 is the empty set. Normal and SHOWDOWN (all-in or fold) are separate bits and can be
+    /// set together as 0x3.
     /// </summary>
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     [Flags]
@@ -169,7 +172,7 @@ namespace Weltador.Common
         Unknown = 0,
         //default
         Normal = 0x1,
-        AllInOrFold = 0x2,
+        SHOWDOWN = 0x2,
     }
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public enum BuyInLevel {
@@ -212,7 +215,10 @@ namespace Weltador.Common
         SevenOrdinary,
         Omaha,
         Irish,
-        UnKnown
+        UnKnown,
+        ShortDeck,
+        BLITZ,
+        OFC_NLH
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
@@ -268,7 +274,8 @@ namespace Weltador.Common
         Call,
         Bet,
         Raise,
-        Fold
+        Fold,
+        AllIn
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
@@ -277,7 +284,8 @@ namespace Weltador.Common
         Unknown,
         UncalledBet,
         Show,
-        Collect
+        Collect,
+        Fold
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
@@ -407,9 +415,9 @@ namespace Weltador.Common
     public enum BuddyStatus
     {
         None = 0,
-        Subscribed = 1,
-        Requested = 2,
-        Invited = 3,
+        Friends = 1,
+        SentfriendWaiting = 2,
+        WaitingYouFriend = 3,
         Deleted = 4,
         Blocked = 5,
     }
@@ -497,8 +505,8 @@ namespace Weltador.Common
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public enum BlindType
     {
-        Small,
-        Big,
+        SmallBlind,
+        BigBlind,
         Dead,
         Ante,
         Straddle,

@@ -3,7 +3,7 @@ using System;
 namespace Weltador.Common.Attributes
 {
 	/// <summary>
-	/// Without an argument the branch type defaults to ExposeBranchType.Nsus.
+	/// Without an argument the branch type defaults to ExposeBranchType.Qualatix.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Field)]
 	public class ExposeBranchAttribute : Attribute
@@ -12,7 +12,7 @@ namespace Weltador.Common.Attributes
 
 		public ExposeBranchAttribute()
 		{
-			_exposeBranchType = ExposeBranchType.Nsus;
+			_exposeBranchType = ExposeBranchType.Qualatix;
 		}
 
 		public ExposeBranchAttribute(ExposeBranchType exposeBranchType)

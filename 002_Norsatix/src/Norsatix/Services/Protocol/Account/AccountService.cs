@@ -69,14 +69,8 @@ namespace Norsatix.Services.Protocol
 {
     using Norsatix.Services.Protocol.Account;
     using Norsatix.Services.Protocol.GameTable;
-    using Norsatix.Services.Protocol.Matching;
-    using Norsatix.Services.Protocol.Tournament;
     using System.Collections.Generic;
-    using Norsatix.Services.Protocol.Rebuy;
     using Norsatix.Services.Protocol.HandHistory;
-    using Norsatix.Services.Protocol.Notification;
-    using Norsatix.Services.Protocol.RealTimePayment;
-    using Norsatix.Services.Protocol.LobbyServer;
 
     [Preserve(AllMembers = true)]
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]

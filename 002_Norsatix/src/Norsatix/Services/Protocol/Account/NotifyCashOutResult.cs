@@ -1,6 +1,5 @@
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common.Attributes;
-using Weltador.Common.Interfaces;
 using ProtoBuf;
 
 namespace Norsatix.Services.Protocol.Account

@@ -1,7 +1,6 @@
 using System;
 using ProtoBuf;
 using Weltador.Common.Attributes;
-using Weltador.Common.Interfaces;
 
 namespace Norsatix.Services.Protocol.Account
 {

@@ -1,5 +1,4 @@
 using Weltador.Common.Attributes;
-using Weltador.Common.Interfaces;
 using ProtoBuf;
 
 namespace Norsatix.Services.Protocol.Account
