@@ -119,7 +119,7 @@ namespace Norsatix.Services.Protocol.Account
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class GiftBoxItem
     {
-        public long Id;
+        public long ItemId;
         public PlatformGiftType GiftType;
         public PlatformItemType ItemType;
         public string ItemName;

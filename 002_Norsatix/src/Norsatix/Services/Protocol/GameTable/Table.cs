@@ -144,6 +144,7 @@ namespace Norsatix.Services.Protocol.GameTable
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class UpdatedTableInfo
     {
+        public Guid TableId;
         public int PlayerCount;
         public List<Guid> PlayerIds;
     }
