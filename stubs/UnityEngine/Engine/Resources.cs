@@ -1,0 +1,198 @@
+// Stand-in for the Unity engine (not served by any registry): Resources (prefab recipes, text assets from files, placeholder assets) and AssetBundle.
+//
+// Host-facing: Resources.Roots lists the folders searched for text assets (default: every folder named "Resources" under
+// AppContext.BaseDirectory). Load<TextAsset>("Data/x") reads the first Roots/Data/x.* file (names matched ignoring case),
+// else a resource embedded from a Resources folder (manifest name ending ".Resources.Data.x.<ext>").
+// A prefab path gives a prefab whose root component is the type named by the last path segment
+// ("UI/Popup/Lobby/SubPageMain" -> SubPageMain); Instantiate builds a fresh object from it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static List<string> s_Roots;
+        static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
+        static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml", ".fnt" };
+
+        public static List<string> Roots
+        {
+            get
+            {
+                if (s_Roots == null)
+                {
+                    var b = AppContext.BaseDirectory;
+                    s_Roots = Directory.Exists(b) ? Directory.EnumerateDirectories(b, "Resources", SearchOption.AllDirectories).ToList() : new List<string>();
+                }
+                return s_Roots;
+            }
+            set { s_Roots = value; lock (s_Cache) s_Cache.Clear(); }
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            path = path.Replace('\\', '/').Trim('/');
+            var type = systemTypeInstance ?? typeof(Object);
+            var key = type.FullName + "|" + path.ToLowerInvariant();
+            lock (s_Cache) if (s_Cache.TryGetValue(key, out var hit) && Object.Alive(hit)) return hit;
+            var result = LoadNew(path, type);
+            if (result != null) lock (s_Cache) s_Cache[key] = result;
+            return result;
+        }
+
+        static Object LoadNew(string path, Type type)
+        {
+            var file = FindFile(path);
+            if (type == typeof(TextAsset) || (type == typeof(Object) && file != null && TextExtensions.Contains(Path.GetExtension(file).ToLowerInvariant())))
+            {
+                var bytes = file != null ? File.ReadAllBytes(file) : Embedded(path);
+                return bytes == null ? null : new TextAsset(bytes) { name = LastSegment(path) };
+            }
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var prefab = Prefab(path);
+                return type == typeof(Object) || type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+            }
+            if (type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(Sprite))
+            {
+                var tex = new Texture2D(2, 2) { name = LastSegment(path) };
+                if (file != null) tex.LoadImage(File.ReadAllBytes(file));
+                return type == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)).Named(tex.name) : tex;
+            }
+            if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return null;
+            var asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = LastSegment(path);
+            return asset;
+        }
+        static Object Named(this Object o, string name) { o.name = name; return o; }
+        static string LastSegment(string path) { var i = path.LastIndexOf('/'); return i < 0 ? path : path.Substring(i + 1); }
+
+        /// <summary>A prefab: an object out of every scene carrying the root component named by the path, its fields filled.</summary>
+        static GameObject Prefab(string path)
+        {
+            var name = LastSegment(path);
+            var go = new GameObject(name) { m_IsAsset = true };
+            var type = FindComponentType(name);
+            go.m_RecipeType = type ?? typeof(void);
+            if (type != null) go.AddComponent(type);
+            else Debug.LogWarning("Resources.Load(\"" + path + "\"): no component type named " + name + "; the prefab is an empty object.");
+            return go;
+        }
+
+        internal static Type FindComponentType(string name)
+        {
+            lock (s_Types) if (s_Types.TryGetValue(name, out var t)) return t;
+            Type found = null;
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1))
+            {
+                if (asm.IsDynamic) continue;
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+                found = types.FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericTypeDefinition);
+                if (found != null) break;
+            }
+            if (found != null) lock (s_Types) s_Types[name] = found;
+            return found;
+        }
+
+        static string FindFile(string path)
+        {
+            var parts = path.Split('/');
+            foreach (var root in Roots)
+            {
+                var dir = root;
+                for (int i = 0; i < parts.Length - 1 && dir != null; i++)
+                    dir = Directory.Exists(dir) ? Directory.EnumerateDirectories(dir).FirstOrDefault(d => string.Equals(Path.GetFileName(d), parts[i], StringComparison.OrdinalIgnoreCase)) : null;
+                if (dir == null || !Directory.Exists(dir)) continue;
+                var last = parts[parts.Length - 1];
+                var file = Directory.EnumerateFiles(dir).Where(f => !f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase))
+                    .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), last, StringComparison.OrdinalIgnoreCase));
+                if (file != null) return file;
+            }
+            return null;
+        }
+
+        // Failing a file, a resource embedded in a loaded assembly from a "Resources" folder (name "....Resources.Data.x.txt").
+        static byte[] Embedded(string path)
+        {
+            var tail = ".Resources." + path.Replace('/', '.') + ".";
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm.IsDynamic) continue;
+                var n = asm.GetManifestResourceNames().FirstOrDefault(r => r.IndexOf(tail, StringComparison.OrdinalIgnoreCase) >= 0 && r.LastIndexOf('.') == r.IndexOf(tail, StringComparison.OrdinalIgnoreCase) + tail.Length - 1);
+                if (n == null) continue;
+                using (var s = asm.GetManifestResourceStream(n)) { var ms = new MemoryStream(); s.CopyTo(ms); return ms.ToArray(); }
+            }
+            return null;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
+        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+        /// <summary>Only text assets can be listed (the files under the folder).</summary>
+        public static Object[] LoadAll(string path, Type type)
+        {
+            if (type != typeof(TextAsset) && type != typeof(Object)) return new Object[0];
+            path = (path ?? "").Replace('\\', '/').Trim('/');
+            var list = new List<Object>();
+            foreach (var root in Roots)
+            {
+                var dir = Path.Combine(root, path);
+                if (!Directory.Exists(dir)) continue;
+                foreach (var f in Directory.EnumerateFiles(dir).Where(f => TextExtensions.Contains(Path.GetExtension(f).ToLowerInvariant())))
+                    list.Add(Load((path.Length == 0 ? "" : path + "/") + Path.GetFileNameWithoutExtension(f), typeof(TextAsset)));
+            }
+            return list.Where(o => o != null).ToArray();
+        }
+        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+        public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { asset = Load(path, type) }; }
+        public static void UnloadAsset(Object assetToUnload) { }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+    }
+
+    public sealed class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
+
+    /// <summary>Opens real files; their contents are not readable here, so no asset is ever found in one (callers fall back to Resources).</summary>
+    public sealed class AssetBundle : Object
+    {
+        static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
+        byte[] m_Data;
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
+            var b = new AssetBundle { m_Data = File.ReadAllBytes(path), name = Path.GetFileName(path) };
+            lock (s_Loaded) s_Loaded.Add(b);
+            return b;
+        }
+        public static AssetBundle LoadFromMemory(byte[] binary) { var b = new AssetBundle { m_Data = binary, name = "" }; lock (s_Loaded) s_Loaded.Add(b); return b; }
+        public static AssetBundle[] GetAllLoadedAssetBundles() { lock (s_Loaded) return s_Loaded.ToArray(); }
+        public static void UnloadAllAssetBundles(bool unloadAllObjects) { lock (s_Loaded) { foreach (var b in s_Loaded) b.m_Destroyed = true; s_Loaded.Clear(); } }
+        public bool isStreamedSceneAssetBundle { get { return false; } }
+        public T LoadAsset<T>(string name) where T : Object { return null; }
+        public Object LoadAsset(string name) { return null; }
+        public Object LoadAsset(string name, Type type) { return null; }
+        public T[] LoadAllAssets<T>() where T : Object { return new T[0]; }
+        public Object[] LoadAllAssets() { return new Object[0]; }
+        public bool Contains(string name) { return false; }
+        public string[] GetAllAssetNames() { return new string[0]; }
+        public string[] GetAllScenePaths() { return new string[0]; }
+        public void Unload(bool unloadAllLoadedObjects) { m_Data = null; m_Destroyed = true; lock (s_Loaded) s_Loaded.Remove(this); }
+    }
+
+    public sealed class AssetBundleManifest : Object
+    {
+        public string[] GetAllAssetBundles() { return new string[0]; }
+        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
+        public string[] GetDirectDependencies(string assetBundleName) { return new string[0]; }
+        public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(); }
+    }
+    public struct Hash128 { public bool isValid { get { return false; } } public override string ToString() { return "00000000000000000000000000000000"; } }
+}

@@ -1,0 +1,42 @@
+// Stand-in for the Unity UI Dropdown (UnityEngine.UI): options, value, onValueChanged; the list is not drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Dropdown : Selectable, IPointerClickHandler
+    {
+        public class OptionData
+        {
+            public OptionData(string text) { this.text = text; }
+            public string text { get; set; }
+        }
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+
+        int m_Value;
+
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+
+        /// <summary>Clamped to the options; with no options, or the same value, nothing happens.</summary>
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                if (value == m_Value || options.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, options.Count - 1);
+                onValueChanged.Invoke(m_Value);
+            }
+        }
+
+        public void AddOptions(List<OptionData> options) { this.options.AddRange(options); }
+        public void AddOptions(List<string> options) { foreach (var s in options) this.options.Add(new OptionData(s)); }
+        public void ClearOptions() { options.Clear(); m_Value = 0; }
+
+        /// <summary>Would open the list; there is no list drawn to pick from.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData) { }
+    }
+}
