@@ -30,6 +30,13 @@ namespace UniRx.Triggers
     internal sealed class ObservableDragTrigger : EventTrigger<PointerEventData>, IDragHandler { public void OnDrag(PointerEventData e) { Raise(e); } }
     internal sealed class ObservableEndDragTrigger : EventTrigger<PointerEventData>, IEndDragHandler { public void OnEndDrag(PointerEventData e) { Raise(e); } }
 
+}
+
+namespace UniRx
+{
+    using UniRx.Triggers;
+
+    // In namespace UniRx: the callers reach these with only `using UniRx;`.
     public static class ObservableTriggerExtensions
     {
         static IObservable<T> Of<TTrigger, T>(GameObject gameObject) where TTrigger : EventTrigger<T>

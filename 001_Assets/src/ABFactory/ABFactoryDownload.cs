@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UniRx;
 using System.Linq;
 using Assets.Scripts.Common;
 using Assets.Scripts.Util;
-using Ionic.Zlib;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Core;
 

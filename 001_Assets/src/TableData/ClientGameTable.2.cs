@@ -1,25 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common.Managers;
-using Assets.Scripts.General.Services.Interfaces;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.GameDataModels.Table;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Services;
 using Assets.Scripts.Services.HealthCheck;
-using Assets.Scripts.Services.LobbyMainServers;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Util;
-using Assets.Scripts.Test;
 using Assets.TableData.ChipManager;
 using UniRx;
 using UnityEngine;
 using Assets.Scripts.Common;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
-using Weltador.Common.Structs.GameTableMessages;
 using Weltador.Holdem.Elements.Cards;
 using Random = UnityEngine.Random;
 
@@ -162,37 +157,37 @@ namespace Assets.TableData
                 {
                     case ActionType.Fold:
                         LocalPlayerViewModel.Value.LastAction
-                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.None ? 0.2f : 0f, LastActionStatus.Fold);
+                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.Unknown ? 0.2f : 0f, LastActionStatus.Fold);
                         break;
                     case ActionType.Check:
                         LocalPlayerViewModel.Value.LastAction
-                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.None ? 0.2f : 0f, LastActionStatus.Check);
+                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.Unknown ? 0.2f : 0f, LastActionStatus.Check);
                         break;
                     case ActionType.Call:
                         if (isAllIn)
                             LocalPlayerViewModel.Value.LastAction
-                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.None ? 0.2f : 0f, LastActionStatus.AllIn);
+                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.Unknown ? 0.2f : 0f, LastActionStatus.AllIn);
                         else
                            LocalPlayerViewModel.Value.LastAction
-                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.None ? 0.2f : 0f, LastActionStatus.Call);
+                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.Unknown ? 0.2f : 0f, LastActionStatus.Call);
                         LocalPlayerViewModel.Value.BetPileViewModel.ReserveBetAmount.Value = amount;
                         break;
                     case ActionType.Bet:
                         if (isAllIn)
                             LocalPlayerViewModel.Value.LastAction
-                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.None ? 0.2f : 0f, LastActionStatus.AllIn);
+                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.Unknown ? 0.2f : 0f, LastActionStatus.AllIn);
                         else
                             LocalPlayerViewModel.Value.LastAction
-                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.None ? 0.2f : 0f, LastActionStatus.Bet);
+                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.Unknown ? 0.2f : 0f, LastActionStatus.Bet);
                         LocalPlayerViewModel.Value.BetPileViewModel.ReserveBetAmount.Value = amount;
                         break;
                     case ActionType.Raise:
                         if (isAllIn)
                             LocalPlayerViewModel.Value.LastAction
-                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.None ? 0.2f : 0f, LastActionStatus.AllIn);
+                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.Unknown ? 0.2f : 0f, LastActionStatus.AllIn);
                         else
                             LocalPlayerViewModel.Value.LastAction
-                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.None ? 0.2f : 0f, LastActionStatus.Raise);
+                            .DelayValue(TableActionViewModel.ReservedAction != ActionType.Unknown ? 0.2f : 0f, LastActionStatus.Raise);
                         // Unlike Call and Bet, a raise reserves only the increment over the
                         // existing pile. For example, a raise to 600 with 200 already in the pile
                         // reserves 400.
@@ -260,16 +255,16 @@ namespace Assets.TableData
         {
             List<VoiceChatPacket> packets;
             // Packets are buffered per user until an End packet arrives. Middle packets with no
-            // prior Start still open a buffer.
+            // prior First still open a buffer.
             if (_recieveVoicePacketList.TryGetValue(userId, out packets) == false)
             {
                 packets = new List<VoiceChatPacket>();
                 _recieveVoicePacketList.Add(userId, packets);
             }
 
-            // Start discards anything left from an earlier unfinished message. A batch marked
-            // Start and then End in one call still works, because clearing happens before adding.
-            if (voicePacketState == VoicePacketState.Start)
+            // First discards anything left from an earlier unfinished message. A batch marked
+            // First and then End in one call still works, because clearing happens before adding.
+            if (voicePacketState == VoicePacketState.First)
                 packets.Clear();
 
             packets.AddRange(compressedVoiceDataList);
@@ -278,7 +273,7 @@ namespace Assets.TableData
             {
                 var player = GetPlayer(userId);
                 // If the sender has no player view, the buffer is kept and is cleared by that
-                // user's next Start.
+                // user's next First.
                 if (player == null)
                 {
                     return;
@@ -323,7 +318,7 @@ namespace Assets.TableData
                     TableId = TableId,
                     SeatIndex = seatIndex,
                     TableTypeId = TableViewModel.TableType.Id,
-                    AutoActionFlag = AutoActionFlag.P10,
+                    AutoActionFlag = AutoActionFlag.AutoBuyIn,
                     LastSaveBalance = lastSaveBalance,
                     BuyinType = UIPopupBuyIn.BuyinType.BuyIn,
                     UserBalance = userChip,

@@ -8,9 +8,7 @@ using Assets.Scripts.GameDataModels.Table;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Util;
-using Assets.Scripts.Util.Extensions;
 using Norsatix.Services.Protocol;
-using Norsatix.Services.Protocol.Game;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
 using Weltador.Common.Utilities;
@@ -60,7 +58,7 @@ namespace Assets.TableData
 			this.TableViewModel.JoiningPlayers.Remove(param.PlayerId);
 			LeaveTableEventHandler(param.PlayerId);
 
-			if (param.PlayerId == LocalPlayerUserId && param.Reason == LeaveTableReason.BanTable)
+			if (param.PlayerId == LocalPlayerUserId && param.Reason == LeaveTableReason.BanPrivateTable)
 			{
 				SystemAlert.SetMessage("PrivateTable", UnityClientError.ErrorLeaveTableBanPrivateTable.FromStringTableKey())
 					.SetDialog(DialogType.Modal);
@@ -145,18 +143,18 @@ namespace Assets.TableData
 
 		private void NotifyLeaveSeat(NotifyTableLeaveSeatParameter param)
 		{
-			// A Normal leave notice clears no seat here. Only the other reasons do.
-			if (!param.Reason.Equals(LeaveSeatReason.Normal))
+			// A leave notice without a reason (None) clears no seat here. Only the other reasons do.
+			if (!param.Reason.Equals(LeaveSeatReason.None))
 			{
 				LeaveSeatEventHandler(param.PlayerId, param.Reason);
 			}
 
-			if ((param.PlayerId.Equals(LocalPlayerUserId)) && param.Reason.Equals(LeaveSeatReason.Bust))
+			if ((param.PlayerId.Equals(LocalPlayerUserId)) && param.Reason.Equals(LeaveSeatReason.DropOutFromTournament))
 			{
 				TableViewModel.CardMadeEffectActiveHide.Value = true;
 			}
 
-			if (param.Reason == LeaveSeatReason.PrivateSeatHandLimitReach && param.PlayerId.Equals(LocalPlayerUserId))
+			if (param.Reason == LeaveSeatReason.ByOwner && param.PlayerId.Equals(LocalPlayerUserId))
 			{
 				SystemAlert.SetMessage("AlertLabel", "PrivateMemberLeaveSeatByOwner", new object[] { ManageObjectFacade.HeroModel.NickName })
 					.SetDialog(DialogType.Modal, gameObject);
@@ -262,7 +260,7 @@ namespace Assets.TableData
 		{
 			// With no dealer or a waiting dealer, a waiting round with empty pots is made, which
 			// triggers Cleanup.
-			if (param.NewState == DealerState.NoDealer || param.NewState == DealerState.Waiting)
+			if (param.NewState == DealerState.Ready || param.NewState == DealerState.Waiting)
 			{
 				NewRoundEventHandler(new NewRoundEvent(param.TableUserId.TableId, Round.WAITING, new Pots(new List<Pot>(),0L)));
 			}
@@ -277,7 +275,7 @@ namespace Assets.TableData
 			// Set even when there is no private table.
 			TableViewModel.RemainingHand.Value = param.RemainingPrivateHands;
 
-			if (param.NewState == DealerState.InRound && TourneyViewModel != null)
+			if (param.NewState == DealerState.Dealing && TourneyViewModel != null)
 			{
 				TourneyViewModel.RebuyRequested.Value = false;
 			}
@@ -356,7 +354,7 @@ namespace Assets.TableData
 			{
 				case GameHoldemState.Opening:
 					var seatedPlayers = new List<SeatedPlayer>();
-					TableActionViewModel.ReservedAction = ActionType.None;
+					TableActionViewModel.ReservedAction = ActionType.Unknown;
 					// Reset before the loop, so IsPlaying stays false unless the local player is
 					// listed with Playing status.
 					TableActionViewModel.IsPlaying = false;
@@ -371,8 +369,8 @@ namespace Assets.TableData
 							BetChipsValue = player.Balance,
 							Rank = player.Rank,
 							SittingIn = (player.PlayerStatus != GamePlayerStatus.SittingOut) &&
-							            (player.PlayerStatus != GamePlayerStatus.None) &&
-							            (player.PlayerStatus != GamePlayerStatus.LeftTheTable),
+							            (player.PlayerStatus != GamePlayerStatus.Observing) &&
+							            (player.PlayerStatus != GamePlayerStatus.LeftTable),
 							Folded = false,
 							IsWaitForJoin = player.IsWaitForJoin,
 							IsWaiting = player.PlayerStatus .Equals(GamePlayerStatus.Waiting),

@@ -4,19 +4,12 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using Assets.Scripts.GameDataModels;
-using Assets.Scripts.GameDataModels.FA;
 using Assets.Scripts.GameDataModels.Table;
-using Assets.Scripts.ServiceManagers.OTP;
-using Assets.Scripts.ServiceManagers.Auth;
 using Assets.Scripts.Services.HealthCheck;
 using Assets.Scripts.Util;
 using Assets.Scripts.UI;
-using Assets.Scripts.UI.TableScene;
-using Assets.Scripts.UI.TableScene.ViewModels.Button;
-using Norsatix.Services.Protocol.Game;
 using Weltador.Common;
 using Weltador.Common.Utilities;
-using Weltador.Common.UI;
 using Weltador.Holdem;
 using Weltador.Holdem.Elements.Cards;
 using Weltador.Holdem.Elements.Chips;
@@ -24,11 +17,7 @@ using Weltador.Holdem.Elements.Cards.Collection;
 using Weltador.Holdem.Elements.Hands;
 using Weltador.Holdem.Elements.Player;
 using Weltador.Holdem.Event.Table;
-using Weltador.Holdem.Game;
-using Weltador.Holdem.Presenter;
-using Weltador.AllInOracle.Statistics;
 using Norsatix.Services.Protocol.GameTable;
-using Weltador.Common.Application;
 using Winner = Weltador.Holdem.Elements.Player.Winner;
 
 namespace Assets.TableData
@@ -195,7 +184,7 @@ namespace Assets.TableData
                             PlaySound(SoundType.Call);
                             break;
                         }
-                    case BlindType.SmallBlindLive:
+                    case BlindType.Dead:
                         {
                             player.Stack.Value -= blind.BlindAmount;
                             player.LastAction.Value = LastActionStatus.SmallBlind;
@@ -208,7 +197,7 @@ namespace Assets.TableData
                             PlaySound(SoundType.Call);
                             break;
                         }
-                    case BlindType.Ball:
+                    case BlindType.Fee:
                         {
                             TableActionViewModel.AnteAmount += blind.BlindAmount;
                             player.Stack.Value -= blind.BlindAmount;
@@ -333,6 +322,7 @@ namespace Assets.TableData
             
             TableViewModel.IsRITTDialogShowUp.Value = false;
             int potIndex = 0;
+            var isWinnerTimerStarted = false;
             foreach (var pot in TableViewModel.PotViewModels)
             {
                 // Pot 0 is always processed, even when empty. Empty later pots are skipped without
@@ -369,15 +359,16 @@ namespace Assets.TableData
                     }
                     else
                     {
-                        if (_showWinnerTime == null)
+                        // One 2-second timer per hand shows every winner; Start would drop the
+                        // winners added before it. It fires once, so it is not stopped here.
+                        if (!isWinnerTimerStarted)
                         {
-                            _showWinnerTime = new StatusCheckTimer();
+                            _showWinnerTime.Start(2000, -1);
+                            isWinnerTimerStarted = true;
                         }
-                        _showWinnerTime.Start(2000, -1);
                         
                         _showWinnerTime.TimerEvent += (timer1, o) => 
                         {
-                            _showWinnerTime.Stop();
                             winPlayerViewModel.ShowWinner.Value = true;
                         };
                     }
@@ -489,7 +480,7 @@ namespace Assets.TableData
                         if (showHandEvent.ShowCardIndex.Contains(cardIndex))
                         {
                             card.ShowCard.Value = showHandEvent.IsShowMuck ? 
-                            CardViewModel.ShowCardStyle.Muck : CardViewModel.ShowCardStyle.ShowDown;
+                            CardViewModel.ShowCardStyle.ShowMuck : CardViewModel.ShowCardStyle.WinnerShowCard;
 
                             if (!model.IsLocalPlayer.Value)
                             {

@@ -14,7 +14,6 @@ using Assets.TableData;
 using UnityEngine;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
-using Weltador.Common.Protocol.Session;
 using Weltador.Holdem.Elements;
 using Weltador.Holdem.Elements.Cards;
 using Weltador.Holdem.Elements.Player;
@@ -260,7 +259,7 @@ namespace Assets.TableData
 			}
 			else if (TableViewModel.IsTourney &&
 				notifyTablePausedParameter.TableId == TableViewModel.TableId &&
-				notifyTablePausedParameter.PauseType == TablePauseType.BreakTimeByLateRegistration)
+				notifyTablePausedParameter.PauseType == TablePauseType.Break)
 		    {
 				TourneyViewModel.IsPauseBreakTime.SetValueAndForceNotify(notifyTablePausedParameter.IsPaused);
 			}

@@ -1,43 +1,16 @@
 using System;
-using Assets.Scripts.CommonType;
 using Assets.Scripts.GameDataModels;
-using Assets.Scripts.GameDataModels.Constant;
-using Assets.Scripts.GameDataModels.Lobby.Wait;
-using Assets.Scripts.GameDataModels.Reward.PiggyBank;
-using Assets.Scripts.JsonObject.Account;
-using Assets.Scripts.JsonObject.Common;
-using Assets.Scripts.JsonObject.Lobby;
-using Assets.Scripts.Lib;
-using Assets.Scripts.LocalData;
-using Assets.Scripts.Manager;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.Network.Tcp.Socket;
-using Assets.Scripts.Popup;
-using Assets.Scripts.Popup.Cashier;
 using Assets.Scripts.PrefabsSource;
-using Assets.Scripts.Presenter.TableTourney;
 using Assets.Scripts.Services;
-using Assets.Scripts.Sound;
-using Assets.Scripts.Sound.Constant;
-using Assets.Scripts.States;
-using Assets.Scripts.Ui;
 using Assets.Scripts.Util;
-using Assets.Scripts.ViewModels.Common;
-using Assets.Scripts.ViewModels.Dialog;
-using Assets.Scripts.ViewModels.Shop;
 using Assets.TableData.ChipManager;
-using Assets.TableData.RebuyTimeOut;
-using cb.Services;
-using Google.Protobuf.WellKnownTypes;
-using MoreLinq;
 using Norsatix.Services.Protocol;
 using Norsatix.Services.Protocol.Account;
-using Norsatix.Services.Protocol.Chat;
 using Norsatix.Services.Protocol.GameTable;
-using Norsatix.Services.Protocol.Table;
 using Weltador.Client.Protocol.Enum;
 using Weltador.Common;
-using Service.Rb.Dto;
 using UniRx;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -155,7 +128,7 @@ namespace Assets.TableData
             // index of -1 means no seat was chosen. In that case a seat is reserved with -1, but
             // only on a public table the local player has not already joined. A chosen seat with
             // IsOpenBuyin opens the buy-in popup instead of reserving.
-            if (_tableJoinRequestItem.JoinGameType == JoinGameType.Cash)
+            if (_tableJoinRequestItem.JoinGameType == JoinGameType.Manual)
             {
                 if (!_tableJoinRequestItem.IsTourneyObserver &&  !_tableJoinRequestItem.IsRecovery)
                 {
@@ -344,12 +317,12 @@ namespace Assets.TableData
         }
 
         /// <summary>
-        /// RespInvite is published before the result check, so listeners hear about every reply,
+        /// InviteTableMember is published before the result check, so listeners hear about every reply,
         /// failures included. Only a success shows the alert.
         /// </summary>
         private void TableOnInviteTableMember(Norsatix.Services.Protocol.GameTable.InviteTableMemberResponse response)
         {
-            MessageBroker.Default.Publish(WeltadorClientTableEnum.RespInvite);
+            MessageBroker.Default.Publish(WeltadorClientTableEnum.InviteTableMember);
 
             if (response.Result != ResultCode.Success)
             {
@@ -557,7 +530,7 @@ namespace Assets.TableData
             {
                 switch (response.Result)
                 {
-                    case ResultCode.ErrorNotConnectedTable:
+                    case ResultCode.ErrorNoTableUserContext:
                         {
 
                         }

@@ -1,44 +1,24 @@
 using Assets.Scripts.Common;
-using Assets.Scripts.CommonClient;
-using Assets.Scripts.CommonClient.CommonHelper;
-using Assets.Scripts.CommonClient.Util;
 using Assets.Scripts.GameDataModels.Table;
-using Assets.Scripts.Models;
-using Assets.Scripts.Models.ModelSource.TableCount;
 using Assets.Scripts.Network.Http;
 using Assets.Scripts.Network.Tcp.Socket;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Services;
-using Assets.Scripts.Services.FacebookAPI;
-using Assets.Scripts.Services.GameData;
 using Assets.Scripts.Services.HealthCheck;
-using Assets.Scripts.TablePrefabController.BetPilePrefabController;
-using Assets.Scripts.TablePrefabController.PlayerPrefabController;
-using Assets.Scripts.TablePrefabController.PlayerPrefabController.PokerCardController;
-using Assets.Scripts.TablePrefabController.PlayerPrefabController.SeatPrefabController;
-using Assets.Scripts.TablePrefabController.PotPrefabController;
-using Assets.Scripts.TablePrefabController.PotPrefabController.RakeController;
-using Assets.Sounds;
 using Assets.TableData.ChipManager;
 using Norsatix.Services.Protocol.GameTable;
-using Rejoice.Network.Tcp.Socket.PacketHandler;
 using Weltador.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
-using UnityWindow = Assets.Scripts.UnityBase.UnityWindow;
-using Request = Norsatix.Services.Protocol.Request;
-using Response = Norsatix.Services.Protocol.Response;
 
 namespace Assets.TableData
 {
     #region CLASS DEFINITION
     public partial class ClientGameTable : MonoBehaviour
     {
-        public Guid TableId { get; set; }
-
         private CompositeDisposable _leaveSeatDisposable = new CompositeDisposable();
 
         private const int CENTER_SPLIT_VIEW_COUNT = 2;
@@ -107,16 +87,6 @@ namespace Assets.TableData
         private CompositeDisposable _subscribeDisposer;
 
         public UniRx.ReactiveProperty<TablePlayerViewModel> LocalPlayerViewModel = new UniRx.ReactiveProperty<TablePlayerViewModel>();
-
-        public Guid LocalPlayerUserId
-        {
-            get
-            {
-                // Guid.Empty stands for "no local player" and covers a missing model, an empty
-                // seat and an unset id.
-                return (LocalPlayerViewModel == null || LocalPlayerViewModel.Value == null || LocalPlayerViewModel.Value.HasPlayer == false || LocalPlayerViewModel.Value.UserId.Value == Guid.Empty) ? Guid.Empty : LocalPlayerViewModel.Value.UserId.Value;
-            }
-        }
 
         public TableViewModel TableViewModel = new TableViewModel();
 
@@ -238,8 +208,7 @@ namespace Assets.TableData
         }
 
         /// <summary>
-        /// With no local player this looks up Guid.Empty, so it returns the first model whose
-        /// UserId is Guid.Empty, if there is one.
+        /// Null while the hero has no seat at this table.
         /// </summary>
         public TablePlayerViewModel GetLocalPlayer()
         {
@@ -330,7 +299,7 @@ namespace Assets.TableData
                 model.Dispose();
                 model.IsSittingIn.Value = false;
                 model.IsWaiting.Value = false;
-                model.PlayerStatus.Value = GamePlayerStatus.NONE_PLAYER;
+                model.PlayerStatus.Value = GamePlayerStatus.Observing;
             });
 
             PlayerViewModels.Clear();
@@ -388,7 +357,7 @@ namespace Assets.TableData
                 model.Dispose();
                 model.IsSittingIn.Value = false;
                 model.IsWaiting.Value = false;
-                model.PlayerStatus.Value = GamePlayerStatus.NONE_PLAYER;
+                model.PlayerStatus.Value = GamePlayerStatus.Observing;
             });
 
             PlayerViewModels.Clear();

@@ -247,7 +247,7 @@ namespace Assets.TableData
 			{
 				// This always clears the sit-out flag first. For tourneys that is the whole
 				// rejoin.
-				this.DoAutoActionFlag(this.TableViewModel.IsTourney ? AutoActionFlag.TourneySitOut : AutoActionFlag.SitOut, false);
+				this.DoAutoActionFlag(this.TableViewModel.IsTourney ? AutoActionFlag.TourneySitOut : AutoActionFlag.SitOutNextHand, false);
 				if (this.TableViewModel.IsTourney)
 				{
 					return;
@@ -331,8 +331,8 @@ namespace Assets.TableData
 			{
 				// The toggle directly sets the reserved action. On PC during a hand, it also
 				// disables the fold button and stores the inverse of the toggle in IsReservedFold.
-				this.TableActionViewModel.ReservedAction = (isOn ? ActionType.Fold : ActionType.Nothing);
-				if (ServiceProvider.Instance.ProjectVersion.Equals(ProjectVersion.TwoacePc) && !this.TableViewModel.GameHoldemState.Value.Equals(GameHoldemState.Nothing))
+				this.TableActionViewModel.ReservedAction = (isOn ? ActionType.Fold : ActionType.Unknown);
+				if (ServiceProvider.Instance.ProjectVersion.Equals(ProjectVersion.TwoacePc) && !this.TableViewModel.GameHoldemState.Value.Equals(GameHoldemState.None))
 				{
 					this.TableActionViewModel.IsFoldButtonDisable.Value = true;
 					this.TableActionViewModel.IsReservedFold = !isOn;
@@ -412,7 +412,7 @@ namespace Assets.TableData
 			this.TableActionViewModel.IsReserveWaitForBigBlind.ObserveEveryValueChanged((ReactiveProperty<bool> v) => v.Value).Subscribe(delegate(bool isWaitForBigBlind)
 			{
 				this.ActionButtonView.WaitForBigBlindToggle.isOn = isWaitForBigBlind;
-				this.DoAutoActionFlag(AutoActionFlag.WaitForJoinNext, isWaitForBigBlind);
+				this.DoAutoActionFlag(AutoActionFlag.WaitForBigBlind, isWaitForBigBlind);
 			}).AddTo(this._viewModelBindDisposer);
 		}
 
@@ -829,7 +829,7 @@ namespace Assets.TableData
 		private void ActionCallButton()
 		{
 			// Call overrides Check when both are visible, because it is assigned last.
-			ActionType actionType = ActionType.Nothing;
+			ActionType actionType = ActionType.Unknown;
 			if (this.TableActionViewModel.CheckVisibility)
 			{
 				actionType = ActionType.Check;
@@ -838,7 +838,7 @@ namespace Assets.TableData
 			{
 				actionType = ActionType.Call;
 			}
-			if (actionType == ActionType.Nothing)
+			if (actionType == ActionType.Unknown)
 			{
 				return;
 			}
@@ -847,7 +847,7 @@ namespace Assets.TableData
 
 		private void ActionRaiseButton()
 		{
-			ActionType actionType = ActionType.Nothing;
+			ActionType actionType = ActionType.Unknown;
 			// The first press only opens the raise bar; a press while it is showing sends the bet.
 			// Raise overrides Bet.
 			if (!this.ActionButtonView.RaiseBar.gameObject.activeSelf)
@@ -863,7 +863,7 @@ namespace Assets.TableData
 			{
 				actionType = ActionType.Raise;
 			}
-			if (actionType == ActionType.Nothing)
+			if (actionType == ActionType.Unknown)
 			{
 				return;
 			}
@@ -879,7 +879,7 @@ namespace Assets.TableData
 				this.ActionButtonView.RaiseBar.SnapRaiseSlide.value = (float)this.TableActionViewModel.MaxBetAmount;
 				return;
 			}
-			ActionType actionType = ActionType.Nothing;
+			ActionType actionType = ActionType.Unknown;
 			// Precedence here is Raise, then Bet, then Call.
 			if (this.TableActionViewModel.RaiseVisibility)
 			{
@@ -900,7 +900,7 @@ namespace Assets.TableData
 			{
 				this.TableActionViewModel.BetAmount.Value = this.TableActionViewModel.MaxBetAmount;
 			}
-			if (actionType == ActionType.Nothing)
+			if (actionType == ActionType.Unknown)
 			{
 				return;
 			}

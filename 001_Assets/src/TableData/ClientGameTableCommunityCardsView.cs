@@ -1,6 +1,5 @@
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
-using Assets.Scripts.Rules.Poker;
 using Assets.Scripts.TableUI.CardUI;
 using Weltador.Holdem.Elements.Cards;
 using UnityEngine;

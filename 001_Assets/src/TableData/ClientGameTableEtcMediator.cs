@@ -1001,7 +1001,7 @@ namespace Assets.TableData
             }
             else if (PrivateTableViewModel != null)
             {
-                var member = PrivateTableViewModel.GetPrivateMember(bubbleMessageModel.UserId, TableMemberState.Joiner);
+                var member = PrivateTableViewModel.GetPrivateMember(bubbleMessageModel.UserId, TableMemberState.Registered);
                 if (member != null)
                 {
                     bubbleMessageModel.AvatarId = member.AvatarId;

@@ -13,13 +13,10 @@ namespace Assets.TableData
     using Assets.Scripts.Services;
     using Assets.Scripts.UI;
     using Assets.Scripts.UI.Popup;
-    using Assets.Scripts.UI.Popup.Common;
     using Assets.Scripts.UI.Popup.GameTable;
     using Assets.Scripts.UI.Popup.HandHistory;
     using Assets.Scripts.UI.Popup.Lobby;
-    using Assets.Scripts.UI.Popup.Tourney;
     using Assets.Scripts.Util;
-    using Assets.TableView;
     using Weltador.Common;
     using UniRx;
     using UnityEngine;
@@ -265,7 +262,7 @@ namespace Assets.TableData
                             ManageObjectFacade.HeroModel.UserId,
                             param.Request.SeatIndex,
                             TableViewModel.Stake.MinBuyIn,
-                            AutoActionFlag.PostBlind,
+                            AutoActionFlag.PostBlinds,
                             null);
                     }
                 }
@@ -509,8 +506,8 @@ namespace Assets.TableData
                     // A tournament has no sit out, so skipping blinds is toggled there instead.
                     DoAutoActionFlag(
                         TableViewModel.IsTourney
-                            ? AutoActionFlag.AutoSkipForBlind
-                            : AutoActionFlag.SitOut,
+                            ? AutoActionFlag.SitOutNextBlind
+                            : AutoActionFlag.SitOutNextHand,
                         checkBox);
 
                     // NOTE : Turning sit out on needs nothing more, so stop here
@@ -581,7 +578,7 @@ namespace Assets.TableData
                     ActionButtonView.DealMeIn.onClick.Invoke();
                     break;
                 case MenuType.Straddle:
-                    DoAutoActionFlag(AutoActionFlag.PostStraddleBlindNextHand, checkBox);
+                    DoAutoActionFlag(AutoActionFlag.PostStraddle, checkBox);
 
                     if (LocalPlayerViewModel != null && LocalPlayerViewModel.Value != null)
                     {
@@ -591,7 +588,7 @@ namespace Assets.TableData
                     }
                     break;
                 case MenuType.ReserveLeaveSeat:
-                    DoAutoActionFlag(AutoActionFlag.ReserveLeaveSeat, checkBox);
+                    DoAutoActionFlag(AutoActionFlag.LeaveSeatNextHand, checkBox);
                     break;
                 case MenuType.AutoPlay:
                     // Kept only on this component; nothing is sent to the server.

@@ -1,16 +1,13 @@
 using System;
 using Assets.Scripts.Common;
-using Assets.Scripts.Common.Util;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.GameDataModels.Table;
 using Assets.Scripts.GameDataModels.Tourney;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.TableUI.UI.Multi;
 using Assets.Scripts.Util;
 using Norsatix.Services.Protocol;
 using UniRx;
 using UnityEngine;
-using UnityEngine.AssetBundles.ABStorageManager;
 using Assets.Scripts.GameDataModels.PrivateTable;
 
 namespace Assets.TableData
@@ -350,7 +347,7 @@ namespace Assets.TableData
                         switch (status)
                         {
                                 // 테이블에선 시작을 true로 만드는게 Tcp.LevelStart 메세지를 받을 때입니다.
-                            case TourneyEntryStatus.TournamentStarted:
+                            case TourneyEntryStatus.Running:
                                 // The start notice shows only for a player who is still in and has
                                 // a seating notice pending.
                                 bool isAlreadyTourneyStart =
@@ -368,7 +365,7 @@ namespace Assets.TableData
                                 ManageObjectFacade.SoundManager
                                                   .PlaySound(SoundType.TourneyStart, TableViewModel.SoundGroupId);
                                 break;
-                            case TourneyEntryStatus.Outcome:
+                            case TourneyEntryStatus.Completed:
                                 GameTableNoticeMessageView.EnqueueMessage("TourneyNoticeCompleted");
                                 // Leaves the table 10 seconds after the completion notice. The
                                 // timer sits in the tourney group, so unsubscribing before then

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.Common;
-using Assets.Scripts.Common.Util;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.TableUI.CardUI;
 using Assets.Scripts.Util;

@@ -208,7 +208,7 @@ namespace Assets.TableData
 			if (prize != null)
 			{
 				string award = prize.Award;
-				if (prize.Type == TourneyAwardType.CashCoin)
+				if (prize.Type == TourneyAwardType.Money)
 				{
 					double parseAwrd;
 					// Cash awards are parsed as double and truncated to long. If parsing fails,

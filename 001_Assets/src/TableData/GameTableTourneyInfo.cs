@@ -6,7 +6,6 @@ using Assets.Scripts.Services;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Item;
 using Assets.Scripts.Util;
-using Rb.Core.Utils;
 using Norsatix.Services.Protocol;
 using Weltador.Common;
 using UniRx;
@@ -189,9 +188,9 @@ namespace Assets.TableData
 		private void UpdateEntryStatus(TourneyViewModel tourneyViewModel)
 		{
 			var status = tourneyViewModel.TourneyEntryStatus.Value;
-			// Players left, place, blind and break are refreshed only in LateRegistration. Average
+			// Players left, place, blind and break are refreshed only while Running. Average
 			// stack is refreshed in every state.
-			if (status == TourneyEntryStatus.LateRegistration)
+			if (status == TourneyEntryStatus.Running)
 			{
 				// "##,##0" groups thousands and keeps a single zero: 1234 becomes "1,234" and 0
 				// becomes "0".

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Common;
-using Assets.Scripts.Dialog;
 using Assets.Scripts.GameDataModels.Table;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.Platform;
@@ -11,7 +10,6 @@ using Assets.Scripts.Services;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Util;
-using Norsatix.Services.GameLobby;
 using Norsatix.Services.Protocol.Config;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
@@ -266,7 +264,7 @@ namespace Assets.TableData
             }
             else if (MaxGameTableCount == 1)
             {
-                SystemAlert.SetMessage("TourneyAlertLabel", "CloseTableReasonTourney", requesetItem.TableName, ButtonType.All, (bt, IsTimeOut) =>
+                SystemAlert.SetMessage("TourneyAlertLabel", "CloseTableReasonTourney", new object[] { requesetItem.TableName }, ButtonType.All, (bt, IsTimeOut) =>
                 {
                     if (bt == ButtonType.Ok)
                     {
@@ -755,7 +753,7 @@ namespace Assets.TableData
             {
                 if (reserveSeat > -1)
                 {
-                    var clientGameTable = OpenedTableList.FirstOrDefault(t => t.TableIndex.Equals(tableIndex));
+                    var clientGameTable = OpenedTableList[tableIndex];
                     if (clientGameTable != null) clientGameTable.SeatReserve(reserveSeat);
                 }
                 ShowTableByOpenedIndex(tableIndex, true);
@@ -769,7 +767,7 @@ namespace Assets.TableData
 		            IpAddress = NetworkHelper.GetIPEndPointByDns(tableInfo.ServiceConnectInfo.HostUrl, 
 			            (int)tableInfo.ServiceConnectInfo.HostPort).Address.ToString(),
 		            Port = (int)tableInfo.ServiceConnectInfo.HostPort,
-                    JoinGameType = JoinGameType.SpecifiedTable
+                    JoinGameType = JoinGameType.Manual
 	            };
 
 	            AddNewTableJoinRequest(joinTableForLobbyRequestItem);
@@ -835,7 +833,7 @@ namespace Assets.TableData
             {
                 if (ManageObjectFacade.MultiTableManager.OpenTableCount >= MaxGameTableCount)
                 {
-                    SystemAlert.SetMessage("AlertLabel", "TooManyTables", MaxGameTableCount, ButtonType.Ok, (type, isTimeOut) =>
+                    SystemAlert.SetMessage("AlertLabel", "TooManyTables", new object[] { MaxGameTableCount }, ButtonType.Ok, (type, isTimeOut) =>
 						{
                             SystemLoading.Hide(this);
 						})
@@ -849,7 +847,7 @@ namespace Assets.TableData
                     SystemAlert
                         .SetMessage("AlertLabel",
                             StringTableHelper.FromStringTable("SelectedStageNotEnoughChip"),
-                            StringTableHelper.CurrencyFormatString(tableStake.MinBuyIn, CurrencyFormat.Contraction),
+                            new object[] { StringTableHelper.CurrencyFormatString(tableStake.MinBuyIn, CurrencyFormat.Contraction) },
                             ButtonType.Ok, (type, isTimeOut) => { SystemLoading.Hide(this); })
                         .SetDialog(DialogType.Modal);
                     return;
@@ -871,13 +869,13 @@ namespace Assets.TableData
             // A variable buy-in sends 0; a fixed buy-in sends MinBuyIn.
             if (!tableStake.MinBuyIn.Equals(tableStake.MaxBuyIn))
             {
-                SocketClientProtocolSender.Instance.JoinCashGame(tableTypeId, JoinGameType.NormalGame, Guid.Empty,
-                    0, AutoActionFlag.UndeclaredAutoType);
+                SocketClientProtocolSender.Instance.JoinCashGame(tableTypeId, JoinGameType.Auto, Guid.Empty,
+                    0, AutoActionFlag.None);
             }
             else
             {
-                SocketClientProtocolSender.Instance.JoinCashGame(tableTypeId, JoinGameType.NormalGame, Guid.Empty,
-                    tableStake.MinBuyIn, AutoActionFlag.UndeclaredAutoType);
+                SocketClientProtocolSender.Instance.JoinCashGame(tableTypeId, JoinGameType.Auto, Guid.Empty,
+                    tableStake.MinBuyIn, AutoActionFlag.None);
             }
         }
 

@@ -251,7 +251,7 @@ namespace Assets.TableData
         public void SetHoleCard(Weltador.Common.GameType type)
         {
             PlayerGameType = type;
-            if (type.Equals(Weltador.Common.GameType.TexasHoldem))
+            if (type.Equals(Weltador.Common.GameType.Holdem))
             {
                 HoldemGameObject.SetActive(true);
                 OmahaGameObject.SetActive(false);
@@ -523,7 +523,7 @@ namespace Assets.TableData
 
             // The animated deal for the Hold'em hero plays only when the last index arrives.
             // Earlier indexes just receive their sprite here and are not activated until then.
-            if (isAni && PlayerGameType.Equals(Weltador.Common.GameType.TexasHoldem) && SeatPositionType.Equals(SeatPositionType.Hero))
+            if (isAni && PlayerGameType.Equals(Weltador.Common.GameType.Holdem) && SeatPositionType.Equals(SeatPositionType.Hero))
             {
                 if (index != _holeCardImages.Length - 1)
                 {

@@ -960,7 +960,7 @@ namespace Assets.TableData
                 {
                     CurrentHudView.Balance.color = PrivateChipColor;
                 }
-                else if (TableViewModel.HandHistoryInfo.TableType.Equals(TableInformationType.Tournament))
+                else if (TableViewModel.HandHistoryInfo.TableType.Equals(TableInformationType.Tourney))
                 {
                     CurrentHudView.Balance.color = TourneyChipColor;
                 }

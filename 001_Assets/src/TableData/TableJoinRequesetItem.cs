@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.User;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
 using TableForLobby = Norsatix.Services.Protocol.GameTable.TableForLobby;

@@ -66,7 +66,7 @@ namespace UnityEngine
         {
             var m = Lifecycle.FindMethod(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var e = m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
+            var e = Lifecycle.Call(this, m, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
             return e == null ? null : Coroutines.Start(this, e, methodName);
         }
         public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }

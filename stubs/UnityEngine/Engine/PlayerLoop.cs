@@ -10,8 +10,10 @@
 //   PlayerLoop.IsMainThread               whether the caller is on the thread that runs the frames.
 //   PlayerLoop.Update / LateUpdate / EndOfFrame   per-frame hooks (events), raised after the scripts' phase of that name.
 //   PlayerLoop.Quit(), PlayerLoop.Pause(bool), PlayerLoop.Focus(bool)   send OnApplicationQuit / OnApplicationPause / OnApplicationFocus.
-//   SceneManager.Register(name, build)    see SceneManager.cs; settings: Application.persistentDataPath/platform, Screen.width/height,
-//                                         Resources.Roots, Application.OpenedUrls.
+//   SceneManager.Register(name, build)    see SceneManager.cs.
+//   Settings (settable statics): Application.persistentDataPath (default env UNITY_PERSISTENT_DATA_PATH, else a temp folder;
+//   PlayerPrefs live there), Application.platform (WindowsPlayer), .version, .internetReachability, .targetFrameRate,
+//   Screen.width/height (1280x720), Resources.Roots (text asset folders), Debug.WriteToConsole; Application.OpenedUrls records OpenURL.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

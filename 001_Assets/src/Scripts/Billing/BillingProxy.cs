@@ -4,6 +4,7 @@ using Assets.Scripts.Common;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.Util;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 
 namespace Assets.Scripts.Billing
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.MessageModels;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Services;
 using Weltador.Holdem;

@@ -8,6 +8,7 @@ using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Util;
 using UniRx;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 
 namespace Assets.Scripts.Billing
 {

@@ -4,6 +4,7 @@ using System.IO;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.Util;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 
 namespace Assets.Scripts.Common
 {

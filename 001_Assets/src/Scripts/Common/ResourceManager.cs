@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.ManageObject;
-using SA.Common.Util;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using Assets.Scripts.Util;
 using System.IO;
 using Assets.Scripts.GameDataModels;

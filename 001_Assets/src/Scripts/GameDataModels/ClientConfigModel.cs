@@ -9,7 +9,6 @@ using Assets.Scripts.ManageObject;
 using Assets.Scripts.Util;
 using Assets.Scripts.UI;
 using Assets.Scripts.Billing;
-using Assets.Scripts.Chat.Models;
 using Assets.Scripts.PrefabsSource;
 using Norsatix.Services.Protocol.Account;
 using Weltador.Common;

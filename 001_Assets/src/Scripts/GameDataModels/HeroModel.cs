@@ -4,7 +4,6 @@ using Assets.Scripts.ManageObject;
 using Assets.Scripts.Util;
 using Norsatix.Services.Protocol;
 using Norsatix.Services.Protocol.Account;
-using Norsatix.Services.Protocol.Connection;
 using Weltador.Common.Utilities;
 using UniRx;
 

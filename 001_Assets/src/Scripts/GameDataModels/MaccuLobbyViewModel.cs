@@ -11,8 +11,8 @@ namespace Assets.Scripts.GameDataModels {
         private readonly ReactiveProperty<Int32> _currentBlindIndex = new ReactiveProperty<Int32>();
         private readonly ReactiveProperty<GameType> _currentSelectedGametype = new ReactiveProperty<GameType>();
         public GameType TargetGameType;
-        public GameBuyInType TargetBuyInType = GameBuyInType.NLHE_100BB;
-        public GameBuyInType CurrentSelectedBuyInType = GameBuyInType.NLHE_100BB;
+        public GameBuyInType TargetBuyInType = GameBuyInType.Normal;
+        public GameBuyInType CurrentSelectedBuyInType = GameBuyInType.Normal;
 
 
         public Guid CurrentSelectedTableId { get; set; }
@@ -21,7 +21,7 @@ namespace Assets.Scripts.GameDataModels {
         public ReactiveProperty<Int64> MinBuyInAmount;
         public ReactiveProperty<Int64> MaxBuyInAmount;
         public ReactiveProperty<int> OpendTableCount;
-        private const GameLimitType TargetGameLimitType = GameLimitType.Regular;
+        private const GameLimitType TargetGameLimitType = GameLimitType.Limit;
         
         private IMaccuLobbyViewModel _callBack;
 

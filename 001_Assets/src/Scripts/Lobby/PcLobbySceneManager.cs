@@ -10,12 +10,10 @@ using Assets.Scripts.UI.Popup.Lobby;
 using Norsatix.Services.Protocol;
 using Weltador.Common;
 using UniRx;
-using Weltador.Services.Protocol;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.Network.Tcp.Socket;
 using Assets.Scripts.Services;
 using Assets.Scripts.Util;
-using Norsatix.Services.Protocol.UserInfo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Debug = Assets.Scripts.Util.Debug;
@@ -130,7 +128,7 @@ namespace Assets.Scripts.Lobby
                 SocketClientProtocolSender.Instance.GetLobbyPlayers();
                 SocketClientProtocolSender.Instance.GetTableTypes();
                 SocketClientProtocolSender.Instance.GetBuddyList();
-                SocketClientProtocolSender.Instance.GetTables(TableInformationType.Default);
+                SocketClientProtocolSender.Instance.GetTables(TableInformationType.Ring);
                 // Reconnect information is requested once, one frame after the tourney count first
                 // changes.
                 ManageObjectFacade.TourneyService.Tourneys.ObserveCountChanged().ThrottleFrame(1).Take(1).Subscribe(_ =>

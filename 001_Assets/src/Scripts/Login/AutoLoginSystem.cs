@@ -32,7 +32,7 @@ namespace Assets.Scripts.Login
             // Every public entry point does nothing on TwoacePc.
             if (ServiceProvider.Instance.ProjectVersion.Equals(ProjectVersion.TwoacePc)) { return; }
 
-            _accountInfo = ManageObjectFacade.LastSettingInfoModel.GetSaveAccount(ServiceProvider.Instance.LoginBrandType);
+            _accountInfo = ManageObjectFacade.LastSettingInfoModel.GetSaveAccount(ServiceProvider.Instance.LoginBrandType, false);
             var loginType = (LoginPlatform)_accountInfo.LastLoginType;
 
             // A duplicate-login flag skips exactly one auto-login attempt and is then cleared.
@@ -138,7 +138,7 @@ namespace Assets.Scripts.Login
         {
             ManageObjectFacade.LastSettingInfoModel.SaveAccount(ServiceProvider.Instance.LoginBrandType, true, id, password, loginPlatform);
             // The account is re-read after saving, so _accountInfo matches what was stored.
-            _accountInfo = ManageObjectFacade.LastSettingInfoModel.GetSaveAccount(ServiceProvider.Instance.LoginBrandType);
+            _accountInfo = ManageObjectFacade.LastSettingInfoModel.GetSaveAccount(ServiceProvider.Instance.LoginBrandType, false);
         }
 
         public void Release()

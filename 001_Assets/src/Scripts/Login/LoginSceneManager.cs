@@ -11,6 +11,8 @@ using Assets.Scripts.WeChat;
 using Facebook.Unity;
 using UniRx;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
+using UIPopupSystemAlert = Assets.Scripts.PrefabsSource.IDialog;
 
 namespace Assets.Scripts.Login
 {

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

@@ -7,13 +7,13 @@ using Assets.Scripts.Platform;
 using Assets.Scripts.Services;
 using Assets.Scripts.UI.Popup;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using Assets.Scripts.Util;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Common;
 using Assets.Scripts.UI;
 using Norsatix.Services.Protocol.Account;
 using UnityEngine.SceneManagement;
-using Norsatix.Services.Protocol.Common;
 using Weltador.Common;
 using UnityEngine.UI;
 
@@ -242,6 +242,56 @@ namespace Assets.Scripts.Login
             }
         }
 
+        private void ConnectOnLogin(LoginResponse response)
+        {
+            if (ApplyLogin(response))
+            {
+                ConnectLoginComplete();
+            }
+        }
+
+        private void ReconnectOnLogin(LoginResponse response)
+        {
+            if (ApplyLogin(response))
+            {
+                ReconnectLoginComplete();
+            }
+        }
+
+        /// <summary>
+        /// A refused login (protocol version, duplicate login, maintenance, ...) shows its result
+        /// code and closes the socket without the reconnect handler; an accepted one fills the
+        /// hero, and setting HeroAccountInfo moves the login state to LoggedIntoGame.
+        /// </summary>
+        private bool ApplyLogin(LoginResponse response)
+        {
+            HeroModel heroModel = ManageObjectFacade.HeroModel;
+            if (response.Result != ResultCode.Success)
+            {
+                _isConnecting.Value = false;
+                Dispose(DisposeType.ReconnectTimer);
+                NonMonoInstance<AutoLoginSystem>.Instance.AutoLoginFail();
+                heroModel.LoginState = LoginState.Logout;
+                _socketConnector.OnDisconnected = null;
+                SystemAlert.SetMessage("AlertLabel", response.Result.ToString(), ButtonType.Ok, (type, isTimeOut) =>
+                    {
+                        SocketClose();
+                    })
+                    .SetDialog(DialogType.Modal, true);
+                return false;
+            }
+
+            heroModel.RecoveryLoginToken = response.RecoverToken;
+            heroModel.Balance.Value = response.Balance;
+            heroModel.Ruby.Value = response.Ruby;
+            heroModel.Level.Value = response.CurrentLevel;
+            heroModel.MaxLevel.Value = response.MaxLevel;
+            heroModel.PartnerLevel.Value = response.PartnerLevel;
+            heroModel.RemainPromotionCount.Value = response.RemainPromotionCount;
+            heroModel.HeroAccountInfo.Value = response.AccountInfo;
+            return true;
+        }
+
         private void ConnectLoginComplete()
         {
             _isConnecting.Value = false;
@@ -277,7 +327,7 @@ namespace Assets.Scripts.Login
             SocketClientProtocolSender.Instance.GetLobbyPlayers();
             SocketClientProtocolSender.Instance.GetTableTypes();
             SocketClientProtocolSender.Instance.GetBuddyList();
-            SocketClientProtocolSender.Instance.GetTables(TableInformationType.QUICK, null, 1, null);
+            SocketClientProtocolSender.Instance.GetTables(TableInformationType.Ring, null, 1, null);
 
             if (!ManageObjectFacade.PrivateTableManager.IsRecoveryTable)
             {
@@ -285,7 +335,7 @@ namespace Assets.Scripts.Login
                 ManageObjectFacade.PrivateTableManager.IsRecoveryTable = false;
             }
 
-            SocketClientProtocolSender.Instance.GetTables(TableInformationType.NearlyFull, null, 1, 10, true, TableListSort.PlayerCount);
+            SocketClientProtocolSender.Instance.GetTables(TableInformationType.Ring, null, 1, 10, true, TableListSort.PlayerCount);
 
             ManageObjectFacade.TourneyService.ResetTourneys();
             SocketClientProtocolSender.Instance.GetTourneyReconnectInformation();

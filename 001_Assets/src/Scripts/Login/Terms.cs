@@ -4,6 +4,7 @@ using Assets.Scripts.Common;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI.Popup;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 
 namespace Assets.Scripts.Login
 {

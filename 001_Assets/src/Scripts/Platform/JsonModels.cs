@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using Assets.Scripts.Common;
-using Assets.Scripts.GarbageCollection;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Util;

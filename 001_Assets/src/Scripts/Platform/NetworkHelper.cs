@@ -5,12 +5,8 @@ using System.Net.Sockets;
 
 namespace Assets.Scripts.Platform
 {
-    internal class NetworkHelper
+    internal static class NetworkHelper
     {
-        public NetworkHelper()
-        {
-        }
-
         public static IPAddress GetLocalIpAddress()
         {
             // Returns null when no network is available, and also when no non-loopback IPv4
@@ -30,7 +26,7 @@ namespace Assets.Scripts.Platform
             return ipAddress.ToString();                                        // gets dotted notation
         }
 
-        public static IPEndPoint GetIPEndPointByDns(string address, int port)
+        public static IPEndPoint GetIPEndPointByDns(this string address, int port)
         {
             return new IPEndPoint(Dns.GetHostEntry(address).AddressList[0], port);
         }

@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
-using Norsatix.Services.Apis;
 using Norsatix.Services.Protocol.Account;
 using UnityEngine;
-using UnityEngine.Networking;
 using UniRx;
-using UnityEngine.SocialPlatforms;
 using Assets.Scripts.Common;
 using Assets.Scripts.Config;
 using Assets.Scripts.ManageObject;

@@ -13,6 +13,7 @@ namespace Assets.Scripts.PrefabsSource
     public enum DialogType
     {
         Modal,
+        Modeless,
     }
 
     /// <summary>

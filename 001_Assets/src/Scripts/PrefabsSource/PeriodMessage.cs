@@ -43,7 +43,7 @@ namespace Assets.Scripts.PrefabsSource
             return SetMessage(message, null);
         }
 
-        public static IDialog SetMessage(string message, object[] messageValues)
+        public static IDialog SetMessage(string message, params object[] messageValues)
         {
             var instant = LoadPrefabAndComponent<PeriodMessage>(ResourcePath);
             // The name must be set before SetText, because SetText calls SetDialog, which finds

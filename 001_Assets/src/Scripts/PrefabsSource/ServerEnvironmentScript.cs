@@ -23,7 +23,9 @@ namespace Assets.Scripts.PrefabsSource
 
         Grac,
         
-        Custom
+        Custom,
+
+        LiveBepo
     }
 
     public sealed class ServerEnvironmentSupport
@@ -40,8 +42,8 @@ namespace Assets.Scripts.PrefabsSource
 
         public static PublishTarget GetPublishTarget(LoginBrandType type)
         {
-            // Only hc maps to the hc target. Every other brand, including renlebex, gets calmevik.
-            return type == LoginBrandType.hc ? PublishTarget.hc : PublishTarget.calmevik;
+            // Only hc maps to the Korea target. Every other brand, including renlebex, gets Global.
+            return type == LoginBrandType.hc ? PublishTarget.Korea : PublishTarget.Global;
         }
     }
 
@@ -60,6 +62,9 @@ namespace Assets.Scripts.PrefabsSource
     public enum ProjectVersion
     {
         PublishSight,
+        TwoacePc,
+        TwoaceM,
+        CalmevikPc,
     }
 
     public enum LoginBrandType
@@ -67,6 +72,9 @@ namespace Assets.Scripts.PrefabsSource
         calmevik,
         hc,
         renlebex,
+        calmevik_glb,
+        apl,
+        almebex,
     }
 
     public enum DebugRuntimePlatform

@@ -171,6 +171,11 @@ namespace Assets.Scripts.PrefabsSource
         /// Every overload funnels into the eight-argument version. Omitted names mean default
         /// labels, an omitted span means no timer, and an omitted type means SystemAlertType.None.
         /// </summary>
+        public static IDialog SetMessage(string title, string message, params object[] messageValues)
+        {
+            return SetMessage(title, message, messageValues, ButtonType.Ok);
+        }
+
         public static IDialog SetMessage(string title, string message, ButtonType buttonType)
         {
             return SetMessage(title, message, buttonType, null, null);

@@ -2,7 +2,6 @@ namespace Assets.Scripts.Services
 {
     using Assets.Scripts.Common;
     using Assets.Scripts.ManageObject;
-    using Assets.Scripts.ManageObject.Model;
     using Assets.Scripts.Platform;
     using Assets.Scripts.PrefabsSource;
     using System;

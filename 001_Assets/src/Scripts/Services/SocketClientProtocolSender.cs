@@ -1,8 +1,6 @@
-using Assets.Scripts.EmbedItems.UiControl;
 using Assets.Scripts.Network.Tcp.Socket;
 using Norsatix.Services.Protocol;
 using Norsatix.Services.Protocol.Account;
-using Norsatix.Services.Protocol.Auth;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Client.Protocol.Enum;
 using Weltador.Common;
@@ -80,7 +78,7 @@ namespace Assets.Scripts.Services
             if(Socket == null)
                 return;
 
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.LoginRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.Login;
             LoginRequest request = new LoginRequest();
             // A null token does not stop the login. The request still goes out, with the text of
             // Guid.Empty in place of a user token.
@@ -91,7 +89,7 @@ namespace Assets.Scripts.Services
             request.MacAddress = "FakeMacAddressWithUnity";
             // The device and OS types are fixed literals here. They are not read from the running
             // platform, so every build reports the same values.
-            request.UserDeviceType = DeviceType.Unity;
+            request.UserDeviceType = DeviceType.Pc;
             request.UserOsType = OSType.Windows;
             Send(protocol, request);
         }
@@ -101,7 +99,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void Logout()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.LogoutRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.Logout;
             LogoutRequest request = new LogoutRequest();
             Send(protocol, request);
         }
@@ -111,7 +109,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetRankInfo()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetRankInfoRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetRankInfo;
             GetRankInfoRequest request = new GetRankInfoRequest();
             Send(protocol, request);
         }
@@ -121,7 +119,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void UpdateUserOption()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.UpdateUserOptionRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.UpdateUserOption;
             UpdateUserOptionRequest request = new UpdateUserOptionRequest();
             Send(protocol, request);
         }
@@ -131,7 +129,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetUserOption()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetUserOptionRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetUserOption;
             GetUserOptionRequest request = new GetUserOptionRequest();
             Send(protocol, request);
         }
@@ -142,7 +140,7 @@ namespace Assets.Scripts.Services
         /// <param name="nickName">닉네임</param>
         public void SetNickName(string nickName,string affiliateCode)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.SetNickNameRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.SetNickName;
             SetNickNameRequest request = new SetNickNameRequest()
             {
                 UserId = this.UserId,
@@ -154,7 +152,7 @@ namespace Assets.Scripts.Services
 
         public void ChangePassword(string currentPassword,string newPassword)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.ChangePasswordRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.ChangePassword;
             // Both passwords are placed in the request as given. Since Send logs every request,
             // they also reach the local packet log.
             ChangePasswordRequest request = new ChangePasswordRequest()
@@ -171,7 +169,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetTickets()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetTicketsRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetTickets;
             GetTicketsRequest request = new GetTicketsRequest()
             {
                 UserId = this.UserId
@@ -184,7 +182,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void PurchaseTourneyTicket()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.PurchaseTourneyTicketRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.PurchaseTourneyTicket;
             PurchaseTourneyTicketRequest request = new PurchaseTourneyTicketRequest();
             Send(protocol, request);
         }
@@ -194,7 +192,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetJackpotHistoryList()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.JackpotHistoryRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetJackpotHistoryList;
             JackpotHistoryRequest request = new JackpotHistoryRequest();
             Send(protocol, request);
         }
@@ -212,9 +210,9 @@ namespace Assets.Scripts.Services
             request.AvatarId = avatarId;
             // The avatar type is always the Default member, sent as its enum name string rather
             // than its numeric value.
-            request.AvatarType = Weltador.Common.AvatarType.Default.ToString();
+            request.AvatarType = Weltador.Common.AvatarType.DEFAULT.ToString();
             request.StatusText = selfIntroduction;
-            Send(WeltadorClientSessionEnum.UploadPlayerImageRequest, request);
+            Send(WeltadorClientSessionEnum.UpdatePlayerImage, request);
         }
 
         /// <summary>
@@ -223,7 +221,7 @@ namespace Assets.Scripts.Services
         public void GetJackpotHandHistory()
         {
             GetJackpotHandHistoryRequest request = new GetJackpotHandHistoryRequest();
-            Send(WeltadorClientSessionEnum.GetJackpotHandHistoryRequest, request);
+            Send(WeltadorClientSessionEnum.GetJackpotHandHistory, request);
         }
 
         /// <summary>
@@ -231,7 +229,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetAvailableAvatarList()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetAvailableAvatarListRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetAvailableAvatarList;
             GetAvailableAvatarListRequest request = new GetAvailableAvatarListRequest();
             this.Send(protocol, request);
         }
@@ -239,7 +237,7 @@ namespace Assets.Scripts.Services
         public void GetJackpotAmount()
         {
             GetJackpotAmountRequest request = new GetJackpotAmountRequest();
-            Send(WeltadorClientSessionEnum.GetJackpotAmountRequest, request);
+            Send(WeltadorClientSessionEnum.GetJackpotAmount, request);
         }
 
         /// <summary>
@@ -252,7 +250,7 @@ namespace Assets.Scripts.Services
                 UserId = userId,
                 TableId = tableId
             };
-            Send(WeltadorClientSessionEnum.GetDailyWinLossRequest, request);
+            Send(WeltadorClientSessionEnum.GetDailyWinLoss, request);
         }
 
         /// <summary>
@@ -264,7 +262,7 @@ namespace Assets.Scripts.Services
             {
                 TableId = tableId
             };
-            Send(WeltadorClientSessionEnum.CreateTokenRequest, request);
+            Send(WeltadorClientSessionEnum.CreateToken, request);
         }
 
         /// <summary>
@@ -272,7 +270,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetBuddyList()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetBuddyListRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetBuddyList;
             GetBuddyListRequest request = new GetBuddyListRequest();
             Send(protocol, request);
         }
@@ -287,7 +285,7 @@ namespace Assets.Scripts.Services
             {
                 TargetUserId = targetUserId,
             };
-            Send(WeltadorClientSessionEnum.UnsubscribeBuddyRequest, request);
+            Send(WeltadorClientSessionEnum.UnsubscribeBuddy, request);
         }
 
         /// <summary>
@@ -296,7 +294,7 @@ namespace Assets.Scripts.Services
         /// <param name="targetUserId">추가할 ID</param>
         public void RequestAddBuddy(Guid targetUserId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.RequestAddBuddyRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.RequestAddBuddy;
             RequestAddBuddyRequest request = new RequestAddBuddyRequest()
             {
                 TargetUserId = targetUserId,
@@ -314,7 +312,7 @@ namespace Assets.Scripts.Services
             {
                 TargetUserId = targetUserId,
             };
-            Send(WeltadorClientSessionEnum.CancelAddBuddyRequest, request);
+            Send(WeltadorClientSessionEnum.CancelAddBuddy, request);
         }
 
         /// <summary>
@@ -323,7 +321,7 @@ namespace Assets.Scripts.Services
         /// <param name="targetUserId">수락 ID</param>
         public void AcceptAddBuddy(Guid targetUserId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.AcceptAddBuddyRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.AcceptAddBuddy;
             AcceptAddBuddyRequest request = new AcceptAddBuddyRequest()
             {
                 TargetUserId = targetUserId,
@@ -337,7 +335,7 @@ namespace Assets.Scripts.Services
         /// <param name="targetUserId">거절 ID</param>
         public void DeclineAddBuddy(Guid targetUserId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.DeclineAddBuddyRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.DeclineAddBuddy;
             DeclineAddBuddyRequest request = new DeclineAddBuddyRequest()
             {
                 TargetUserId = targetUserId,
@@ -360,7 +358,7 @@ namespace Assets.Scripts.Services
             {
                 Keyword = keyword
             };
-            Send(WeltadorClientSessionEnum.SearchBuddyRequest, request);
+            Send(WeltadorClientSessionEnum.SearchBuddy, request);
         }
 
         /// <summary>
@@ -375,7 +373,7 @@ namespace Assets.Scripts.Services
                 ReceiveUserId = receiveUserId,
                 Message = message
             };
-            Send(WeltadorClientSessionEnum.SendBuddyMessageRequest, request);
+            Send(WeltadorClientSessionEnum.SendBuddyMessage, request);
         }
 
         /// <summary>
@@ -391,7 +389,7 @@ namespace Assets.Scripts.Services
                 Receiver = receiver,
                 Text = text
             };
-            Send(WeltadorClientSessionEnum.SendWhisperRequest, request);
+            Send(WeltadorClientSessionEnum.SendWhisper, request);
         }
 
         /// <summary>
@@ -414,7 +412,7 @@ namespace Assets.Scripts.Services
                 ChatSeq = chatSeq,
                 Count = count,
             };
-            Send(WeltadorClientSessionEnum.BuddyMessageHistoryRequest, request);
+            Send(WeltadorClientSessionEnum.GetBuddyMessageHistory, request);
         }
 
         /// <summary>
@@ -436,7 +434,7 @@ namespace Assets.Scripts.Services
                 BuddyId = buddyId,
                 ChatSeq = chatSeq,
             };
-            Send(WeltadorClientSessionEnum.ReadBuddyMessageRequest, request);
+            Send(WeltadorClientSessionEnum.ReadBuddyMessage, request);
         }
 
         /// <summary>
@@ -448,7 +446,7 @@ namespace Assets.Scripts.Services
             {
                 TargetUserId = targetUserId
             };
-            Send(WeltadorClientSessionEnum.GetUserExtraInfoRequest, request);
+            Send(WeltadorClientSessionEnum.GetUserExtraInfo, request);
         }
 
         /// <summary>
@@ -466,7 +464,7 @@ namespace Assets.Scripts.Services
                 ReceiveUserId = receiveUserId,
                 Amount = amount
             };
-            Send(WeltadorClientSessionEnum.DonateChipsRequest, request);
+            Send(WeltadorClientSessionEnum.DonateChips, request);
         }
 
         /// <summary>
@@ -474,7 +472,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void CreateDumpTable()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.CreateDumpTableRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.CreateDumpTable;
             CreateDumpTableRequest request = new CreateDumpTableRequest()
             {
                 UserId = this.UserId
@@ -489,7 +487,7 @@ namespace Assets.Scripts.Services
         /// <param name="tableId">테이블ID</param>
         public void DecideDumpTableInvitation(bool isAccept, Guid tableId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.DecideDumpTableInvitationRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.DecideDumpTableInvitation;
             DecideDumpTableInvitationRequest request = new DecideDumpTableInvitationRequest()
             {
                 IsAccept = isAccept,
@@ -504,7 +502,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void EnterLobby()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.EnterLobbyRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.EnterLobby;
             EnterLobbyRequest request = new EnterLobbyRequest()
             {
                 UserId = this.UserId
@@ -517,7 +515,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetLobbyPlayers()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetLobbyPlayersRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetLobbyPlayers;
             GetLobbyPlayersRequest request = new GetLobbyPlayersRequest();
             Send(protocol, request);
         }
@@ -530,7 +528,7 @@ namespace Assets.Scripts.Services
                 ItemId = itemId
             };
             
-            Send(WeltadorClientSessionEnum.ItemExchangeRequest, request);
+            Send(WeltadorClientSessionEnum.ItemExchange, request);
         }
 
         /// <summary>
@@ -538,7 +536,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetPaymentUsage()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetPaymentUsageRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetPaymentUsage;
             GetPaymentUsageRequest request = new GetPaymentUsageRequest()
             {
                 UserId = this.UserId
@@ -551,7 +549,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetLeaderBoard()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetLeaderBoardRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetLeaderBoard;
             GetLeaderBoardRequest request = new GetLeaderBoardRequest();
             Send(protocol, request);
         }
@@ -561,7 +559,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetDailyBonus()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetDailyBonusRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetDailyBonus;
             GetDailyBonusRequest request = new GetDailyBonusRequest()
             {
                 UserId = this.UserId
@@ -574,7 +572,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetGiftList()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetGiftBoxItemListRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetGiftBoxItemList;
             GetGiftBoxItemListRequest request = new GetGiftBoxItemListRequest()
             {
                 UserId = this.UserId
@@ -587,7 +585,7 @@ namespace Assets.Scripts.Services
         /// <param name="id"></param>
         public void TakeGift(long[] id)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.TakeGiftBoxItemRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.TakeGiftBoxItem;
             TakeGiftBoxItemRequest request = new TakeGiftBoxItemRequest()
             {
                 UserId = this.UserId,
@@ -601,7 +599,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void Ping(int lastPing)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.PingRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.Ping;
             PingRequest request = new PingRequest()
             {
                 UserId = this.UserId,
@@ -611,7 +609,7 @@ namespace Assets.Scripts.Services
         }
         public void ExceptZombieCheck()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.ExceptZombieCheckRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.ExceptZombieCheck;
             // Carries only the hero's id.
             ExceptZombieCheckRequest request = new ExceptZombieCheckRequest()
             {
@@ -636,7 +634,7 @@ namespace Assets.Scripts.Services
                                         int feeId, int maxBuyInId, int minBuyInId,
                                         string tableName, string tableTopic, bool isAuto, GameType gameType, int maxPlayerId, int timeBettingId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.CreatePrivateTableRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.CreatePrivateTable;
             CreatePrivateTableRequest request = new CreatePrivateTableRequest()
             {
                 BlindId = blindId,
@@ -663,7 +661,7 @@ namespace Assets.Scripts.Services
         /// <param name="tableId"> 테이블 ID </param>
         public void ClosePrivateTable(Guid tableId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.ClosePrivateTableRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.ClosePrivateTable;
             ClosePrivateTableRequest request = new ClosePrivateTableRequest()
             {
                 TableId = tableId,
@@ -678,7 +676,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetUserTables()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetUserTablesRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetUserTables;
             GetUserTablesRequest request = new GetUserTablesRequest()
             {
                 UserId = this.UserId
@@ -695,13 +693,13 @@ namespace Assets.Scripts.Services
         /// <param name="gameType"> 테이블 장르 홀덤, 섯다 </param>
         public void SearchTable(string keyword, TableInformationType category, GameType? gameType = null)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.SearchTableRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.SearchTable;
             SearchTableRequest request = new SearchTableRequest()
             {
                 Category = category,
                 GameType = gameType,
                 keyword = keyword,
-                UserDeviceType = DeviceType.Unity,
+                UserDeviceType = DeviceType.Pc,
                 UserId = this.UserId
             };
 
@@ -715,7 +713,7 @@ namespace Assets.Scripts.Services
         /// <param name="tableId"> 테이블 ID </param>
         public void DecideInviteTableMember(bool accept, Guid tableId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.DecideInviteTableMemberRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.DecideInviteTableMember;
             DecideInviteTableMemberRequest request = new DecideInviteTableMemberRequest()
             {
                 Accept = accept,
@@ -732,7 +730,7 @@ namespace Assets.Scripts.Services
         /// <param name="message"> 참여하고 싶은 메세지... </param>
         public void JoinTableMember(Guid tableId, string message)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.JoinTableMemberRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.JoinTableMember;
             JoinTableMemberRequest request = new JoinTableMemberRequest()
             {
                 TableId = tableId,
@@ -747,7 +745,7 @@ namespace Assets.Scripts.Services
         /// <param name="tableId"> 테이블 ID </param>
         public void CancelJoinTableMember(Guid tableId,Guid targetUserId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.CancelJoinTableMemberRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.CancelJoinTableMember;
             CancelJoinTableMemberRequest request = new CancelJoinTableMemberRequest()
             {
                 TableId = tableId,
@@ -761,7 +759,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetPrivateTableTemplate()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetPrivateTableTemplateRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetPrivateTableTemplate;
             GetPrivateTableTemplateRequest request = new GetPrivateTableTemplateRequest();
             Send(protocol, request);
         }
@@ -771,7 +769,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetPrivateTableInfo(Guid tableId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetPrivateTableInfoRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.GetPrivateTableInfo;
             GetPrivateTableInfoRequest request = new GetPrivateTableInfoRequest() 
             {
                 TableId = tableId
@@ -786,7 +784,7 @@ namespace Assets.Scripts.Services
         /// <param name="userId"> 제거할 유저 ID </param>
         public void UnregisterPrivateTableMember(Guid tableId, Guid userId)
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.UnregisterTableMemberRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.UnregisterPrivateTableMember;
             UnregisterTableMemberRequest request = new UnregisterTableMemberRequest()
             {
                 TableId = tableId,
@@ -801,7 +799,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void Ping()
         {
-            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.PingRequest;
+            WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.Ping;
             // This overload shares the PingRequest protocol id with Ping(int), but its payload is
             // a bare object with no UserId or LastPing. The log entry is typed as object for the
             // same reason.
@@ -826,9 +824,9 @@ namespace Assets.Scripts.Services
                               bool descending = false,
                               TableListSort sort = TableListSort.Default)
         {
-            Send(WeltadorClientSessionEnum.GetTablesRequest, new Norsatix.Services.Protocol.GameTable.GetTablesRequest()
+            Send(WeltadorClientSessionEnum.GetTables, new Norsatix.Services.Protocol.GameTable.GetTablesRequest()
             {
-                UserDeviceType = DeviceType.Unity,
+                UserDeviceType = DeviceType.Pc,
                 LastRequestedUtcTime = DateTime.UtcNow,
                 Category = category,
                 GameType = gameType,
@@ -845,9 +843,9 @@ namespace Assets.Scripts.Services
         public void GetTableTypes()
         {
             // The device type is the only field set; it is fixed to Unity.
-            Send(WeltadorClientSessionEnum.GetTableTypesRequest, new Norsatix.Services.Protocol.GameTable.GetTableTypesRequest()
+            Send(WeltadorClientSessionEnum.GetTableTypes, new Norsatix.Services.Protocol.GameTable.GetTableTypesRequest()
             {
-                UserDeviceType = DeviceType.Unity,
+                UserDeviceType = DeviceType.Pc,
             });
         }
 
@@ -857,7 +855,7 @@ namespace Assets.Scripts.Services
         /// <param name="tableId"> 조회할 테이블 ID </param>
         public void GetTablePlayers(Guid tableId)
         {
-            Send(WeltadorClientSessionEnum.GetTablePlayersRequest, new Norsatix.Services.Protocol.GameTable.GetTablePlayersRequest()
+            Send(WeltadorClientSessionEnum.GetTablePlayers, new Norsatix.Services.Protocol.GameTable.GetTablePlayersRequest()
             {
                 TableId = tableId,
             });
@@ -869,7 +867,7 @@ namespace Assets.Scripts.Services
         /// <param name="tableId"> 조회할 테이블 ID </param>
         public void GetMultiTablePlayers(List<Guid> tableId)
         {
-            Send(WeltadorClientSessionEnum.GetMultiTablePlayersRequest, new Norsatix.Services.Protocol.GameTable.GetMultiTablePlayersRequest()
+            Send(WeltadorClientSessionEnum.GetMultiTablePlayers, new Norsatix.Services.Protocol.GameTable.GetMultiTablePlayersRequest()
             {
                 TableId = tableId,
             });
@@ -880,7 +878,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void WaitingQueuePlace()
         {
-            Send(WeltadorClientSessionEnum.WaitingQueuePlaceRequest, new Norsatix.Services.Protocol.GameTable.WaitingQueuePlaceRequest());
+            Send(WeltadorClientSessionEnum.WaitingQueuePlace, new Norsatix.Services.Protocol.GameTable.WaitingQueuePlaceRequest());
         }
 
         /// <summary>
@@ -888,7 +886,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void WaitingQueueCancel()
         {
-            Send(WeltadorClientSessionEnum.WaitingQueueCancelRequest, new Norsatix.Services.Protocol.GameTable.WaitingQueueCancelRequest());
+            Send(WeltadorClientSessionEnum.WaitingQueueCancel, new Norsatix.Services.Protocol.GameTable.WaitingQueueCancelRequest());
         }
 
         /// <summary>
@@ -901,7 +899,7 @@ namespace Assets.Scripts.Services
         /// <param name="autoActionFlag"> 자동 옵션 </param>
         public void JoinCashGame(uint tableTypeId, JoinGameType joinGameType, Guid tableId, long buyInAmount, AutoActionFlag autoActionFlag, long? autoRebuyAmount = null)
         {
-            Send(WeltadorClientSessionEnum.JoinCashGameRequest, new Norsatix.Services.Protocol.GameTable.JoinCashGameRequest()
+            Send(WeltadorClientSessionEnum.JoinCashGame, new Norsatix.Services.Protocol.GameTable.JoinCashGameRequest()
             {
                 UserId = this.UserId,
                 TableTypeId = tableTypeId,
@@ -909,7 +907,7 @@ namespace Assets.Scripts.Services
                 BuyInAmount = buyInAmount,
                 JoinGameType = joinGameType,
                 TableId = tableId,
-                AutoActionFlag = AutoActionFlag.DoNonAction | autoActionFlag,
+                AutoActionFlag = AutoActionFlag.None | autoActionFlag,
                 AutoRebuyAmount = autoRebuyAmount ?? buyInAmount, // 칩부족시 자동 충전할 금액
             });
         }
@@ -924,7 +922,7 @@ namespace Assets.Scripts.Services
         /// <param name="isRequestCompleted"> 완료된 토너먼트 리스트도 불러올 것인가 </param>
         public void GetTourneyList(bool isRequestCompleted = false)
         {
-            Send(WeltadorClientSessionEnum.GetTourneyListRequest, new Norsatix.Services.Protocol.GetTourneyListRequest()
+            Send(WeltadorClientSessionEnum.GetTourneyList, new Norsatix.Services.Protocol.GetTourneyListRequest()
             {
                 UserId = this.UserId,
                 RequestCompleted = isRequestCompleted,
@@ -938,7 +936,7 @@ namespace Assets.Scripts.Services
         {
             // This overload leaves Deleted at the request type's default. The overload below sets
             // it explicitly.
-            Send(WeltadorClientSessionEnum.TourneyBrandListRequest, new Norsatix.Services.Protocol.TourneyBrandListRequest()
+            Send(WeltadorClientSessionEnum.GetTourneyBrandList, new Norsatix.Services.Protocol.TourneyBrandListRequest()
             {
 
             });
@@ -950,7 +948,7 @@ namespace Assets.Scripts.Services
         /// <param name="isDeleted"> 삭제된 브랜드 리스트를 볼것인가... </param>
         public void GetTourneyBrandList(bool isDeleted)
         {
-            Send(WeltadorClientSessionEnum.TourneyBrandListRequest, new Norsatix.Services.Protocol.TourneyBrandListRequest() 
+            Send(WeltadorClientSessionEnum.GetTourneyBrandList, new Norsatix.Services.Protocol.TourneyBrandListRequest() 
             {
                 Deleted = isDeleted,
             });
@@ -962,7 +960,7 @@ namespace Assets.Scripts.Services
         /// <param name="tourneyId"> 토너먼트 ID </param>
         public void GetTourneyPlayers(Guid tourneyId)
         {
-            Send(WeltadorClientSessionEnum.TourneyGetPlayersRequest, new Norsatix.Services.Protocol.TourneyGetPlayersRequest()
+            Send(WeltadorClientSessionEnum.GetTourneyPlayers, new Norsatix.Services.Protocol.TourneyGetPlayersRequest()
             {
                 TourneyId = tourneyId,
             });
@@ -974,7 +972,7 @@ namespace Assets.Scripts.Services
         /// <param name="tourneyId"> 토너먼트 ID </param>
         public void GetTourneyTablePlayers(Guid tourneyId, Guid tableId)
         {
-            Send(WeltadorClientSessionEnum.TourneyGetTablePlayersRequest, new Norsatix.Services.Protocol.TourneyGetTablePlayersRequest()
+            Send(WeltadorClientSessionEnum.GetTourneyTablePlayers, new Norsatix.Services.Protocol.TourneyGetTablePlayersRequest()
             {
                 TourneyId = tourneyId,
                 TableId = tableId,
@@ -987,7 +985,7 @@ namespace Assets.Scripts.Services
         /// <param name="tourneyEntryId"> 토너먼트 ID </param>
         public void RegisterTourneyEntry(Guid tourneyEntryId, TourneyBuyInType buyInType, Guid? buyInTicketId = null)
         {
-            Send(WeltadorClientSessionEnum.TourneyRegistrationRequest, new Norsatix.Services.Protocol.TourneyRegistrationRequest()
+            Send(WeltadorClientSessionEnum.RegisterTourneyEntry, new Norsatix.Services.Protocol.TourneyRegistrationRequest()
             {
                 UserId = this.UserId,
                 TourneyId = tourneyEntryId,
@@ -1002,7 +1000,7 @@ namespace Assets.Scripts.Services
         /// <param name="tourneyId"> 토너먼트 ID </param>
         public void UnregisterTourneyEntry(Guid tourneyId)
         {
-            Send(WeltadorClientSessionEnum.TourneyUnregistrationRequest, new Norsatix.Services.Protocol.TourneyUnregistrationRequest()
+            Send(WeltadorClientSessionEnum.UnregisterTourneyEntry, new Norsatix.Services.Protocol.TourneyUnregistrationRequest()
             {
                 UserId = this.UserId,
                 TourneyId = tourneyId,
@@ -1015,7 +1013,7 @@ namespace Assets.Scripts.Services
         /// <param name="tourneyId"> 토너먼트 ID </param>
         public void SubscribeTourney(Guid tourneyId)
         {
-            Send(WeltadorClientSessionEnum.TourneySubscribeRequest, new Norsatix.Services.Protocol.TourneySubscribeRequest()
+            Send(WeltadorClientSessionEnum.SubscribeTourney, new Norsatix.Services.Protocol.TourneySubscribeRequest()
             {
                 TourneyId = tourneyId,
                 UserId = this.UserId,
@@ -1028,7 +1026,7 @@ namespace Assets.Scripts.Services
         /// <param name="tourneyId"> 토너먼트 ID </param>
         public void UnsubscribeTourney(Guid tourneyId)
         {
-            Send(WeltadorClientSessionEnum.TourneyUnsubscribeRequest, new Norsatix.Services.Protocol.TourneyUnsubscribeRequest()
+            Send(WeltadorClientSessionEnum.UnsubscribeTourney, new Norsatix.Services.Protocol.TourneyUnsubscribeRequest()
             {
                 TourneyId = tourneyId,
                 UserId = this.UserId,
@@ -1041,7 +1039,7 @@ namespace Assets.Scripts.Services
         /// <param name="tourneyId"> 토너먼트 ID </param>
         public void GetTourneyTables(Guid tourneyId)
         {
-            Send(WeltadorClientSessionEnum.TourneyGetTablesRequest, new Norsatix.Services.Protocol.TourneyGetTablesRequest()
+            Send(WeltadorClientSessionEnum.GetTourneyTables, new Norsatix.Services.Protocol.TourneyGetTablesRequest()
             {
                 TourneyId = tourneyId,
             });
@@ -1052,7 +1050,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetTourneyReconnectInformation()
         {
-            Send(WeltadorClientSessionEnum.TourneyGetReconnectInformationRequest, new Norsatix.Services.Protocol.TourneyGetReconnectInformationRequest()
+            Send(WeltadorClientSessionEnum.GetTourneyReconnectInformation, new Norsatix.Services.Protocol.TourneyGetReconnectInformationRequest()
             {
                 UserId = this.UserId,
             });
@@ -1067,7 +1065,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetMegaSpinTypeList()
         {
-            Send(WeltadorClientSessionEnum.GetMegaSpinTypeListRequest, new Norsatix.Services.Protocol.GetMegaSpinTypeListRequest()
+            Send(WeltadorClientSessionEnum.GetMegaSpinTypeList, new Norsatix.Services.Protocol.GetMegaSpinTypeListRequest()
             {
                 // 더 입력할 것은 없다. 계약서 대로 해라.
 
@@ -1079,7 +1077,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetMegaSpinList()
         {
-            Send(WeltadorClientSessionEnum.GetMegaSpinListRequest, new Norsatix.Services.Protocol.GetMegaSpinListRequest()
+            Send(WeltadorClientSessionEnum.GetMegaSpinList, new Norsatix.Services.Protocol.GetMegaSpinListRequest()
             {
                 // 더 입력할 것은 없다. 계약서 대로 해라.
             });
@@ -1092,7 +1090,7 @@ namespace Assets.Scripts.Services
         /// <param name="megaSpinId"> 메가 스핀 ID </param>
         public void RegisterMegaSpinEntry(TourneyBuyInType buyInType, int megaSpinId)
         {
-            Send(WeltadorClientSessionEnum.MegaSpinRegistrationRequest, new Norsatix.Services.Protocol.MegaSpinRegistrationRequest()
+            Send(WeltadorClientSessionEnum.RegisterMegaSpinEntry, new Norsatix.Services.Protocol.MegaSpinRegistrationRequest()
             {
                 UserId = this.UserId,
                 BuyInType = buyInType,
@@ -1106,7 +1104,7 @@ namespace Assets.Scripts.Services
         public void UnregisterMegaSpinEntry()
         {
             // No spin id or user id is sent, so the request does not say which entry to cancel.
-            Send(WeltadorClientSessionEnum.MegaSpinUnregistrationRequest, new Norsatix.Services.Protocol.MegaSpinUnregistrationRequest()
+            Send(WeltadorClientSessionEnum.UnregisterMegaSpinEntry, new Norsatix.Services.Protocol.MegaSpinUnregistrationRequest()
             {
                 // 더 입력할 것은 없다. 계약서 대로 해라.
             });
@@ -1117,7 +1115,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetMegaSpinStories()
         {
-            Send(WeltadorClientSessionEnum.GetMegaSpinStoriesRequest, new Norsatix.Services.Protocol.GetMegaSpinStoriesRequest()
+            Send(WeltadorClientSessionEnum.GetMegaSpinStories, new Norsatix.Services.Protocol.GetMegaSpinStoriesRequest()
             {
             });
         }
@@ -1127,7 +1125,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetMegaSpinBestWinners()
         {
-            Send(WeltadorClientSessionEnum.GetMegaSpinBestWinnersRequest, new Norsatix.Services.Protocol.GetMegaSpinBestWinnersRequest()
+            Send(WeltadorClientSessionEnum.GetMegaSpinBestWinners, new Norsatix.Services.Protocol.GetMegaSpinBestWinnersRequest()
             {
             });
         }
@@ -1140,7 +1138,7 @@ namespace Assets.Scripts.Services
         /// </summary>
         public void GetTicketTemplates()
         {
-            Send(WeltadorClientSessionEnum.GetTicketTemplatesRequest, new Norsatix.Services.Protocol.GameTable.GetTicketTemplatesRequest()
+            Send(WeltadorClientSessionEnum.GetTicketTemplates, new Norsatix.Services.Protocol.GameTable.GetTicketTemplatesRequest()
             {
                 // 입력값이 없으니 계약서대로~
             });

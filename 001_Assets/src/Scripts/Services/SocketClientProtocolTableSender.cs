@@ -1,4 +1,5 @@
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using System;
 using System.Collections.Generic;
 using Weltador.Client.Protocol.Enum;
@@ -6,7 +7,6 @@ using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
 using Assets.Scripts.ManageObject;
 using Norsatix.Services.Protocol;
-using Weltador.Foundation;
 using Norsatix.Services.Protocol.Account;
 using Assets.TableData;
 using Assets.Scripts.Util;
@@ -60,7 +60,7 @@ namespace Assets.Scripts.Services
 
             request.TokenId = tokenId;
 
-            Send(WeltadorClientTableEnum.LoginTableRequest, request);
+            Send(WeltadorClientTableEnum.LoginTable, request);
         }
 
         #endregion        
@@ -80,7 +80,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.IsJoinBeforeTourneyStart = isTourneyStart;
 
-            Send(WeltadorClientTableEnum.EnterTableRequest, request);
+            Send(WeltadorClientTableEnum.EnterTable, request);
         }
 
         #endregion
@@ -96,7 +96,7 @@ namespace Assets.Scripts.Services
             // Every leave sent from here is marked silent; there is no parameter to change it.
             request.IsSilently = true;
 
-            Send(WeltadorClientTableEnum.LeaveTableRequest, request);
+            Send(WeltadorClientTableEnum.LeaveTable, request);
         }
 
         #endregion
@@ -111,7 +111,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.SeatIndex = seatIndex;
 
-            Send(WeltadorClientTableEnum.ReserveSeatRequest, request);
+            Send(WeltadorClientTableEnum.ReserveSeat, request);
         }
 
         public void ReserveSeatCancel(Guid tableId, Guid userId)
@@ -121,7 +121,7 @@ namespace Assets.Scripts.Services
             request.TableId = tableId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.ReserveSeatCancelRequest, request);
+            Send(WeltadorClientTableEnum.ReserveSeatCancel, request);
         }
 
         #endregion
@@ -144,7 +144,7 @@ namespace Assets.Scripts.Services
             request.AutoActionFlags = autoActionFlag;
             request.AutoRebuyAmount = autoRebuyAmount.HasValue ? autoRebuyAmount.Value : buyInAmount;
 
-            Send(WeltadorClientTableEnum.TakeSeatRequest, request);
+            Send(WeltadorClientTableEnum.TakeSeat, request);
         }
 
         #endregion
@@ -159,7 +159,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.TableId = tableId;
 
-            Send(WeltadorClientTableEnum.LeaveSeatRequest, request);
+            Send(WeltadorClientTableEnum.LeaveSeat, request);
         }
 
         #endregion
@@ -180,7 +180,7 @@ namespace Assets.Scripts.Services
             request.AutoBuyLowerLimit = 0;
             request.AutoBuyUpperLimit = buyinPercent;
 
-            Send(WeltadorClientTableEnum.SitInRequest2, request);
+            Send(WeltadorClientTableEnum.SitIn2, request);
         }
 
         #endregion
@@ -193,7 +193,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.TableId = tableId;
 
-            Send(WeltadorClientTableEnum.SitOutRequest2, request);
+            Send(WeltadorClientTableEnum.SitOut2, request);
         }
 
         #endregion
@@ -204,7 +204,7 @@ namespace Assets.Scripts.Services
         {
             var request = new WaitingQueuePlaceRequest();
 
-            Send(WeltadorClientTableEnum.WaitingQueuePlaceRequest, request);
+            Send(WeltadorClientTableEnum.WaitingQueuePlace, request);
         }
 
         #endregion
@@ -215,7 +215,7 @@ namespace Assets.Scripts.Services
         {
             var request = new WaitingQueueCancelRequest();
 
-            Send(WeltadorClientTableEnum.WaitingQueueCancelRequest, request);
+            Send(WeltadorClientTableEnum.WaitingQueueCancel, request);
         }
 
         #endregion
@@ -226,7 +226,7 @@ namespace Assets.Scripts.Services
         {
             var request = new ReserveTimeBankRequest();
 
-            Send(WeltadorClientTableEnum.ReserveTimeBankRequest, request);
+            Send(WeltadorClientTableEnum.ReserveTimeBank, request);
         }
 
         #endregion
@@ -243,7 +243,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.Amount = amount;
 
-            Send(WeltadorClientTableEnum.BuyInRequest, request);
+            Send(WeltadorClientTableEnum.BuyInChangeRequest, request);
         }
 
         #endregion
@@ -254,7 +254,7 @@ namespace Assets.Scripts.Services
         {
             var request = new AutoReBuyInRequest();
 
-            Send(WeltadorClientTableEnum.AutoReBuyInRequest, request);
+            Send(WeltadorClientTableEnum.AutoReBuyIn, request);
         }
 
         #endregion
@@ -268,7 +268,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.TerminationType = tableTerminationType;
 
-            Send(WeltadorClientTableEnum.NormalTerminationTableRequest, request);
+            Send(WeltadorClientTableEnum.NormalTerminationTable, request);
         }
 
         #endregion
@@ -286,7 +286,7 @@ namespace Assets.Scripts.Services
             request.Category = category;            
             request.Index = index;
 
-            Send(WeltadorClientTableEnum.BubbleMessageRequest, request);
+            Send(WeltadorClientTableEnum.SendBubbleMessage, request);
         }
 
         #endregion
@@ -302,12 +302,12 @@ namespace Assets.Scripts.Services
             var request = new TourneyRebuyRequest();
             request.Cancel = isCancel;
             request.RebuyCount = 1;
-            request.RebuyType = TourneyBuyInType.WithOutJackpot;
+            request.RebuyType = TourneyBuyInType.Cash;
             request.TableId = tableId;
             request.TourneyId = tourneyId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.TourneyRebuyRequest, request);
+            Send(WeltadorClientTableEnum.TourneyRebuy, request);
         }
 
         /// <summary>
@@ -316,12 +316,12 @@ namespace Assets.Scripts.Services
         public void TourneyAddOn(Guid tableId, Guid tourneyId, Guid userId)
         {
             var request = new TourneyAddOnRequest();
-            request.AddOnType = TourneyBuyInType.WithOutJackpot;
+            request.AddOnType = TourneyBuyInType.Cash;
             request.TableId = tableId;
             request.TourneyId = tourneyId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.TourneyAddOnRequest, request);
+            Send(WeltadorClientTableEnum.TourneyAddOn, request);
         }
 
         #endregion
@@ -332,7 +332,7 @@ namespace Assets.Scripts.Services
         {
             var request = new ChangeSitOutStateRequest();
 
-            Send(WeltadorClientTableEnum.ChangeSitOutStateRequest, request);
+            Send(WeltadorClientTableEnum.ChangeSitOutState, request);
         }
 
         #endregion
@@ -354,7 +354,7 @@ namespace Assets.Scripts.Services
         {
             var reqeust = new SetMoveTableRequest();
 
-            Send(WeltadorClientTableEnum.SetMoveTableRequest, reqeust);
+            Send(WeltadorClientTableEnum.SetMoveTable, reqeust);
         }
 
         #endregion 
@@ -372,7 +372,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.Amount = amount;
 
-            Send(WeltadorClientTableEnum.DoActionRequest, request);
+            Send(WeltadorClientTableEnum.DoAction, request);
         }
         #endregion
 
@@ -396,7 +396,7 @@ namespace Assets.Scripts.Services
             request.ChangingFlag = flag;
             request.IsAdd = isAdd;
 
-            Send(WeltadorClientTableEnum.SetPlayerAutoActionFlagsRequest, request);
+            Send(WeltadorClientTableEnum.SetAutoActionFlags, request);
         }
 
         #endregion
@@ -422,7 +422,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.ShowCardsIndex = showCard;
            
-            Send(WeltadorClientTableEnum.ShowMuckRequest, request);
+            Send(WeltadorClientTableEnum.ShowMuck, request);
         }
         #endregion
 
@@ -436,7 +436,7 @@ namespace Assets.Scripts.Services
             request.TableId = tableId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.DecideRITTRequest, request);
+            Send(WeltadorClientTableEnum.DecideRITT, request);
         } 
         #endregion
 
@@ -445,7 +445,7 @@ namespace Assets.Scripts.Services
         {
             var request = new GetJackpotAmountRequest();
 
-            Send(WeltadorClientTableEnum.GetJackpotAmountRequest, request);
+            Send(WeltadorClientTableEnum.GetJackpotAmount, request);
         }
 
         #endregion
@@ -463,7 +463,7 @@ namespace Assets.Scripts.Services
             request.VoicePacketState = voicePacketState;
             request.CompressedVoiceDataList = compressedVoiceDataList;
 
-            Send(WeltadorClientTableEnum.VoiceChatRequest, request);
+            Send(WeltadorClientTableEnum.VoiceChat, request);
 
             // Runs after Send, so a missing table never stops the packet from going out.
             var table = ManageObjectFacade.MultiTableManager.FindTableByTableId(tableId);
@@ -482,7 +482,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.Message = message;
 
-            Send(WeltadorClientTableEnum.TableChatRequest, request);
+            Send(WeltadorClientTableEnum.TableChat, request);
         }
         #endregion
 
@@ -493,7 +493,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.TableId = tableId;
 
-            Send(WeltadorClientTableEnum.GetDailyWinLossRequest, request);
+            Send(WeltadorClientTableEnum.GetDailyLoss, request);
         }
         #endregion
 
@@ -509,7 +509,7 @@ namespace Assets.Scripts.Services
             request.ChatSeq = chatSeq;
             request.Count = count;
 
-            Send(WeltadorClientTableEnum.TableChatHistoryRequest, request);
+            Send(WeltadorClientTableEnum.TableChatHistory, request);
         }
         #endregion
         
@@ -523,7 +523,7 @@ namespace Assets.Scripts.Services
             request.UserId = UserId;
             request.LastPing = lastPing;
 
-            Send(WeltadorClientTableEnum.PingRequest, request);
+            Send(WeltadorClientTableEnum.PingCheck, request);
         }
         #endregion
 
@@ -535,7 +535,7 @@ namespace Assets.Scripts.Services
             request.TableId = tableId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.GiveUpMatchRequest, request);
+            Send(WeltadorClientTableEnum.GiveUpMatch, request);
         }
         #endregion
 
@@ -548,7 +548,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.InviteeNickName = nickName;
 
-            Send(WeltadorClientTableEnum.InviteDumpTableRequest, request);
+            Send(WeltadorClientTableEnum.InviteDumpTable, request);
         }
 
         public void CancelInviteDumpTable(Guid tableId, Guid userId)
@@ -558,7 +558,7 @@ namespace Assets.Scripts.Services
             request.TableId = tableId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.CancelInviteDumpTableRequest, request);
+            Send(WeltadorClientTableEnum.CancelInviteDumpTable, request);
         }
         #endregion
 
@@ -576,7 +576,7 @@ namespace Assets.Scripts.Services
             request.TargetUserId = targetUserId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.AddMemberChipsRequest, request);
+            Send(WeltadorClientTableEnum.AddMemberChips, request);
         }
         #endregion
 
@@ -590,7 +590,7 @@ namespace Assets.Scripts.Services
             request.TargetUserId = targetUserId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.RemoveMemberChipsRequest, request);
+            Send(WeltadorClientTableEnum.RemoveMemberChips, request);
         }
         #endregion
 
@@ -603,7 +603,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.LeaveSeatUserId = leaveSeatUserId;
 
-            Send(WeltadorClientTableEnum.LeaveSeatPrivateMemberRequest, request);
+            Send(WeltadorClientTableEnum.LeaveSeatPrivateMember, request);
         }
         #endregion
 
@@ -616,7 +616,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.BanUserIds = banUserIds;
 
-            Send(WeltadorClientTableEnum.BanTableUserRequest, request);
+            Send(WeltadorClientTableEnum.BanTableUser, request);
         }
         #endregion
 
@@ -630,7 +630,7 @@ namespace Assets.Scripts.Services
             request.TargetUserIds = targetUserIds;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.InviteTableMemberRequest, request);
+            Send(WeltadorClientTableEnum.InviteTableMember, request);
         }
         #endregion
         
@@ -643,7 +643,7 @@ namespace Assets.Scripts.Services
             request.TargetUserId = targetUserId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.CancelInviteTableMemberRequest, request);
+            Send(WeltadorClientTableEnum.CancelInviteTableMember, request);
         }
         #endregion
 
@@ -657,7 +657,7 @@ namespace Assets.Scripts.Services
             request.TargetUserId = targetUserId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.DecideJoinTableMemberRequest, request);
+            Send(WeltadorClientTableEnum.DecideJoinTableMember, request);
         }
         #endregion
 
@@ -669,7 +669,7 @@ namespace Assets.Scripts.Services
             request.TableId = tableId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.UnregisterTableMemberRequest, request);
+            Send(WeltadorClientTableEnum.UnregisterTableMember, request);
         }
         #endregion
 
@@ -690,7 +690,7 @@ namespace Assets.Scripts.Services
             request.Topic = tableTopic;
             request.IsAutoRegister = isAuto;
 
-            Send(WeltadorClientTableEnum.ChangePrivateTableSettingsRequest, request);
+            Send(WeltadorClientTableEnum.ChangePrivateTableSettings, request);
         }
         #endregion
         
@@ -702,7 +702,7 @@ namespace Assets.Scripts.Services
             request.TableId = tableId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.GetTableMembersRequest, request);
+            Send(WeltadorClientTableEnum.GetTableMembers, request);
         }
         #endregion
 
@@ -715,7 +715,7 @@ namespace Assets.Scripts.Services
             request.TableId = tableId;
             request.BannedUserId = bannedUserId;
 
-            Send(WeltadorClientTableEnum.ReleaseBanTableUserRequest, request);
+            Send(WeltadorClientTableEnum.ReleaseBanTableUser, request);
         }
         #endregion
 
@@ -727,7 +727,7 @@ namespace Assets.Scripts.Services
             request.TableId = tableId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.PausePrivateTableRequest, request);
+            Send(WeltadorClientTableEnum.PausePrivateTable, request);
         }
         #endregion
 
@@ -739,7 +739,7 @@ namespace Assets.Scripts.Services
             request.TableId = tableId;
             request.UserId = userId;
 
-            Send(WeltadorClientTableEnum.ResumePrivateTableRequest, request);
+            Send(WeltadorClientTableEnum.ResumePrivateTable, request);
         }
         #endregion
 
@@ -752,7 +752,7 @@ namespace Assets.Scripts.Services
             request.UserId = userId;
             request.TargetUserId = targetUserId;
 
-            Send(WeltadorClientTableEnum.ClearMemberChipsHistoryRequest, request);
+            Send(WeltadorClientTableEnum.ClearMemberChipsHistory, request);
         }
         #endregion
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.Networks.ApiManagers;
 using Assets.Scripts.UI.Popup;
 using System.Linq;
 using Assets.Scripts.UI.Support;
@@ -26,7 +25,7 @@ namespace Assets.Scripts.UI
                 .OrderBy(notice => notice.Id)
                 .Where(notice =>
                 {
-                    if (notice.ActionType.Equals(openType))
+                    if (!notice.ActionType.Equals(openType))
                     {
                         return false;
                     }

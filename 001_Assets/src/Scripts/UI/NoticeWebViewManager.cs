@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.Networks.ApiManagers;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Support;
 

@@ -7,6 +7,7 @@ using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.Util;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 using ABFactory;

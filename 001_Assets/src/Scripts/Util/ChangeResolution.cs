@@ -49,16 +49,16 @@ namespace Assets.Scripts.Util
 			Screen.SetResolution(width, height, false);
 		}
 
-		public static IObservable<Vector2> ResizeWindow()
+		public static System.IObservable<Vector2> ResizeWindow()
 		{
-			return Observable.FromCoroutine<Vector2>((IObserver<Vector2> observer, CancellationToken cancellationToken) => CheckResize(observer, cancellationToken));
+			return Observable.FromCoroutine<Vector2>((System.IObserver<Vector2> observer, CancellationToken cancellationToken) => CheckResize(observer, cancellationToken));
 		}
 
 		/// <summary>
 		/// Polls once per fixed update until cancelled. The last size is static and shared by every
 		/// subscription, so a change is published only to the subscriber that sees it first.
 		/// </summary>
-		private static IEnumerator CheckResize(IObserver<Vector2> observer, CancellationToken cancellationToken)
+		private static IEnumerator CheckResize(System.IObserver<Vector2> observer, CancellationToken cancellationToken)
 		{
 			bool isPublish = false;
 			try

@@ -166,7 +166,7 @@ namespace Assets.Scripts.Util
                 UserId = lobbyPlayer.UserId,
                 AvatarId = lobbyPlayer.AvatarId,
                 NickName = lobbyPlayer.NickName,
-                BuddyStatus = BuddyStatus.pending
+                BuddyStatus = BuddyStatus.None
             };
         }
         
@@ -183,7 +183,7 @@ namespace Assets.Scripts.Util
                 BestHand = leaderBoardUser.BestHand,
                 BiggestWon = leaderBoardUser.BiggestWon,
                 StatusText = leaderBoardUser.StatusText,
-                BuddyStatus = BuddyStatus.pending
+                BuddyStatus = BuddyStatus.None
             };
         }
 
@@ -194,7 +194,7 @@ namespace Assets.Scripts.Util
                 UserId = member.Id,
                 AvatarId = member.AvatarId,
                 NickName = member.NickName,
-                BuddyStatus = BuddyStatus.pending
+                BuddyStatus = BuddyStatus.None
             };
         }
 
@@ -387,9 +387,9 @@ namespace Assets.Scripts.Util
         public static Dictionary<StreetType, List<HandHistoryStreetViewModel>> GetHandHistoryStreets(this HandHistoryInformation handHistoryInfo)
         {
             var sequence = handHistoryInfo.HandInformation.Sequences;
-            // Bingo and cash tables format amounts with the virtual-currency formatter. All other
+            // Tourney and private tables format amounts with the virtual-currency formatter. All other
             // tables use the normal currency formatter.
-            bool isVirture = handHistoryInfo.TableType.Equals(TableInformationType.BingoTable) || handHistoryInfo.TableType.Equals(TableInformationType.CashTable);
+            bool isVirture = handHistoryInfo.TableType.Equals(TableInformationType.Tourney) || handHistoryInfo.TableType.Equals(TableInformationType.Private);
             
             Dictionary<StreetType, List<HandHistoryStreetViewModel>> streets = new Dictionary<StreetType, List<HandHistoryStreetViewModel>>();
             //ante and blind
@@ -557,11 +557,11 @@ namespace Assets.Scripts.Util
                             actionMsg = defaultMsg;
                             break;
 
-                        case ActionType.CheckBet:
+                        case ActionType.Unknown:
                             // A check or bet that goes to a show with a full five-card board is
                             // filed under End. That entry carries the player's best five cards and
                             // the amount gained as "+amount".
-                            if (action.AfterAction.Equals(AfterAction.Try2Show) && communityCards.Count >= 5)
+                            if (action.AfterAction.Equals(AfterAction.Show) && communityCards.Count >= 5)
                             {
                                 tempStreetType = StreetType.End;
 
@@ -579,7 +579,7 @@ namespace Assets.Scripts.Util
                             }
                             else if (!action.AfterAction.Equals(AfterAction.Fold))
                             {
-                                if (action.AfterAction.Equals(AfterAction.Ingnore))
+                                if (action.AfterAction.Equals(AfterAction.Unknown))
                                 {
                                     if (action.TableActionType.Equals(TableActionType.AIIO))
                                     {
@@ -628,7 +628,7 @@ namespace Assets.Scripts.Util
                 // only when that street exists.
                 if (streets.ContainsKey(StreetType.End))
                 {
-                    var showDowns = streets[StreetType.End].FindAll(streetHand => streetHand.AfterAction.Equals(AfterAction.Try2Show));
+                    var showDowns = streets[StreetType.End].FindAll(streetHand => streetHand.AfterAction.Equals(AfterAction.Show));
                     foreach (var showDown in showDowns)
                     {
                         if (streets.ContainsKey(StreetType.River))

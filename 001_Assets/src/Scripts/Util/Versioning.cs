@@ -70,7 +70,7 @@ namespace Assets.Scripts.Util
             return PrevVersion(ver, prevCnt);
         }
 
-        public static string PrevVersion(string version, int prevCnt = 1)
+        public static string PrevVersion(this string version, int prevCnt = 1)
         {
             while (true)
             {

@@ -1,6 +1,7 @@
 namespace Assets.Scripts.WeChat
 {
     using UnityEngine;
+    using Debug = Assets.Scripts.Util.Debug;
     using Assets.Scripts.Common;
     using Assets.Scripts.PrefabsSource;
     using Assets.Scripts.Util;

@@ -360,10 +360,10 @@ namespace Assets.TableData.ChipManager
                     switch (state)
                     {
                         case ChipView.ViewState.StackRandomDone:
-                            amountTextValue.Value = _tablePots[chipView.PotIndex].TablePotAmount;
+                            amountTextValue.Value = tablePot.TablePotAmount;
                             break;
                         case ChipView.ViewState.Destory:
-                            amountTextValue.Value = _tablePots[chipView.PotIndex].TablePotAmount;
+                            amountTextValue.Value = tablePot.TablePotAmount;
                             RemoveChipView(chipView);
                             // While chips are moving the label shows 0; the amount appears only
                             // when the stack has settled or is removed.

@@ -128,7 +128,7 @@ namespace Assets.Scripts.GameDataModels.PrivateTable
             // search results.
             var privateTable = GetPrivateTable(tableId, true);
             if (privateTable != null)
-                privateTable.TableState = isBan ? PrivateTableState.Banned : PrivateTableState.Default;
+                privateTable.TableState = isBan ? PrivateTableState.Ban : PrivateTableState.Default;
             // Notifies even when the table is not found, so the list is re-sorted anyway.
             _updatePrivateTableNotify.SetValueAndForceNotify(true);
         }
@@ -144,7 +144,7 @@ namespace Assets.Scripts.GameDataModels.PrivateTable
             {
                 if (UserPrivateTables.Contains(privateTable))
                     UserPrivateTables.Remove(privateTable);
-                // A table that loses membership but is still banned gets the Banned state applied
+                // A table that loses membership but is still banned gets the Ban state applied
                 // again.
                 if (_banTableIds.Any((banTableId) => banTableId.Equals(privateTable.Id)))
                     BanTableUpdate(privateTable.Id, true);
@@ -308,12 +308,12 @@ namespace Assets.Scripts.GameDataModels.PrivateTable
             if (pageIndex > TotalPages)
                 return;
             SocketClientProtocolSender.Instance.GetTables(
-                TableInformationType.MyPrivate,
+                TableInformationType.Private,
                 null,
                 pageIndex,
                 10,
                 true,
-                TableListSort.ShowIndex
+                TableListSort.Default
             );
         }
         public void GetPrivateTablePage(int pageIndex)

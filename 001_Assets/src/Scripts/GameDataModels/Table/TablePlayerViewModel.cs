@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.Utilities;
 using Assets.TableData;
 using Norsatix.Services.Protocol.Account;
 using Weltador.Common;
@@ -18,7 +17,7 @@ namespace Assets.Scripts.GameDataModels.Table
         private IDisposable _bubbleTypeDisposable;
         private IDisposable _kickOutDisposable;
  
-        public TablePlayerViewModel(int seatIndex, GameType gameType = GameType.NotSet)
+        public TablePlayerViewModel(int seatIndex, GameType gameType = GameType.UnKnown)
         {
             this.SeatIndex = seatIndex;
             GameType = gameType;
@@ -30,13 +29,11 @@ namespace Assets.Scripts.GameDataModels.Table
                 case GameType.Omaha:
                     HoleCardCount = 4;
                     break;
-                case GameType.NotSet:
+                case GameType.UnKnown:
                     HoleCardCount = 2;
                     break;
-                case GameType.NoLimitTexasHoldem:
-                case GameType.PotLimitOmaha:
-                case GameType.FixedLimitTexasHoldem:
-                case GameType.ShortDeckHoldem:
+                case GameType.Holdem:
+                case GameType.ShortDeck:
                     HoleCardCount = 2;
                     break;
             }
@@ -119,7 +116,7 @@ namespace Assets.Scripts.GameDataModels.Table
                     bool result = isSitOut ?? true;
                     // A seat that is sitting in or Dead never counts down, and any running
                     // countdown stops.
-                    if (!result || PlayerStatus.Value.Equals(GamePlayerStatus.Dead))
+                    if (!result || PlayerStatus.Value.Equals(GamePlayerStatus.LeftTable))
                     {
                         KickoutTimerDispose();
                         return;
@@ -218,7 +215,7 @@ namespace Assets.Scripts.GameDataModels.Table
                 .AddTo(_disposables);
         }
 
-        public TablePlayerViewModel(int seatIndex, Norsatix.Services.Protocol.HandHistory.Player player, GameType gameType = GameType.NotSet)
+        public TablePlayerViewModel(int seatIndex, Norsatix.Services.Protocol.HandHistory.Player player, GameType gameType = GameType.UnKnown)
             : this(seatIndex, gameType)
         {
             this.UserId.Value = player.Id;
@@ -388,7 +385,7 @@ namespace Assets.Scripts.GameDataModels.Table
             this.GameStartAmount = 0;
             this.Rank = 0;
             this.CountryCode = string.Empty;
-            this.SitOutState.Value = Weltador.Common.SitOutState.SitingIn;
+            this.SitOutState.Value = Weltador.Common.SitOutState.StandUp;
             this.IsStraddle.Value = false;
             // UserId is cleared late, so anything observing it sees the other fields already
             // reset.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.GameDataModels.Common;
 using Assets.Scripts.ManageObject;
 using Assets.TableData;
 using JetBrains.Annotations;
@@ -12,6 +11,7 @@ using Weltador.Common;
 using Weltador.Common.Utilities;
 using Weltador.Holdem.Elements.Cards;
 using Weltador.Holdem.Utility;
+using ChipManager = Assets.TableData.ChipManager;
 using UniRx;
 using UnityEngine;
 using Pair = Weltador.Holdem.Utility.Pair<Assets.Scripts.GameDataModels.Table.TablePlayerViewModel, Assets.TableData.HandManager>;

@@ -154,14 +154,14 @@ namespace Assets.Scripts.GameDataModels.Tourney
             // by start time; every other status is left out of both lists.
             _normalTourneys = TourneyViewModels
                 .Where(item =>
-                    item.TourneyEntryStatus.Value == TourneyEntryStatus.Created ||
+                    item.TourneyEntryStatus.Value == TourneyEntryStatus.Announced ||
                     item.TourneyEntryStatus.Value == TourneyEntryStatus.RegistrationStarted ||
-                    item.TourneyEntryStatus.Value == TourneyEntryStatus.RegistrationStopped)
+                    item.TourneyEntryStatus.Value == TourneyEntryStatus.Running)
                 .OrderBy(v => v.StartTime).ToArray();
             // Keeps only tournaments that ended within the last 168 hours (7 days) of server time;
             // one that ended 170 hours ago is dropped from the completed list.
             _completeTourneys =
-                TourneyViewModels.Where(item => item.TourneyEntryStatus.Value == TourneyEntryStatus.Ended &&
+                TourneyViewModels.Where(item => item.TourneyEntryStatus.Value == TourneyEntryStatus.Completed &&
                                                 (ManageObjectFacade.TimeZoneService.GetServerDatetime() -
                                                  ManageObjectFacade.TimeZoneService.GetServerToLocaleTime(item.EndTime))
                                                 .TotalHours <= 168).OrderBy(v => v.StartTime).ToArray();
@@ -193,7 +193,7 @@ namespace Assets.Scripts.GameDataModels.Tourney
             CanRegistrationTourneys.Value = TourneyViewModels
                 .Where(item =>
                     ((item.TourneyEntryStatus.Value == TourneyEntryStatus.RegistrationStarted) ||
-                    (item.TourneyEntryStatus.Value == TourneyEntryStatus.RegistrationStopped && item.CanRegister.Value)) && 
+                    (item.TourneyEntryStatus.Value == TourneyEntryStatus.Running && item.CanRegister.Value)) && 
                     ManageObjectFacade.TimeZoneService.GetTimeSpanByBetweenTime(item.StartTime).TotalHours < 24)
                 .OrderBy(item => item.StartTime).ToArray();
         }
@@ -327,7 +327,7 @@ namespace Assets.Scripts.GameDataModels.Tourney
             }
             else
             {
-                if (tourney.TourneyEntryStatus.Value.Equals(TourneyEntryStatus.Ended))
+                if (tourney.TourneyEntryStatus.Value.Equals(TourneyEntryStatus.Completed))
                 {
                     SocketClientProtocolSender.Instance.GetTourneyBrandList(true);
                     tourney.IsValidTourneyBrand = false;
@@ -677,7 +677,7 @@ namespace Assets.Scripts.GameDataModels.Tourney
                             TableForLobby = table.GetTableForLobby(),
                             IpAddress = table.ServiceConnectInfo.HostUrl.GetIPEndPointByDns(table.ServiceConnectInfo.HostPort).Address.ToString(),
                             Port = table.ServiceConnectInfo.HostPort,
-                            JoinGameType = JoinGameType.Join,
+                            JoinGameType = JoinGameType.Tourney,
                             IsRecovery = true
                         });
                     }
@@ -797,7 +797,7 @@ namespace Assets.Scripts.GameDataModels.Tourney
                     notify.Table.ServiceConnectInfo.HostUrl.GetIPEndPointByDns(
                         notify.Table.ServiceConnectInfo.HostPort).Address.ToString(),
                 Port = notify.Table.ServiceConnectInfo.HostPort,
-                JoinGameType = JoinGameType.Join
+                JoinGameType = JoinGameType.Tourney
             };
 
             ManageObjectFacade.MultiTableManager.AddNewTableJoinRequest(requestItem);
@@ -935,7 +935,7 @@ namespace Assets.Scripts.GameDataModels.Tourney
             
             // Status and EndTime are set before re-sorting, since the completed list filters on
             // both.
-            tourneyViewModel.TourneyEntryStatus.Value = TourneyEntryStatus.Ended;
+            tourneyViewModel.TourneyEntryStatus.Value = TourneyEntryStatus.Completed;
             tourneyViewModel.EndTime = notify.CompletedTime;
             // The winner is merged like any other player update.
             tourneyViewModel.UpdatePlayer(notify.Winner);

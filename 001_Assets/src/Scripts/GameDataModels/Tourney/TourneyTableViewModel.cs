@@ -27,7 +27,7 @@ namespace Assets.Scripts.GameDataModels.Tourney
         /// </summary>
         public ReactiveProperty<bool> NewHandStartedTrigger= new ReactiveProperty<bool>();
 
-        public TourneyTableViewModel(Table table)
+        public TourneyTableViewModel(Norsatix.Services.Protocol.GameTable.Table table)
         {
             TableForLobby = table.GetTableForLobby();
 

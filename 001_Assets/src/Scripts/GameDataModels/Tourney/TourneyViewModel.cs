@@ -257,7 +257,7 @@ namespace Assets.Scripts.GameDataModels.Tourney
 
         private bool CanRegisterTourney()
         {
-            if (TourneyEntryStatus.Value != Norsatix.Services.Protocol.TourneyEntryStatus.Registration && TourneyEntryStatus.Value != Norsatix.Services.Protocol.TourneyEntryStatus.LateRegistration)
+            if (TourneyEntryStatus.Value != Norsatix.Services.Protocol.TourneyEntryStatus.RegistrationStarted && TourneyEntryStatus.Value != Norsatix.Services.Protocol.TourneyEntryStatus.Running)
                 return false;
 
             if (IsRegistered.Value)
@@ -278,13 +278,13 @@ namespace Assets.Scripts.GameDataModels.Tourney
             {
                 // LateRegistration is the last blind level that still accepts entries, and 0 means
                 // none. With LateRegistration 4, level 4 may register and level 5 may not.
-                if (TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.LateRegistration))
+                if (TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.Running))
                 {
                     if (LateRegistration == 0)
                         return false;
                 }
 
-                if (TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.LateRegistration))
+                if (TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.Running))
                 {
                     if (LateRegistration < BlindLevel.Value)
                         return false;

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.ManageObject.UniRxObservers;
 using Norsatix.Services.Protocol;
 using UniRx;
 using UnityEngine;

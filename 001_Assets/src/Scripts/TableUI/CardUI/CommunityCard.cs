@@ -2,11 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System;
-using Utils;
 using iTween = Soomla.iTween;
 using Soomla;
 using Assets.Scripts.Util.Display;
-using Assets.Scripts.SoomlaEx.Scripts;
 
 namespace Assets.Scripts.TableUI.CardUI
 {

@@ -79,7 +79,7 @@ namespace Assets.Scripts.UI.Item
         public void SetTableData(TableType tableType)
         {
             TableTitleText.text = tableType.Name;
-            ShowTableButton.gameObject.SetActive(tableType.JoinType == JoinGameType.Cash);
+            ShowTableButton.gameObject.SetActive(tableType.JoinType == JoinGameType.Manual);
             BlindText.text = SupportCashGame.GetBlindText(tableType.Stake);
             BuyinText.text = SupportCashGame.GetBuyinText(tableType.Stake);
 

@@ -1,7 +1,6 @@
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI.Item;
 
-using Rb.Core.Base;
 using Norsatix.Services.Protocol.GameTable;
 
 using UnityEngine;

@@ -1,11 +1,9 @@
-using Rb.Core.Base;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Common;
-using Norsatix.Services.Protocol.Friend;
 using Assets.Scripts.Util;
 using Norsatix.Services.Protocol.GameTable;
 using UniRx;

@@ -96,7 +96,7 @@ namespace Assets.Scripts.UI.Item
         public void StartAnimation(Norsatix.Services.Protocol.Account.PlatformItemType type, Vector3 from)
         {
             // Only Coin and Ruby animate. Any other item type does nothing.
-            if (type != Norsatix.Services.Protocol.Account.PlatformItemType.Coin &&
+            if (type != Norsatix.Services.Protocol.Account.PlatformItemType.Chips &&
                 type != Norsatix.Services.Protocol.Account.PlatformItemType.Ruby)
             {
                 return;
@@ -116,7 +116,7 @@ namespace Assets.Scripts.UI.Item
                     {
                         Observable.Timer(TimeSpan.FromSeconds(_moveTimer + 0.1f)).Subscribe(_ =>
                         {
-                            MoveCoin(coin, type.Equals(Norsatix.Services.Protocol.Account.PlatformItemType.Coin) ? _targetCoin :
+                            MoveCoin(coin, type.Equals(Norsatix.Services.Protocol.Account.PlatformItemType.Chips) ? _targetCoin :
                                 _targetRuby);
                         }).AddTo(gameObject);
                     }
@@ -149,7 +149,7 @@ namespace Assets.Scripts.UI.Item
             }
 
             // The coin pops to a random point within ±50 units of the start on x and y. Z is kept.
-            item.CreateCoin(_moveTimer, type.Equals(Norsatix.Services.Protocol.Account.PlatformItemType.Coin)
+            item.CreateCoin(_moveTimer, type.Equals(Norsatix.Services.Protocol.Account.PlatformItemType.Chips)
                     ? _imgCoin.sprite
                     : _imgRuby.sprite, from,
                 new Vector3(from.x + UnityEngine.Random.Range(-50f, 50f), from.y + UnityEngine.Random.Range(-50f, 50f),

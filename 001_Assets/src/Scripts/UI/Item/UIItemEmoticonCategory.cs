@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.UI.Window.Emoticon;
 using Weltador.Holdem.Utility;
 using UniRx;
 using UnityEngine;

@@ -6,6 +6,7 @@ using Assets.Scripts.UI.Popup.HandHistory;
 using Assets.Scripts.Util;
 using UniRx;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.UI.Item

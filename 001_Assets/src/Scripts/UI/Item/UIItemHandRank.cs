@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.Poker.PokerCard;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using Norsatix.Services.Protocol.Core;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.PrefabsSource.TwoAcePcPrefabsSource;
 
 namespace Assets.Scripts.UI.Item
 {

@@ -2,7 +2,6 @@ using Assets.Scripts.GameDataModels.PrivateTable;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Util;
-using DG.Tweening;
 using SA.Common.Models;
 using System;
 using System.Collections.Generic;

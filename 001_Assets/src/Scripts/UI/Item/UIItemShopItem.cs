@@ -1,9 +1,7 @@
 using Assets.Scripts.Common;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.UI.Popup.Mobile;
 using Assets.Scripts.Util;
-using DG.Tweening;
 using Norsatix.Services.Protocol;
 using UnityEngine;
 using UnityEngine.UI;

@@ -87,13 +87,13 @@ namespace Assets.Scripts.UI.Item
             // Virtual chips take precedence over a ticket when both buy-in types are present. If
             // neither is present, the text is left empty.
             string buyinText = string.Empty;
-            if (tourneyViewModel.HasBuyInType(TourneyBuyInType.VirtualChips))
+            if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Cash))
             {
                 buyinText = tourneyViewModel.IsFreeroll
                     ? StringTableHelper.FromStringTable("UIItemTourneyFreeroll")
                     : string.Format("{0}", StringTableHelper.CurrencyFormatString(tourneyViewModel.BuyInTotal, CurrencyFormat.Contraction));
             }
-            else if (tourneyViewModel.HasBuyInType(TourneyBuyInType.TournamentTicket))
+            else if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Ticket))
             {
                 buyinText = StringTableHelper.FromStringTable("UIItemTourneyTicket");
             }
@@ -139,7 +139,7 @@ namespace Assets.Scripts.UI.Item
                     StartTimeTitle.text = StringTableHelper.FromStringTable("Tourney_Start_Time");
                     StartTimeText.text = StringTimeLocale.GetMonthDayDateTimeString(ManageObjectFacade.TimeZoneService.GetServerToLocaleTime(tourneyViewModel.StartTime));
                     break;
-                case TourneyEntryStatus.Opened:
+                case TourneyEntryStatus.RegistrationStarted:
                     TourneyStatusImage.sprite = TourneyStatusRegistrationSprite;
                     PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##0");
 
@@ -229,7 +229,7 @@ namespace Assets.Scripts.UI.Item
                         }
                     }
                     break;
-                case TourneyEntryStatus.Closed:
+                case TourneyEntryStatus.Completed:
                     TourneyStatusImage.sprite = TourneyStatusCompleteSprite;
                     PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##0");
                     StartTimeTitle.text = StringTableHelper.FromStringTable("Tourney_Started_At");

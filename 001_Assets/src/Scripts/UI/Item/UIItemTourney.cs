@@ -121,13 +121,13 @@ namespace Assets.Scripts.UI.Item
             string buyinText = string.Empty;
             if (TourneyViewModel != null)
             {
-                if (TourneyViewModel.HasBuyInType(TourneyBuyInType.VirtualChips))
+                if (TourneyViewModel.HasBuyInType(TourneyBuyInType.Cash))
                 {
                     buyinText = TourneyViewModel.IsFreeroll
                         ? StringTableHelper.FromStringTable("UIItemTourneyFreeroll")
                         : StringTableHelper.CurrencyFormatString(TourneyViewModel.BuyInTotal, CurrencyFormat.Contraction);
                 }
-                else if (TourneyViewModel.HasBuyInType(TourneyBuyInType.TournamentTicket))
+                else if (TourneyViewModel.HasBuyInType(TourneyBuyInType.Ticket))
                 {
                     buyinText = StringTableHelper.FromStringTable("UIItemTourneyTicket");
                 }
@@ -146,13 +146,13 @@ namespace Assets.Scripts.UI.Item
                 case TourneyEntryStatus.Announced:
                     PlayersText.text = TourneyViewModel.PlayerCount.Value.ToString("##,##-");
                     break;
-                case TourneyEntryStatus.Opened:
+                case TourneyEntryStatus.RegistrationStarted:
                     PlayersText.text = TourneyViewModel.PlayerCount.Value.ToString("##,##0");
                     break;
                 case TourneyEntryStatus.Running:
                     PlayersText.text = string.Format("{0}/{1}", TourneyViewModel.RemainingPlayerCount.Value.ToString("##,##0"), TourneyViewModel.PlayerCount.Value.ToString("##,##0"));
                     break;
-                case TourneyEntryStatus.Closed:
+                case TourneyEntryStatus.Completed:
                     PlayersText.text = TourneyViewModel.PlayerCount.Value.ToString("##,##0");
                     break;
             }
@@ -164,7 +164,7 @@ namespace Assets.Scripts.UI.Item
         {
             // Closed shows the total prize pool with its label first. Every other state shows the
             // guaranteed amount with the label after it.
-            if (TourneyViewModel.TourneyEntryStatus.Value.Equals(TourneyEntryStatus.Closed))
+            if (TourneyViewModel.TourneyEntryStatus.Value.Equals(TourneyEntryStatus.Completed))
             {
                 TourneyEletricSet.UpdateTotalPrizePool(string.Format("{1}   {0}", StringTableHelper.CurrencyFormatString(TourneyViewModel.TotalPrizePool.Value,CurrencyFormat.All), StringTableHelper.FromStringTable("TourneyLobbyTotalPrizePool")));
             }

@@ -11,13 +11,11 @@ using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;
 using Norsatix.Services.Protocol.Account;
 
-using Weltador.Holdem.Extensions;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using TicketType = Weltador.Holdem.DataModels.TicketType;
 
 namespace Assets.Scripts.UI.Popup
 {

@@ -227,7 +227,7 @@ namespace Assets.Scripts.UI.Popup
             // An AddChip request flagged AutoTimeBank still uses the buy-in title.
             TitleText.text = (_buyInrequest.BuyinType.Equals(BuyinType.BuyIn)) ?
                 StringTableHelper.FromStringTable("OptionTabBuyIn") :
-                (_buyInrequest.AutoActionFlag.Equals(AutoActionFlag.AutoTimeBank)) ?
+                (_buyInrequest.AutoActionFlag.Equals(AutoActionFlag.TimeBank)) ?
                     StringTableHelper.FromStringTable("OptionTabBuyIn") :
                     StringTableHelper.FromStringTable("HandSummaryAddChips");
 
@@ -309,7 +309,7 @@ namespace Assets.Scripts.UI.Popup
                 value = _buyInrequest.MaxValue;
             }
 
-            _tableClientProtocolTableSender.TakeSeat(_buyInrequest.TableId, ManageObjectFacade.HeroModel.UserId, _buyInrequest.SeatIndex, value, AutoActionFlag.AutoNextHand);
+            _tableClientProtocolTableSender.TakeSeat(_buyInrequest.TableId, ManageObjectFacade.HeroModel.UserId, _buyInrequest.SeatIndex, value, AutoActionFlag.PostBlinds);
 
             _tableViewModel.BuyinPercent = buyIn;
             Hide();

@@ -109,7 +109,7 @@ namespace Assets.Scripts.UI.Popup
             // Each Show starts with empty fields and every error text reset to the default key.
             _changePasswordView.ClearFields();
 
-            _changePasswordView.AccountText.text = StringTableHelper.FromStringTable("AccountInfomationPc", Login.LoginSceneManager.Instance.UserId);
+            _changePasswordView.AccountText.text = StringTableHelper.FromStringTable("AccountInfomationPc", Scripts.Login.LoginSceneManager.Instance.UserId);
 
             // Drop the previous subscription first so that repeated Shows do not handle a response
             // twice.

@@ -7,7 +7,6 @@ using Assets.Scripts.Util.Display;
 using UnityEngine;
 using UnityEngine.UI;
 using Norsatix.Services.Protocol.Account;
-using Norsatix.Services.Protocol.Notify;
 using Assets.Scripts.Services;
 using Assets.Scripts.UI.Popup.PopupView;
 using UniRx;

@@ -3,6 +3,7 @@ using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.UI.Popup.PopupView;
 using Assets.Scripts.Util;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UniRx;
 
 namespace Assets.Scripts.UI.Popup

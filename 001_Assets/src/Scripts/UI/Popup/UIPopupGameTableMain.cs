@@ -9,7 +9,6 @@ namespace Assets.Scripts.UI.Popup
     using TableData;
     using UI.Popup.GameTable;
     using UniRx;
-    using UniRx.Diagnostics;
     using UnityEngine;
     using UnityEngine.UI;
     using Util;

@@ -6,12 +6,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using UniRx;
-using UniRx.Toolkit;
 
 using Norsatix.Services.Protocol.Account;
 
 using Assets.Scripts.Util;
-using Assets.Scripts.Util.Store;
 using Assets.Scripts.Util.Display;
 using Assets.Scripts.Services;
 using Assets.Scripts.ManageObject;
@@ -20,7 +18,7 @@ using Assets.Scripts.UI.Popup.Gift;
 
 namespace Assets.Scripts.UI.Popup
 {
-    public class UIPopupGift : Lobby.LobbySub
+    public class UIPopupGift : LobbySub
     {
         public static readonly IMessageBroker GiftItemBroker = new MessageBroker();
 
@@ -186,7 +184,7 @@ namespace Assets.Scripts.UI.Popup
                     item.DescText.text = giftBoxitem.Message;
                 }
 
-                item.AmountText.text = giftBoxitem.ItemType.Equals(PlatformItemType.RubyItem) ? StringTableHelper.CurrencyFormatString(giftBoxitem.Amount, CurrencyFormat.Contraction) : string.Format("x{0}", giftBoxitem.Amount);
+                item.AmountText.text = giftBoxitem.ItemType.Equals(PlatformItemType.Ruby) ? StringTableHelper.CurrencyFormatString(giftBoxitem.Amount, CurrencyFormat.Contraction) : string.Format("x{0}", giftBoxitem.Amount);
                 // The amount is hidden when it is below 1.
                 item.AmountText.gameObject.SetActive(giftBoxitem.Amount >= 1);
 

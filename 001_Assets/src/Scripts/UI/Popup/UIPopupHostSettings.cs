@@ -408,7 +408,7 @@ namespace Assets.Scripts.UI.Popup
             }).AddTo(_disposable);
 
             MessageBroker.Default.Receive<WeltadorClientTableEnum>()
-                .Where(weltadorClientTableEnum => weltadorClientTableEnum == WeltadorClientTableEnum.UpdatePrivateTableMember)
+                .Where(weltadorClientTableEnum => weltadorClientTableEnum == WeltadorClientTableEnum.InviteTableMember)
                 .Subscribe(_ => InviteReset()).AddTo(_disposable);
 
             UpdateInviteMembers();
@@ -470,7 +470,7 @@ namespace Assets.Scripts.UI.Popup
         public void InviteReset()
         {
             // The selection is cleared and the invite button re-enabled here. This runs on Show,
-            // on switching the Invites tab, and when an UpdatePrivateTableMember table message
+            // on switching the Invites tab, and when an InviteTableMember table message
             // arrives. It is the only place the button disabled on sending is turned back on.
             _inviteSelectIds.Clear();
             _hostSettingsView.InviteButton.enabled = true;
@@ -618,7 +618,7 @@ namespace Assets.Scripts.UI.Popup
                 var state = ManageObjectFacade.BuddyManager.GetBuddyInformation(item.UserId);
                 if (state == null)
                 {
-                    var member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Active);
+                    var member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Registered);
                     if (member == null)
                     {
                         return;
@@ -643,7 +643,7 @@ namespace Assets.Scripts.UI.Popup
             // Leave-seat is offered only for an active member who is playing. The owner is never
             // offered a ban.
             _hostSettingsView.MoreButtons.UserId = item.UserId;
-            var member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Active);
+            var member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Registered);
             _hostSettingsView.MoreButtons.MemberLeaveSeatButton.gameObject.SetActive(member != null && member.IsPlaying);
         }
 
@@ -710,7 +710,7 @@ namespace Assets.Scripts.UI.Popup
         {
             // Only members still in the Joining state can be accepted. A request already handled
             // returns silently.
-            var member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Joining);
+            var member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Joined);
             if (member == null)
             {
                 return;
@@ -727,7 +727,7 @@ namespace Assets.Scripts.UI.Popup
 
         private void OnDeny(UIItemRequest item)
         {
-            var member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Joining);
+            var member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Joined);
             if (member == null)
             {
                 return;

@@ -5,14 +5,12 @@ using Assets.Scripts.GameDataModels.PrivateTable;
 using Assets.Scripts.GameDataModels.Table;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
-using Assets.Scripts.PrefabsSource.SystemAlertComponent;
 using Assets.Scripts.Services;
 using Assets.Scripts.UI.Item;
 using Assets.Scripts.UI.Popup.PrivateTable;
 using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;
 using Norsatix.Services.Protocol.Account;
-using Weltador.Client.Protocol.DataModel.Table;
 using Weltador.Client.Protocol.Enum;
 using Weltador.Common;
 using UniRx;
@@ -440,7 +438,7 @@ namespace Assets.Scripts.UI.Popup
             // invite button.
             MessageBroker.Default
                 .Receive<WeltadorClientTableEnum>()
-                .Where(weltadorClientTableEnum => weltadorClientTableEnum == WeltadorClientTableEnum.RequestPrivateTableInvitationsResultResponseHandled)
+                .Where(weltadorClientTableEnum => weltadorClientTableEnum == WeltadorClientTableEnum.InviteTableMember)
                 .Subscribe(_ => InviteReset())
                 .AddTo(_disposable);
 
@@ -671,7 +669,7 @@ namespace Assets.Scripts.UI.Popup
                 // nothing if none is found.
                 if (internalPlayer == null)
                 {
-                    PrivateMemberViewModel member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Pending);
+                    PrivateMemberViewModel member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Registered);
                     if (member == null)
                     {
                         return;
@@ -693,7 +691,7 @@ namespace Assets.Scripts.UI.Popup
             _hostSettingsView.MoreButtons.MemberIgnoreButton.gameObject.SetActive(item.UserId != _privateTable.OwnerId);
             _hostSettingsView.MoreButtons.UserId = item.UserId;
 
-            PrivateMemberViewModel member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Pending);
+            PrivateMemberViewModel member = _privateTable.GetPrivateMember(item.UserId, TableMemberState.Registered);
             // Leave seat is offered only to a member who is currently playing.
             _hostSettingsView.MoreButtons.MemberLeaveSeatButton.gameObject.SetActive(member != null && member.IsPlaying);
         }

@@ -9,7 +9,6 @@ namespace Assets.Scripts.UI.Popup
     using Assets.Scripts.UI.Popup.Lobby;
     using Assets.Scripts.Util;
     using Assets.Scripts.Util.Display;
-    using Assets.Scripts.Util.TextFormate;
     using Norsatix.Services.Protocol.Account;
     using UniRx;
     using UnityEngine;

@@ -7,8 +7,6 @@ using Assets.Scripts.Services;
 using Assets.Scripts.UI.Popup.Macau;
 using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;
-using DG.Tweening;
-using Holdem.Models;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
 using UniRx;
@@ -21,14 +19,14 @@ namespace Assets.Scripts.UI.Popup
     /// Lobby popup listing cash tables for Holdem and OmahaHiLo, one mediator per game type.
     /// TableContent slides between the two pages.
     /// </summary>
-    public class UIPopupMacauLobby : Popup.Lobby.LobbySub
+    public class UIPopupMacauLobby : LobbySub
     {
         public Button CloseButton;
         public MacauTableMediator HoldemTableMediator;
         public MacauTableMediator OmahaTableMediator;
 
         public GameType TargetGameType;
-        public GameBuyInType TargetBuyinType = GameBuyInType.NoLimit;
+        public GameBuyInType TargetBuyinType = GameBuyInType.Normal;
         [SerializeField] private Transform _hideCheckTransform;
 
         private MacauBlindViewModel _selectBlind = new MacauBlindViewModel();
@@ -73,7 +71,7 @@ namespace Assets.Scripts.UI.Popup
             }).AddTo(gameObject);
 
             OmahaToggle.ObserveEveryValueChanged(v => v.isOn).Subscribe(on=>{
-                if(on) MoveTable(GameType.OmahaHiLo);
+                if(on) MoveTable(GameType.Omaha);
             }).AddTo(gameObject);
 
             // A swipe only flips a toggle, so it reaches MoveTable through the same toggle
@@ -83,7 +81,7 @@ namespace Assets.Scripts.UI.Popup
             CloseButton.onClick.AsObservable().Subscribe(_ =>
             {
                 // Unknown clears the lobby's selected game type while the popup is closed.
-                ManageObjectFacade.LobbyViewModel.LobbySelectGameType = GameType.Unknown;
+                ManageObjectFacade.LobbyViewModel.LobbySelectGameType = GameType.UnKnown;
                 Hide();
             })
             .AddTo(gameObject);
@@ -148,7 +146,7 @@ namespace Assets.Scripts.UI.Popup
         /// Lists only tables whose game type, buy-in type (NoLimit by default) and TableType.Id
         /// match a table type sent by the server.
         /// </summary>
-        private void SetTableMediator(GameType gameType, GameBuyInType buyInType = GameBuyInType.NoLimit)
+        private void SetTableMediator(GameType gameType, GameBuyInType buyInType = GameBuyInType.Normal)
         {
             var typeList = ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value.Where(
                 type => type.GameType.Equals(gameType) && type.GameBuyInType.Equals(buyInType));
@@ -166,7 +164,7 @@ namespace Assets.Scripts.UI.Popup
 
                 // A SingleJoinGame type lists at most one table, the first found. Other join types
                 // list every match.
-                list.AddRange(type.JoinType.Equals(JoinGameType.SingleJoinGame) ? foundList.Take(1) : foundList);
+                list.AddRange(type.JoinType.Equals(JoinGameType.Auto) ? foundList.Take(1) : foundList);
             }
 
             // Higher MinBuyIn comes first, then more players, then Name.Suffix ascending. For
@@ -191,7 +189,7 @@ namespace Assets.Scripts.UI.Popup
             {
                 HoldemTableMediator.SetPreviewList(list);
             }
-            else if (gameType.Equals(GameType.OmahaHiLo))
+            else if (gameType.Equals(GameType.Omaha))
             {
                 OmahaTableMediator.SetPreviewList(list);
             }
@@ -210,7 +208,7 @@ namespace Assets.Scripts.UI.Popup
                 {
                     HoldemToggle.isOn = true;
                 }
-                else if (_selectBlind.GameType.Equals(GameType.OmahaHiLo))
+                else if (_selectBlind.GameType.Equals(GameType.Omaha))
                 {
                     OmahaToggle.isOn = true;
                 }
@@ -221,7 +219,7 @@ namespace Assets.Scripts.UI.Popup
             // Both lists are rebuilt on every Show, so either page is filled before it is swiped
             // to.
             SetTableMediator(GameType.Holdem);
-            SetTableMediator(GameType.OmahaHiLo);
+            SetTableMediator(GameType.Omaha);
         }
 
         public void OnTableSelected(Guid tableId)

@@ -83,7 +83,7 @@ namespace Assets.Scripts.UI.Popup
 					button.gameObject.SetActive(i < count);
 
 					var text = button.GetComponentInChildren<TextExtension>();
-					if (text != null)
+					if (text != null && i < count)
 					{
 						text.text = MakeTableText(openTables[i]);
 					}

@@ -107,7 +107,7 @@ namespace Assets.Scripts.UI.Popup
                         {
                             return;
                         }
-                        BaseBuddyStatus unBuddyType = BaseBuddyStatus.UnBuddy;
+                        BaseBuddyStatus unBuddyType = BaseBuddyStatus.None;
                         buddyInfo.BuddyStatus = unBuddyType;
 
                     }

@@ -1,15 +1,10 @@
-using Assets.Scripts.DataBind;
-using Assets.Scripts.DataBind.DataHelper;
-using Assets.Scripts.Extension.Asynchronous.MessagePipe;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Services;
 using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.Profile;
 using Assets.Scripts.Util;
-using Norsatix.Data;
 using Norsatix.Services.Protocol.Account;
-using Norsatix.Services.Protocol.Common;
 using Weltador.Common;
 using UniRx;
 using UniRx.Triggers;

@@ -178,7 +178,7 @@ namespace Assets.Scripts.UI.Popup
                 AffiliateCodeField.gameObject.SetActive(false);
             }
             _avatarList =
-                ManageObjectFacade.ClientConfigModel.Avatars.ToList().Where(avatar => avatar.Type.Equals(AvatarType.Normal)).ToList();
+                ManageObjectFacade.ClientConfigModel.Avatars.ToList().Where(avatar => avatar.Type.Equals(AvatarType.DEFAULT)).ToList();
             AvatarScrollView.SetCount(
                 (int) Math.Ceiling((_avatarList.Count / (float) RowCount)));
             int index =

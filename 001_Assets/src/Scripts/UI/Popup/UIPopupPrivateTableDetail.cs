@@ -382,7 +382,7 @@ namespace Assets.Scripts.UI.Popup
             // other game type leaves the text as it was.
             if (_privateTableDetailView.GameText != null)
             {
-                if (privateTable.GameType == Weltador.Common.GameType.NoLimitHoldem)
+                if (privateTable.GameType == Weltador.Common.GameType.Holdem)
                 {
                     _privateTableDetailView.GameText.text = StringTableHelper.FromStringTable("CategoryHoldem");
                 }

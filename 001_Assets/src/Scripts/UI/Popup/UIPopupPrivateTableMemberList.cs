@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Weltador.Holdem.Extensions;
 using Assets.Scripts.GameDataModels.PrivateTable;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;

@@ -1,5 +1,4 @@
 using Assets.Scripts.Common;
-using Assets.Scripts.Common.Scheme.ClientConfig;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.UI.Popup;

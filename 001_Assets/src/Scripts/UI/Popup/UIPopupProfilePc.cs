@@ -31,7 +31,7 @@ namespace Assets.Scripts.UI.Popup
     /// Profile popup showing avatar, level, chips, best hand and tickets. Tickets are laid out
     /// PreviewTicketCount to a list row.
     /// </summary>
-    public class UIPopupProfilePc : Lobby.LobbySub
+    public class UIPopupProfilePc : LobbySub
     {
         private TicketViewModelPc[] _ticketViewModels;
         private UIItemUserExtraInfo _userExtraInfo;

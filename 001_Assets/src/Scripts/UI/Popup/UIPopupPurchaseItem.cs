@@ -1,20 +1,19 @@
 using Assets.Scripts.Billing;
 using Assets.Scripts.Common;
-using Assets.Scripts.Common.Scheme;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.Services;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.PopupView;
-using Assets.Scripts.UI.Widget;
 using Assets.Scripts.Util;
-using BestHTTP.Forms;
 using Norsatix.Services.Protocol;
 using Norsatix.Services.Protocol.GameTable;
 using System;
 using UniRx;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.UI.Popup

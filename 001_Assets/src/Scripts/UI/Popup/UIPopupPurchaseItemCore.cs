@@ -13,6 +13,7 @@ using Norsatix.Services.Protocol.Account;
 using Weltador.Common.Utilities;
 using UniRx;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 
 namespace Assets.Scripts.UI.Popup
 {

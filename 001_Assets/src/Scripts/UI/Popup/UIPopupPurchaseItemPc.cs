@@ -10,6 +10,7 @@ using Assets.Scripts.Util;
 using Norsatix.Services.Protocol.Account;
 using UniRx;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.UI.Popup
@@ -229,7 +230,7 @@ namespace Assets.Scripts.UI.Popup
 
             // This path sets no later state, so Wait stays until StatePurchase is changed
             // somewhere else.
-            if (_shopItem.MarketType == ItemMarketType.Game)
+            if (_shopItem.MarketType == ItemMarketType.Platform)
             {
                 SocketClientProtocolSender.Instance.ItemExchange(purchaseItemId);
             }

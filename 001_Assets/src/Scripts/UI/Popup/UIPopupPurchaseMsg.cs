@@ -5,6 +5,7 @@ using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.Util;
 using UniRx;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.UI.Popup

@@ -1,18 +1,12 @@
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.UI.EventUI.Data;
-using Assets.Scripts.UI.EventUI.DataModels;
 using Assets.Scripts.UI.Popup;
-using Assets.Scripts.UI.Popup.Data;
-using Assets.Scripts.UI.StyleModel;
 using Assets.Scripts.Util;
 using System;
 using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Packet.Protocol;
 using Assets.Scripts.GameDataModels;
-using Assets.Scripts.Util.Logic;
 using Assets.Scripts.UI.Popup.Lobby;
 
 namespace Assets.Scripts.UI.Popup

@@ -1,10 +1,8 @@
 using Assets.Scripts.Common;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.Packet.Protocol;
 using Assets.Scripts.Platform;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.UI.Popup.SignUp;
-using Assets.Scripts.UI.StyleModel;
 using Assets.Scripts.Util;
 using System;
 using System.Linq;

@@ -1,9 +1,5 @@
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.UI.EventUI.Data;
-using Assets.Scripts.UI.EventUI.DataModels;
 using Assets.Scripts.UI.Popup.Lobby;
-using Assets.Scripts.UI.Popup.Parts;
-using Assets.Scripts.UI.StyleModel;
 using System.Collections.Generic;
 using UniRx;
 using UnityEngine;

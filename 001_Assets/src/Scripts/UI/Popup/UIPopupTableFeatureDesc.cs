@@ -1,6 +1,5 @@
 using Assets.Scripts.Services;
 using Assets.Scripts.UI.Popup.TableFeature;
-using Assets.Scripts.UI.Popup.View;
 using Assets.Scripts.Util;
 using Assets.TableData;
 using UniRx;

@@ -81,7 +81,7 @@ namespace Assets.Scripts.UI.Popup
 
 			// Level is 1-based and the index is 0-based: level 3 highlights index 2.
 			if (index.Equals(this._tourneyViewModel.CurrentBlindStructure.Value.Level - 1) &&
-				this._tourneyViewModel.TourneyEntryStatus.Value != TourneyEntryStatus.Finished)
+				this._tourneyViewModel.TourneyEntryStatus.Value != TourneyEntryStatus.Completed)
 			{
 				item.Bg1.gameObject.SetActive(false);
 				item.Bg2.gameObject.SetActive(false);

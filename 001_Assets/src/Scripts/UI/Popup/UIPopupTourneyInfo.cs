@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Scripts.GameDataModels.Tourney;
-using Assets.Scripts.Graphics;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.Platform;
 using Assets.Scripts.Services;
@@ -126,7 +125,7 @@ namespace Assets.Scripts.UI.Popup
                 SocketClientProtocolSender.Instance.SubscribeTourney(this._tourneyViewModel.TourneyId);
             }
             
-            if (this._tourneyViewModel.TourneyEntryStatus.Value == TourneyEntryStatus.Finished)
+            if (this._tourneyViewModel.TourneyEntryStatus.Value == Norsatix.Services.Protocol.TourneyEntryStatus.Completed)
             {
                 // A finished tourney re-fetches tables and players only when at most one player,
                 // or at most one with awarded money, is held locally.
@@ -232,7 +231,7 @@ namespace Assets.Scripts.UI.Popup
                         TableForLobby = tourneyTable.TableForLobby,
                         IpAddress = NetworkHelper.GetIPEndPointByDns(tourneyTable.ServiceConnectInfo.HostUrl, tourneyTable.ServiceConnectInfo.HostPort).Address.ToString(),
                         Port = tourneyTable.ServiceConnectInfo.HostPort,
-                        JoinGameType = JoinGameType.ObserverWithoutSeatAllocation,
+                        JoinGameType = JoinGameType.Tourney,
                         IsTourneyObserver = true,
                     });
             }

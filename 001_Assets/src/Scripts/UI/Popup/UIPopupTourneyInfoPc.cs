@@ -2,7 +2,6 @@ using Assets.Scripts.GameDataModels.Tourney;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.Services;
 using Assets.Scripts.UI.Popup.Tournament;
-using Assets.Scripts.UI.View.Tourney;
 using System.Linq;
 using UniRx;
 using UniRx.Triggers;
@@ -99,8 +98,8 @@ namespace Assets.Scripts.UI.Popup
                 SocketClientProtocolSender.Instance.SubscribeTourney(_tourneyViewModel.TourneyId);
             }
 
-            // Canceled tourneys skip the table and player requests.
-            if (!_tourneyViewModel.TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.Canceled))
+            // Completed tourneys skip the table and player requests.
+            if (!_tourneyViewModel.TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.Completed))
             {
                 SocketClientProtocolSender.Instance.GetTourneyTables(_tourneyViewModel.TourneyId);
                 SocketClientProtocolSender.Instance.GetTourneyPlayers(_tourneyViewModel.TourneyId);
@@ -112,9 +111,9 @@ namespace Assets.Scripts.UI.Popup
         public override void Hide()
         {
             base.Hide();
-            // Unsubscribes only for a canceled tourney the player neither registered for nor
+            // Unsubscribes only for a completed tourney the player neither registered for nor
             // observes. Any other state keeps the live feed for other screens.
-            if (_tourneyViewModel != null && !_tourneyViewModel.IsRegistered.Value && !_tourneyViewModel.IsObserving && _tourneyViewModel.IsSubscribing && _tourneyViewModel.TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.Canceled))
+            if (_tourneyViewModel != null && !_tourneyViewModel.IsRegistered.Value && !_tourneyViewModel.IsObserving && _tourneyViewModel.IsSubscribing && _tourneyViewModel.TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.Completed))
             {
                 SocketClientProtocolSender.Instance.UnsubscribeTourney(_tourneyViewModel.TourneyId);
             }

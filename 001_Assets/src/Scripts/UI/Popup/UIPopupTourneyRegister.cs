@@ -5,7 +5,6 @@ using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Services;
 using Assets.Scripts.UI.Popup.Lobby;
-using Assets.Scripts.UI.Static;
 using Assets.Scripts.Util;
 using Weltador.Common;
 using Norsatix.Services.Protocol;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Assets.Scripts.GameDataModels.Enum;
 using Assets.Scripts.GameDataModels.Tourney;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.Services;
 using Assets.Scripts.UI.Item;
 using Assets.Scripts.Util;
 using Assets.Scripts.UI.Popup.Buddy;

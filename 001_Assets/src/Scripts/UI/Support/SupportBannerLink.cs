@@ -4,7 +4,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using Assets.Scripts.Common.Application;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.Common;

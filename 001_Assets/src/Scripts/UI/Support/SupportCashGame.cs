@@ -40,7 +40,7 @@ namespace Assets.Scripts.UI.Support
 		/// </summary>
 		public static void DoAutoJoin(TableType tableType, bool isForceAutoJoin = false)
 		{
-			if (tableType != null && tableType.JoinType == Weltador.Common.JoinGameType.Show && !isForceAutoJoin)
+			if (tableType != null && tableType.JoinType == Weltador.Common.JoinGameType.Manual && !isForceAutoJoin)
 			{
 				ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.MacauLobby, new MacauBlindViewModel
 				{

@@ -1,12 +1,4 @@
 using System;
-using Assets.Scripts.Memory;
-using Assets.Scripts.Sfs;
-using Assets.Scripts.Sfs.Responses;
-using Assets.Scripts.UI.Panels;
-using Common.Protocol;
-using Sfs2X.Entities.Data;
-using Sfs2X.Requests;
-using Sfs2X.Util;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -17,7 +17,7 @@ namespace Assets.Scripts.Network.Tcp.Crypt
 
         // The GZipStream has to be disposed before ToArray so that the final block is flushed into
         // destinationStream.
-        using (var gzipStream = new Unity.IO.Compression.GZipStream(destinationStream, Unity.IO.Compression.CompressionMode.Compress))
+        using (var gzipStream = new System.IO.Compression.GZipStream(destinationStream, System.IO.Compression.CompressionMode.Compress))
         {
           var buffer = new byte[1024];
           int nRead;
@@ -54,7 +54,7 @@ namespace Assets.Scripts.Network.Tcp.Crypt
       byte[] decompressedBytes = null;
       using (var destinationStream = new MemoryStream())
       {
-        var gzipStream = new Unity.IO.Compression.GZipStream(sourceStream, Unity.IO.Compression.CompressionMode.Decompress);
+        var gzipStream = new System.IO.Compression.GZipStream(sourceStream, System.IO.Compression.CompressionMode.Decompress);
 
         using (gzipStream)
         {

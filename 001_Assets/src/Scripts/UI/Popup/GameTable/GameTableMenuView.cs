@@ -9,7 +9,6 @@ using Assets.Scripts.GameDataModels.Tourney;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI.Item;
 using Assets.Scripts.UI.Popup.HandHistory;
-using Assets.Scripts.UI.View;
 using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;
 using Assets.TableData;
@@ -331,12 +330,12 @@ namespace Assets.Scripts.UI.Popup.GameTable
 			// Previous subscriptions are disposed so that repeated Initialize calls do not stack
 			// handlers.
 			Dispose();
-			_disposable = new CompositeDisposable();
+			_compositeDisposable = new CompositeDisposable();
 			ManageObjectFacade.HeroModel.AccountViewModel.ObserveEveryValueChanged(v => v.Value).Subscribe(delegate(AccountViewModel model)
 			{
 				AccountUpdated(model.NickName, model.AvatarId);
-			}).AddTo(_disposable);
-			ManageObjectFacade.HeroModel.Level.ObserveEveryValueChanged(v => v.Value).Subscribe(LevelUpdated).AddTo(_disposable);
+			}).AddTo(_compositeDisposable);
+			ManageObjectFacade.HeroModel.Level.ObserveEveryValueChanged(v => v.Value).Subscribe(LevelUpdated).AddTo(_compositeDisposable);
 			HandHistorySimpleList.UpdateItem = HandHistoryUpdateItem;
 			HandHistorySimpleList.SetCount(0);
 			HandHistoryFullList.UpdateItem = HandHistoryUpdateItem;

@@ -6,6 +6,7 @@ using Assets.Scripts.GameDataModels.Tourney;
 using Assets.Scripts.Util;
 using Assets.TableData;
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UnityEngine.UI;
 using UniRx;
 
@@ -185,7 +186,7 @@ namespace Assets.Scripts.UI.Popup.GameTable
                 RemoveMenu(menuType);
         }
 
-        public virtual void AddMenu(Enum[] menuTypes)
+        public virtual void AddMenu(params Enum[] menuTypes)
         {
             foreach (var menu in menuTypes)
             {

@@ -9,7 +9,6 @@ using UnityEngine;
 using Norsatix.Services.Protocol;
 using Norsatix.Services.Protocol.Account;
 using Assets.Scripts.GameDataModels.PrivateTable;
-using Assets.Scripts.ManageObject.FlowManager;
 
 namespace Assets.Scripts.UI.Popup.GameTable
 {

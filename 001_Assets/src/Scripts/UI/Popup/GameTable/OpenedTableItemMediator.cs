@@ -3,7 +3,6 @@ using Assets.Scripts.Util;
 using UniRx;
 using UnityEngine;
 using Weltador.Holdem.Elements.Cards;
-using Weltador.Holdem.Interface;
 using Weltador.Common;
 
 namespace Assets.Scripts.UI.Popup.GameTable

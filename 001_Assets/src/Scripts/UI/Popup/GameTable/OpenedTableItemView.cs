@@ -5,10 +5,8 @@ using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;
 using Weltador.Common;
 using Weltador.Holdem.Elements.Cards;
-using Weltador.Holdem.Interface;
 using System;
 using System.Collections.Generic;
-using Weltador.Holdem.Player;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -57,7 +55,7 @@ namespace Assets.Scripts.UI.Popup.GameTable
 
                 switch (value)
                 {
-                    case TableItemState.TableSelected:
+                    case TableItemState.Selected:
                         // On TwoacePc the button keeps its own target graphic. Elsewhere its
                         // transitions act on the image now shown.
                         if (!ServiceProvider.Instance.ProjectVersion.Equals(ProjectVersion.TwoacePc))
@@ -72,7 +70,7 @@ namespace Assets.Scripts.UI.Popup.GameTable
                             TableName.gameObject.SetActive(true);
                         }
                         break;
-                    case TableItemState.TableNotSelected:
+                    case TableItemState.NotSelected:
                         if (!ServiceProvider.Instance.ProjectVersion.Equals(ProjectVersion.TwoacePc))
                         {
                             AddAndOpenTableButton.targetGraphic = NotSelectedTableImage;

@@ -52,7 +52,7 @@ namespace Assets.Scripts.UI.Popup.HandHistory
             // HoleCards must be non-null here, or ToString throws.
             foreach (var cards in this.HoleCards)
             {
-                builder.Append(cards.Index);
+                builder.Append(cards.Ordinal);
                 builder.Append(",");
             }
             // The win and dealt flags are appended only when true, so a false flag leaves its

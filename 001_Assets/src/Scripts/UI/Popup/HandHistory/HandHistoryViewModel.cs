@@ -4,9 +4,7 @@ using System.Linq;
 using System.Text;
 using Assets.Scripts.Util;
 using Norsatix.Services.Protocol.HandHistory;
-using Norsatix.Services.Protocol.Tourney;
 using Weltador.Common;
-using Weltador.Game;
 using Weltador.Holdem.Elements.Cards;
 using UniRx;
 using UnityEngine;
@@ -121,7 +119,7 @@ namespace Assets.Scripts.UI.Popup.HandHistory
                                 potSize += model.ActionAmount;
                                 break;
 
-                            case ActionType.Bet2:
+                            case ActionType.Call:
                                 potSize += model.ActionAmount;
                                 break;
 
@@ -169,7 +167,7 @@ namespace Assets.Scripts.UI.Popup.HandHistory
             strb.Append(" | ");
             foreach (Card card in CommunityCards)
             {
-                strb.Append(card.Index);
+                strb.Append(card.Ordinal);
                 strb.Append(",");
             }
             strb.Append("\n");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.Support.Popup;
 using Assets.Scripts.UI.Support;
 using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;
@@ -12,7 +11,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Weltador.Common;
 using SA.Common.Models;
-using SA_WebViewExample;
 using Debug = Assets.Scripts.Util.Debug;
 
 namespace Assets.Scripts.UI.Popup.Lobby

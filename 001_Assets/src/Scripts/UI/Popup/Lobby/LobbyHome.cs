@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.PlayerManager;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Services;
 using Assets.Scripts.UI.Popup.Macau;
@@ -143,7 +142,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
                     // Reset to 0 so the same reward amount arriving again counts as a new change.
                     // The Where filter drops this 0, so the reset does not replay the animation.
                     ManageObjectFacade.HeroModel.PromotionAmount.Value = 0;
-                    TakeItemAnimaion.GetItem(PlatformItemType.PointBonus, FreeChipButton.transform.position);
+                    TakeItemAnimaion.GetItem(PlatformItemType.Chips, FreeChipButton.transform.position);
                 })
                 .AddTo(gameObject);
 
@@ -155,7 +154,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
 
             HoldemButton.OnClickAsObservable().Subscribe(_ =>
                 {
-                    OpenMacauLobby(GameType.TexasHoldem);
+                    OpenMacauLobby(GameType.Holdem);
                 })
                 .AddTo(gameObject);
 
@@ -197,7 +196,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
             }
             _tableTypes.Clear();
             _tableTypes = _lobbyViewModel.SelectTableTypes.Where(table =>
-                 table.GameBuyInType.Equals(Weltador.Common.GameBuyInType.GameBuyInNormal)
+                 table.GameBuyInType.Equals(Weltador.Common.GameBuyInType.Normal)
             ).ToList();
         }
 

@@ -201,7 +201,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
             }
             else if (keyword.Length >= 3)
             {
-                SocketClientProtocolSender.Instance.SearchTable(keyword, TableInformationType.PrivateTable);
+                SocketClientProtocolSender.Instance.SearchTable(keyword, TableInformationType.Private);
 
                 _searchMode.Value = true;
             }

@@ -18,7 +18,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
     /// </summary>
     public class SubMainCashGame : PcLobbyBase
     {
-        public readonly ReactiveProperty<GameType> CashGameType = new ReactiveProperty<GameType>(GameType.none);
+        public readonly ReactiveProperty<GameType> CashGameType = new ReactiveProperty<GameType>(GameType.UnKnown);
  
         private List<TableType> _tableTypes = new List<TableType>();
         private CompositeDisposable _disposable;
@@ -63,12 +63,12 @@ namespace Assets.Scripts.UI.Popup.Lobby
             // UI
             HoldemToggle.OnValueChangedAsObservable()
                 .Where(isOn => isOn)
-                .Subscribe(_ => CashGameType.Value = GameType.holdem)
+                .Subscribe(_ => CashGameType.Value = GameType.Holdem)
                 .AddTo(_disposable);
  
             OmahaToggle.OnValueChangedAsObservable()
                 .Where(isOn => isOn)
-                .Subscribe(_ => CashGameType.Value = GameType.plo)
+                .Subscribe(_ => CashGameType.Value = GameType.Omaha)
                 .AddTo(_disposable);
  
             CashGameType
@@ -97,7 +97,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
         public override void ActiveLobby()
         {
             base.ActiveLobby();
-            CashGameType.Value = GameType.holdem;
+            CashGameType.Value = GameType.Holdem;
         }
  
         public override void Show(params object[] data)
@@ -119,9 +119,9 @@ namespace Assets.Scripts.UI.Popup.Lobby
             }
  
             // 구매 가능한 테이블 타입
-            var possibleTableType = ManageObjectFacade.LobbyTableListModel.GetTableTypeByPossibleBuyin(GameBuyInType.cash, CashGameType.Value, ManageObjectFacade.HeroModel.Balance.Value);
+            var possibleTableType = ManageObjectFacade.LobbyTableListModel.GetTableTypeByPossibleBuyin(GameBuyInType.Normal, CashGameType.Value, ManageObjectFacade.HeroModel.Balance.Value);
  
-            var tableTypes = ManageObjectFacade.LobbyTableListModel.GetTableTypes(GameBuyInType.cash, CashGameType.Value);
+            var tableTypes = ManageObjectFacade.LobbyTableListModel.GetTableTypes(GameBuyInType.Normal, CashGameType.Value);
             // Each item holds two table types, so the last item index is ceil(n/2)-1. Example:
             // with 7 types and the affordable one at index 4, columnCount is 3 and movePosition is
             // 2, so y = 1 - 2/3 ≈ 0.33. With one or two types, y stays at 1 (top).
@@ -139,7 +139,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
             // 리프레쉬
             ReuseComponent.SetCount(0);
  
-            if (!gameType.Equals(GameType.none))
+            if (!gameType.Equals(GameType.UnKnown))
             {
                 _tableTypes = ManageObjectFacade
                     .LobbyTableListModel
@@ -159,7 +159,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
             base.InactiveLobby();
             // Setting none empties the table list. ActiveLobby later sets holdem, so each
             // activation registers as a change and rebuilds.
-            CashGameType.Value = GameType.none;
+            CashGameType.Value = GameType.UnKnown;
         }
  
         private void UpdateCashGameTable(int index, GameObject go)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.Room;
 using Assets.Scripts.UI.Popup.Lobby.SubLobby;
 using UniRx;
 using UnityEngine;

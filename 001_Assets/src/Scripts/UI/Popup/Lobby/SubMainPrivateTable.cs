@@ -20,7 +20,6 @@ namespace Assets.Scripts.UI.Popup.Lobby
 	using UnityEngine.UI.Extensions;
 
 	using Common;
-	using Util.Extensions;
 
 	/// <summary>
 	/// Lists private tables three per row, either as server pages or as search results; _searchMode
@@ -142,7 +141,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
 			{
 				// Only keywords of three or more characters are sent; shorter ones raise an alert
 				// quoting the same minimum of 3.
-				SocketClientProtocolSender.Instance.SearchTable(keyword, TableInformationType.PrivateFriend);
+				SocketClientProtocolSender.Instance.SearchTable(keyword, TableInformationType.Private);
 				this._searchMode.Value = true;
 			}
 			else

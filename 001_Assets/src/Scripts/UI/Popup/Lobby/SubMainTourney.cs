@@ -42,7 +42,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
 
 							// A finished tourney shows its final prize pool. Any other tourney
 							// shows the guaranteed amount followed by the rebuy label.
-							if (tourneyViewModel.TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.Finished))
+							if (tourneyViewModel.TourneyEntryStatus.Value.Equals(Norsatix.Services.Protocol.TourneyEntryStatus.Completed))
 							{
 								this.TourneyGameZone.UpdateTotalPrizePoolText(string.Format("{0}", StringTableHelper.CurrencyFormatString(tourneyViewModel.TotalPrizePool.Value, CurrencyFormat.All)));
 							}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Debug = Assets.Scripts.Util.Debug;
 using UnityEngine.UI;
 using UniRx;
 using Assets.Scripts.ManageObject;
@@ -137,9 +138,9 @@ namespace Assets.Scripts.UI.Popup.Lobby
 
             var selectedTableType = ManageObjectFacade.LobbyViewModel.SelectedTableType;
             //서버에서 전달해준 테이블 리스트 중에서 찾는다.
-            _holdemTableType = ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value.FirstOrDefault(type => type.StageId.Equals(selectedTableType.StageId) && type.GameType.Equals(GameType.HOLDEM));
+            _holdemTableType = ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value.FirstOrDefault(type => type.StageId.Equals(selectedTableType.StageId) && type.GameType.Equals(GameType.Holdem));
 
-            _omahaTableType = ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value.FirstOrDefault(type => type.StageId.Equals(selectedTableType.StageId) && type.GameType.Equals(GameType.OMAHA));
+            _omahaTableType = ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value.FirstOrDefault(type => type.StageId.Equals(selectedTableType.StageId) && type.GameType.Equals(GameType.Omaha));
 
             UpdateGameTypeToggleButton();
             SetTableName(ManageObjectFacade.LobbyViewModel.SelectedTableType);
@@ -293,11 +294,11 @@ namespace Assets.Scripts.UI.Popup.Lobby
             // Other game types keep whatever title color was set before.
             switch (tableType.GameType)
             {
-                case GameType.HOLDEM:
+                case GameType.Holdem:
                     BlindTitleImage.color = HoldemTableTypeStakeColor;
                     BuyinTitleImage.color = HoldemTableTypeStakeColor;
                     break;
-                case GameType.OMAHA:
+                case GameType.Omaha:
                     //Bet Info Color Update
                     BlindTitleImage.color = OmahaTableTypeStakeColor;
                     BuyinTitleImage.color = OmahaTableTypeStakeColor;
@@ -372,9 +373,9 @@ namespace Assets.Scripts.UI.Popup.Lobby
         {
             switch (type)
             {
-                case GameType.HOLDEM:
+                case GameType.Holdem:
                     return PreviewTableType.HoldemDetail;
-                case GameType.OMAHA:
+                case GameType.Omaha:
                     return PreviewTableType.OmahaDetail;
 
                 default:
@@ -385,8 +386,8 @@ namespace Assets.Scripts.UI.Popup.Lobby
         private void UpdateGameTypeToggleButton()
         {
             // A toggle is shown only when its variant exists and its JoinType is AUTO.
-            HoldemToggle.gameObject.SetActive(_holdemTableType != null && _holdemTableType.JoinType.Equals(JoinGameType.AUTO));
-            OmahaToggle.gameObject.SetActive(_omahaTableType != null && _omahaTableType.JoinType.Equals(JoinGameType.AUTO));
+            HoldemToggle.gameObject.SetActive(_holdemTableType != null && _holdemTableType.JoinType.Equals(JoinGameType.Auto));
+            OmahaToggle.gameObject.SetActive(_omahaTableType != null && _omahaTableType.JoinType.Equals(JoinGameType.Auto));
         }
     }
 

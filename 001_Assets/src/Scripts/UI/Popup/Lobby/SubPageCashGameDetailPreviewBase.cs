@@ -8,7 +8,6 @@ using Assets.Scripts.UI.Item;
 using Norsatix.Services.Protocol.GameTable;
 using UnityEngine;
 using UnityEngine.UI;
-using Norsatix.Services.Protocol.Common;
 using UniRx;
 using Assets.Scripts.Util.Display;
 using Weltador.Common;
@@ -169,7 +168,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
 
             _tableType = ManageObjectFacade.LobbyViewModel.SelectedTableType;
             // Only table types that let the player take a seat get previews.
-            if (_tableType == null || _tableType.JoinType != JoinGameType.AllowTakeSeat)
+            if (_tableType == null || _tableType.JoinType != JoinGameType.Manual)
                 return;
 
             try
@@ -536,7 +535,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
                 case PreviewTableType.OmahaDetail:
                     return GameType.Omaha;
                 default:
-                    return GameType.Unknown;
+                    return GameType.UnKnown;
             }
         }
 

@@ -6,12 +6,8 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Assets.Scripts.Common.Storyboard;
-using Assets.Scripts.Common.ViewModel;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
-using Assets.Scripts.UI.MTT.Lobby;
-using Assets.Scripts.UI.Popup.CashGame.Lobby;
 using Weltador.Common;
 
 namespace Assets.Scripts.UI.Popup.Lobby

@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.ViewModel;
 using Weltador.Common;
 using UniRx;
 using UnityEngine;
@@ -25,7 +24,7 @@ namespace Assets.Scripts.UI.Popup.Macau
         /// </summary>
         public void Init()
         {
-            SelectedGameType.Value = GameType.Ring;
+            SelectedGameType.Value = GameType.Holdem;
         }
 
         /// <summary>
@@ -35,11 +34,11 @@ namespace Assets.Scripts.UI.Popup.Macau
         {
             if (index == 0)
             {
-                SelectedGameType.Value = GameType.Ring;
+                SelectedGameType.Value = GameType.Holdem;
             }
             else
             {
-                SelectedGameType.Value = GameType.Macaw;
+                SelectedGameType.Value = GameType.Omaha;
             }
         }
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.ViewModel;
 using Assets.Scripts.Util;
 using UnityEngine;
 using UnityEngine.UI;

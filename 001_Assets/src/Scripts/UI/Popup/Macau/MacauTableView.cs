@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Common.UI;
-using Assets.Scripts.Common.UI.Popup.CheckPopup;
-using Assets.Scripts.Common.UI.Popup.ErrorPopup;
 using Assets.Scripts.GameDataModels.Table;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI.Item;
@@ -133,7 +130,7 @@ namespace Assets.Scripts.UI.Popup.Macau
 
 			// Auto-join tables show the auto button and a total player count. Other tables show
 			// per-seat toggles and a clickable join button.
-			var isAutoButton = PreviewViewTableModel.TableType.JoinType.Equals(JoinGameType.AutoJoinAvailable);
+			var isAutoButton = PreviewViewTableModel.TableType.JoinType.Equals(JoinGameType.Auto);
 			AutoButton.gameObject.SetActive(isAutoButton);
 			PlayerGroupObject.gameObject.SetActive(isAutoButton);
 			JoinButton.enabled = !isAutoButton;
@@ -149,7 +146,7 @@ namespace Assets.Scripts.UI.Popup.Macau
 
 			var tableTypeName = ManageObjectFacade.LobbyTableListModel.GetTableTypeName(PreviewViewTableModel.TableId);
 			// Only tables that are not auto-join get the room number appended to the name.
-			TableName.text = PreviewViewTableModel.TableType.JoinType.Equals(JoinGameType.NotAutoJoinAvailable) ? string.Format("{0} {1}", tableTypeName, PreviewViewTableModel.RoomNumber) : tableTypeName;
+			TableName.text = PreviewViewTableModel.TableType.JoinType.Equals(JoinGameType.Manual) ? string.Format("{0} {1}", tableTypeName, PreviewViewTableModel.RoomNumber) : tableTypeName;
 
 			if (TableId != null)
 			{

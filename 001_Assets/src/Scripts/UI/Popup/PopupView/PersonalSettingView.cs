@@ -78,7 +78,7 @@ namespace Assets.Scripts.UI.Popup.PopupView
             else
             {
                 // Only length and pattern failures block. Any other NickNameCheck result passes.
-                switch (inputText.NickNameCheck())
+                switch (ValidationChecker.NickNameCheck(inputText))
                 {
                     case ValidationCheckType.LengthNotSatisfiable:
                         SetErrorText(field, "NICKNAME_LENGTH_NOT_SATISFIABLE");

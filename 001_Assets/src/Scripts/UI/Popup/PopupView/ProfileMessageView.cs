@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Text.RegularExpressions;
-using Assets.Scripts.UI.Popup.Etc;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;

@@ -1,9 +1,7 @@
 using Assets.Scripts.UI.Item;
 using Assets.Scripts.Util.Display;
-using Weltador.Common.Entity.Common;
 using UnityEngine;
 using UnityEngine.UI;
-using RankInfo = Assets.Scripts.GameDataModels.RankInfo;
 using Text = UnityEngine.UI.Text;
 
 namespace Assets.Scripts.UI.Popup.PopupView

@@ -2,8 +2,6 @@ using System;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
-using Assets.Scripts.UI.Base;
-using Weltador.Common.Entity;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.UI.Popup.PrivateTable

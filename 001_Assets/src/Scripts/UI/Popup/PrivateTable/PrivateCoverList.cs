@@ -1,12 +1,10 @@
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.UI.Etc;
 using Assets.Scripts.UI.Item;
 using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Weltador.Common.Entity.Common;
 using SA.Common.Models;
 using System.Linq;
 

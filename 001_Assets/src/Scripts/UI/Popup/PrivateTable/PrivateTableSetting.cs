@@ -1,9 +1,7 @@
 using Assets.Scripts.Common;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.Model;
 using Assets.Scripts.PrefabsSource;
-using Assets.Scripts.UI.Popup.Etc;
 using Assets.Scripts.UI.Popup.PopupView;
 using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;

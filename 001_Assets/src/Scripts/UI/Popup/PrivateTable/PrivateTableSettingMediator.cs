@@ -71,7 +71,7 @@ namespace Assets.Scripts.UI.Popup.PrivateTable
             _blindValues = ManageObjectFacade.PrivateTableManager.Config.Blinds.OrderBy(x => x.Id).ToArray();
             // Only buy-ins whose Available flags have bit 0x2 set are offered on the advanced
             // buy-in slider.
-            _advancedBuyInValues = ManageObjectFacade.PrivateTableManager.Config.BuyIns.Where(x => (x.Available & 0x2) == 0x2).OrderBy(x => x.Id).ToArray();
+            _advancedBuyInValues = ManageObjectFacade.PrivateTableManager.Config.BuyIns.Where(x => (x.Available & PrivateTableAvailableLabel.Advanced) == PrivateTableAvailableLabel.Advanced).OrderBy(x => x.Id).ToArray();
             _feeValues = ManageObjectFacade.PrivateTableManager.Config.Fees.OrderBy(x => x.Id).ToArray();
             _maxPlayerValues = ManageObjectFacade.PrivateTableManager.Config.MaxPlayers.OrderBy(x => x.Id).ToArray();
             _timeBettingValues = ManageObjectFacade.PrivateTableManager.Config.TimeBetting.OrderBy(x => x.Id).ToArray();
@@ -99,12 +99,9 @@ namespace Assets.Scripts.UI.Popup.PrivateTable
         {
             var defaultMaxPlayer = (uint)7;
             var defaultBettingTime = 20;
-            // Id - 1 is used as the slider position, which matches the array index only when Ids
-            // start at 1 with no gaps: Id 3 gives position 2.
-            TableSetting.MaxPlayersSlider.MinSlider.value =
-                _maxPlayerValues.FirstOrDefault(maxPlayer => maxPlayer.Value.Equals(defaultMaxPlayer)).Id - 1;
-            TableSetting.TimeBettingSlider.MinSlider.value =
-                _timeBettingValues.FirstOrDefault(bettingTime => bettingTime.Value.Equals(defaultBettingTime)).Id - 1;
+            // The slider position is the entry's index in the sorted array, found by value.
+            SelectMaxPlayerSliderValue(defaultMaxPlayer);
+            SelectTimeBettingSliderValue(defaultBettingTime);
         }
 
         private void ResetBlindSlider()

@@ -221,8 +221,8 @@ namespace Assets.Scripts.UI.Popup.PrivateTable
                 {
                     // Holdem and Omaha act as a radio pair: setting the game type turns one on and
                     // the other off.
-                    HoldemToggle.Value = (GameType.NLHoldem == gameType);
-                    OmahaToggle.Value = (GameType.PLOS == gameType);
+                    HoldemToggle.Value = (GameType.Holdem == gameType);
+                    OmahaToggle.Value = (GameType.Omaha == gameType);
                 }
             ).AddTo(gameObject);
 
@@ -233,7 +233,7 @@ namespace Assets.Scripts.UI.Popup.PrivateTable
                     HoldemToggle.Interactable = !isOn;
                     if (isOn)
                     {
-                        CurrentGameType.Value = GameType.NLHoldem;
+                        CurrentGameType.Value = GameType.Holdem;
                     }
                 }
             ).AddTo(gameObject);
@@ -243,7 +243,7 @@ namespace Assets.Scripts.UI.Popup.PrivateTable
                     OmahaToggle.Interactable = !isOn;
                     if (isOn)
                     {
-                        CurrentGameType.Value = GameType.PLOS;
+                        CurrentGameType.Value = GameType.Omaha;
                     }
                 }
             ).AddTo(gameObject);
@@ -384,7 +384,7 @@ namespace Assets.Scripts.UI.Popup.PrivateTable
             SetMaxPlayerData(Array.IndexOf(_privateTableMaxPlayerValues, maxDefault));
             SetTimeBettingData(Array.IndexOf(_privateTableTimeBettingValues, StringTableHelper.FromStringTable("SimpleS", timeBettingDefault)));
 
-            CurrentGameType.Value = GameType.NLHoldem;
+            CurrentGameType.Value = GameType.Holdem;
             CurrentPublic.Value = true;
         }
 

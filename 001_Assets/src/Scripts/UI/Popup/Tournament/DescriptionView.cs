@@ -83,12 +83,12 @@ namespace Assets.Scripts.UI.Popup.Tournament
             {
                 // Normal takes precedence when both buy-in types are present; with neither, BuyIn
                 // keeps its previous text.
-                if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Normal))
+                if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Cash))
                 {
                     BuyIn.text = tourneyViewModel.IsFreeroll ? StringTableHelper.FromStringTable("TourneyBrandFreeRoll")
                                                              : StringTableHelper.CurrencyFormatString(tourneyViewModel.BuyInTotal, CurrencyFormat.Contraction);
                 }
-                else if (tourneyViewModel.HasBuyInType(TourneyBuyInType.TourneyTicket))
+                else if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Ticket))
                 {
                     BuyIn.text = StringTableHelper.FromStringTable("TourneyTicket");
                 }

@@ -89,12 +89,12 @@ namespace Assets.Scripts.UI.Popup.Tournament
             if (BuyInText != null)
             {
                 string strBuyIn = string.Empty;
-                if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Normal))
+                if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Cash))
                 {
                     strBuyIn = tourneyViewModel.IsFreeroll ? StringTableHelper.FromStringTable("UIItemTourneyFreeroll")
                                                            : StringTableHelper.CurrencyFormatString(tourneyViewModel.BuyInTotal, CurrencyFormat.Contraction);
                 }
-                else if (tourneyViewModel.HasBuyInType(TourneyBuyInType.TourneyTicket))
+                else if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Ticket))
                 {
                     strBuyIn = StringTableHelper.FromStringTable("UIItemTourneyTicket");
                 }
@@ -144,7 +144,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
             // A status other than these four leaves players, sprite and time text unchanged.
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
-                case TourneyEntryStatus.Announce:
+                case TourneyEntryStatus.Announced:
 
                     PlayersTitleText.text = StringTableHelper.FromStringTable("Tourney_Players_Reg");
                     PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##-");
@@ -157,7 +157,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
 
                     break;
 
-                case TourneyEntryStatus.Registration:
+                case TourneyEntryStatus.RegistrationStarted:
 
                     PlayersTitleText.text = StringTableHelper.FromStringTable("Tourney_Players_Reg");
                     PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##0");

@@ -2,7 +2,6 @@ using Assets.Scripts.ManageObject;
 using Assets.Scripts.Platform;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.Profile;
-using Assets.Scripts.UI.Popup.Transaction;
 using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;
 using Assets.TableData;

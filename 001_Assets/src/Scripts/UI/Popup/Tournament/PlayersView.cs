@@ -2,7 +2,6 @@ using Assets.Scripts.ManageObject;
 using Assets.Scripts.Platform;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.Profile;
-using Assets.Scripts.UI.Popup.Transaction;
 using Assets.Scripts.Util;
 using Assets.Scripts.Util.Display;
 using Assets.TableData;
@@ -338,7 +337,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                         IsImmigration = false,
                         IpAddress = table.ServiceConnectInfo.HostUrl.GetIPEndPointByDns(table.ServiceConnectInfo.HostPort).Address.ToString(),
                         Port = table.ServiceConnectInfo.HostPort,
-                        JoinGameType = Weltador.Common.JoinGameType.None
+                        JoinGameType = Weltador.Common.JoinGameType.Tourney
                     });
                 }
             }

@@ -143,8 +143,8 @@ namespace Assets.Scripts.UI.Popup.Tournament
 
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
-                case TourneyEntryStatus.Registering:
-                case TourneyEntryStatus.Registerable:
+                case TourneyEntryStatus.Announced:
+                case TourneyEntryStatus.RegistrationStarted:
                     {
                         if (tourneyViewModel.CurrentBlindStructure == null ||
                             tourneyViewModel.CurrentBlindStructure.Value == null)
@@ -185,7 +185,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                         this.UpdateBlind(tourneyViewModel);
                     }
                     break;
-                case TourneyEntryStatus.Complated:
+                case TourneyEntryStatus.Completed:
                     {
                         // If no entry has place 1, FirstOrDefault yields a default entry whose
                         // Value is null, which leads to the "-" branch.
@@ -269,10 +269,10 @@ namespace Assets.Scripts.UI.Popup.Tournament
                 return;
 
             var status = tourneyViewModel.TourneyEntryStatus.Value;
-            this.RegistrationGameObject.SetActive(status.Equals(TourneyEntryStatus.Registering) ||
-                                                  status.Equals(TourneyEntryStatus.Registerable));
+            this.RegistrationGameObject.SetActive(status.Equals(TourneyEntryStatus.Announced) ||
+                                                  status.Equals(TourneyEntryStatus.RegistrationStarted));
             this.RunningGameObject.SetActive(status.Equals(TourneyEntryStatus.Running));
-            this.ComplatedGameObject.SetActive(status.Equals(TourneyEntryStatus.Complated));
+            this.ComplatedGameObject.SetActive(status.Equals(TourneyEntryStatus.Completed));
         }
 
         private void OnDroppedOut(bool isDroppedOut)

@@ -74,22 +74,22 @@ namespace Assets.Scripts.UI.Popup.Tournament
             var item = go.GetComponent<ItemBlindStructure>();
             // The row object may have been styled bold for another index, so the normal style is
             // restored before deciding.
-            item.Lv.fontStyle = FontStyle.Normal;
-            item.Blinds.fontStyle = FontStyle.Normal;
-            item.Ante.fontStyle = FontStyle.Normal;
-            item.Minute.fontStyle = FontStyle.Normal;
+            item.Lv.fontStyle = (int)FontStyle.Normal;
+            item.Blinds.fontStyle = (int)FontStyle.Normal;
+            item.Ante.fontStyle = (int)FontStyle.Normal;
+            item.Minute.fontStyle = (int)FontStyle.Normal;
 
             // Level is 1-based and index is 0-based, so level 3 is highlighted on row 2.
             if (index.Equals(this._tourneyViewModel.CurrentBlindStructure.Value.Level - 1) &&
-                this._tourneyViewModel.TourneyEntryStatus.Value != TourneyEntryStatus.Complated)
+                this._tourneyViewModel.TourneyEntryStatus.Value != TourneyEntryStatus.Completed)
             {
                 item.Bg1.gameObject.SetActive(false);
                 item.Bg2.gameObject.SetActive(false);
                 item.BgHighlight.gameObject.SetActive(true);
-                item.Lv.fontStyle = FontStyle.Bold;
-                item.Blinds.fontStyle = FontStyle.Bold;
-                item.Ante.fontStyle = FontStyle.Bold;
-                item.Minute.fontStyle = FontStyle.Bold;
+                item.Lv.fontStyle = (int)FontStyle.Bold;
+                item.Blinds.fontStyle = (int)FontStyle.Bold;
+                item.Ante.fontStyle = (int)FontStyle.Bold;
+                item.Minute.fontStyle = (int)FontStyle.Bold;
             }
             else
             {

@@ -85,11 +85,11 @@ namespace Assets.Scripts.UI.Popup.Tournament
                 var buyIn = string.Empty;
                 // Money is checked before tickets, and a freeroll overrides the money amount. A
                 // tourney with neither buy-in type shows an empty string.
-                if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Money))
+                if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Cash))
                 {
                     buyIn = tourneyViewModel.IsFreeroll ? StringTableHelper.FromStringTable("UIItemTourneyFreeroll") : StringTableHelper.CurrencyFormatString(tourneyViewModel.BuyInTotal, CurrencyFormat.Contraction);
                 }
-                else if (tourneyViewModel.HasBuyInType(TourneyBuyInType.TourneyTicket))
+                else if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Ticket))
                 {
                     buyIn = StringTableHelper.FromStringTable("UIItemTourneyTicket");
                 }
@@ -231,7 +231,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
                 //規劃完成尚未註冊
-                case TourneyEntryStatus.Registering:
+                case TourneyEntryStatus.Announced:
                     {
                         this.PlayersTitleText.text = StringTableHelper.FromStringTable("Tourney_Players_Reg");
                         // "##,##0" always prints at least one digit and groups thousands with the
@@ -245,7 +245,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                     }
                     break;
                 //已註冊尚未開賽
-                case TourneyEntryStatus.Registered:
+                case TourneyEntryStatus.RegistrationStarted:
                     {
                         this.PlayersTitleText.text = StringTableHelper.FromStringTable("Tourney_Players_Reg");
                         this.PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##0");
@@ -280,7 +280,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                     }
                     break;
                 //進行中
-                case TourneyEntryStatus.Playing:
+                case TourneyEntryStatus.Running:
                     {
                         this.PlayersTitleText.text = StringTableHelper.FromStringTable("Tourney_Players_Remain");
                         this.PlayersText.text = string.Format("{0}/{1}", tourneyViewModel.RemainingPlayerCount.Value.ToString("##,##0"), tourneyViewModel.PlayerCount.Value.ToString("##,##0"));

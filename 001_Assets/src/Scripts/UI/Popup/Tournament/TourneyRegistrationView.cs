@@ -141,7 +141,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
 
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
-                case TourneyEntryStatus.REGISTRATION:
+                case TourneyEntryStatus.RegistrationStarted:
                     if(RegistrationButton != null)
                     {
                         RegistrationButton.gameObject.SetActive(!tourneyViewModel.IsRegistered.Value);
@@ -158,7 +158,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                     }
                     break;
 
-                case TourneyEntryStatus.PLAYING:
+                case TourneyEntryStatus.Running:
                     // Refreshed before the check so that a known LocalTourneyPlayer counts as
                     // taking part even while IsRegistered is false.
                     tourneyViewModel.UpdateLocalTourneyPlayer();
@@ -253,7 +253,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
 
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
-                case TourneyEntryStatus.REGISTRATION:
+                case TourneyEntryStatus.RegistrationStarted:
                     if (tourneyViewModel.IsRegistered.Value)
                     {
                         SocketClientProtocolSender.Instance.UnregisterTourneyEntry(tourneyViewModel.TourneyId);
@@ -264,7 +264,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                     }
                     break;
 
-                case TourneyEntryStatus.PLAYING:
+                case TourneyEntryStatus.Running:
                     if (tourneyViewModel.IsRegistered.Value)
                     {
                         if (!tourneyViewModel.IsDroppedOut.Value)
@@ -300,7 +300,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                                     // The request carries that IP string and the port.
                                     tableJoinRequestItem.IpAddress = NetworkHelper.GetIPEndPointByDns(playingTable.ServiceConnectInfo.HostUrl, playingTable.ServiceConnectInfo.HostPort).Address.ToString();
                                     tableJoinRequestItem.Port = playingTable.ServiceConnectInfo.HostPort;
-                                    tableJoinRequestItem.JoinGameType = JoinGameType.Normal;
+                                    tableJoinRequestItem.JoinGameType = JoinGameType.Tourney;
 
 
                                     ManageObjectFacade.MultiTableManager.AddNewTableJoinRequest(tableJoinRequestItem);

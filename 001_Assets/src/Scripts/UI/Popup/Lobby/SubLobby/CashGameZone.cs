@@ -6,7 +6,6 @@ using Assets.Scripts.UI.Support;
 using Assets.Scripts.Util;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
-using Weltador.JsonData;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -135,13 +134,13 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
             if (ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value == null)
                 return;
 
-            _holdemType = ManageObjectFacade.LobbyTableListModel.GetTableTypeByPossibleBuyin(GameBuyInType.GAMEBUYINTYPE_REAL, GameType.GAMETYPE_HOLDEM, balance);
-            _omahaType = ManageObjectFacade.LobbyTableListModel.GetTableTypeByPossibleBuyin(GameBuyInType.GAMEBUYINTYPE_REAL, GameType.GAMETYPE_OMAHA, balance);
+            _holdemType = ManageObjectFacade.LobbyTableListModel.GetTableTypeByPossibleBuyin(GameBuyInType.Normal, GameType.Holdem, balance);
+            _omahaType = ManageObjectFacade.LobbyTableListModel.GetTableTypeByPossibleBuyin(GameBuyInType.Normal, GameType.Omaha, balance);
 
             int stageId = ManageObjectFacade.LobbyTableListModel.GetStageId(_holdemType);
             TitleText.text = _holdemType == null ? string.Empty : _holdemType.Name;
             StageImage.sprite = ManageObjectFacade.SpritePool.GetCashGameStageSprite(stageId);
-            ShowTableButton.gameObject.SetActive(_holdemType != null && _holdemType.JoinType == JoinGameType.JOINGAMETYPE_LOBBY);//LOBBY만 활성화 되도록 처리함.
+            ShowTableButton.gameObject.SetActive(_holdemType != null && _holdemType.JoinType == JoinGameType.Manual);//LOBBY만 활성화 되도록 처리함.
             GetPlayerCount();
 
             if (_holdemType != null)

@@ -1,9 +1,7 @@
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.Services.GameSocket.Response;
 using Assets.Scripts.Util;
 using Norsatix.Services.Protocol.GameTable;
-using Weltador.JsonData;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

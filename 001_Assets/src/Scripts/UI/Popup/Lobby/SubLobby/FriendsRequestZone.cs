@@ -2,7 +2,6 @@ using Assets.Scripts.GameDataModels.Buddy;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI.Item;
 using Assets.Scripts.Util;
-using Holdem.Handlers;
 using Norsatix.Services.Protocol.Account;
 using System;
 using System.Linq;
@@ -16,7 +15,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Assets.Scripts.Services;
 using Assets.Scripts.PrefabsSource;
-using Assets.Scripts.UI.LobbyScene;
 
 namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
 {

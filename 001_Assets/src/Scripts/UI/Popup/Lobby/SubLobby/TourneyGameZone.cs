@@ -84,11 +84,11 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
 
             _disposable = new CompositeDisposable();
             //개별 tourney view model에는 갱신 base data 이벤트가 안오므로 여기서 갱신
-            if (!tourneyViewModel.IsSubscribing && tourneyViewModel.TourneyEntryStatus.Value != TourneyEntryStatus.Canceled)
+            if (!tourneyViewModel.IsSubscribing && tourneyViewModel.TourneyEntryStatus.Value != TourneyEntryStatus.Completed)
                 SocketClientProtocolSender.Instance.SubscribeTourney(tourneyViewModel.TourneyId);
 
             //종료 상태에서 플레이어가 1명 이하이거나 상금을 받은 플레이어가 1명 이하이면 테이블/플레이어 정보 재요청
-            if (tourneyViewModel.TourneyEntryStatus.Value.Equals(TourneyEntryStatus.Canceled))
+            if (tourneyViewModel.TourneyEntryStatus.Value.Equals(TourneyEntryStatus.Completed))
             {
                 // For example, 1 player, or 12 players with only 1 awarded, triggers both
                 // requests.
@@ -118,7 +118,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
                     TourneyStatusTag.SetTourneyStatus(tourneyViewModel);
 
                     //로비에서 등록중인 경우 마감될 때 자동 구독 해체
-                    if (status.Equals(TourneyEntryStatus.Canceled) && tourneyViewModel.IsSubscribing)
+                    if (status.Equals(TourneyEntryStatus.Completed) && tourneyViewModel.IsSubscribing)
                         SocketClientProtocolSender.Instance.UnsubscribeTourney(tourneyViewModel.TourneyId);
                 })
                 .AddTo(_disposable);
@@ -159,18 +159,15 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
 
         /// <summary>
         /// The server unsubscribe is sent only when the user is neither registered nor observing.
-        /// If the service no longer has the tourney, it returns before DisposeTourney and the local
-        /// streams are kept.
+        /// If the service no longer has the tourney, nothing is sent; the local streams are
+        /// disposed either way.
         /// </summary>
         private void UnsubscribeTourney()
         {
             if (_tourneyViewModel != null)
             {
                 var TourneyViewModel = ManageObjectFacade.TourneyService.GetTourney(_tourneyViewModel.TourneyId);
-                if (TourneyViewModel == null)
-                    return;
-
-                if (!_tourneyViewModel.IsRegistered.Value && !_tourneyViewModel.IsObserving && _tourneyViewModel.IsSubscribing)
+                if (TourneyViewModel != null && !_tourneyViewModel.IsRegistered.Value && !_tourneyViewModel.IsObserving && _tourneyViewModel.IsSubscribing)
                     SocketClientProtocolSender.Instance.UnsubscribeTourney(_tourneyViewModel.TourneyId);
             }
 

@@ -39,7 +39,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
         {
             string buyInText = string.Empty;
             // A Normal buy-in wins over Ticket. With neither, the text is empty.
-            if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Normal))
+            if (tourneyViewModel.HasBuyInType(TourneyBuyInType.Cash))
             {
                 buyInText = tourneyViewModel.IsFreeroll
                     ? StringTableHelper.FromStringTable("UIItemTourneyFreeroll")
@@ -101,22 +101,22 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
         {
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
-                case TourneyEntryStatus.Open:
+                case TourneyEntryStatus.Announced:
                     PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##-");
                     break;
                 // "##,##0" always prints at least one digit, for example 12345 gives "12,345" and
                 // 0 gives "0".
-                case TourneyEntryStatus.Upcoming:
+                case TourneyEntryStatus.RegistrationStarted:
                     PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##0");
                     break;
                 // Shown as remaining/total, for example "87/120". Statuses without a case leave
                 // the text unchanged.
-                case TourneyEntryStatus.Started:
+                case TourneyEntryStatus.Running:
                     PlayersText.text = string.Format("{0}/{1}",
                         tourneyViewModel.RemainingPlayerCount.Value.ToString("##,##0"),
                         tourneyViewModel.PlayerCount.Value.ToString("##,##0"));
                     break;
-                case TourneyEntryStatus.Canceled:
+                case TourneyEntryStatus.Completed:
                     PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##0");
                     break;
             }
@@ -128,7 +128,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
 
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
-                case TourneyEntryStatus.Started:
+                case TourneyEntryStatus.Running:
                     // While late registration is open after the start, the row shows the starting
                     // chips plus the average stack. Otherwise it is hidden.
                     if (tourneyViewModel.CanRegister.Value && null != tourneyViewModel.LateRegistrationTime)
@@ -144,7 +144,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
                     }
                     break;
 
-                case TourneyEntryStatus.Canceled:
+                case TourneyEntryStatus.Completed:
                     StartingChipObject.SetActive(false);
                     break;
 
@@ -172,10 +172,10 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
 
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
-                // The blind row is hidden until the tourney starts, and again once it is Canceled.
-                case TourneyEntryStatus.Open:
-                case TourneyEntryStatus.Upcoming:
-                case TourneyEntryStatus.Canceled:
+                // The blind row is hidden until the tourney starts, and again once it is Completed.
+                case TourneyEntryStatus.Announced:
+                case TourneyEntryStatus.RegistrationStarted:
+                case TourneyEntryStatus.Completed:
                     BlindGameObject.SetActive(false);
                     break;
 
@@ -209,12 +209,12 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
 
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
-                case TourneyEntryStatus.Open:
+                case TourneyEntryStatus.Announced:
                     // StartTimeTitle is assigned again from title at the end of this method.
                     StartTimeTitle.text = StringTableHelper.FromStringTable("Tourney_Registration_opens");
                     break;
 
-                case TourneyEntryStatus.Upcoming:
+                case TourneyEntryStatus.RegistrationStarted:
                     var ts = ManageObjectFacade.TimeZoneService.GetTimeSpanByBetweenTime(tourneyViewModel.SeatingStartTime);
                     // TotalDays is fractional, so 36 hours passes 1.5 to the string.
                     if (ts.TotalDays > 1)
@@ -224,7 +224,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
                     }
                     break;
 
-                case TourneyEntryStatus.Started:
+                case TourneyEntryStatus.Running:
                     var runningTime = ManageObjectFacade.TimeZoneService.GetTimeSpanByBefor(tourneyViewModel.StartTime);
                     if (tourneyViewModel.CanRegister.Value && tourneyViewModel.LateRegistrationTime != null)
                     {
@@ -249,7 +249,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
             {
                 // This overwrites the start row written by UpdateTourneyStartTime, so it has to
                 // run after it. Nothing changes if EndedTimeGameObject is not assigned.
-                case TourneyEntryStatus.Canceled:
+                case TourneyEntryStatus.Completed:
                     if (EndedTimeGameObject != null)
                     {
                         EndedTimeGameObject.SetActive(true);

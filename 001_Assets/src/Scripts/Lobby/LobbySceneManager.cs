@@ -1,0 +1,189 @@
+using System;
+using Assets.Scripts.Common;
+using Assets.Scripts.GameDataModels;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.Network.Tcp.Socket;
+using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.Services;
+using Assets.Scripts.Services.HealthCheck;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup;
+using Assets.Scripts.UI.Popup.Lobby;
+using Assets.Scripts.Util;
+using Norsatix.Services.Protocol;
+using Norsatix.Services.Protocol.Account;
+using Norsatix.Services.Protocol.GameTable;
+using UniRx;
+using UnityEngine;
+using Weltador.Client.Protocol.Enum;
+using Weltador.Common;
+
+namespace Assets.Scripts.Lobby
+{
+    /// <summary>
+    /// Root of the lobby scene. The mobile SceneLobby holds this class itself; the PC build holds
+    /// PcLobbySceneManager, which waits for the config and the login and overrides the set-up.
+    /// The login pauses the session connector (IsLockNetworkTask false) before loading the scene,
+    /// so the session replies are bound here first, the lobby requests go out, and then dispatch
+    /// resumes.
+    /// </summary>
+    public class LobbySceneManager : MonoBehaviour
+    {
+        protected SocketConnector SessionSocketConnector;
+
+        /// <summary>
+        /// Session keepalive: a ping every 10 s, carrying how long the previous Ping call took.
+        /// </summary>
+        protected readonly StatusCheckTimer _statusCheckTimer = new StatusCheckTimer();
+        protected int _lastPingTime;
+
+        public static void QuitApplicationAsk()
+        {
+            SystemAlert.SetMessage("AskCloseLobbyTitle", "AskCloseLobby", ButtonType.All, (string[])null,
+                (type, isTimeOut) =>
+                {
+                    if (type.Equals(ButtonType.Ok))
+                    {
+                        Application.Quit();
+                    }
+                }).SetDialog(DialogType.Modal);
+        }
+
+        private void Awake()
+        {
+            ManageObjectFacade.ActiveGlobalObjects();
+            InitLobbyScene();
+            ManageObjectFacade.LobbyViewModel.CurrentLobby.Value = LobbyName.Home;
+            ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
+
+            SessionSocketConnector = SocketConnectorBuilder.GetSessionSocketConnector();
+            BindProtocols();
+            BindNotifyProtocols();
+
+            // As on PC: a user without a nickname sets it first, and that popup then calls
+            // InitializeLobby.
+            if (string.IsNullOrEmpty(ManageObjectFacade.HeroModel.NickName))
+            {
+                Observable.NextFrame().Subscribe(_ => ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PersonalSetting, UIPopupPersonalSetting.SettingType.Inceptive, (Action)InitializeLobby)).AddTo(gameObject);
+            }
+            else
+            {
+                InitializeLobby();
+            }
+
+            SessionSocketConnector.IsLockNetworkTask = true;
+            _statusCheckTimer.Start(0, 10 * 1000);
+            _statusCheckTimer.TimerEvent += (timer, o) =>
+            {
+                long now = DateTime.UtcNow.Ticks;
+                SocketClientProtocolSender.Instance.Ping(_lastPingTime);
+                _lastPingTime = (int)(DateTime.UtcNow.Ticks - now) / 10000;
+            };
+        }
+
+        protected virtual void OnDestroy()
+        {
+            _statusCheckTimer.Stop();
+        }
+
+        public virtual void InitLobbyScene()
+        {
+            ManageObjectFacade.ActiveLobbyObjects();
+        }
+
+        /// <summary>
+        /// The lobby's first requests: the same set the session re-login sends.
+        /// </summary>
+        protected virtual void InitializeLobby()
+        {
+            SocketClientProtocolSender.Instance.EnterLobby();
+            SocketClientProtocolSender.Instance.GetLobbyPlayers();
+            SocketClientProtocolSender.Instance.GetTableTypes();
+            SocketClientProtocolSender.Instance.GetBuddyList();
+            SocketClientProtocolSender.Instance.GetTables(TableInformationType.Ring, null, 1, null);
+            SocketClientProtocolSender.Instance.GetTables(TableInformationType.Ring, null, 1, 10, true, TableListSort.PlayerCount);
+            SocketClientProtocolSender.Instance.GetTourneyReconnectInformation();
+            SocketClientProtocolSender.Instance.GetTourneyList(false);
+            SocketClientProtocolSender.Instance.GetTourneyBrandList();
+            SocketClientProtocolSender.Instance.GetPrivateTableTemplate();
+            SocketClientProtocolSender.Instance.GetUserTables();
+            SocketClientProtocolSender.Instance.GetGiftList();
+            SocketClientProtocolSender.Instance.GetTicketTemplates();
+
+            if (ManageObjectFacade.ClientConfigModel.EnableRegulation)
+            {
+                Observable.Interval(TimeSpan.FromMinutes(60))
+                    .Subscribe(count => PeriodMessage.SetMessage("UseTimeAlarm", StringTableHelper.FromStringTable(TimeSpan.FromMinutes(60 * (count + 1)), false)))
+                    .AddTo(gameObject);
+            }
+        }
+
+        /// <summary>
+        /// Session replies. Services are looked up when a reply arrives, because the lobby set-up
+        /// replaces them.
+        /// </summary>
+        protected void BindProtocols()
+        {
+            Bind<CreateTokenResponse>(WeltadorClientSessionEnum.CreateToken, OnCreateToken);
+
+            Bind<GetTourneyListResponse>(WeltadorClientSessionEnum.GetTourneyList, r => ManageObjectFacade.TourneyService.OnGetTourneyList(r));
+            Bind<TourneyBrandListResponse>(WeltadorClientSessionEnum.GetTourneyBrandList, r => ManageObjectFacade.TourneyService.OnGetTourneyBrandList(r));
+            Bind<TourneyGetPlayersResponse>(WeltadorClientSessionEnum.GetTourneyPlayers, r => ManageObjectFacade.TourneyService.OnGetTourneyPlayers(r));
+            Bind<TourneyGetTablePlayersResponse>(WeltadorClientSessionEnum.GetTourneyTablePlayers, r => ManageObjectFacade.TourneyService.OnGetTourneyTablePlayers(r));
+            Bind<TourneyRegistrationResponse>(WeltadorClientSessionEnum.RegisterTourneyEntry, r =>
+            {
+                if (r.Result == ResultCode.Success)
+                    ManageObjectFacade.TourneyService.OnRegisterTourneyEntry(r);
+                else
+                    ManageObjectFacade.TourneyService.OnCanNotRegister(r);
+            });
+            Bind<TourneyUnregistrationResponse>(WeltadorClientSessionEnum.UnregisterTourneyEntry, r => ManageObjectFacade.TourneyService.OnUnregisterTourneyEntry(r));
+            Bind<TourneySubscribeResponse>(WeltadorClientSessionEnum.SubscribeTourney, r => ManageObjectFacade.TourneyService.OnSubscribeTourney(r));
+            Bind<TourneyUnsubscribeResponse>(WeltadorClientSessionEnum.UnsubscribeTourney, r => ManageObjectFacade.TourneyService.OnUnsubscribeTourney(r));
+            Bind<TourneyGetTablesResponse>(WeltadorClientSessionEnum.GetTourneyTables, r => ManageObjectFacade.TourneyService.OnGetTourneyTables(r));
+            Bind<TourneyGetReconnectInformationResponse>(WeltadorClientSessionEnum.GetTourneyReconnectInformation, r => ManageObjectFacade.TourneyService.OnGetTourneyReconnectInformation(r));
+
+            // Replies the popups wait for through MessageBroker.
+            Publish<GetUserExtraInfoResponse>(WeltadorClientSessionEnum.GetUserExtraInfo);
+            Publish<SetNickNameResponse>(WeltadorClientSessionEnum.SetNickName);
+            Publish<UploadPlayerImageResponse>(WeltadorClientSessionEnum.UpdatePlayerImage);
+            Publish<GetAvailableAvatarListResponse>(WeltadorClientSessionEnum.GetAvailableAvatarList);
+            Publish<GetPaymentUsageResponse>(WeltadorClientSessionEnum.GetPaymentUsage);
+            Publish<ChangePasswordResponse>(WeltadorClientSessionEnum.ChangePassword);
+            Publish<DonateChipsResponse>(WeltadorClientSessionEnum.DonateChips);
+            Publish<GetMultiTablePlayersResponse>(WeltadorClientSessionEnum.GetMultiTablePlayers);
+            Publish<GetPrivateTableInfoResponse>(WeltadorClientSessionEnum.GetPrivateTableInfo);
+        }
+
+        /// <summary>
+        /// Session notifications. The session's pushes (the NotifyTourney* handlers of
+        /// TourneyService, balance, buddies) have no protocol ids in 002 yet, so none is bound.
+        /// </summary>
+        protected void BindNotifyProtocols()
+        {
+        }
+
+        /// <summary>
+        /// The table token asked for by MultiTableManager: opens the table it was asked for; a
+        /// failed reply only hides the loading.
+        /// </summary>
+        private void OnCreateToken(CreateTokenResponse response)
+        {
+            if (response.Result != ResultCode.Success)
+            {
+                SystemAlert.SetMessage("AlertLabel", response.Result.ToString(), ButtonType.Ok).SetDialog(DialogType.Modal);
+            }
+            ManageObjectFacade.MultiTableManager.OpenNewTable(response.Token, response.Result == ResultCode.Success ? response.TableId : Guid.Empty);
+        }
+
+        private void Bind<T>(WeltadorClientSessionEnum protocol, SocketCallbackBinder<T>.CurrentDispatchFunctor functor) where T : class
+        {
+            SessionSocketConnector.Socket.BindProtocol<T>((int)protocol, functor);
+        }
+
+        private void Publish<T>(WeltadorClientSessionEnum protocol) where T : class
+        {
+            Bind<T>(protocol, response => MessageBroker.Default.Publish(response));
+        }
+    }
+}

@@ -1,0 +1,58 @@
+namespace Assets.Scripts.UI
+{
+    /// <summary>
+    /// One member per popup; FlowManager opens the class named "UIPopup" + member (or its "Pc"
+    /// twin in the PC build). SupportBannerLink parses banner links into these names.
+    /// </summary>
+    public enum PopupStyle
+    {
+        OtherProfile,
+        Profile,
+        GameTableMain,
+        WebView,
+        WebViewBanner,
+        TourneyInfo,
+        PersonalSetting,
+        PurchaseMsg,
+        Lobby,
+        Shop,
+        PurchaseItem,
+        PrivateTableDetail,
+        Option,
+        ImageCropping,
+        HandHistory,
+        DumpTableInviteSearch,
+        BuyIn,
+        TourneyRegister,
+        StageInfo,
+        SignupComplete,
+        SignUpKorea,
+        SignUpGlobal,
+        Rank,
+        PurchaseTable,
+        MemberChipsPlus,
+        MacauLobby,
+        HostSettings,
+        Gift,
+        ChangePassword,
+        WaitingForAcceptBuddy,
+        TourneyBlindStructure,
+        Tournament,
+        TimeAlrimi,
+        TakePicture,
+        TableFeatureDesc,
+        ResetPassword,
+        ProfileMessage,
+        PrivateTableMemberList,
+        OnlinePlayers,
+        MaxTable,
+        LossLimits,
+        LoginHc,
+        Login,
+        HandHistoryList,
+        ForgotPassword,
+        DonateChips,
+        CustomImageSelect,
+        BuddyChatting,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Assets.Scripts.Util
+{
+    /// <summary>
+    /// Result of a ValidationChecker check.
+    /// </summary>
+    public enum ValidationCheckType
+    {
+        Success,
+        IsNullOrEmpty,
+        LengthNotSatisfiable,
+        PatternNotSatisfiable,
+        Unknown,
+    }
+}

@@ -1,0 +1,422 @@
+// Stands in for the game's session server: login with the platform's token, lobby lists, table tokens, buddies, tourneys, private and practice tables, gifts, tickets and profile, answered from the in-memory state.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Norsatix.Services.Protocol;
+using Norsatix.Services.Protocol.Account;
+using Norsatix.Services.Protocol.GameTable;
+using Weltador.Common;
+using E = Weltador.Client.Protocol.Enum.WeltadorClientSessionEnum;
+
+namespace GameServer
+{
+    public class SessionServer
+    {
+        private readonly State _s;
+
+        public SessionServer(State state)
+        {
+            _s = state;
+        }
+
+        public void Closed(Peer peer)
+        {
+        }
+
+        public void Handle(Peer peer, int command, byte[] payload)
+        {
+            var id = (E)command;
+            var name = id.ToString();
+            var q = Replies.ReadRequest(name, payload);
+            var a = peer.Account;
+            Response r = null;
+            var code = ResultCode.Success;
+            if (id == E.Login)
+            {
+                Login(peer, (LoginRequest)q);
+                return;
+            }
+            if (a == null)
+                code = ResultCode.ErrorAccountNotLoggedIn;
+            else
+                switch (id)
+                {
+                    case E.Ping: r = new PingResponse(); break;
+                    case E.GetBalance: r = new GetBalanceResponse { Balance = a.Balance, Currency = "CHIP" }; break;
+                    case E.SetNickName: code = SetNickName(a, ((SetNickNameRequest)q).NickName); break;
+                    case E.ChangePassword:
+                        var password = (ChangePasswordRequest)q;
+                        if (password.CurrentPassword != a.Password) code = ResultCode.ErrorAccountPasswordNotMatched;
+                        else if (string.IsNullOrEmpty(password.NewPassword)) code = ResultCode.ErrorInvalidArgument;
+                        else a.Password = password.NewPassword;
+                        break;
+                    case E.UpdatePlayerImage:
+                        var image = (UploadPlayerImageRequest)q;
+                        a.AvatarId = image.AvatarId;
+                        a.StatusText = image.StatusText ?? a.StatusText;
+                        break;
+                    case E.UpdateUserOption: a.Options = ((UpdateUserOptionRequest)q).UserOptionFlag; break;
+                    case E.GetUserOption: r = new GetUserOptionResponse { UserOptionFlag = a.Options }; break;
+                    case E.GetUserExtraInfo:
+                        var target = _s.Find(((GetUserExtraInfoRequest)q).TargetUserId);
+                        if (target == null) code = ResultCode.ErrorAccountNotFound;
+                        else r = new GetUserExtraInfoResponse { UserId = target.Id, AvatarId = target.AvatarId, Balance = target.Balance, AvailableBalance = target.Balance, Ruby = target.Ruby, Level = target.Level, StatusText = target.StatusText };
+                        break;
+                    case E.GetDailyWinLoss: r = new GetDailyWinLossResponse { DailyWinLoss = a.DailyWinLoss }; break;
+                    case E.GetPaymentUsage: r = new GetPaymentUsageResponse { MonthlyTotal = 500000 }; break;
+                    case E.GetDailyBonus:
+                        if (a.BonusDay == DateTime.UtcNow.Date) code = ResultCode.ErrorAlreadyCompleted;
+                        else
+                        {
+                            a.BonusDay = DateTime.UtcNow.Date;
+                            a.Balance += 1000;
+                        }
+                        break;
+                    case E.TakeGiftBoxItem:
+                        foreach (var gift in a.Gifts.Where(g => ((TakeGiftBoxItemRequest)q).ItemIds.Contains(g.ItemId)).ToList())
+                        {
+                            if (gift.ItemType == PlatformItemType.Ruby) a.Ruby += gift.Amount;
+                            else a.Balance += gift.Amount;
+                            a.Gifts.Remove(gift);
+                        }
+                        break;
+                    case E.ItemExchange:
+                        var item = _s.Items.FirstOrDefault(i => i.Id == ((ItemExchangeRequest)q).ItemId && i.MarketType == "Platform");
+                        if (item == null) code = ResultCode.ErrorItemDoesNotFound;
+                        else if (a.Ruby < item.Price) code = ResultCode.ErrorInsufficientFunds;
+                        else
+                        {
+                            a.Ruby -= (long)item.Price;
+                            a.Balance += item.Amount + item.Bonus;
+                        }
+                        break;
+                    case E.DonateChips:
+                        var donate = (DonateChipsRequest)q;
+                        var receiver = _s.Find(donate.ReceiveUserId);
+                        if (receiver == null || receiver.Bot) code = ResultCode.ErrorAccountNotFound;
+                        else if (donate.Amount < 100) code = ResultCode.ErrorInvalidArgument;
+                        else if (donate.Amount > a.Balance) code = ResultCode.ErrorInsufficientFunds;
+                        else
+                        {
+                            a.Balance -= donate.Amount;
+                            receiver.Gifts.Add(new GiftBoxItem { ItemId = DateTime.UtcNow.Ticks, GiftType = PlatformGiftType.Donate, ItemType = PlatformItemType.Chips, ItemName = "Chips", Amount = donate.Amount, Sender = a.NickName, AcquisitionAt = DateTime.UtcNow, ExpiredDate = DateTime.UtcNow.AddDays(30) });
+                        }
+                        r = new DonateChipsResponse { Amount = donate.Amount };
+                        break;
+                    case E.CreateToken:
+                        GameTable table;
+                        if (!_s.Tables.TryGetValue(((CreateTokenRequest)q).TableId, out table) || table.Closed) code = ResultCode.ErrorTableNotFound;
+                        else
+                        {
+                            var token = Guid.NewGuid().ToString("N");
+                            _s.TableTokens[token] = Tuple.Create(a, table.Id);
+                            r = new CreateTokenResponse { Token = token };
+                        }
+                        break;
+                    case E.RequestAddBuddy:
+                        var wanted = _s.Find(((RequestAddBuddyRequest)q).TargetUserId);
+                        if (wanted == null || wanted.Bot) code = ResultCode.ErrorAccountNotFound;
+                        else if (wanted == a || a.Buddies.ContainsKey(wanted.Id)) code = ResultCode.ErrorAlreadyExists;
+                        else if ((wanted.Options & UserOptionFlag.DenyBuddy) != 0) code = ResultCode.ErrorAccountBuddyDenied;
+                        else
+                        {
+                            a.Buddies[wanted.Id] = BuddyStatus.SentfriendWaiting;
+                            wanted.Buddies[a.Id] = BuddyStatus.WaitingYouFriend;
+                            r = new RequestAddBuddyResponse { TargetNickName = wanted.NickName, TargetAvatarId = wanted.AvatarId, TargetAvatarType = "DEFAULT" };
+                        }
+                        break;
+                    case E.AcceptAddBuddy:
+                        var asker = _s.Find(((AcceptAddBuddyRequest)q).TargetUserId);
+                        BuddyStatus status;
+                        if (asker == null || !a.Buddies.TryGetValue(asker.Id, out status) || status != BuddyStatus.WaitingYouFriend) code = ResultCode.ErrorNotFound;
+                        else
+                        {
+                            a.Buddies[asker.Id] = asker.Buddies[a.Id] = BuddyStatus.Friends;
+                            r = new AcceptAddBuddyResponse { TargetNickName = asker.NickName, TargetAvatarId = asker.AvatarId, TargetAvatarType = "DEFAULT" };
+                        }
+                        break;
+                    case E.CancelAddBuddy: Unfriend(a, ((CancelAddBuddyRequest)q).TargetUserId); break;
+                    case E.DeclineAddBuddy: Unfriend(a, ((DeclineAddBuddyRequest)q).TargetUserId); break;
+                    case E.UnsubscribeBuddy: Unfriend(a, ((UnsubscribeBuddyRequest)q).TargetUserId); break;
+                    case E.SendBuddyMessage:
+                        var send = (SendBuddyMessageRequest)q;
+                        BuddyStatus friend;
+                        if (!a.Buddies.TryGetValue(send.ReceiveUserId, out friend) || friend != BuddyStatus.Friends) code = ResultCode.ErrorNotAllowedBuddy;
+                        else
+                        {
+                            var channel = Channel(a.Id, send.ReceiveUserId);
+                            var seq = _s.Messages.Count(m => m.ChannelId == channel) + 1;
+                            _s.Messages.Add(new BuddyMessageInfo { ChannelId = channel, ChatSeq = seq, SenderUserId = a.Id, Message = send.Message, ChatTime = DateTime.UtcNow });
+                            r = new SendBuddyMessageResponse { ChatSeq = seq };
+                        }
+                        break;
+                    case E.GetBuddyMessageHistory:
+                        var history = (BuddyMessageHistoryRequest)q;
+                        var messages = _s.Messages.Where(m => m.ChannelId == Channel(a.Id, history.BuddyId) && (history.ChatSeq == 0 || m.ChatSeq < history.ChatSeq)).ToList();
+                        r = new BuddyMessageHistoryResponse { ChannelId = Channel(a.Id, history.BuddyId), ChatHistory = messages.Skip(history.Count > 0 ? Math.Max(0, messages.Count - history.Count) : 0).ToList() };
+                        break;
+                    case E.GetBuddyList: r = new GetBuddyListResponse { MaxBuddyCount = 100 }; break;
+                    case E.SearchBuddy:
+                        var keyword = ((SearchBuddyRequest)q).Keyword ?? string.Empty;
+                        r = new SearchBuddyResponse { SearchList = _s.Accounts.Where(x => !x.Bot && x != a && x.NickName != null && x.NickName.IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0).Select(x => Buddy(a, x)).ToList() };
+                        break;
+                    case E.RegisterTourneyEntry: code = Register(a, (TourneyRegistrationRequest)q); break;
+                    case E.UnregisterTourneyEntry:
+                        var left = _s.Tourneys.FirstOrDefault(t => t.Id == ((TourneyUnregistrationRequest)q).TourneyId);
+                        if (left == null || !_s.TourneyPlayers[left.Id].Remove(a)) code = ResultCode.ErrorNotFound;
+                        else
+                        {
+                            left.RegisteredPlayers--;
+                            a.Balance += left.BuyIn + left.EntranceFee;
+                        }
+                        break;
+                    case E.CreatePrivateTable: code = CreatePrivateTable(a, (CreatePrivateTableRequest)q); break;
+                    case E.CreateDumpTable:
+                        if (a.Balance < 100) code = ResultCode.ErrorInsufficientFunds;
+                        else Practice(a);
+                        break;
+                    case E.ClosePrivateTable:
+                    case E.GetPrivateTableInfo:
+                    case E.JoinTableMember:
+                    case E.CancelJoinTableMember:
+                    case E.UnregisterPrivateTableMember:
+                    case E.DecideInviteTableMember:
+                        code = PrivateTable(a, id, q, out r);
+                        break;
+                }
+            Replies.Send(peer, command, name, q, r, code, (type, request) => a == null ? null : Provide(a, type, request));
+        }
+
+        private void Login(Peer peer, LoginRequest q)
+        {
+            var r = new LoginResponse { CurrentServerTime = DateTime.UtcNow };
+            Account a;
+            if (q.ProtocolVersion != State.ProtocolVersion)
+                r.Result = ResultCode.ErrorInvalidProtocolVersion;
+            else if (q.Token == null || !_s.Tokens.TryGetValue(q.Token, out a))
+                r.Result = ResultCode.ErrorAccountAuthFailed;
+            else
+            {
+                foreach (var old in _s.Peers.Where(x => x != peer && x.Account == a && x.Table == null).ToList())
+                    old.Close();
+                peer.Account = a;
+                r.AccountInfo = new AccountInfo { Account = a.Contract(), UserOptionFlag = a.Options };
+                r.RecoverToken = Guid.NewGuid();
+                r.Balance = a.Balance;
+                r.Ruby = a.Ruby;
+                r.CurrentLevel = a.Level;
+                r.MaxLevel = 50;
+            }
+            peer.Send((int)E.Login, r);
+        }
+
+        private ResultCode SetNickName(Account a, string nickName)
+        {
+            nickName = (nickName ?? string.Empty).Trim();
+            if (nickName.Length == 0)
+                return ResultCode.ErrorNameNotExists;
+            if (nickName.Length < 2)
+                return ResultCode.ErrorNameTooShort;
+            if (nickName.Length > 12)
+                return ResultCode.ErrorNameTooLong;
+            if (_s.Accounts.Any(x => x != a && string.Equals(x.NickName, nickName, StringComparison.OrdinalIgnoreCase)))
+                return ResultCode.ErrorNameAlreadyUsed;
+            a.NickName = nickName;
+            return ResultCode.Success;
+        }
+
+        private void Unfriend(Account a, Guid other)
+        {
+            var b = _s.Find(other);
+            a.Buddies.Remove(other);
+            if (b != null)
+                b.Buddies.Remove(a.Id);
+        }
+
+        private static long Channel(Guid one, Guid two)
+        {
+            var x = (long)Weltador.Common.Utilities.GuidHelper.GetValue(one);
+            var y = (long)Weltador.Common.Utilities.GuidHelper.GetValue(two);
+            return Math.Min(x, y) << 32 | Math.Max(x, y);
+        }
+
+        private BuddyInformation Buddy(Account viewer, Account b)
+        {
+            BuddyStatus status;
+            viewer.Buddies.TryGetValue(b.Id, out status);
+            return new BuddyInformation
+            {
+                UserId = b.Id, NickName = b.NickName, Level = b.Level, Balance = b.Balance, BuddyStatus = status, AvatarId = b.AvatarId, AvatarType = "DEFAULT",
+                StatusText = b.StatusText, IsOnline = _s.Peers.Any(p => p.Account == b && p.Table == null),
+            };
+        }
+
+        private ResultCode Register(Account a, TourneyRegistrationRequest q)
+        {
+            var tourney = _s.Tourneys.FirstOrDefault(t => t.Id == q.TourneyId);
+            if (tourney == null)
+                return ResultCode.ErrorNotFound;
+            var players = _s.TourneyPlayers[tourney.Id];
+            if (!tourney.CanRegister)
+                return ResultCode.ErrorDenied;
+            if (players.Contains(a))
+                return ResultCode.ErrorAlreadyExists;
+            if (q.BuyInType == TourneyBuyInType.Ticket)
+            {
+                var ticket = a.Tickets.FirstOrDefault(t => (q.BuyInTicketId == null || t.Id == q.BuyInTicketId) && tourney.TicketTemplateList.Contains(t.TicketTemplateId));
+                if (ticket == null)
+                    return ResultCode.ErrorNotFound;
+                a.Tickets.Remove(ticket);
+            }
+            else if (a.Balance < tourney.BuyIn + tourney.EntranceFee)
+                return ResultCode.ErrorInsufficientFunds;
+            else
+                a.Balance -= tourney.BuyIn + tourney.EntranceFee;
+            players.Add(a);
+            tourney.RegisteredPlayers++;
+            return ResultCode.Success;
+        }
+
+        private ResultCode CreatePrivateTable(Account a, CreatePrivateTableRequest q)
+        {
+            var config = _s.PrivateConfig;
+            var blind = config.Blinds.FirstOrDefault(b => b.Id == q.BlindId);
+            var max = config.MaxPlayers.FirstOrDefault(m => m.Id == q.MaxPlayersId);
+            var minBuyIn = config.BuyIns.FirstOrDefault(b => b.Id == q.MinBuyInId);
+            var maxBuyIn = config.BuyIns.FirstOrDefault(b => b.Id == q.MaxBuyInId);
+            var time = config.TimeBetting.FirstOrDefault(t => t.Id == q.TimeBettingId);
+            if (blind == null || max == null || minBuyIn == null || maxBuyIn == null || minBuyIn.Multiplier > maxBuyIn.Multiplier)
+                return ResultCode.ErrorInvalidArgument;
+            if (_s.Tables.Values.Count(t => !t.Closed && t.Info.TableForPrivate != null && t.Info.TableForPrivate.Owner.UserId == a.Id) >= config.ManagerInfo.MaxCreatePrivateTablePerUser)
+                return ResultCode.ErrorUnableToCreateMorePrivateTable;
+            var type = _s.AddType(0, "Private", q.GameType, (uint)max.Value, blind.SmallBlind, blind.BigBlind, TableInformationType.Private);
+            type.Stake.MinBuyIn = blind.BigBlind * minBuyIn.Multiplier;
+            type.Stake.MaxBuyIn = blind.BigBlind * maxBuyIn.Multiplier;
+            var table = _s.AddTable(type, q.TableName == null || string.IsNullOrEmpty(q.TableName.Id) ? a.NickName ?? a.Name : q.TableName.Id, false);
+            table.Info.Topic = q.TableTopic;
+            table.Info.TableForPrivate = new TableForPrivate { Owner = a.Contract(), CoverImageId = q.CoverImageId, IsAutoRegister = q.IsAutoRegister, TimeBetting = time == null ? 15 : time.Value };
+            table.Members[a.Id] = TableMemberState.Joined;
+            _s.StartTable(table);
+            return ResultCode.Success;
+        }
+
+        /// <summary>A practice table: the player and a bot, heads-up.</summary>
+        private void Practice(Account a)
+        {
+            var table = _s.AddTable(_s.AddType(0, "Practice", GameType.Holdem, 2, 1, 2, TableInformationType.Dump), a.NickName ?? a.Name, true);
+            table.Members[a.Id] = TableMemberState.Joined;
+            _s.StartTable(table);
+        }
+
+        private ResultCode PrivateTable(Account a, E id, object q, out Response r)
+        {
+            r = null;
+            var field = q == null ? null : q.GetType().GetField("TableId");
+            GameTable table;
+            if (field == null || !_s.Tables.TryGetValue((Guid)field.GetValue(q), out table) || table.Closed || table.Info.TableForPrivate == null)
+                return ResultCode.ErrorTableNotFound;
+            var owner = table.Info.TableForPrivate.Owner.UserId == a.Id;
+            switch (id)
+            {
+                case E.ClosePrivateTable:
+                    if (!owner) return ResultCode.ErrorDenied;
+                    if (table.Info.CurrentPlayers > 0) return ResultCode.ErrorPlayingGame;
+                    table.Closed = true;
+                    table.Info.IsTableActive = false;
+                    break;
+                case E.GetPrivateTableInfo:
+                    r = new GetPrivateTableInfoResponse { CoverImageId = table.Info.TableForPrivate.CoverImageId, JoinedCount = table.Members.Count(m => m.Value == TableMemberState.Joined), LastGameTime = table.Info.LastGameTime, Topic = table.Info.Topic };
+                    break;
+                case E.JoinTableMember:
+                    if (table.Members.ContainsKey(a.Id)) return ResultCode.ErrorAlreadyExists;
+                    table.Members[a.Id] = table.Info.TableForPrivate.IsAutoRegister ? TableMemberState.Joined : TableMemberState.Registered;
+                    break;
+                case E.DecideInviteTableMember:
+                    TableMemberState state;
+                    if (!table.Members.TryGetValue(a.Id, out state) || state != TableMemberState.Invited) return ResultCode.ErrorNotFound;
+                    if (((DecideInviteTableMemberRequest)q).Accept) table.Members[a.Id] = TableMemberState.Joined;
+                    else table.Members.Remove(a.Id);
+                    break;
+                default:
+                    var userId = (Guid)(q.GetType().GetField("UserId").GetValue(q));
+                    if (userId == Guid.Empty) userId = a.Id;
+                    if (userId != a.Id && !owner) return ResultCode.ErrorDenied;
+                    if (owner && userId == a.Id) return ResultCode.ErrorDenied;
+                    table.Members.Remove(userId);
+                    break;
+            }
+            table.Info.MemberCount = table.Members.Count;
+            table.Info.JoinedCount = table.Members.Count(m => m.Value == TableMemberState.Joined);
+            return ResultCode.Success;
+        }
+
+        /// <summary>What the lists of a reply hold, by their element type and the request.</summary>
+        private IEnumerable Provide(Account a, Type type, object q)
+        {
+            if (type == typeof(TableForLobby))
+                return Tables(a, q).Select(t => t.Info);
+            if (type == typeof(TablePlayers))
+                return Tables(a, q).Select(t => new TablePlayers { TableId = t.Id, Players = t.Seats.Where(s => s.Account != null).Select(t.Player).ToList(), ReservedPlayers = t.Reserved.Select(x => new ReservedPlayer { SeatIndex = x.Key, UserId = x.Value }).ToList() });
+            if (type == typeof(TableType))
+                return _s.TableTypes;
+            if (type == typeof(LobbyPlayer))
+                return _s.Peers.Where(p => p.Account != null && p.Table == null).Select(p => p.Account).Distinct().Select(x => new LobbyPlayer { UserId = x.Id, NickName = x.NickName, AvatarId = x.AvatarId });
+            if (type == typeof(BuddyInformation))
+                return a.Buddies.Keys.Select(_s.Find).Where(b => b != null).Select(b => Buddy(a, b));
+            if (type == typeof(BuddyChatInformation))
+                return a.Buddies.Keys.Select(b => new BuddyChatInformation { UserId = b, LastChat = _s.Messages.LastOrDefault(m => m.ChannelId == Channel(a.Id, b)) }).Where(c => c.LastChat != null);
+            if (type == typeof(GiftBoxItem))
+                return a.Gifts;
+            if (type == typeof(Ticket))
+                return a.Tickets;
+            if (type == typeof(TicketTemplate))
+                return _s.TicketTemplates;
+            if (type == typeof(BriefTourneyEntryInformation))
+                return _s.Tourneys.Where(t => t.Status != TourneyEntryStatus.Completed || (q is GetTourneyListRequest && ((GetTourneyListRequest)q).RequestCompleted));
+            if (type == typeof(TourneyBrand))
+                return _s.Brands;
+            if (type == typeof(MutableTourneyPlayer))
+            {
+                var tourneyId = (Guid)q.GetType().GetField("TourneyId").GetValue(q);
+                List<Account> players;
+                return _s.TourneyPlayers.TryGetValue(tourneyId, out players) ? players.Select(x => new MutableTourneyPlayer { UserId = x.Id, NickName = x.NickName, Chips = 1500 }) : null;
+            }
+            if (type == typeof(TourneyBlindStructureInformation))
+                return new[] { _s.BlindStructure() };
+            if (type == typeof(PrivateTableConfig))
+                return new[] { _s.PrivateConfig };
+            if (type == typeof(LeaderBoardUser))
+                return _s.Accounts.Where(x => !x.Bot).OrderByDescending(x => x.Balance).Take(50).Select(x => new LeaderBoardUser { UserId = x.Id, NickName = x.NickName, AvatarId = x.AvatarId, Level = x.Level, Balance = x.Balance, StatusText = x.StatusText, BestHand = new List<Weltador.Holdem.Elements.Cards.Card>() });
+            if (type == typeof(AvatarItem))
+                return Enumerable.Range(1, 6).Select(i => new AvatarItem { AvatarId = i, ExpiredAt = DateTime.UtcNow.AddYears(1) });
+            return null;
+        }
+
+        private IEnumerable<GameTable> Tables(Account a, object q)
+        {
+            var tables = _s.Tables.Values.Where(t => !t.Closed);
+            var list = q as GetTablesRequest;
+            if (list != null)
+            {
+                tables = tables.Where(t => t.Info.TableType.Category == list.Category && (list.GameType == null || t.Info.TableType.GameType == list.GameType));
+                if (list.Sort == TableListSort.PlayerCount)
+                    tables = list.Descending ? tables.OrderByDescending(t => t.Info.CurrentPlayers) : tables.OrderBy(t => t.Info.CurrentPlayers);
+                if (list.PageSize.HasValue)
+                    tables = tables.Skip(Math.Max(0, list.PageIndex - 1) * list.PageSize.Value).Take(list.PageSize.Value);
+            }
+            else if (q is GetUserTablesRequest)
+                tables = tables.Where(t => t.Members.ContainsKey(a.Id));
+            else if (q is SearchTableRequest)
+            {
+                var search = (SearchTableRequest)q;
+                tables = tables.Where(t => t.Info.TableType.Category == search.Category && (t.Info.Name.Id + " " + t.Info.Topic).IndexOf(search.keyword ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0);
+            }
+            else if (q is GetMultiTablePlayersRequest)
+                tables = tables.Where(t => ((GetMultiTablePlayersRequest)q).TableId.Contains(t.Id));
+            else if (q is GetTablePlayersRequest)
+                tables = tables.Where(t => t.Id == ((GetTablePlayersRequest)q).TableId);
+            return tables.ToList();
+        }
+    }
+}
