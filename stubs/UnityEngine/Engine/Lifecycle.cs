@@ -60,6 +60,7 @@ namespace UnityEngine
         }
         static bool Fillable(Type t)
         {
+            if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))) return true;
             if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(Object)) return false;
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) return true;
             return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
@@ -141,7 +142,9 @@ namespace UnityEngine
                 try
                 {
                     object value;
-                    if (ft == typeof(GameObject)) value = Child(c, f.Name);
+                    if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);   // a serialized list is never null
+                    else if (ft.IsGenericType) value = Activator.CreateInstance(ft);
+                    else if (ft == typeof(GameObject)) value = Child(c, f.Name);
                     else if (typeof(Transform).IsAssignableFrom(ft)) value = Child(c, f.Name).transform;
                     else if (typeof(Component).IsAssignableFrom(ft)) value = AddComponent(Child(c, f.Name), ft);
                     else { var asset = (Object)Activator.CreateInstance(ft, true); asset.name = f.Name; value = asset; }

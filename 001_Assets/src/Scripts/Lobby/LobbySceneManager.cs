@@ -153,6 +153,39 @@ namespace Assets.Scripts.Lobby
             Publish<DonateChipsResponse>(WeltadorClientSessionEnum.DonateChips);
             Publish<GetMultiTablePlayersResponse>(WeltadorClientSessionEnum.GetMultiTablePlayers);
             Publish<GetPrivateTableInfoResponse>(WeltadorClientSessionEnum.GetPrivateTableInfo);
+
+            // Private and practice tables. GetTables serves every category: the other categories are the cash-game lobby's.
+            Bind<GetTablesResponse>(WeltadorClientSessionEnum.GetTables, r =>
+            {
+                if (r.Category == TableInformationType.Private)
+                    ManageObjectFacade.PrivateTableManager.OnGetTables(r);
+            });
+            Bind<GetPrivateTableTemplateResponse>(WeltadorClientSessionEnum.GetPrivateTableTemplate, r => ManageObjectFacade.PrivateTableManager.Config = r.Config);
+            Bind<GetUserTablesResponse>(WeltadorClientSessionEnum.GetUserTables, r => ManageObjectFacade.PrivateTableManager.OnGetUserTables(r));
+            Bind<SearchTableResponse>(WeltadorClientSessionEnum.SearchTable, r => ManageObjectFacade.PrivateTableManager.UpdateSearchTables(r.Tables ?? new System.Collections.Generic.List<TableForLobby>()));
+            Bind<CreatePrivateTableResponse>(WeltadorClientSessionEnum.CreatePrivateTable, r => ManageObjectFacade.PrivateTableManager.OnMemberChanged(r));
+            Bind<JoinTableMemberResponse>(WeltadorClientSessionEnum.JoinTableMember, r => ManageObjectFacade.PrivateTableManager.OnMemberChanged(r));
+            Bind<CancelJoinTableMemberResponse>(WeltadorClientSessionEnum.CancelJoinTableMember, r => ManageObjectFacade.PrivateTableManager.OnMemberChanged(r));
+            Bind<DecideInviteTableMemberResponse>(WeltadorClientSessionEnum.DecideInviteTableMember, r => ManageObjectFacade.PrivateTableManager.OnMemberChanged(r));
+            Bind<UnregisterTableMemberResponse>(WeltadorClientSessionEnum.UnregisterPrivateTableMember, r => ManageObjectFacade.PrivateTableManager.OnMemberChanged(r));
+            Bind<ClosePrivateTableResponse>(WeltadorClientSessionEnum.ClosePrivateTable, r =>
+            {
+                if (r.Result == ResultCode.Success)
+                    ManageObjectFacade.PrivateTableManager.RemoveTable(r.TableId);
+                ManageObjectFacade.PrivateTableManager.OnMemberChanged(r);
+            });
+            Bind<CreateDumpTableResponse>(WeltadorClientSessionEnum.CreateDumpTable, r =>
+            {
+                if (r.Result == ResultCode.Success)
+                    ManageObjectFacade.MultiTableManager.JoinTableForLobby(r.Table);
+                else
+                    SystemAlert.SetMessage("AlertLabel", r.Result.ToString(), ButtonType.Ok).SetDialog(DialogType.Modal);
+            });
+            Bind<DecideDumpTableInvitationResponse>(WeltadorClientSessionEnum.DecideDumpTableInvitation, r =>
+            {
+                if (r.Result == ResultCode.Success && r.IsAccept)
+                    ManageObjectFacade.MultiTableManager.JoinTableForLobby(r.Table);
+            });
         }
 
         /// <summary>

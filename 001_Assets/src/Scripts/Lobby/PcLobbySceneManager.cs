@@ -34,6 +34,10 @@ namespace Assets.Scripts.Lobby
         private void Awake()
         {
             ManageObjectFacade.ActiveGlobalObjects();
+            // The PC scene is its own splash: it loads the tables and asks for the config itself.
+            StringTable.Init("Data/string_table");
+            BadWordTable.Init("Data/BadWords");
+            ManageObjectFacade.InitClientConfigLoader();
 
             // Nothing happens until the config has loaded. A false value is ignored.
             ClientConfigModel.ConfigLoadComplete.Subscribe(on =>

@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Services;
+using Norsatix.Services.Protocol;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
 using UniRx;
@@ -329,6 +330,45 @@ namespace Assets.Scripts.GameDataModels.PrivateTable
             _totalPages = Mathf.Max(totalPages, MinPageIndex);
             _pageIndex = Mathf.Clamp(pageIndex, MinPageIndex, _totalPages);
             _updatePrivateTableNotify.SetValueAndForceNotify(true);
+        }
+
+        /// <summary>A page of private tables; page 1 starts the list again, keeping the user's own tables.</summary>
+        public void OnGetTables(GetTablesResponse response)
+        {
+            if (response.Result != ResultCode.Success)
+                return;
+            if (response.PageIndex <= MinPageIndex)
+                ClearTable();
+            UpdatePage(response.PageIndex, response.TotalPages);
+            var tables = response.Tables ?? new List<TableForLobby>();
+            for (var i = 0; i < tables.Count; i++)
+            {
+                UpdateTableForLobby(tables[i]);
+                UpdateTableShowIndex(tables[i].Id, (response.PageIndex - 1) * tables.Count + i);
+            }
+        }
+
+        /// <summary>The user's own tables with their states; a table missing from the reply has no relation any more.</summary>
+        public void OnGetUserTables(GetUserTablesResponse response)
+        {
+            if (response.Result != ResultCode.Success)
+                return;
+            var tables = response.UserTables ?? new List<UserTable>();
+            foreach (var table in tables)
+                UpdateTableForLobby(table.Table, table.State);
+            foreach (var left in UserPrivateTables.Where(model => tables.All(table => table.Table.Id != model.Id)).ToArray())
+                UpdateTableForLobby(left.TableForLobby, TableMemberState.None);
+            if (response.BanTableIds != null)
+                AddBanTables(response.BanTableIds);
+        }
+
+        /// <summary>A reply that changed the user's relation to a table: a failure is shown, a success reloads the user's tables.</summary>
+        public void OnMemberChanged(Response response)
+        {
+            if (response.Result != ResultCode.Success)
+                SystemAlert.SetMessage("AlertLabel", response.Result.ToString(), ButtonType.Ok).SetDialog(DialogType.Modal);
+            else
+                SocketClientProtocolSender.Instance.GetUserTables();
         }
 
         public void AddBanTables(List<Guid> tableIds)

@@ -1,0 +1,201 @@
+// The host's part of the Unity player (Unity itself is not served anywhere): which root components each scene holds,
+// the server settings, the frame loop, and plain text commands from standard input in place of mouse and screen.
+extern alias server;
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Assets.Scripts.Lobby;
+using Assets.Scripts.Login;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.UI;
+using Assets.Scripts.Util;
+using Assets.Scripts.WeChat;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Host
+    {
+        const string Usage = "usage: Player (--standin | --server IP:PORT --platform http://IP:PORT/api/v2) [--version TwoacePc|TwoaceM] [--log]\n" +
+                             "commands: click NAME | type NAME TEXT | toggle NAME | select NAME INDEX | show | wait SECONDS | quit";
+        static string s_Server, s_PlatformApiUrl;
+        static ProjectVersion s_Version;
+
+        /// <summary>Registers the scenes the code loads, each with the root components it holds.</summary>
+        public static void Setup(string server, string platformApiUrl, ProjectVersion version)
+        {
+            s_Server = server; s_PlatformApiUrl = platformApiUrl; s_Version = version;
+            SceneManager.Register(SceneNames.SceneSplash.ToString(), () => { Environment(); Root("SplashAndLoading", typeof(SplashAndLoading)); });
+            SceneManager.Register(SceneNames.SceneLogin.ToString(), () =>
+            {
+                Environment();
+                Root("WeChatManager", typeof(WeChatManager));
+                Root("LoginScene", typeof(LoginSceneManager), typeof(LoginSceneUIMediator));
+            });
+            SceneManager.Register(SceneNames.SceneLobby.ToString(), () => Root("LobbyScene", typeof(LobbySceneManager)));
+            SceneManager.Register(SceneNames.SceneSplashPc.ToString(), () =>
+            {
+                Environment();
+                Root("WeChatManager", typeof(WeChatManager));
+                Root("PcLobbyScene", typeof(PcLobbySceneManager), typeof(LoginSceneManager));
+            });
+        }
+
+        public static string FirstScene { get { return (s_Version == ProjectVersion.TwoaceM ? SceneNames.SceneSplash : SceneNames.SceneSplashPc).ToString(); } }
+
+        /// <summary>The settings object of every scene; a second one destroys itself, so the first one's values hold.</summary>
+        static void Environment()
+        {
+            var env = Root("ServiceEnvironment", typeof(ServiceEnvironmentScript)).GetComponent<ServiceEnvironmentScript>();
+            env.Environment = ServerEnvironmentType.Custom;
+            env.ProjectVersion = s_Version;
+            env.PlatformApiUrl = s_PlatformApiUrl;
+            env.PlatformUrl = s_PlatformApiUrl.Split(new[] { "api" }, StringSplitOptions.None)[0];
+            env.GameServerAddresses = new[] { s_Server };
+        }
+
+        static GameObject Root(string name, params Type[] components)
+        {
+            var go = new GameObject(name);
+            foreach (var t in components) go.AddComponent(t);
+            return go;
+        }
+
+        static string PathOf(Transform t) { return t.parent == null ? t.name : t.parent.name + "/" + t.name; }
+
+        /// <summary>The newest active component of that type whose object is named NAME (or PARENT/NAME).</summary>
+        static T Find<T>(string name) where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.name == name || PathOf(c.transform) == name);
+        }
+
+        /// <summary>Runs one command; returns what it prints.</summary>
+        public static string Do(string line)
+        {
+            var a = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (a.Length == 0) return "";
+            string name = a.Length > 1 ? a[1] : "", arg = a.Length > 2 ? a[2] : "";
+            switch (a[0])
+            {
+                case "click":
+                    var button = Find<Button>(name);
+                    if (button == null) break;
+                    button.OnPointerClick(new PointerEventData(EventSystem.current));
+                    return "";
+                case "type":
+                    var field = Find<InputField>(name);
+                    if (field != null) { field.text = arg; field.onEndEdit.Invoke(arg); return ""; }
+                    var tmpField = Find<TMP_InputField>(name);
+                    if (tmpField == null) break;
+                    tmpField.text = arg; tmpField.onEndEdit.Invoke(arg);
+                    return "";
+                case "toggle":
+                    var toggle = Find<Toggle>(name);
+                    if (toggle == null) break;
+                    toggle.isOn = !toggle.isOn;
+                    return name + " " + (toggle.isOn ? "on" : "off") + "\n";
+                case "select":
+                    int index;
+                    if (!int.TryParse(arg, out index)) return Usage + "\n";
+                    var dropdown = Find<Dropdown>(name);
+                    if (dropdown != null) { dropdown.value = index; return ""; }
+                    var tmpDropdown = Find<TMP_Dropdown>(name);
+                    if (tmpDropdown == null) break;
+                    tmpDropdown.value = index;
+                    return "";
+                case "show": return Show();
+                default: return Usage + "\n";
+            }
+            return "no active " + a[0] + " target named " + name + "\n";
+        }
+
+        /// <summary>The active scene, the active objects with a text or a control, and the open popups.</summary>
+        static string Show()
+        {
+            var s = new StringBuilder("scene " + SceneManager.GetActiveScene().name + "\n");
+            foreach (var c in UnityEngine.Object.FindObjectsOfType<Component>())
+            {
+                string text = c is Text t ? t.text : c is TMP_Text tmp ? tmp.text : c is InputField f ? f.text : c is TMP_InputField tf ? tf.text
+                    : c is TextExtension te ? te.text : c is Toggle tg ? (tg.isOn ? "on" : "off") : c is Dropdown d ? d.value.ToString()
+                    : c is TMP_Dropdown td ? td.value.ToString() : c is Button ? "" : null;
+                if (text == null || (text == "" && !(c is Selectable))) continue;
+                s.Append("  ").Append(c.GetType().Name).Append(' ').Append(PathOf(c.transform)).Append(text == "" ? "" : ": " + text.Replace("\n", " ")).Append('\n');
+            }
+            if (ManageObjectFacade.PopupManager != null)
+                foreach (var p in ManageObjectFacade.PopupManager.GetPopupListAll().Where(p => p != null && p.IsActive))
+                    s.Append("popup ").Append(p.GetType().Name).Append('\n');
+            return s.ToString();
+        }
+
+        static string Option(string[] args, string name, string fallback)
+        {
+            var i = Array.IndexOf(args, name);
+            return i >= 0 && i + 1 < args.Length ? args[i + 1] : fallback;
+        }
+
+        public static int Main(string[] args)
+        {
+            string server = Option(args, "--server", null), platform = Option(args, "--platform", null);
+            if (args.Contains("--standin")) StartStandIn(out server, out platform);
+            ProjectVersion version;
+            if (server == null || platform == null || !Enum.TryParse(Option(args, "--version", "TwoacePc"), out version)) { Console.Error.WriteLine(Usage); return 2; }
+            UnityEngine.Debug.WriteToConsole = args.Contains("--log");
+            if (!args.Contains("--log"))
+                Application.logMessageReceivedThreaded += (text, stack, type) => { if (type != LogType.Log && type != LogType.Warning) Console.Error.WriteLine(type + ": " + text); };
+
+            Setup(server, platform, version);
+            SceneManager.LoadScene(FirstScene);
+
+            // Commands are read on their own thread and run between frames; `wait` holds the next command back while frames run.
+            var commands = new BlockingCollection<string>();
+            new Thread(() => { string l; while ((l = Console.ReadLine()) != null) commands.Add(l); commands.Add("quit"); }) { IsBackground = true }.Start();
+            float resume = 0;
+            PlayerLoop.Run(() =>
+            {
+                string line;
+                if (Time.realtimeSinceStartup < resume || !commands.TryTake(out line)) return false;
+                var a = line.Trim().Split(' ');
+                if (a[0] == "quit") return true;
+                float seconds;
+                if (a[0] == "wait" && a.Length > 1 && float.TryParse(a[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) resume = Time.realtimeSinceStartup + seconds;
+                else Console.Write(Do(line));
+                return false;
+            });
+            PlayerLoop.Quit();
+            return 0;
+        }
+
+        /// <summary>
+        /// Starts the game server stand-in (stubs/GameServer) in this process on free loopback ports; the socket AES key and IV,
+        /// unless set already, are fresh random settings shared with it through the environment.
+        /// </summary>
+        public static IDisposable StartStandIn(out string server, out string platformApiUrl)
+        {
+            foreach (var setting in new[] { ("POKER_SOCKET_AES_KEY", 32), ("POKER_SOCKET_AES_IV", 16) })
+                if (string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable(setting.Item1)))
+                    System.Environment.SetEnvironmentVariable(setting.Item1, Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(setting.Item2)));
+            int http = FreePort(), session = FreePort(), table = FreePort();
+            server = IPAddress.Loopback + ":" + session;
+            platformApiUrl = "http://" + IPAddress.Loopback + ":" + http + "/api/v2";
+            return server::GameServer.StandIn.Start(http, session, table);
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            var port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+    }
+}

@@ -1,0 +1,69 @@
+// The client and the game server stand-in, started once for the test run: the stand-in in this process on free
+// loopback ports, the client's PC build through the Player's scene registry, logged in as alice.
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.UI;
+using Assets.Scripts.Util;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests.Support
+{
+    [CollectionDefinition("client")]
+    public class ClientCollection : ICollectionFixture<ClientFixture> { }
+
+    public sealed class ClientFixture : IDisposable
+    {
+        readonly IDisposable _standIn;
+
+        public ClientFixture()
+        {
+            Application.persistentDataPath = Directory.CreateTempSubdirectory("poker-tests").FullName;
+            string server, platform;
+            _standIn = Player.Host.StartStandIn(out server, out platform);
+            Player.Host.Setup(server, platform, ProjectVersion.TwoacePc);
+            SceneManager.LoadScene(Player.Host.FirstScene);
+            if (!RunUntil(() => IsOpen(PopupStyle.Login), 30))
+                throw new InvalidOperationException("the login popup did not open");
+            Do("type InputFieldId alice");
+            Do("type InputFieldPassword alice123");
+            Do("click LoginButton");
+            if (!RunUntil(() => ManageObjectFacade.HeroModel.LoginState == LoginState.LoggedIntoGame, 30))
+                throw new InvalidOperationException("the login did not finish");
+        }
+
+        /// <summary>Runs frames until the condition holds or the seconds pass; returns the condition.</summary>
+        public bool RunUntil(Func<bool> condition, float seconds = 10)
+        {
+            var end = Time.realtimeSinceStartup + seconds;
+            PlayerLoop.Run(() => condition() || Time.realtimeSinceStartup > end);
+            return condition();
+        }
+
+        /// <summary>A Player command (click, type, toggle, select, show); fails on an unknown target.</summary>
+        public string Do(string command)
+        {
+            var output = Player.Host.Do(command);
+            Assert.DoesNotContain("no active", output);
+            return output;
+        }
+
+        public bool IsOpen(PopupStyle style)
+        {
+            return ManageObjectFacade.PopupManager != null &&
+                   ManageObjectFacade.PopupManager.GetPopupListAll().Any(p => p != null && p.IsActive && p.GetType().Name.StartsWith("UIPopup" + style));
+        }
+
+        public void Dispose()
+        {
+            PlayerLoop.Quit();
+            _standIn.Dispose();
+        }
+    }
+}
