@@ -174,7 +174,22 @@ namespace GameServer
                     case E.CreatePrivateTable: code = CreatePrivateTable(a, (CreatePrivateTableRequest)q); break;
                     case E.CreateDumpTable:
                         if (a.Balance < 100) code = ResultCode.ErrorInsufficientFunds;
-                        else Practice(a);
+                        else r = new CreateDumpTableResponse { Table = Practice(a).Info };
+                        break;
+                    case E.GetTables:
+                        var get = (GetTablesRequest)q;
+                        var listed = _s.Tables.Values.Count(t => !t.Closed && t.Info.TableType.Category == get.Category && (get.GameType == null || t.Info.TableType.GameType == get.GameType));
+                        r = new GetTablesResponse { Category = get.Category, PageIndex = Math.Max(1, get.PageIndex), TotalPages = get.PageSize > 0 ? (listed + get.PageSize.Value - 1) / get.PageSize.Value : 1 };
+                        break;
+                    case E.JoinCashGame:
+                        var join = (JoinCashGameRequest)q;
+                        var open = _s.Tables.Values.Where(t => !t.Closed && t.Info.TableType.Category == TableInformationType.Ring && t.Info.TableType.Id == join.TableTypeId && t.Info.CurrentPlayers < t.Info.TableType.MaxPlayers)
+                            .OrderByDescending(t => t.Info.CurrentPlayers).FirstOrDefault();
+                        if (open == null) code = ResultCode.ErrorTableNotFound;
+                        else r = new JoinCashGameResponse { Table = open.Info };
+                        break;
+                    case E.GetUserTables:
+                        r = new GetUserTablesResponse { UserTables = Tables(a, q).Where(t => t.Info.TableForPrivate != null).Select(t => new UserTable { Table = t.Info, State = t.Members[a.Id] }).ToList() };
                         break;
                     case E.ClosePrivateTable:
                     case E.GetPrivateTableInfo:
@@ -296,17 +311,19 @@ namespace GameServer
             var table = _s.AddTable(type, q.TableName == null || string.IsNullOrEmpty(q.TableName.Id) ? a.NickName ?? a.Name : q.TableName.Id, false);
             table.Info.Topic = q.TableTopic;
             table.Info.TableForPrivate = new TableForPrivate { Owner = a.Contract(), CoverImageId = q.CoverImageId, IsAutoRegister = q.IsAutoRegister, TimeBetting = time == null ? 15 : time.Value };
-            table.Members[a.Id] = TableMemberState.Joined;
+            table.Members[a.Id] = TableMemberState.Registered;
+            table.Info.MemberCount = 1;
             _s.StartTable(table);
             return ResultCode.Success;
         }
 
         /// <summary>A practice table: the player and a bot, heads-up.</summary>
-        private void Practice(Account a)
+        private GameTable Practice(Account a)
         {
             var table = _s.AddTable(_s.AddType(0, "Practice", GameType.Holdem, 2, 1, 2, TableInformationType.Dump), a.NickName ?? a.Name, true);
             table.Members[a.Id] = TableMemberState.Joined;
             _s.StartTable(table);
+            return table;
         }
 
         private ResultCode PrivateTable(Account a, E id, object q, out Response r)
@@ -330,12 +347,12 @@ namespace GameServer
                     break;
                 case E.JoinTableMember:
                     if (table.Members.ContainsKey(a.Id)) return ResultCode.ErrorAlreadyExists;
-                    table.Members[a.Id] = table.Info.TableForPrivate.IsAutoRegister ? TableMemberState.Joined : TableMemberState.Registered;
+                    table.Members[a.Id] = table.Info.TableForPrivate.IsAutoRegister ? TableMemberState.Registered : TableMemberState.Joined;
                     break;
                 case E.DecideInviteTableMember:
                     TableMemberState state;
                     if (!table.Members.TryGetValue(a.Id, out state) || state != TableMemberState.Invited) return ResultCode.ErrorNotFound;
-                    if (((DecideInviteTableMemberRequest)q).Accept) table.Members[a.Id] = TableMemberState.Joined;
+                    if (((DecideInviteTableMemberRequest)q).Accept) table.Members[a.Id] = TableMemberState.Registered;
                     else table.Members.Remove(a.Id);
                     break;
                 default:

@@ -886,8 +886,8 @@ namespace GameServer
                     {
                         var decide = (DecideJoinTableMemberRequest)request;
                         TableMemberState state;
-                        if (!table.Members.TryGetValue(decide.TargetUserId, out state) || state != TableMemberState.Registered) code = ResultCode.ErrorNotFound;
-                        else if (decide.Accept) table.Members[decide.TargetUserId] = TableMemberState.Joined;
+                        if (!table.Members.TryGetValue(decide.TargetUserId, out state) || state != TableMemberState.Joined) code = ResultCode.ErrorNotFound;
+                        else if (decide.Accept) table.Members[decide.TargetUserId] = TableMemberState.Registered;
                         else table.Members.Remove(decide.TargetUserId);
                     }
                     break;

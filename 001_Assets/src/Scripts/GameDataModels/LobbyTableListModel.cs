@@ -25,6 +25,15 @@ namespace Assets.Scripts.GameDataModels
             get { return OriginTableTypesFromServer.Value ?? new TableType[0]; }
         }
 
+        /// <summary>
+        /// Takes the lobby tables the server sent: each one is added, or replaced by its Id.
+        /// </summary>
+        public void UpdateTables(List<TableForLobby> tables)
+        {
+            foreach (var table in tables ?? new List<TableForLobby>())
+                OriginTableForLobbyFromServer[table.Id] = table;
+        }
+
         public int GetTableCount(Func<KeyValuePair<Guid, TableForLobby>, int, bool> predicate)
         {
             return OriginTableForLobbyFromServer.Where(predicate).Count();

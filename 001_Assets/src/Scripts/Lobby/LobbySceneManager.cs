@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Assets.Scripts.Common;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
@@ -126,6 +127,21 @@ namespace Assets.Scripts.Lobby
         {
             Bind<CreateTokenResponse>(WeltadorClientSessionEnum.CreateToken, OnCreateToken);
 
+            // The lobby's own data: entering it opens the PC lobby's pages; the cash table types and
+            // tables fill LobbyTableListModel; a table's players go to the Macau lobby; a quick join
+            // opens the table the server picked (no seat chosen: the table reserves one).
+            Bind<EnterLobbyResponse>(WeltadorClientSessionEnum.EnterLobby, r => ManageObjectFacade.LobbyViewModel.IsInitializedLobby.Value = r.Result == ResultCode.Success);
+            Bind<GetTableTypesResponse>(WeltadorClientSessionEnum.GetTableTypes, r => ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value = r.TableTypes == null ? new TableType[0] : r.TableTypes.ToArray());
+            Bind<GetTablesResponse>(WeltadorClientSessionEnum.GetTables, OnGetTables);
+            Bind<GetTablePlayersResponse>(WeltadorClientSessionEnum.GetTablePlayers, OnGetTablePlayers);
+            Bind<JoinCashGameResponse>(WeltadorClientSessionEnum.JoinCashGame, r =>
+            {
+                if (r.Result != ResultCode.Success || r.Table == null)
+                    SystemAlert.SetMessage("AlertLabel", r.Result.ToString(), ButtonType.Ok).SetDialog(DialogType.Modal);
+                else
+                    ManageObjectFacade.MultiTableManager.JoinTableForLobby(r.Table);
+            });
+
             Bind<GetTourneyListResponse>(WeltadorClientSessionEnum.GetTourneyList, r => ManageObjectFacade.TourneyService.OnGetTourneyList(r));
             Bind<TourneyBrandListResponse>(WeltadorClientSessionEnum.GetTourneyBrandList, r => ManageObjectFacade.TourneyService.OnGetTourneyBrandList(r));
             Bind<TourneyGetPlayersResponse>(WeltadorClientSessionEnum.GetTourneyPlayers, r => ManageObjectFacade.TourneyService.OnGetTourneyPlayers(r));
@@ -189,11 +205,47 @@ namespace Assets.Scripts.Lobby
         }
 
         /// <summary>
-        /// Session notifications. The session's pushes (the NotifyTourney* handlers of
-        /// TourneyService, balance, buddies) have no protocol ids in 002 yet, so none is bound.
+        /// Session notifications: the pushes the code has handlers for (TourneyService's
+        /// NotifyTourney*).
         /// </summary>
         protected void BindNotifyProtocols()
         {
+            Notify<NotifyTourneyCreated>(WeltadorClientSessionCallbackEnum.NotifyTourneyCreated, n => ManageObjectFacade.TourneyService.OnNotifyTourneyCreated(n));
+            Notify<NotifyTourneyRemoved>(WeltadorClientSessionCallbackEnum.NotifyTourneyRemoved, n => ManageObjectFacade.TourneyService.OnNotifyTourneyRemoved(n));
+            Notify<NotifyTourneyListingChanged>(WeltadorClientSessionCallbackEnum.NotifyTourneyListingChanged, n => ManageObjectFacade.TourneyService.OnNotifyTourneyListingChanged(n));
+            Notify<NotifyTourneyDetailChanged>(WeltadorClientSessionCallbackEnum.NotifyTourneyDetailChanged, n => ManageObjectFacade.TourneyService.OnNotifyTourneyDetailChanged(n));
+            Notify<NotifyTourneyNewHandStart>(WeltadorClientSessionCallbackEnum.NotifyTourneyNewHandStart, n => ManageObjectFacade.TourneyService.OnNotifyTourneyNewHandStart(n));
+            Notify<NotifyTourneyPlayersUpdated>(WeltadorClientSessionCallbackEnum.NotifyTourneyPlayersUpdated, n => ManageObjectFacade.TourneyService.OnNotifyTourneyPlayersUpdated(n));
+            Notify<NotifyTourneyGameReady>(WeltadorClientSessionCallbackEnum.NotifyTourneyGameReady, n => ManageObjectFacade.TourneyService.OnNotifyTourneyGameReady(n));
+            Notify<NotifyTourneyDroppedOut>(WeltadorClientSessionCallbackEnum.NotifyTourneyDroppedOut, n => ManageObjectFacade.TourneyService.OnNotifyTourneyDroppedOut(n));
+            Notify<NotifyTourneyBreakTime>(WeltadorClientSessionCallbackEnum.NotifyTourneyBreakTime, n => ManageObjectFacade.TourneyService.OnNotifyTourneyBreakTime(n));
+            Notify<NotifyTourneyBlindUpParameter>(WeltadorClientSessionCallbackEnum.NotifyTourneyBlindUp, n => ManageObjectFacade.TourneyService.OnNotifyTourneyBlindUp(n));
+            Notify<NotifyTourneyLobbyPlayerChanged>(WeltadorClientSessionCallbackEnum.NotifyTourneyLobbyPlayerChanged, n => ManageObjectFacade.TourneyService.OnNotifyTourneyLobbyPlayerChanged(n));
+            Notify<NotifyTourneyStartSeating>(WeltadorClientSessionCallbackEnum.NotifyTourneyStartSeating, n => ManageObjectFacade.TourneyService.OnNotifyTourneyStartSeating(n));
+            Notify<NotifyTourneyRegistration>(WeltadorClientSessionCallbackEnum.NotifyTourneyRegistration, n => ManageObjectFacade.TourneyService.OnNotifyTourneyRegistration(n));
+            Notify<NotifyTourneyStopRegistration>(WeltadorClientSessionCallbackEnum.NotifyTourneyStopRegistration, n => ManageObjectFacade.TourneyService.OnNotifyTourneyStopRegistration(n));
+            Notify<NotifyTourneyCompleted>(WeltadorClientSessionCallbackEnum.NotifyTourneyCompleted, n => ManageObjectFacade.TourneyService.OnNotifyTourneyCompleted(n));
+        }
+
+        /// <summary>
+        /// A table list: the cash (Ring) tables go to the lobby's table list.
+        /// </summary>
+        private void OnGetTables(GetTablesResponse response)
+        {
+            if (response.Result == ResultCode.Success && response.Category == TableInformationType.Ring)
+                ManageObjectFacade.LobbyTableListModel.UpdateTables(response.Tables);
+        }
+
+        /// <summary>
+        /// The players of the table picked in the Macau lobby, shown there while it is open.
+        /// </summary>
+        private void OnGetTablePlayers(GetTablePlayersResponse response)
+        {
+            var macauLobby = ManageObjectFacade.PopupManager.Get(PopupStyle.MacauLobby) as UIPopupMacauLobby;
+            if (response.Result != ResultCode.Success || response.TablePlayers == null || macauLobby == null)
+                return;
+            macauLobby.UpdatePlayersViewModel(response.TablePlayers.TableId, response.TablePlayers.Players);
+            macauLobby.UpdateReservePlayersViewModel(response.TablePlayers.TableId, response.TablePlayers.ReservedPlayers);
         }
 
         /// <summary>
@@ -212,6 +264,11 @@ namespace Assets.Scripts.Lobby
         private void Bind<T>(WeltadorClientSessionEnum protocol, SocketCallbackBinder<T>.CurrentDispatchFunctor functor) where T : class
         {
             SessionSocketConnector.Socket.BindProtocol<T>((int)protocol, functor);
+        }
+
+        private void Notify<T>(WeltadorClientSessionCallbackEnum protocol, SocketCallbackBinder<T>.CurrentDispatchFunctor functor) where T : class
+        {
+            SessionSocketConnector.Socket.BindProtocol<T>((int)protocol, functor, true);
         }
 
         private void Publish<T>(WeltadorClientSessionEnum protocol) where T : class

@@ -108,6 +108,30 @@ namespace Weltador.Client.Protocol.Enum
         SearchPrivateRooms = 6003,
         JoinPrivateRoom = 6004,
     }
+
+    /// <summary>
+    /// Server-to-client session notifications, bound as notifies on the session channel. They take
+    /// 2xxx, as the table notifications (4xxx) follow the table requests (3xxx); the tourney pushes
+    /// sit at 25xx beside the tourney requests (15xx).
+    /// </summary>
+    public enum WeltadorClientSessionCallbackEnum
+    {
+        NotifyTourneyCreated = 2501,
+        NotifyTourneyRemoved = 2502,
+        NotifyTourneyListingChanged = 2503,
+        NotifyTourneyDetailChanged = 2504,
+        NotifyTourneyNewHandStart = 2505,
+        NotifyTourneyPlayersUpdated = 2506,
+        NotifyTourneyGameReady = 2507,
+        NotifyTourneyDroppedOut = 2508,
+        NotifyTourneyBreakTime = 2509,
+        NotifyTourneyBlindUp = 2510,
+        NotifyTourneyLobbyPlayerChanged = 2511,
+        NotifyTourneyStartSeating = 2512,
+        NotifyTourneyRegistration = 2513,
+        NotifyTourneyStopRegistration = 2514,
+        NotifyTourneyCompleted = 2515,
+    }
     
     /// <summary>
     /// Server-to-client table notifications, all within 4001–4901. This range does not overlap the
