@@ -134,11 +134,12 @@ namespace GameServer
         {
             var past = DateTime.UtcNow.Date.AddDays(-1);
             Func<string, string> file = name => site + Base + "files/" + name;
-            Func<int, string, string, string, object> notice = (id, title, text, page) => new
+            // A notice offers "not today" or "never again" (once), as its attribute says.
+            Func<int, string, string, string, bool, object> notice = (id, title, text, page, once) => new
             {
                 Id = id, Title = title, ImageUrl = file("notice_" + id + ".png"), UpdatedAt = past, ActionParam = "type=" + page, ActionType = "Page",
                 i18n = new Dictionary<string, object> { { "en", new { Title = title, Desc = text } } },
-                Description = text, Attribute = "Today", Url = (string)null, AttrPeriod = "Today", AttrRepeat = "None",
+                Description = text, Attribute = once ? "Once" : "Today", Url = site + "/notice/" + id, AttrPeriod = once ? "None" : "Today", AttrRepeat = once ? "Once" : "None",
             };
             Func<ShopItem, object> item = i => new
             {
@@ -156,7 +157,7 @@ namespace GameServer
                     MaintenanceStartTime = past, MaintenanceEndTime = past.AddHours(2), SystemMaintenanceStartTime = past, SystemMaintenanceEndTime = past.AddHours(2),
                     DisplayName = "Weltador Poker", AppName = "Weltador Poker", EnableAffiliateCode = true, CountryCodeSet = "en,ko",
                 },
-                Notices = new[] { notice(1, "Welcome to the tables", "Cash games run around the clock.", "Home"), notice(2, "Hourly Turbo", "Registration is open.", "Tourney") },
+                Notices = new[] { notice(1, "Welcome to the tables", "Cash games run around the clock.", "Home", false), notice(2, "Hourly Turbo", "Registration is open.", "Tourney", true) },
                 Banners = new[]
                 {
                     new { Id = 1, Title = "Shop", ImageUrl = file("banner_1.png"), UpdatedAt = past, ActionParam = "type=Shop", ActionType = "Page" },
@@ -200,6 +201,8 @@ namespace GameServer
                         return Fail(404, "ACCOUNT_NOT_FOUND");
                     if (account.Password == null || account.Password != value("password"))
                         return Fail(401, "INVALID_PASSWORD");
+                    if (account.LoginError != null)
+                        return Fail(403, account.LoginError);
                     break;
             }
             return new Reply { Json = new { countryCode = account.CountryCode, weltadorId = account.Number, token = _s.IssueToken(account), accessToken = _s.IssueToken(account), refreshToken = _s.IssueToken(account) } };

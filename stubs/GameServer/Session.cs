@@ -8,6 +8,7 @@ using Norsatix.Services.Protocol.Account;
 using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
 using E = Weltador.Client.Protocol.Enum.WeltadorClientSessionEnum;
+using C = Weltador.Client.Protocol.Enum.WeltadorClientSessionCallbackEnum;
 
 namespace GameServer
 {
@@ -71,6 +72,7 @@ namespace GameServer
                         {
                             a.BonusDay = DateTime.UtcNow.Date;
                             a.Balance += 1000;
+                            r = new GetDailyBonusResponse { RedeemedCount = 1, Amount = 1000, Balance = a.Balance };
                         }
                         break;
                     case E.TakeGiftBoxItem:
@@ -80,6 +82,7 @@ namespace GameServer
                             else a.Balance += gift.Amount;
                             a.Gifts.Remove(gift);
                         }
+                        r = new TakeGiftBoxItemResponse { ItemIds = ((TakeGiftBoxItemRequest)q).ItemIds, Balance = a.Balance, Ruby = a.Ruby };
                         break;
                     case E.ItemExchange:
                         var item = _s.Items.FirstOrDefault(i => i.Id == ((ItemExchangeRequest)q).ItemId && i.MarketType == "Platform");
@@ -89,6 +92,7 @@ namespace GameServer
                         {
                             a.Ruby -= (long)item.Price;
                             a.Balance += item.Amount + item.Bonus;
+                            r = new ItemExchangeResponse { Balance = a.Balance, Ruby = a.Ruby };
                         }
                         break;
                     case E.DonateChips:
@@ -153,8 +157,12 @@ namespace GameServer
                         break;
                     case E.GetBuddyMessageHistory:
                         var history = (BuddyMessageHistoryRequest)q;
-                        var messages = _s.Messages.Where(m => m.ChannelId == Channel(a.Id, history.BuddyId) && (history.ChatSeq == 0 || m.ChatSeq < history.ChatSeq)).ToList();
+                        var messages = _s.Messages.Where(m => m.ChannelId == Channel(a.Id, history.BuddyId) && (history.ChatSeq == 0 || m.ChatSeq <= history.ChatSeq)).ToList();
                         r = new BuddyMessageHistoryResponse { ChannelId = Channel(a.Id, history.BuddyId), ChatHistory = messages.Skip(history.Count > 0 ? Math.Max(0, messages.Count - history.Count) : 0).ToList() };
+                        break;
+                    case E.ReadBuddyMessage:
+                        var read = (ReadBuddyMessageRequest)q;
+                        a.LastRead[read.BuddyId] = Math.Max(read.ChatSeq, a.LastRead.ContainsKey(read.BuddyId) ? a.LastRead[read.BuddyId] : 0);
                         break;
                     case E.GetBuddyList: r = new GetBuddyListResponse { MaxBuddyCount = 100 }; break;
                     case E.SearchBuddy:
@@ -164,13 +172,19 @@ namespace GameServer
                     case E.RegisterTourneyEntry: code = Register(a, (TourneyRegistrationRequest)q); break;
                     case E.UnregisterTourneyEntry:
                         var left = _s.Tourneys.FirstOrDefault(t => t.Id == ((TourneyUnregistrationRequest)q).TourneyId);
-                        if (left == null || !_s.TourneyPlayers[left.Id].Remove(a)) code = ResultCode.ErrorNotFound;
+                        Ticket used;
+                        if (left == null || left.Status != TourneyEntryStatus.RegistrationStarted || !_s.TourneyPlayers[left.Id].Remove(a)) code = ResultCode.ErrorNotFound;
                         else
                         {
                             left.RegisteredPlayers--;
-                            a.Balance += left.BuyIn + left.EntranceFee;
+                            left.CurrentTotalPrizePool -= left.BuyIn;
+                            if (_s.TourneyTickets.TryGetValue(Tuple.Create(left.Id, a.Id), out used) && _s.TourneyTickets.Remove(Tuple.Create(left.Id, a.Id))) a.Tickets.Add(used);
+                            else a.Balance += left.BuyIn + left.EntranceFee;
+                            Changed(left, a, true);
                         }
                         break;
+                    case E.SubscribeTourney: Follow(peer, ((TourneySubscribeRequest)q).TourneyId, true); break;
+                    case E.UnsubscribeTourney: Follow(peer, ((TourneyUnsubscribeRequest)q).TourneyId, false); break;
                     case E.CreatePrivateTable: code = CreatePrivateTable(a, (CreatePrivateTableRequest)q); break;
                     case E.CreateDumpTable:
                         if (a.Balance < 100) code = ResultCode.ErrorInsufficientFunds;
@@ -222,6 +236,7 @@ namespace GameServer
                 r.Ruby = a.Ruby;
                 r.CurrentLevel = a.Level;
                 r.MaxLevel = 50;
+                r.PartnerLevel = true; // every stand-in player may open practice tables
             }
             peer.Send((int)E.Login, r);
         }
@@ -249,7 +264,7 @@ namespace GameServer
                 b.Buddies.Remove(a.Id);
         }
 
-        private static long Channel(Guid one, Guid two)
+        public static long Channel(Guid one, Guid two)
         {
             var x = (long)Weltador.Common.Utilities.GuidHelper.GetValue(one);
             var y = (long)Weltador.Common.Utilities.GuidHelper.GetValue(two);
@@ -279,10 +294,11 @@ namespace GameServer
                 return ResultCode.ErrorAlreadyExists;
             if (q.BuyInType == TourneyBuyInType.Ticket)
             {
-                var ticket = a.Tickets.FirstOrDefault(t => (q.BuyInTicketId == null || t.Id == q.BuyInTicketId) && tourney.TicketTemplateList.Contains(t.TicketTemplateId));
+                var ticket = a.Tickets.FirstOrDefault(t => (q.BuyInTicketId == null || t.Id == q.BuyInTicketId) && tourney.TicketTemplateList.Contains(t.TicketTemplateId) && t.ExpirationTime > DateTime.UtcNow);
                 if (ticket == null)
                     return ResultCode.ErrorNotFound;
                 a.Tickets.Remove(ticket);
+                _s.TourneyTickets[Tuple.Create(tourney.Id, a.Id)] = ticket;
             }
             else if (a.Balance < tourney.BuyIn + tourney.EntranceFee)
                 return ResultCode.ErrorInsufficientFunds;
@@ -290,7 +306,64 @@ namespace GameServer
                 a.Balance -= tourney.BuyIn + tourney.EntranceFee;
             players.Add(a);
             tourney.RegisteredPlayers++;
+            tourney.CurrentTotalPrizePool += tourney.BuyIn;
+            Changed(tourney, a, false);
+            if (players.Count >= tourney.Configuration.MaxPlayers)
+                StartTourney(tourney);
             return ResultCode.Success;
+        }
+
+        private void Follow(Peer peer, Guid tourneyId, bool on)
+        {
+            List<Peer> peers;
+            if (!_s.TourneyFollowers.TryGetValue(tourneyId, out peers))
+                _s.TourneyFollowers[tourneyId] = peers = new List<Peer>();
+            peers.Remove(peer);
+            if (on)
+                peers.Add(peer);
+        }
+
+        /// <summary>A tourney push to its followers and to the given sessions, each once.</summary>
+        private void Push(Guid tourneyId, C id, object notify, IEnumerable<Peer> to = null)
+        {
+            List<Peer> peers;
+            _s.TourneyFollowers.TryGetValue(tourneyId, out peers);
+            foreach (var p in (peers ?? new List<Peer>()).Concat(to ?? new Peer[0]).Distinct().Where(_s.Peers.Contains).ToList())
+                p.Send((int)id, notify);
+        }
+
+        /// <summary>A player in or out: the followers see the new count, prize pool and player list.</summary>
+        private void Changed(BriefTourneyEntryInformation t, Account a, bool removed)
+        {
+            Push(t.Id, C.NotifyTourneyLobbyPlayerChanged, new NotifyTourneyLobbyPlayerChanged { TourneyId = t.Id, RegisteredPlayers = t.RegisteredPlayers, DroppedOutPlayers = t.DropOutPlayers, CurrentPrizePool = t.CurrentTotalPrizePool, PrizeSummary = new PrizeSummary() });
+            Push(t.Id, C.NotifyTourneyPlayersUpdated, new NotifyTourneyPlayersUpdated { TourneyId = t.Id, IsDeleted = removed, UpdatedPlayerInfoes = new List<MutableTourneyPlayer> { new MutableTourneyPlayer { UserId = a.Id, NickName = a.NickName, Chips = t.Configuration.StartingChips } } });
+        }
+
+        /// <summary>A full tourney starts: one table seats its players, and each player's session is sent there.</summary>
+        private void StartTourney(BriefTourneyEntryInformation t)
+        {
+            t.Status = TourneyEntryStatus.Running;
+            t.CanRegister = false;
+            var players = _s.TourneyPlayers[t.Id];
+            var table = _s.AddTable(_s.AddType(0, t.Name, GameType.Holdem, 6, 10, 20, TableInformationType.Tourney), t.Name, false);
+            for (var i = 0; i < players.Count; i++)
+                table.Seats[i].Sit(players[i], t.Configuration.StartingChips);
+            table.Info.CurrentPlayers = players.Count;
+            _s.TourneyTables[t.Id] = table;
+            _s.StartTable(table);
+            var seated = _s.Peers.Where(p => p.Table == null && players.Contains(p.Account)).ToList();
+            Push(t.Id, C.NotifyTourneyListingChanged, new NotifyTourneyListingChanged { TourneyEntry = (TourneyEntryInformation)t }, seated);
+            Push(t.Id, C.NotifyTourneyStartSeating, new NotifyTourneyStartSeating { TourneyId = t.Id }, seated);
+            foreach (var p in seated)
+                p.Send((int)C.NotifyTourneyGameReady, new NotifyTourneyGameReady { TourneyId = t.Id, Table = TourneyTable(t.Id, table) });
+        }
+
+        private static Table TourneyTable(Guid tourneyId, GameTable table)
+        {
+            var contract = table.Contract();
+            contract.TourneyId = tourneyId;
+            contract.Level = 1;
+            return contract;
         }
 
         private ResultCode CreatePrivateTable(Account a, CreatePrivateTableRequest q)
@@ -382,7 +455,7 @@ namespace GameServer
             if (type == typeof(BuddyInformation))
                 return a.Buddies.Keys.Select(_s.Find).Where(b => b != null).Select(b => Buddy(a, b));
             if (type == typeof(BuddyChatInformation))
-                return a.Buddies.Keys.Select(b => new BuddyChatInformation { UserId = b, LastChat = _s.Messages.LastOrDefault(m => m.ChannelId == Channel(a.Id, b)) }).Where(c => c.LastChat != null);
+                return a.Buddies.Keys.Select(b => new BuddyChatInformation { UserId = b, LastChat = _s.Messages.LastOrDefault(m => m.ChannelId == Channel(a.Id, b)), LastReadChatSeq = a.LastRead.ContainsKey(b) ? a.LastRead[b] : 0 }).Where(c => c.LastChat != null);
             if (type == typeof(GiftBoxItem))
                 return a.Gifts;
             if (type == typeof(Ticket))
@@ -397,7 +470,22 @@ namespace GameServer
             {
                 var tourneyId = (Guid)q.GetType().GetField("TourneyId").GetValue(q);
                 List<Account> players;
-                return _s.TourneyPlayers.TryGetValue(tourneyId, out players) ? players.Select(x => new MutableTourneyPlayer { UserId = x.Id, NickName = x.NickName, Chips = 1500 }) : null;
+                GameTable tourneyTable;
+                _s.TourneyTables.TryGetValue(tourneyId, out tourneyTable);
+                return _s.TourneyPlayers.TryGetValue(tourneyId, out players) ? players.Select(x => new MutableTourneyPlayer { UserId = x.Id, NickName = x.NickName, Chips = 1500, TableId = tourneyTable == null ? (Guid?)null : tourneyTable.Id }) : null;
+            }
+            var tourney = q == null || q.GetType().GetField("TourneyId") == null ? null : _s.Tourneys.FirstOrDefault(t => t.Id == (Guid)q.GetType().GetField("TourneyId").GetValue(q));
+            if (type == typeof(Table))
+                return tourney != null && _s.TourneyTables.ContainsKey(tourney.Id) ? new[] { TourneyTable(tourney.Id, _s.TourneyTables[tourney.Id]) } : null;
+            if (type == typeof(TourneyDetailedEntryInformation) && tourney != null)
+            {
+                // The guaranteed pool, or the entries when larger, paid 65/35 to the first two places.
+                var pool = Math.Max(tourney.Guaranteed, tourney.CurrentTotalPrizePool);
+                return new[] { new TourneyDetailedEntryInformation { CurrentBlindStructureItemId = tourney.Status == TourneyEntryStatus.Running ? 1 : 0, BlindStartedAt = tourney.LifeCycleData.StartTime, PrizePools = new List<TourneyPrizePoolItem>
+                {
+                    new TourneyPrizePoolItem { PlaceBegin = 1, PlaceEnd = 1, Type = TourneyAwardType.Money, Award = (pool * 65 / 100).ToString() },
+                    new TourneyPrizePoolItem { PlaceBegin = 2, PlaceEnd = 2, Type = TourneyAwardType.Money, Award = (pool * 35 / 100).ToString() },
+                } } };
             }
             if (type == typeof(TourneyBlindStructureInformation))
                 return new[] { _s.BlindStructure() };

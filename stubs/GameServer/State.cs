@@ -19,10 +19,14 @@ namespace GameServer
         public long Balance, Ruby;
         public int AvatarId = 1, Level = 1;
         public bool Bot;
+        /// <summary>The platform's refusal of this account's login (ACCOUNT_SUSPENDED, NOT_FOUND_CERTIFICATION, ...), if any.</summary>
+        public string LoginError;
         public UserOptionFlag Options;
         public long DailyWinLoss;
         public DateTime BonusDay;
         public readonly Dictionary<Guid, BuddyStatus> Buddies = new Dictionary<Guid, BuddyStatus>();
+        /// <summary>The last chat message read, by buddy.</summary>
+        public readonly Dictionary<Guid, int> LastRead = new Dictionary<Guid, int>();
         public readonly List<GiftBoxItem> Gifts = new List<GiftBoxItem>();
         public readonly List<Ticket> Tickets = new List<Ticket>();
 
@@ -63,6 +67,10 @@ namespace GameServer
         public readonly List<TableType> TableTypes = new List<TableType>();
         public readonly List<BriefTourneyEntryInformation> Tourneys = new List<BriefTourneyEntryInformation>();
         public readonly Dictionary<Guid, List<Account>> TourneyPlayers = new Dictionary<Guid, List<Account>>();
+        /// <summary>The sessions following a tourney's pushes, a started tourney's table, and the tickets players entered with.</summary>
+        public readonly Dictionary<Guid, List<Peer>> TourneyFollowers = new Dictionary<Guid, List<Peer>>();
+        public readonly Dictionary<Guid, GameTable> TourneyTables = new Dictionary<Guid, GameTable>();
+        public readonly Dictionary<Tuple<Guid, Guid>, Ticket> TourneyTickets = new Dictionary<Tuple<Guid, Guid>, Ticket>();
         public readonly List<TourneyBrand> Brands = new List<TourneyBrand> { new TourneyBrand { TourneyBrandId = 1, JoinType = TourneyJoinType.Public } };
         public readonly List<TicketTemplate> TicketTemplates = new List<TicketTemplate>
         {
@@ -81,9 +89,9 @@ namespace GameServer
         public readonly PrivateTableConfig PrivateConfig = new PrivateTableConfig
         {
             Blinds = new List<PrivateTableBlind> { new PrivateTableBlind { Id = 1, SmallBlind = 1, BigBlind = 2 }, new PrivateTableBlind { Id = 2, SmallBlind = 5, BigBlind = 10 }, new PrivateTableBlind { Id = 3, SmallBlind = 25, BigBlind = 50 } },
-            BuyIns = new List<PrivateTableBuyIn> { new PrivateTableBuyIn { Id = 1, Multiplier = 20 }, new PrivateTableBuyIn { Id = 2, Multiplier = 50 }, new PrivateTableBuyIn { Id = 3, Multiplier = 100 } },
+            BuyIns = new List<PrivateTableBuyIn> { new PrivateTableBuyIn { Id = 1, Multiplier = 20, Available = PrivateTableAvailableLabel.Advanced }, new PrivateTableBuyIn { Id = 2, Multiplier = 50, Available = PrivateTableAvailableLabel.Advanced }, new PrivateTableBuyIn { Id = 3, Multiplier = 100, Available = PrivateTableAvailableLabel.Advanced }, new PrivateTableBuyIn { Id = 4, Multiplier = 200 } },
             Fees = new List<PrivateTableFee> { new PrivateTableFee { Id = 1, Value = 0 }, new PrivateTableFee { Id = 2, Value = 0.05f } },
-            MaxPlayers = new List<PrivateTableMaxPlayer> { new PrivateTableMaxPlayer { Id = 1, Value = 2 }, new PrivateTableMaxPlayer { Id = 2, Value = 6 }, new PrivateTableMaxPlayer { Id = 3, Value = 9 } },
+            MaxPlayers = new List<PrivateTableMaxPlayer> { new PrivateTableMaxPlayer { Id = 1, Value = 2 }, new PrivateTableMaxPlayer { Id = 2, Value = 6 }, new PrivateTableMaxPlayer { Id = 3, Value = 7 }, new PrivateTableMaxPlayer { Id = 4, Value = 9 } },
             TimeBetting = new List<PrivateTableTimeBetting> { new PrivateTableTimeBetting { Id = 1, Value = 15 }, new PrivateTableTimeBetting { Id = 2, Value = 20 }, new PrivateTableTimeBetting { Id = 3, Value = 30 } },
             DecayTime = 24,
             ManagerInfo = new PrivateTableManagerInfo { MaxCreatePrivateTablePerUser = 3, MaxPrivateTablePlayers = 9 },
@@ -100,15 +108,31 @@ namespace GameServer
             var alice = AddAccount("alice", "alice123", "Alice", 100000);
             var bob = AddAccount("bob", "bob123", "Bob", 100000);
             alice.Buddies[bob.Id] = bob.Buddies[alice.Id] = BuddyStatus.Friends;
+            AddAccount("carol", "carol123", "Carol", 100000);
+            var dave = AddAccount("dave", "dave123", "Dave", 100000);
+            alice.Buddies[dave.Id] = BuddyStatus.WaitingYouFriend;
+            dave.Buddies[alice.Id] = BuddyStatus.SentfriendWaiting;
+            AddAccount("guest_user01", "guest01", null, 10000);
+            AddAccount("fb:fb1001", null, "Fiona", 100000);
+            foreach (var refused in new[] { "ACCOUNT_SUSPENDED", "NOT_FOUND_CERTIFICATION", "EXPIRED_CERTIFICATION" })
+                AddAccount(refused.ToLowerInvariant(), "refused1", null, 0).LoginError = refused;
+            Messages.Add(new BuddyMessageInfo { ChannelId = SessionServer.Channel(alice.Id, bob.Id), ChatSeq = 1, SenderUserId = bob.Id, Message = "Good game, you IDIOT!", ChatTime = DateTime.UtcNow.AddHours(-1) });
             AddTable(AddType(1, "NL Hold'em 1/2", GameType.Holdem, 6, 1, 2, TableInformationType.Ring), "Lisbon", true);
             AddTable(AddType(2, "NL Hold'em 5/10", GameType.Holdem, 9, 5, 10, TableInformationType.Ring), "Oslo", true);
             AddTable(AddType(3, "NL Hold'em 25/50", GameType.Holdem, 6, 25, 50, TableInformationType.Ring), "Kyoto", true);
             AddTable(AddType(4, "PL Omaha 10/20", GameType.Omaha, 6, 10, 20, TableInformationType.Ring), "Quito", true);
             var now = DateTime.UtcNow;
+            AddPrivateTable(bob, "Bob Home Game", false);
+            AddPrivateTable(bob, "Bob Invite Table", false).Members[alice.Id] = TableMemberState.Invited;
             AddTourney("Sunday Million", TourneyEntryStatus.Announced, now.AddHours(2), 1000, 100);
             AddTourney("Hourly Turbo", TourneyEntryStatus.RegistrationStarted, now.AddMinutes(30), 100, 10);
             AddTourney("Daily Freeroll", TourneyEntryStatus.Running, now.AddMinutes(-20), 0, 0);
             AddTourney("Saturday Deepstack", TourneyEntryStatus.Completed, now.AddDays(-1), 500, 50);
+            // Starts as soon as a second player joins the bot already in.
+            var sprint = AddTourney("Heads-Up Sprint", TourneyEntryStatus.RegistrationStarted, now.AddMinutes(10), 50, 5);
+            sprint.Configuration.MaxPlayers = 2;
+            TourneyPlayers[sprint.Id].Add(AddBot());
+            sprint.RegisteredPlayers = 1;
         }
 
         public Account AddAccount(string name, string password, string nickName, long balance)
@@ -148,7 +172,9 @@ namespace GameServer
         {
             var type = new TableType
             {
-                Id = id, Name = name, GameType = gameType, GameBuyInType = GameBuyInType.Normal, MaxPlayers = maxPlayers, Category = category, JoinType = JoinGameType.Manual, StageId = 1,
+                Id = id, Name = name, GameType = gameType, GameBuyInType = GameBuyInType.Normal, MaxPlayers = maxPlayers, Category = category, JoinType = JoinGameType.Manual,
+                // Each cash stake of a game type is a stage of its own (the lobby pairs Hold'em and Omaha by stage).
+                StageId = category == TableInformationType.Ring ? TableTypes.Count(t => t.GameType == gameType) + 1 : 1,
                 Stake = new Stake { SmallBlind = smallBlind, BigBlind = bigBlind, MinBuyIn = bigBlind * 20, MaxBuyIn = bigBlind * 100 },
             };
             if (category == TableInformationType.Ring)
@@ -165,18 +191,30 @@ namespace GameServer
             return table;
         }
 
-        private void AddTourney(string name, TourneyEntryStatus status, DateTime start, long buyIn, long fee)
+        /// <summary>A private table of the owner's, 1/2 blinds, six seats.</summary>
+        public GameTable AddPrivateTable(Account owner, string name, bool isAutoRegister)
         {
-            var tourney = new BriefTourneyEntryInformation
+            var table = AddTable(AddType(0, "Private", GameType.Holdem, 6, 1, 2, TableInformationType.Private), name, false);
+            table.Info.Topic = name + " topic";
+            table.Info.TableForPrivate = new TableForPrivate { Owner = owner.Contract(), CoverImageId = 1, IsAutoRegister = isAutoRegister, TimeBetting = 15 };
+            table.Members[owner.Id] = TableMemberState.Registered;
+            table.Info.MemberCount = 1;
+            return table;
+        }
+
+        private TourneyEntryInformation AddTourney(string name, TourneyEntryStatus status, DateTime start, long buyIn, long fee)
+        {
+            var tourney = new TourneyEntryInformation
             {
                 Id = Guid.NewGuid(), Name = name, Names = new List<LocaleNameInfo> { new LocaleNameInfo { CountryCode = "EN", Name = name } },
                 TourneyBrandId = 1, BrandName = "Weltador", Status = status, AllowBuyInTypes = TourneyBuyInType.Cash | TourneyBuyInType.Ticket, BuyIn = buyIn, EntranceFee = fee,
-                TicketTemplateList = new List<int> { 1 }, CanRegister = status == TourneyEntryStatus.RegistrationStarted, Guaranteed = buyIn * 100,
+                TicketTemplateList = new List<int> { 1 }, CanRegister = status == TourneyEntryStatus.RegistrationStarted, Guaranteed = buyIn * 100, PrizeSummary = new PrizeSummary(),
                 Configuration = new TourneyConfiguration { GameType = (int)GameType.Holdem, GameLimitType = (int)GameLimitType.NoLimit, StartingChips = 1500, MinPlayers = 2, MaxPlayers = 180 },
                 LifeCycleData = new TourneyLifeCycleData { RegistrationTime = start.AddHours(-1), StartTime = start, EndTime = status == TourneyEntryStatus.Completed ? start.AddHours(3) : default(DateTime), SeatingDuration = TimeSpan.FromMinutes(5) },
             };
             Tourneys.Add(tourney);
             TourneyPlayers[tourney.Id] = new List<Account>();
+            return tourney;
         }
 
         public TourneyBlindStructureInformation BlindStructure()

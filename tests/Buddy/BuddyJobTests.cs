@@ -1,6 +1,11 @@
+using System.Linq;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.Services;
+using Assets.Scripts.UI;
+using Norsatix.Services.Protocol.Account;
 using Tests.Support;
+using Weltador.Common;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests.Buddy
 {
@@ -8,14 +13,50 @@ namespace Tests.Buddy
     public class BuddyJobTests
     {
         readonly ClientFixture _f;
-        readonly ITestOutputHelper _out;
-        public BuddyJobTests(ClientFixture f, ITestOutputHelper o) { _f = f; _out = o; }
+        public BuddyJobTests(ClientFixture f) { _f = f; }
+
+        static BuddyInformation Find(string nickName)
+        {
+            return ManageObjectFacade.BuddyManager.BuddyList.Values.FirstOrDefault(b => b.NickName == nickName);
+        }
 
         [Fact]
-        public void Smoke()
+        public void BuddiesListChatSearchRequestAndAnswer()
         {
-            _f.RunUntil(() => false, 2);
-            _out.WriteLine(_f.Do("show"));
+            var buddies = ManageObjectFacade.BuddyManager;
+            Assert.True(_f.RunUntil(() => buddies.SubscribedBuddyList.Value != null && buddies.SubscribedBuddyList.Value.Any(b => b.NickName == "Bob")));
+            Assert.False(Find("Bob").IsOnline);
+            Assert.Contains(buddies.InvitedBuddyList.Value, b => b.NickName == "Dave");
+
+            // Bob's message waits unread; opening the chat shows it masked and marks it read.
+            var chat = buddies.GetBuddyMessageModel(Find("Bob"));
+            Assert.True(_f.RunUntil(() => chat.UnreadCount == 1));
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.BuddyChatting, Find("Bob"));
+            _f.RunUntil(() => false, 0.5f);
+            var screen = _f.Do("show");
+            Assert.Contains("Good game, you *****!", screen);
+            Assert.DoesNotContain("IDIOT", screen);
+            Assert.Equal(0, chat.UnreadCount);
+            ManageObjectFacade.PopupManager.GetPopupListAll().First(p => p.IsActive && p.GetType().Name == "UIPopupBuddyChatting").Hide();
+
+            // Search, ask Carol, take the request back.
+            SocketClientProtocolSender.Instance.SearchBuddy("caro");
+            Assert.True(_f.RunUntil(() => buddies.SearchBuddyList.Value != null && buddies.SearchBuddyList.Value.Any(b => b.NickName == "Carol")));
+            var carol = buddies.SearchBuddyList.Value.First(b => b.NickName == "Carol");
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, carol);
+            _f.Do("click AddBuddyButton");
+            Assert.True(_f.RunUntil(() => Find("Carol") != null && Find("Carol").BuddyStatus == BuddyStatus.SentfriendWaiting));
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Carol"));
+            _f.Do("click AddBuddyButton");
+            Assert.True(_f.RunUntil(() => Find("Carol") == null));
+
+            // Accept Dave's request, then remove him again.
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Dave"));
+            _f.Do("click AddBuddyButton");
+            Assert.True(_f.RunUntil(() => Find("Dave") != null && Find("Dave").BuddyStatus == BuddyStatus.Friends));
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Dave"));
+            _f.Do("click AddBuddyButton");
+            Assert.True(_f.RunUntil(() => Find("Dave") == null));
         }
     }
 }

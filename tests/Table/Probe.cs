@@ -19,6 +19,7 @@ namespace Tests.Table
         [Fact]
         public void Join()
         {
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => System.IO.File.WriteAllText("/tmp/htj/crash.txt", e.ExceptionObject.ToString());
             server::GameServer.StandIn.Pace = 0.2;
             var si = (server::GameServer.StandIn)typeof(ClientFixture).GetField("_standIn", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
             var t = si.State.Tables.Values.First(x => x.Info.Name.Id == "Lisbon");

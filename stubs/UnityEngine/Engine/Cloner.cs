@@ -27,6 +27,7 @@ namespace UnityEngine
                 clone.SetActiveSilently(false);
                 Place(clone, null, parent, worldStays, at);
                 var root = src.m_RecipeType == typeof(void) ? null : clone.AddComponent(src.m_RecipeType);
+                if (src.m_Recipe != null) Resources.Build(clone, src.m_Recipe);
                 if (original is Component oc) map[oc] = oc.GetType() == src.m_RecipeType ? root : clone.GetComponent(oc.GetType());
             }
             else

@@ -12,6 +12,7 @@ namespace UnityEngine
         internal SceneManagement.Scene m_Scene;
         internal bool m_IsAsset;          // a prefab made by Resources.Load: out of every scene, never active
         internal Type m_RecipeType;       // for a prefab: the root component type Instantiate builds afresh
+        internal string[] m_Recipe;       // for a prefab from a .prefab file: its lines (root type, then children)
         bool m_ActiveSelf = true;
         readonly Transform m_Transform;
 

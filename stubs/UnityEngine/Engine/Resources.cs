@@ -4,7 +4,10 @@
 // AppContext.BaseDirectory). Load<TextAsset>("Data/x") reads the first Roots/Data/x.* file (names matched ignoring case),
 // else a resource embedded from a Resources folder (manifest name ending ".Resources.Data.x.<ext>").
 // A prefab path gives a prefab whose root component is the type named by the last path segment
-// ("UI/Popup/Lobby/SubPageMain" -> SubPageMain); Instantiate builds a fresh object from it.
+// ("UI/Popup/Lobby/SubPageMain" -> SubPageMain), or by the text of a Roots/<path>.prefab file where the two differ;
+// Instantiate builds a fresh object from it. Further lines of a .prefab file add children before anything wakes:
+// "PATH: Type Type" (an object at PATH below the root with those components; "Slot*3" makes Slot0..Slot2) and
+// "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -81,11 +84,48 @@ namespace UnityEngine
             var name = LastSegment(path);
             var go = new GameObject(name) { m_IsAsset = true };
             var type = FindComponentType(name);
+            var file = FindFile(path);
+            if (file != null && file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase))
+            {
+                go.m_Recipe = File.ReadAllLines(file).Select(l => l.Split('#')[0].Trim()).Where(l => l.Length > 0).ToArray();
+                type = FindComponentType(go.m_Recipe[0]);
+            }
             go.m_RecipeType = type ?? typeof(void);
             if (type != null) go.AddComponent(type);
             else Debug.LogWarning("Resources.Load(\"" + path + "\"): no component type named " + name + "; the prefab is an empty object.");
             return go;
         }
+
+        /// <summary>Adds the children a .prefab recipe names (lines after the first) to a fresh instance.</summary>
+        internal static void Build(GameObject root, string[] recipe)
+        {
+            foreach (var line in recipe.Skip(1))
+            {
+                var colon = line.IndexOf(':');
+                string left = line.Substring(0, colon).Trim(), field = null;
+                var items = line.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (left.Contains('.')) { field = left.Substring(left.IndexOf('.') + 1); left = left.Substring(0, left.IndexOf('.')); }
+                foreach (var path in Expand(left))
+                {
+                    var t = root.transform;
+                    foreach (var part in path.Split('/'))
+                        t = t.Find(part) ?? new GameObject(part).transform.With(c => c.SetParent(t, false));
+                    if (field == null) { foreach (var n in items) if (t.gameObject.GetComponent(FindComponentType(n)) == null) t.gameObject.AddComponent(FindComponentType(n)); continue; }
+                    var c = t.gameObject.GetComponents<Component>().Select(x => new { x, f = x.GetType().GetField(field) }).First(x => x.f != null);
+                    var et = c.f.FieldType.IsArray ? c.f.FieldType.GetElementType() : c.f.FieldType.GetGenericArguments()[0];
+                    var values = items.SelectMany(Expand).Select(n => t.Find(n).gameObject).Select(g => et == typeof(GameObject) ? (object)g : g.GetComponent(et)).ToList();
+                    var list = c.f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(et, values.Count) : (System.Collections.IList)Activator.CreateInstance(c.f.FieldType);
+                    for (int i = 0; i < values.Count; i++) if (list.IsFixedSize) list[i] = values[i]; else list.Add(values[i]);
+                    c.f.SetValue(c.x, list);
+                }
+            }
+        }
+        static IEnumerable<string> Expand(string name)
+        {
+            var star = name.LastIndexOf('*');
+            return star < 0 ? new[] { name } : Enumerable.Range(0, int.Parse(name.Substring(star + 1))).Select(i => name.Substring(0, star) + i);
+        }
+        static T With<T>(this T o, Action<T> a) { a(o); return o; }
 
         internal static Type FindComponentType(string name)
         {

@@ -130,6 +130,8 @@ namespace Assets.Scripts.Billing
             if (_billingManager is IInAppBillingManager)
             {
                 OnBillingCompleted = onPurchaseCompleted;
+                // A refused purchase reaches the caller too, whose callback shows it (IsSuccess false).
+                OnErrorReceived += onPurchaseCompleted;
             }
 
             _billingManager.Purchase(item);

@@ -132,7 +132,6 @@ namespace Assets.Scripts.Lobby
             // opens the table the server picked (no seat chosen: the table reserves one).
             Bind<EnterLobbyResponse>(WeltadorClientSessionEnum.EnterLobby, r => ManageObjectFacade.LobbyViewModel.IsInitializedLobby.Value = r.Result == ResultCode.Success);
             Bind<GetTableTypesResponse>(WeltadorClientSessionEnum.GetTableTypes, r => ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value = r.TableTypes == null ? new TableType[0] : r.TableTypes.ToArray());
-            Bind<GetTablesResponse>(WeltadorClientSessionEnum.GetTables, OnGetTables);
             Bind<GetTablePlayersResponse>(WeltadorClientSessionEnum.GetTablePlayers, OnGetTablePlayers);
             Bind<JoinCashGameResponse>(WeltadorClientSessionEnum.JoinCashGame, r =>
             {
@@ -158,6 +157,23 @@ namespace Assets.Scripts.Lobby
             Bind<TourneyUnsubscribeResponse>(WeltadorClientSessionEnum.UnsubscribeTourney, r => ManageObjectFacade.TourneyService.OnUnsubscribeTourney(r));
             Bind<TourneyGetTablesResponse>(WeltadorClientSessionEnum.GetTourneyTables, r => ManageObjectFacade.TourneyService.OnGetTourneyTables(r));
             Bind<TourneyGetReconnectInformationResponse>(WeltadorClientSessionEnum.GetTourneyReconnectInformation, r => ManageObjectFacade.TourneyService.OnGetTourneyReconnectInformation(r));
+            Bind<GetTicketTemplatesResponse>(WeltadorClientSessionEnum.GetTicketTemplates, r => ManageObjectFacade.TourneyService.TicketTemplastes = r.TicketTemplates);
+
+            // Gifts, free chips and in-game purchases; the hero's chips and ruby follow each reply.
+            Bind<GetGiftBoxItemListResponse>(WeltadorClientSessionEnum.GetGiftBoxItemList, r =>
+            {
+                ManageObjectFacade.LobbyViewModel.GiftBoxItems.Clear();
+                foreach (var gift in r.GiftBoxItems ?? new System.Collections.Generic.List<GiftBoxItem>())
+                    ManageObjectFacade.LobbyViewModel.GiftBoxItems.Add(gift);
+            });
+            Bind<TakeGiftBoxItemResponse>(WeltadorClientSessionEnum.TakeGiftBoxItem, OnTakeGift);
+            Bind<GetDailyBonusResponse>(WeltadorClientSessionEnum.GetDailyBonus, OnDailyBonus);
+            Bind<ItemExchangeResponse>(WeltadorClientSessionEnum.ItemExchange, r =>
+            {
+                if (r.Result == ResultCode.Success)
+                    SetBalance(r.Balance, r.Ruby);
+                ManageObjectFacade.LobbyViewModel.StatePurchase.Value = r.Result == ResultCode.Success ? StatePurchase.Success : StatePurchase.Fail;
+            });
 
             // Replies the popups wait for through MessageBroker.
             Publish<GetUserExtraInfoResponse>(WeltadorClientSessionEnum.GetUserExtraInfo);
@@ -169,12 +185,37 @@ namespace Assets.Scripts.Lobby
             Publish<DonateChipsResponse>(WeltadorClientSessionEnum.DonateChips);
             Publish<GetMultiTablePlayersResponse>(WeltadorClientSessionEnum.GetMultiTablePlayers);
             Publish<GetPrivateTableInfoResponse>(WeltadorClientSessionEnum.GetPrivateTableInfo);
+            Publish<GetLeaderBoardResponse>(WeltadorClientSessionEnum.GetLeaderBoard);
+            Bind<GetTicketsResponse>(WeltadorClientSessionEnum.GetTickets, r => ManageObjectFacade.HeroModel.Tickets.Value = r.Tickets ?? new System.Collections.Generic.List<Ticket>());
+
+            // Buddies: the list with its chats, search results and each request's answer go to the buddy manager; a sent
+            // message comes back numbered among the list's last chats.
+            Bind<GetBuddyListResponse>(WeltadorClientSessionEnum.GetBuddyList, r =>
+            {
+                ManageObjectFacade.BuddyManager.MaxBuddyCount = r.MaxBuddyCount;
+                ManageObjectFacade.BuddyManager.SetBuddyList(r.BuddyList);
+                ManageObjectFacade.BuddyManager.SetBuddyChats(r.BuddyChatList);
+            });
+            Bind<SearchBuddyResponse>(WeltadorClientSessionEnum.SearchBuddy, r => ManageObjectFacade.BuddyManager.SearchBuddyList.Value = r.SearchList == null ? new BuddyInformation[0] : r.SearchList.ToArray());
+            Bind<RequestAddBuddyResponse>(WeltadorClientSessionEnum.RequestAddBuddy, r => OnBuddyAnswer(r, r.TargetUserId, BuddyStatus.SentfriendWaiting));
+            Bind<AcceptAddBuddyResponse>(WeltadorClientSessionEnum.AcceptAddBuddy, r => OnBuddyAnswer(r, r.TargetUserId, BuddyStatus.Friends));
+            Bind<CancelAddBuddyResponse>(WeltadorClientSessionEnum.CancelAddBuddy, r => OnBuddyAnswer(r, r.TargetUserId, BuddyStatus.Deleted));
+            Bind<DeclineAddBuddyResponse>(WeltadorClientSessionEnum.DeclineAddBuddy, r => OnBuddyAnswer(r, r.TargetUserId, BuddyStatus.Deleted));
+            Bind<UnsubscribeBuddyResponse>(WeltadorClientSessionEnum.UnsubscribeBuddy, r => OnBuddyAnswer(r, r.TargetUserId, BuddyStatus.Deleted));
+            Bind<SendBuddyMessageResponse>(WeltadorClientSessionEnum.SendBuddyMessage, r => { if (r.Result == ResultCode.Success) SocketClientProtocolSender.Instance.GetBuddyList(); });
+            Bind<BuddyMessageHistoryResponse>(WeltadorClientSessionEnum.GetBuddyMessageHistory, r =>
+            {
+                ManageObjectFacade.BuddyManager.AddMessageHistory(r);
+                ManageObjectFacade.LobbyViewModel.CanUpdateBuddyMessageHistory = true;
+            });
 
             // Private and practice tables. GetTables serves every category: the other categories are the cash-game lobby's.
             Bind<GetTablesResponse>(WeltadorClientSessionEnum.GetTables, r =>
             {
                 if (r.Category == TableInformationType.Private)
                     ManageObjectFacade.PrivateTableManager.OnGetTables(r);
+                else
+                    OnGetTables(r);
             });
             Bind<GetPrivateTableTemplateResponse>(WeltadorClientSessionEnum.GetPrivateTableTemplate, r => ManageObjectFacade.PrivateTableManager.Config = r.Config);
             Bind<GetUserTablesResponse>(WeltadorClientSessionEnum.GetUserTables, r => ManageObjectFacade.PrivateTableManager.OnGetUserTables(r));
@@ -259,6 +300,58 @@ namespace Assets.Scripts.Lobby
                 SystemAlert.SetMessage("AlertLabel", response.Result.ToString(), ButtonType.Ok).SetDialog(DialogType.Modal);
             }
             ManageObjectFacade.MultiTableManager.OpenNewTable(response.Token, response.Result == ResultCode.Success ? response.TableId : Guid.Empty);
+        }
+
+        /// <summary>
+        /// A buddy request's answer: the buddy takes its new status, or the error is shown.
+        /// </summary>
+        private void OnBuddyAnswer(Response response, Guid userId, BuddyStatus status)
+        {
+            var buddy = ManageObjectFacade.BuddyManager.GetBuddyInformation(userId);
+            if (response.Result != ResultCode.Success)
+            {
+                SystemAlert.SetMessage("AlertLabel", response.Result.ToString(), ButtonType.Ok).SetDialog(DialogType.Modal);
+            }
+            else if (buddy != null)
+            {
+                buddy.BuddyStatus = status;
+                ManageObjectFacade.BuddyManager.AddBuddyInformation(buddy);
+            }
+        }
+
+        /// <summary>
+        /// Taken gifts: the open gift popup animates and drops them (an empty list re-enables its
+        /// buttons after a refusal); with the popup closed they are dropped here.
+        /// </summary>
+        private void OnTakeGift(TakeGiftBoxItemResponse response)
+        {
+            var ids = response.Result == ResultCode.Success && response.ItemIds != null ? response.ItemIds : new long[0];
+            if (response.Result == ResultCode.Success)
+                SetBalance(response.Balance, response.Ruby);
+            UIPopupGift.GiftItemBroker.Publish(ids);
+            foreach (var gift in ManageObjectFacade.LobbyViewModel.GiftBoxItems.Where(g => ids.Contains(g.ItemId)).ToList())
+                ManageObjectFacade.LobbyViewModel.GiftBoxItems.Remove(gift);
+        }
+
+        /// <summary>
+        /// The free chips: the popup shows today's count and the chips; a refusal shows its result.
+        /// </summary>
+        private void OnDailyBonus(GetDailyBonusResponse response)
+        {
+            if (response.Result != ResultCode.Success)
+            {
+                SystemAlert.SetMessage("AlertLabel", response.Result.ToString(), ButtonType.Ok).SetDialog(DialogType.Modal);
+                return;
+            }
+            SetBalance(response.Balance, ManageObjectFacade.HeroModel.Ruby.Value);
+            ManageObjectFacade.HeroModel.RemainPromotionCount.Value = response.RemainPromotionCount;
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.DailyBonus, response.RedeemedCount, response.Amount);
+        }
+
+        private static void SetBalance(long balance, long ruby)
+        {
+            ManageObjectFacade.HeroModel.Balance.Value = balance;
+            ManageObjectFacade.HeroModel.Ruby.Value = ruby;
         }
 
         private void Bind<T>(WeltadorClientSessionEnum protocol, SocketCallbackBinder<T>.CurrentDispatchFunctor functor) where T : class

@@ -54,5 +54,7 @@ namespace Assets.Scripts.UI
         DonateChips,
         CustomImageSelect,
         BuddyChatting,
+        DailyBonus,
+        RubyBack,
     }
 }

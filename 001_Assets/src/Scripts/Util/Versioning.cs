@@ -15,9 +15,9 @@ namespace Assets.Scripts.Util
         public static int GetVersionCode(string version)
         {
             // Each part is packed into one byte, so parts must be 0 to 255. int.Parse throws on
-            // non-numeric parts. Only one zero is appended, so "1.0" packs as three bytes.
+            // non-numeric parts. Missing parts are zero, so "1.0" packs as "1.0.0.0".
             var parts = version.Split('.').Select(int.Parse).ToList();
-            if (parts.Count < 4)
+            while (parts.Count < 4)
             {
                 parts.Add(0);
             }

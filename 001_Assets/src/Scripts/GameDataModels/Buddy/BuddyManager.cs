@@ -17,6 +17,7 @@ namespace Assets.Scripts.GameDataModels.Buddy
     {
         private readonly Dictionary<Guid, BuddyMessageModel> _messageModels = new Dictionary<Guid, BuddyMessageModel>();
         private readonly Subject<BuddyInformation> _updateBuddyInformation = new Subject<BuddyInformation>();
+        private readonly Dictionary<long, Guid> _chatChannels = new Dictionary<long, Guid>();
 
         /// <summary>
         /// Every buddy the hero has or asked for, by user id.
@@ -92,6 +93,53 @@ namespace Assets.Scripts.GameDataModels.Buddy
                 _messageModels.Add(buddy.UserId, messageModel);
             }
             return messageModel;
+        }
+
+        /// <summary>
+        /// The buddy list's chat state: each buddy's last message and read mark; it also tells
+        /// whose chat a channel is.
+        /// </summary>
+        public void SetBuddyChats(IEnumerable<BuddyChatInformation> chats)
+        {
+            foreach (var chat in chats ?? new BuddyChatInformation[0])
+            {
+                var messageModel = GetBuddyMessageModel(GetBuddyInformation(chat.UserId));
+                if (messageModel == null || chat.LastChat == null)
+                    continue;
+                _chatChannels[chat.LastChat.ChannelId] = chat.UserId;
+                messageModel.LastReadChatSeq = Math.Max(messageModel.LastReadChatSeq, chat.LastReadChatSeq);
+                messageModel.AddMessage(ToBubbleMessage(chat.LastChat));
+                messageModel.UpdateReadCount();
+            }
+        }
+
+        /// <summary>
+        /// Older messages of one chat, found by its channel or by the buddy who wrote in it.
+        /// </summary>
+        public void AddMessageHistory(BuddyMessageHistoryResponse history)
+        {
+            Guid buddyId;
+            var fromBuddy = history.ChatHistory.FirstOrDefault(message => message.SenderUserId != ManageObjectFacade.HeroModel.UserId);
+            if (!_chatChannels.TryGetValue(history.ChannelId, out buddyId) && fromBuddy != null)
+                buddyId = fromBuddy.SenderUserId;
+            var messageModel = GetBuddyMessageModel(GetBuddyInformation(buddyId));
+            if (messageModel == null)
+                return;
+            _chatChannels[history.ChannelId] = buddyId;
+            foreach (var message in history.ChatHistory)
+                messageModel.AddMessage(ToBubbleMessage(message));
+        }
+
+        private BubbleMessageModel ToBubbleMessage(BuddyMessageInfo message)
+        {
+            var hero = ManageObjectFacade.HeroModel;
+            var sender = GetBuddyInformation(message.SenderUserId);
+            return new BubbleMessageModel
+            {
+                UserId = message.SenderUserId, IsLocal = message.SenderUserId == hero.UserId, SendBubbleType = SendBubbleType.Text,
+                NickName = sender == null ? hero.NickName : sender.NickName, AvatarId = sender == null ? hero.AccountViewModel.Value.AvatarId : sender.AvatarId,
+                Message = message.Message, ChatSeq = message.ChatSeq, DateTime = message.ChatTime,
+            };
         }
 
         private void UpdateLists()

@@ -53,7 +53,12 @@ namespace Assets.Scripts.UI.Popup
                     return;
                 }
 
-                ManageObjectFacade.FlowManager.AddSubPopup(ServiceProvider.Instance.PublishTarget.Equals(PublishTarget.Korea) ? PopupStyle.SignUpKorea : PopupStyle.SignUpGlobal);
+                // The new account's id goes into the id field, as in the mobile login.
+                System.Action<string> complete = id => { _loginView.InputFieldId.text = id; _loginView.InputFieldPassword.text = string.Empty; };
+                if (ServiceProvider.Instance.PublishTarget.Equals(PublishTarget.Korea))
+                    ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.SignUpKorea, new UIPopupSignUpKorea.SignUpData { Di = string.Empty, Name = "PcTest", BirthDay = "19740101", CompleteAction = complete });
+                else
+                    ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.SignUpGlobal, new UIPopupSignUpGlobal.SignUpData { CompleteAction = complete });
             }).AddTo(gameObject);
 
             _loginView.ForgotPasswordButton.OnClickAsObservable().Subscribe(_ =>

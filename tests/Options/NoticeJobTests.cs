@@ -1,0 +1,31 @@
+using Assets.Scripts.GameDataModels;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.UI;
+using Tests.Support;
+using Xunit;
+
+namespace Tests.Options
+{
+    [Collection("client")]
+    public class NoticeJobTests
+    {
+        readonly ClientFixture _f;
+        public NoticeJobTests(ClientFixture f) { _f = f; }
+
+        [Fact]
+        public void ANoticeFromTheConfigStaysAwayForTheDayWhenAskedTo()
+        {
+            ManageObjectFacade.NoticeWebViewManager.DeleteKey();
+            ManageObjectFacade.NoticeWebViewManager.CheckNotice(OpenType.Page, OpenPageType.Home);
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.WebView), 2));
+            Assert.Contains("Welcome to the tables", _f.Do("show"));
+            _f.Do("toggle TodayToggle");
+            _f.Do("click CloseButton");
+            Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.WebView), 2));
+
+            ManageObjectFacade.NoticeWebViewManager.CheckNotice(OpenType.Page, OpenPageType.Home);
+            _f.RunUntil(() => false, 0.5f);
+            Assert.False(_f.IsOpen(PopupStyle.WebView));
+        }
+    }
+}

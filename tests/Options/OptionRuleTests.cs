@@ -1,0 +1,135 @@
+using System.Collections.Generic;
+using Assets.Scripts.GameDataModels;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.Services;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup;
+using Assets.Scripts.Util;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Options
+{
+    public class OptionRuleTests
+    {
+        /// <summary>The notice manager with its popup replaced by a list of what it opened.</summary>
+        class Notices : NoticeManager
+        {
+            public readonly List<Notice> Opened = new List<Notice>();
+            protected override void OpenNotice(Notice notice) { Opened.Add(notice); }
+            public void Check(params Notice[] notices) { CheckNotice(notices); }
+            public void Reply(Notice notice, bool today, bool once) { OnReceivedMessage(new UIPopupWebView.RecieveMessage { Url = notice.Url, IsToday = today, IsOnce = once }); }
+        }
+
+        static readonly Notice Daily = new Notice { Id = 1, Url = "http://notice/1", Attribute = AttributeType.Today, AttrPeriod = AttrPeriod.Today };
+        static readonly Notice Once = new Notice { Id = 2, Url = "http://notice/2", Attribute = AttributeType.Once, AttrRepeat = AttrRepeat.Once };
+        static readonly Notice Plain = new Notice { Id = 3, Url = "http://notice/3" };
+
+        public OptionRuleTests()
+        {
+            if (ManageObjectFacade.TimeZoneService == null)
+            {
+                ManageObjectFacade.TimeZoneService = new TimeZoneService();
+                ManageObjectFacade.TimeZoneService.Initialize();
+            }
+            new Notices().DeleteKey();
+        }
+
+        [Fact]
+        public void NoticesOpenOneAfterAnotherAsEachIsAnswered()
+        {
+            var notices = new Notices();
+            notices.Check(Daily, Once, Plain);
+            Assert.Equal(new[] { Daily }, notices.Opened);
+            notices.Reply(Daily, false, false);
+            notices.Reply(Once, false, false);
+            Assert.Equal(new[] { Daily, Once, Plain }, notices.Opened);
+        }
+
+        [Theory]
+        [InlineData(1, true, false, false)]    // "not today" hides a daily notice after a restart
+        [InlineData(1, false, false, true)]    // closed without the box: shown again
+        [InlineData(2, false, true, false)]    // "never again" hides a once notice
+        [InlineData(2, false, false, true)]
+        [InlineData(3, true, true, true)]      // a notice without either rule always shows
+        public void TheSavedChoiceDecidesWhetherANoticeShowsAgain(int id, bool today, bool once, bool shownAgain)
+        {
+            var notice = new[] { Daily, Once, Plain }[id - 1];
+            var first = new Notices();
+            first.Check(notice);
+            first.Reply(notice, today, once);
+
+            var restarted = new Notices();
+            restarted.Check(notice);
+            Assert.Equal(shownAgain, restarted.Opened.Count == 1);
+        }
+
+        [Fact]
+        public void ADayOfAnotherDateDoesNotHideADailyNotice()
+        {
+            var day = ManageObjectFacade.TimeZoneService.GetLocalToTimeZoneTime().Day % 28 + 1;
+            PlayerPrefs.SetString("NoticeManagerData", "[{\"Url\":\"http://notice/1\",\"Day\":" + day + ",\"Once\":true}]");
+            var notices = new Notices();
+            notices.Check(Daily);
+            Assert.Single(notices.Opened);
+        }
+
+        [Fact]
+        public void ChoicesOfNoticesNoLongerListedAreDroppedAtTheNextSave()
+        {
+            var notices = new Notices();
+            notices.Check(Daily);
+            notices.Reply(Daily, true, false);
+            notices.Check(Once);
+            notices.Reply(Once, false, true);
+
+            var restarted = new Notices();
+            restarted.Check(Daily, Once);
+            Assert.Equal(new[] { Daily }, restarted.Opened);
+        }
+
+        [Theory]
+        [InlineData("not json")]
+        [InlineData("null")]
+        public void UnreadableSavedChoicesCountAsNone(string saved)
+        {
+            PlayerPrefs.SetString("NoticeManagerData", saved);
+            var notices = new Notices();
+            notices.Check(Daily);
+            Assert.Single(notices.Opened);
+        }
+
+        [Fact]
+        public void OptionsComeBackAfterARestart()
+        {
+            var model = new LastSettingInfoModel();
+            model.Initialize();
+            var option = model.GameOption;
+            var before = new object[] { option.BgmOn, option.SoundEffectOn, option.VibratorOn, option.ColorDeckOn, option.TimeZone, option.CountryCode, option.Volume };
+            var language = StringTable.Language;
+            try
+            {
+                option.BgmOn = !option.BgmOn;
+                option.SoundEffectOn = !option.SoundEffectOn;
+                option.VibratorOn = !option.VibratorOn;
+                option.ColorDeckOn = !option.ColorDeckOn;
+                option.TimeZone = option.TimeZone == 7 ? 8 : 7;
+                option.CountryCode = option.CountryCode == CountryCode.KR ? CountryCode.EN : CountryCode.KR;
+                option.Volume = option.Volume > 0.5f ? 0.2f : 0.8f;
+
+                var restarted = new LastSettingInfoModel();
+                restarted.Initialize();
+                var again = restarted.GameOption;
+                Assert.Equal(new object[] { option.BgmOn, option.SoundEffectOn, option.VibratorOn, option.ColorDeckOn, option.TimeZone, option.CountryCode, option.Volume },
+                    new object[] { again.BgmOn, again.SoundEffectOn, again.VibratorOn, again.ColorDeckOn, again.TimeZone, again.CountryCode, again.Volume });
+                Assert.NotEqual(before, new object[] { again.BgmOn, again.SoundEffectOn, again.VibratorOn, again.ColorDeckOn, again.TimeZone, again.CountryCode, again.Volume });
+            }
+            finally
+            {
+                option.BgmOn = (bool)before[0]; option.SoundEffectOn = (bool)before[1]; option.VibratorOn = (bool)before[2]; option.ColorDeckOn = (bool)before[3];
+                option.TimeZone = (int)before[4]; option.CountryCode = (CountryCode)before[5]; option.Volume = (float)before[6];
+                StringTable.SetLanguage(language);
+            }
+        }
+    }
+}

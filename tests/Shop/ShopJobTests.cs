@@ -1,0 +1,148 @@
+using System;
+using System.Linq;
+using Assets.Scripts.Billing;
+using Assets.Scripts.Common;
+using Assets.Scripts.GameDataModels;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.Services;
+using Assets.Scripts.UI;
+using Tests.Support;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Shop
+{
+    /// <summary>The shop, gifts and free chips, driven through the lobby's popups and senders against the stand-in.</summary>
+    [Collection("client")]
+    public class ShopJobTests
+    {
+        readonly ClientFixture _f;
+        public ShopJobTests(ClientFixture f) { _f = f; }
+
+        static HeroModel Hero { get { return ManageObjectFacade.HeroModel; } }
+        static ClientConfigModel Config { get { return ManageObjectFacade.ClientConfigModel; } }
+        static Assets.Scripts.UI.LobbyViewModel Lobby { get { return ManageObjectFacade.LobbyViewModel; } }
+
+        /// <summary>Runs the body as an Android build of the given brand (its shop items and billing), then puts the PC build back.</summary>
+        static void AsAndroid(LoginBrandType brand, Action body)
+        {
+            var pcBrand = ServiceEnvironmentDescriptions.Instance.LoginBrandType;
+            Application.platform = RuntimePlatform.Android;
+            ServiceEnvironmentDescriptions.Instance.LoginBrandType = brand;
+            try { Config.InitShopItem("EN"); body(); }
+            finally
+            {
+                Application.platform = RuntimePlatform.WindowsPlayer;
+                ServiceEnvironmentDescriptions.Instance.LoginBrandType = pcBrand;
+                Config.InitShopItem("EN");
+                Lobby.StatePurchase.Value = StatePurchase.None;
+            }
+        }
+
+        void Buy(ShopItem item)
+        {
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PurchaseItem, item);
+            _f.RunUntil(() => false, 0.6f);
+            _f.Do("click _buttonOk");
+        }
+
+        [Fact]
+        public void ShopListsTheBuildsItems()
+        {
+            Assert.Equal(new[] { ItemMarketType.Stripe, ItemMarketType.Platform }, Config.Items.Keys.ToArray());
+            Assert.Equal(2, Config.Items[ItemMarketType.Stripe].Length);
+            AsAndroid(LoginBrandType.calmevik_glb, () => Assert.Equal(3, Config.Items[ItemMarketType.GooglePlay].Single().Id));
+        }
+
+        [Fact]
+        public void UnpaidStorePurchaseShowsTheFailureAndCreditsNothing()
+        {
+            var balance = Hero.Balance.Value;
+            AsAndroid(LoginBrandType.calmevik_glb, () =>
+            {
+                Buy(Config.Items[ItemMarketType.GooglePlay][0]);
+                Assert.True(_f.RunUntil(() => SystemAlert.GetSystemAlert("AlertLabel", "BILLING_RESPONSE_RESULT_USER_CANCELED") != null, 5));
+                SystemAlert.GetSystemAlert("AlertLabel", "BILLING_RESPONSE_RESULT_USER_CANCELED").DestroyDialog();
+                _f.RunUntil(() => false, 1);
+                Assert.NotEqual(StatePurchase.Success, Lobby.StatePurchase.Value);
+            });
+            Assert.Equal(balance, Hero.Balance.Value);
+        }
+
+        [Fact]
+        public void PaidStorePurchaseSendsTheReceipt()
+        {
+            AsAndroid(LoginBrandType.calmevik_glb, () =>
+            {
+                UM_InAppPurchaseManager.AnswerNextPurchase(new UM_PurchaseResult
+                {
+                    isSuccess = true,
+                    Google_PurchaseInfo = new UM_GooglePurchaseInfo { OrderId = "GPA." + Guid.NewGuid(), Token = "purchase-token", OriginalJson = "{}" },
+                });
+                Buy(Config.Items[ItemMarketType.GooglePlay][0]);
+                Assert.True(_f.RunUntil(() => Lobby.StatePurchase.Value == StatePurchase.Success, 10));
+            });
+        }
+
+        [Fact]
+        public void RubyExchangeCreditsTheChipsAndShowsTheMessage()
+        {
+            var item = Config.Items[ItemMarketType.Platform][0];
+            long ruby = Hero.Ruby.Value, balance = Hero.Balance.Value;
+            Buy(item);
+            Assert.True(_f.RunUntil(() => Lobby.StatePurchase.Value == StatePurchase.Success, 10));
+            Assert.Equal(ruby - (long)item.SalesPrice, Hero.Ruby.Value);
+            Assert.Equal(balance + item.ItemAmount + item.ItemBonusAmount, Hero.Balance.Value);
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PurchaseMsg, item);
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("_textDesc: " + StringTableHelper("ShopExchangeCompleteItem")), 3));
+            _f.Do("click _buttonClose");
+            _f.Do("click ConfirmOk");
+            Assert.Equal(StatePurchase.None, Lobby.StatePurchase.Value);
+        }
+
+        static string StringTableHelper(string key) { return Assets.Scripts.Util.StringTableHelper.FromStringTable(key); }
+
+        [Fact]
+        public void RubyShortOfThePriceSendsNothing()
+        {
+            var item = Config.Items[ItemMarketType.Platform][0];
+            var poor = new ShopItem { Id = item.Id, Name = item.Name, MarketType = ItemMarketType.Platform, MethodType = ItemPaymentMethod.RUBY, SalesPrice = Hero.Ruby.Value + 1, Names = item.Names };
+            var ruby = Hero.Ruby.Value;
+            Buy(poor);
+            Assert.True(_f.RunUntil(() => SystemAlert.GetSystemAlert("AlertLabel", "BALANCE_RUBY_NOT_ENOUGH") != null, 3));
+            SystemAlert.GetSystemAlert("AlertLabel", "BALANCE_RUBY_NOT_ENOUGH").DestroyDialog();
+            _f.RunUntil(() => false, 1);
+            Assert.Equal(ruby, Hero.Ruby.Value);
+            Lobby.StatePurchase.Value = StatePurchase.None;
+        }
+
+        [Fact]
+        public void GiftsAreTakenAndTheListFollows()
+        {
+            Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Count > 0, 5));
+            var gifts = Lobby.GiftBoxItems.ToList();
+            var balance = Hero.Balance.Value;
+            SocketClientProtocolSender.Instance.TakeGift(gifts.Select(g => g.ItemId).ToArray());
+            Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Count == 0, 5));
+            Assert.Equal(balance + gifts.Sum(g => g.Amount), Hero.Balance.Value);
+            SocketClientProtocolSender.Instance.GetGiftList();
+            _f.RunUntil(() => false, 1);
+            Assert.Empty(Lobby.GiftBoxItems);
+        }
+
+        [Fact]
+        public void FreeChipsOpenTheBonusPopupOncePerDay()
+        {
+            var balance = Hero.Balance.Value;
+            SocketClientProtocolSender.Instance.GetDailyBonus();
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.DailyBonus), 5));
+            Assert.True(Hero.Balance.Value >= balance + 1000);
+            Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.DailyBonus), 5), "the bonus popup closes by itself");
+            SocketClientProtocolSender.Instance.GetDailyBonus();
+            Assert.True(_f.RunUntil(() => SystemAlert.GetSystemAlert("AlertLabel", "ErrorAlreadyCompleted") != null, 5));
+            SystemAlert.GetSystemAlert("AlertLabel", "ErrorAlreadyCompleted").DestroyDialog();
+        }
+    }
+}
