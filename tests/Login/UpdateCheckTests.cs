@@ -70,6 +70,8 @@ namespace Tests.Login
             var origin = new DefaultConfigOrigin { DefaultConfig = new DefaultConfig { MinAppVersion = min, LatestAppVersion = latest } };
             Application.platform = RuntimePlatform.Android;
             Application.version = "1.0";
+            // As after Clear: a check left Complete reads as no dialog pending.
+            Config.VersionCheckState.Value = VersionCheckStates.Checking;
             try
             {
                 Assert.Equal(alert != null, Config.NeedAnUpdateCheck(origin));

@@ -20,17 +20,21 @@ namespace Tests.Network
         public void LoginRoundTripFillsTheHero()
         {
             Assert.Equal(LoginState.LoggedIntoGame, ManageObjectFacade.HeroModel.LoginState);
-            Assert.Equal("alice", ManageObjectFacade.HeroModel.NickName);
+            Assert.Equal("Alice", ManageObjectFacade.HeroModel.NickName);
         }
 
+        /// <summary>The platform refuses a wrong password with its error code; the right one then logs in again.</summary>
         [Fact]
-        public void WrongPasswordIsRefusedWithAnAlert()
+        public void WrongPasswordIsRefusedWithThePlatformsError()
         {
-            var before = SystemAlert.LastAlert();
-            MonoInstance<ConnectSystemManager>.Instance.GetToken(ServiceProvider.Instance.LoginBrandType, "alice", "wrong");
-            Assert.True(_client.RunUntil(() => SystemAlert.LastAlert() != before, 10));
+            var connect = MonoInstance<ConnectSystemManager>.Instance;
+            connect.GetToken(ServiceProvider.Instance.LoginBrandType, "alice", "wrong");
+            Assert.True(_client.RunUntil(() => SystemAlert.GetSystemAlert("AlertLabel", "INVALID_USERNAME_OR_PASSWORD") != null, 10));
+            Assert.Equal(LoginState.Logout, ManageObjectFacade.HeroModel.LoginState);
             SystemAlert.LastClose();
-            Assert.Equal(LoginState.LoggedIntoGame, ManageObjectFacade.HeroModel.LoginState);
+
+            connect.GetToken(ServiceProvider.Instance.LoginBrandType, "alice", "alice123");
+            Assert.True(_client.RunUntil(() => ManageObjectFacade.HeroModel.LoginState == LoginState.LoggedIntoGame, 10));
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Tests.Shop
 
         [Theory]
         [InlineData("1.2.3", "1.2.3")]
-        [InlineData("1.0", "1")]
+        [InlineData("1.0", "1.0.0")]
         [InlineData("10.20.30.40", "10.20.30.40")]
         public void VersionCodeGivesTheVersionBack(string version, string back)
         {

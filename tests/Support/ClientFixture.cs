@@ -60,9 +60,9 @@ namespace Tests.Support
                    ManageObjectFacade.PopupManager.GetPopupListAll().Any(p => p != null && p.IsActive && p.GetType().Name.StartsWith("UIPopup" + style));
         }
 
+        /// <summary>No PlayerLoop.Quit: the PC lobby ends the process on quit (PcLobbySceneManager.OnApplicationQuit).</summary>
         public void Dispose()
         {
-            PlayerLoop.Quit();
             _standIn.Dispose();
         }
     }

@@ -91,6 +91,8 @@ namespace Assets.Scripts.UI.Popup
             SetCurrency(_shopItem);
             SetPrice(_shopItem);
             _purchaseItem.SetData(_shopItem);
+            // Each open starts Ready, so OK and Cancel show again after a finished purchase.
+            LobbyViewModel.StatePurchase.Value = StatePurchase.Ready;
             
             // Binding subscribes again on every Show. ObserveEveryValueChanged pushes the current
             // value first, so the popup opens showing whatever state is already set.

@@ -9,7 +9,8 @@ using Weltador.Holdem.Elements.Cards;
 
 namespace Norsatix.Services.Protocol
 {
-    /// <summary>Tourney and MegaSpin requests of the session service, the tourney pushes, and the data they carry.</summary>
+    /// <summary>Tourney and MegaSpin requests of the session service, the tourney pushes, and the data they carry. The lists
+    /// the client walks start empty: protobuf sends no empty list, so one would arrive as null.</summary>
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class GetTourneyListRequest : Request
     {
@@ -20,7 +21,7 @@ namespace Norsatix.Services.Protocol
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class GetTourneyListResponse : Response
     {
-        public List<BriefTourneyEntryInformation> List;
+        public List<BriefTourneyEntryInformation> List = new List<BriefTourneyEntryInformation>();
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
@@ -32,7 +33,7 @@ namespace Norsatix.Services.Protocol
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class TourneyBrandListResponse : Response
     {
-        public List<TourneyBrand> TourneyBrands;
+        public List<TourneyBrand> TourneyBrands = new List<TourneyBrand>();
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
@@ -45,7 +46,7 @@ namespace Norsatix.Services.Protocol
     public class TourneyGetPlayersResponse : Response
     {
         public Guid TourneyId;
-        public List<MutableTourneyPlayer> Players;
+        public List<MutableTourneyPlayer> Players = new List<MutableTourneyPlayer>();
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
@@ -59,7 +60,7 @@ namespace Norsatix.Services.Protocol
     public class TourneyGetTablePlayersResponse : Response
     {
         public Guid TourneyId;
-        public List<MutableTourneyPlayer> Players;
+        public List<MutableTourneyPlayer> Players = new List<MutableTourneyPlayer>();
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
@@ -130,7 +131,7 @@ namespace Norsatix.Services.Protocol
     public class TourneyGetTablesResponse : Response
     {
         public Guid TourneyId;
-        public List<Table> Tables;
+        public List<Table> Tables = new List<Table>();
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]

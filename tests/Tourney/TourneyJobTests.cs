@@ -1,0 +1,157 @@
+// The tourney jobs through the client's own views against the stand-in: the list and its filter, the info popup
+// (subscribe, details, blind structure, pushes), registering with chips or a ticket and unregistering, and seating.
+using System;
+using System.Linq;
+using Assets.Scripts.GameDataModels.Tourney;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup;
+using Assets.Scripts.UI.Popup.Lobby.SubLobby;
+using Assets.Scripts.UI.Popup.Tournament;
+using Assets.Scripts.Util;
+using Norsatix.Services.Protocol;
+using Tests.Support;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Tourney
+{
+    [Collection("client")]
+    public class TourneyJobTests
+    {
+        readonly ClientFixture _f;
+
+        public TourneyJobTests(ClientFixture fixture)
+        {
+            _f = fixture;
+        }
+
+        static T Find<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy);
+        }
+
+        static TourneyViewModel Tourney(string name)
+        {
+            var list = ManageObjectFacade.TourneyService.SortedTourneys.Value;
+            return list == null ? null : list.FirstOrDefault(t => t.TourneyName == name);
+        }
+
+        static void Click(Button button)
+        {
+            Assert.True(button.gameObject.activeInHierarchy, button.name + " is hidden");
+            button.onClick.Invoke();
+        }
+
+        /// <summary>The lobby's tourney tab, with the named tourney listed and picked.</summary>
+        TourneyViewModel OpenTourneys(string name)
+        {
+            var tab = UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(t => t.name == "TourneyToggle");
+            Assert.NotNull(tab);
+            if (!tab.isOn) _f.Do("toggle TourneyToggle");
+            Assert.True(_f.RunUntil(() => Tourney(name) != null && Find<SimpleTourneyList>() != null), name + " is not listed");
+            Find<SimpleTourneyList>().SelectTourneyViewModel.Value = Tourney(name);
+            return Tourney(name);
+        }
+
+        /// <summary>The info popup of the picked tourney, as the lobby's button opens it.</summary>
+        UIPopupTourneyInfoPc OpenInfo(TourneyViewModel tourney)
+        {
+            _f.RunUntil(() => false, 0.1f);
+            Click(Find<TourneyGameZone>().LobbyButton);
+            Assert.True(_f.RunUntil(() => tourney.IsSubscribing && tourney.BlindStructureInformation.Value != null), "no subscription");
+            return (UIPopupTourneyInfoPc)ManageObjectFacade.PopupManager.Get(PopupStyle.TourneyInfo);
+        }
+
+        void Register(UIPopupTourneyInfoPc info, TourneyViewModel tourney, bool ticket)
+        {
+            Click(info.GetComponentInChildren<TourneyInfoViewPc>().TourneyRegistrationView.RegistrationButton);
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.TourneyRegister) && ManageObjectFacade.HeroModel.Tickets.Value != null), "no register popup");
+            var register = (UIPopupTourneyRegisterPc)ManageObjectFacade.PopupManager.Get(PopupStyle.TourneyRegister);
+            _f.RunUntil(() => false, 0.1f);
+            // A ticket the tourney takes is picked by default; chips are picked by hand.
+            Assert.True(register.TicketToggle.isOn, "the ticket is not offered");
+            if (!ticket)
+            {
+                register.TicketToggle.isOn = false;
+                register.CashToggle.isOn = true;
+            }
+            Click(register.RegisterButton);
+            Assert.True(_f.RunUntil(() => tourney.IsRegistered.Value), "not registered");
+        }
+
+        [Fact]
+        public void The_list_shows_each_tourney_in_its_server_state_and_completed_ones_on_demand()
+        {
+            OpenTourneys("Hourly Turbo");
+            Assert.Equal(TourneyEntryStatus.Announced, Tourney("Sunday Million").TourneyEntryStatus.Value);
+            Assert.Equal(TourneyEntryStatus.RegistrationStarted, Tourney("Hourly Turbo").TourneyEntryStatus.Value);
+            Assert.Equal(TourneyEntryStatus.Running, Tourney("Daily Freeroll").TourneyEntryStatus.Value);
+            Assert.Null(Tourney("Saturday Deepstack"));
+            // The lobby's tag of the picked tourney reads the state the server sent.
+            var tag = Find<TourneyGameZone>().TourneyStatusTag;
+            Assert.True(_f.RunUntil(() => tag.StatusText.text == StringTableHelper.FromStringTable("TourneyStatusRegistrationStarted")), tag.StatusText.text);
+
+            var list = Find<SimpleTourneyList>();
+            Click(list.InteractionButton);
+            Assert.True(_f.RunUntil(() => Tourney("Saturday Deepstack") != null), "completed tourneys not shown");
+            Assert.Equal(TourneyEntryStatus.Completed, ManageObjectFacade.TourneyService.SortedTourneys.Value[0].TourneyEntryStatus.Value);
+            Click(list.InteractionButton);
+            Assert.True(_f.RunUntil(() => Tourney("Saturday Deepstack") == null), "completed tourneys not hidden");
+        }
+
+        [Fact]
+        public void Info_subscribes_and_shows_players_payouts_and_the_blind_structure()
+        {
+            var tourney = OpenTourneys("Sunday Million");
+            var info = OpenInfo(tourney);
+            Assert.Equal(2, tourney.PrizePools.Value.Length);
+            Assert.Equal(10, tourney.BlindStructureInformation.Value.Items.Count);
+
+            Click(info.BlindStructureButton);
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.TourneyBlindStructure)));
+            var blinds = (UIPopupTourneyBlindStructure)ManageObjectFacade.PopupManager.Get(PopupStyle.TourneyBlindStructure);
+            Assert.Equal(10, blinds.ListView.Count);
+            Click(blinds.CloseButton);
+            Click(info.CloseButton);
+            Assert.False(_f.IsOpen(PopupStyle.TourneyInfo));
+
+            // Picking another tourney in the lobby drops the first one's subscription.
+            OpenTourneys("Hourly Turbo");
+            Assert.True(_f.RunUntil(() => !tourney.IsSubscribing), "still subscribed");
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Register_with_chips_or_a_ticket_and_unregister(bool ticket)
+        {
+            var tourney = OpenTourneys("Hourly Turbo");
+            var info = OpenInfo(tourney);
+            var players = tourney.PlayerCount.Value;
+            var balance = ManageObjectFacade.HeroModel.Balance.Value;
+            Register(info, tourney, ticket);
+            // The pushes to a subscriber: the new count and the player list.
+            Assert.True(_f.RunUntil(() => tourney.PlayerCount.Value == players + 1 && tourney.GetTourneyPlayer(ManageObjectFacade.HeroModel.UserId) != null), "no push");
+
+            Click(info.GetComponentInChildren<TourneyInfoViewPc>().TourneyRegistrationView.UnregistrationButton);
+            Assert.True(_f.RunUntil(() => !tourney.IsRegistered.Value && tourney.PlayerCount.Value == players), "not unregistered");
+            Click(info.CloseButton);
+        }
+
+        [Fact]
+        public void A_full_tourney_starts_and_seats_the_player_at_its_table()
+        {
+            var tourney = OpenTourneys("Heads-Up Sprint");
+            var info = OpenInfo(tourney);
+            Register(info, tourney, false);
+            Assert.True(_f.RunUntil(() => tourney.TourneyEntryStatus.Value == TourneyEntryStatus.Running && tourney.Tables.Count == 1), "not started");
+            var tableId = tourney.Tables.Keys.First();
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(tableId) != null, 15), "not seated");
+            ManageObjectFacade.MultiTableManager.LeaveTable(tableId);
+            _f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(tableId) == null, 5);
+            ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
+        }
+    }
+}
