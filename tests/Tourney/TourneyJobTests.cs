@@ -78,7 +78,7 @@ namespace Tests.Tourney
                 register.CashToggle.isOn = true;
             }
             Click(register.RegisterButton);
-            Assert.True(_f.RunUntil(() => tourney.IsRegistered.Value), "not registered");
+            Assert.True(_f.RunUntil(() => tourney.IsRegistered.Value), "not registered " + tourney.TourneyEntryStatus.Value + " " + ManageObjectFacade.HeroModel.Balance.Value + "\n" + _f.Do("show"));
         }
 
         [Fact]
