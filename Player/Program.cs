@@ -125,7 +125,7 @@ namespace Player
             foreach (var c in UnityEngine.Object.FindObjectsOfType<Component>())
             {
                 string text = c is Text t ? t.text : c is TMP_Text tmp ? tmp.text : c is InputField f ? f.text : c is TMP_InputField tf ? tf.text
-                    : c is TextExtension te ? te.text : c is Toggle tg ? (tg.isOn ? "on" : "off") : c is Dropdown d ? d.value.ToString()
+                    : c is Toggle tg ? (tg.isOn ? "on" : "off") : c is Dropdown d ? d.value.ToString()
                     : c is TMP_Dropdown td ? td.value.ToString() : c is Button ? "" : null;
                 if (text == null || (text == "" && !(c is Selectable))) continue;
                 s.Append("  ").Append(c.GetType().Name).Append(' ').Append(PathOf(c.transform)).Append(text == "" ? "" : ": " + text.Replace("\n", " ")).Append('\n');

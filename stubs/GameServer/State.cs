@@ -124,6 +124,8 @@ namespace GameServer
             var now = DateTime.UtcNow;
             AddPrivateTable(bob, "Bob Home Game", false);
             AddPrivateTable(bob, "Bob Invite Table", false).Members[alice.Id] = TableMemberState.Invited;
+            AddPrivateTable(bob, "Bob Friday Game", false).Members[alice.Id] = TableMemberState.Invited;
+            AddPrivateTable(alice, "Alice Home Game", false).Members[bob.Id] = TableMemberState.Joined;
             AddTourney("Sunday Million", TourneyEntryStatus.Announced, now.AddHours(2), 1000, 100);
             AddTourney("Hourly Turbo", TourneyEntryStatus.RegistrationStarted, now.AddMinutes(30), 100, 10);
             AddTourney("Daily Freeroll", TourneyEntryStatus.Running, now.AddMinutes(-20), 0, 0);

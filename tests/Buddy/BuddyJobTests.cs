@@ -2,6 +2,10 @@ using System.Linq;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.Services;
 using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup.Lobby;
+using Assets.Scripts.UI.Popup.Lobby.SubLobby;
+using UniRx;
+using Object = UnityEngine.Object;
 using Norsatix.Services.Protocol.Account;
 using Tests.Support;
 using Weltador.Common;
@@ -31,16 +35,19 @@ namespace Tests.Buddy
             // Bob's message waits unread; opening the chat shows it masked and marks it read.
             var chat = buddies.GetBuddyMessageModel(Find("Bob"));
             Assert.True(_f.RunUntil(() => chat.UnreadCount == 1));
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.BuddyChatting, Find("Bob"));
+            MessageBroker.Default.Publish(SubPageMain.SubMainTab.Friend);
+            Assert.True(_f.RunUntil(() => Object.FindObjectOfType<SubMainFriend>() != null));
+            Object.FindObjectOfType<SubMainFriend>().FriendListZone.SelectChattingBuddyProperty.SetValueAndForceNotify(Find("Bob"));
             _f.RunUntil(() => false, 0.5f);
             var screen = _f.Do("show");
             Assert.Contains("Good game, you *****!", screen);
             Assert.DoesNotContain("IDIOT", screen);
             Assert.Equal(0, chat.UnreadCount);
-            ManageObjectFacade.PopupManager.GetPopupListAll().First(p => p.IsActive && p.GetType().Name == "UIPopupBuddyChatting").Hide();
 
             // Search, ask Carol, take the request back.
-            SocketClientProtocolSender.Instance.SearchBuddy("caro");
+            _f.Do("click OnlinePlayerButton");
+            _f.Do("type SearchInput caro");
+            _f.Do("click SearchButton");
             Assert.True(_f.RunUntil(() => buddies.SearchBuddyList.Value != null && buddies.SearchBuddyList.Value.Any(b => b.NickName == "Carol")));
             var carol = buddies.SearchBuddyList.Value.First(b => b.NickName == "Carol");
             ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, carol);
@@ -57,6 +64,7 @@ namespace Tests.Buddy
             ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Dave"));
             _f.Do("click AddBuddyButton");
             Assert.True(_f.RunUntil(() => Find("Dave") == null));
+            MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
         }
     }
 }

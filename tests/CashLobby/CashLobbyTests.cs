@@ -1,11 +1,16 @@
 using System.Linq;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI;
+using Assets.Scripts.UI.Item;
 using Assets.Scripts.UI.Popup;
+using Assets.Scripts.UI.Popup.Lobby;
+using Assets.Scripts.UI.Popup.Lobby.SubLobby;
+using Assets.Scripts.UI.Popup.Macau;
 using Assets.Scripts.UI.Support;
 using Tests.Support;
 using Weltador.Common;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests.CashLobby
 {
@@ -17,10 +22,22 @@ namespace Tests.CashLobby
 
         static Assets.Scripts.GameDataModels.LobbyTableListModel Model { get { return ManageObjectFacade.LobbyTableListModel; } }
 
+        void WaitForLobbyData()
+        {
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.LobbyViewModel.IsInitializedLobby.Value && Model.OriginTableTypesFromServer.Value != null && Model.OriginTableForLobbyFromServer.Count >= 4));
+        }
+
+        /// <summary>The tiles of the cash list's row, as their title and player-count texts; a hidden tile is null.</summary>
+        static string[] Row(SubMainCashGame page, int row)
+        {
+            var column = page.ReuseComponent.GetContext<UIItemCashGameTablesColumn>(row);
+            return column.CashGameTables.Select(t => t.gameObject.activeSelf ? t.TableTitleText.text + " (" + t.PlayerCountText.text + ")" : null).ToArray();
+        }
+
         [Fact]
         public void CashLobbyListsTheStandInsStakesWithPlayerCounts()
         {
-            Assert.True(_f.RunUntil(() => ManageObjectFacade.LobbyViewModel.IsInitializedLobby.Value && Model.OriginTableTypesFromServer.Value != null && Model.OriginTableForLobbyFromServer.Count >= 4));
+            WaitForLobbyData();
             var holdem = Model.GetTableTypes(GameBuyInType.Normal, GameType.Holdem);
             Assert.Equal(new[] { "NL Hold'em 1/2", "NL Hold'em 5/10", "NL Hold'em 25/50" }, holdem.Select(t => t.Name));
             Assert.Equal("PL Omaha 10/20", Model.GetTableTypes(GameBuyInType.Normal, GameType.Omaha).Single().Name);
@@ -28,12 +45,69 @@ namespace Tests.CashLobby
             Assert.All(holdem, t => Assert.Equal(1, Model.GetPlayerCount(t)));
             // The quick-join zone suggests the highest stake alice's balance buys into.
             Assert.Equal("NL Hold'em 25/50", Model.GetTableTypeByPossibleBuyin(GameBuyInType.Normal, GameType.Holdem, ManageObjectFacade.HeroModel.Balance.Value).Name);
+
+            // The cash tab lists the stakes two to a row; the spare tile of the last row is hidden.
+            _f.Do("toggle CashGameToggle");
+            var page = Object.FindObjectOfType<SubMainCashGame>();
+            Assert.True(_f.RunUntil(() => page.ReuseComponent.Count == 2, 5));
+            Assert.Equal(new[] { "NL Hold'em 1/2 (1)", "NL Hold'em 5/10 (1)" }, Row(page, 0));
+            Assert.Equal(new[] { "NL Hold'em 25/50 (1)", null }, Row(page, 1));
+            page.OmahaToggle.isOn = true;
+            Assert.True(_f.RunUntil(() => page.ReuseComponent.Count == 1, 5));
+            Assert.Equal(new[] { "PL Omaha 10/20 (1)", null }, Row(page, 0));
+            page.HoldemToggle.isOn = true;
+            _f.Do("toggle HomeToggle");
+        }
+
+        [Fact]
+        public void DetailPageShowsTheStakesTablesWithTheirPlayers()
+        {
+            WaitForLobbyData();
+            _f.Do("toggle CashGameToggle");
+            var page = Object.FindObjectOfType<SubMainCashGame>();
+            Assert.True(_f.RunUntil(() => page.ReuseComponent.Count == 2, 5));
+            page.ReuseComponent.GetContext<UIItemCashGameTablesColumn>(0).CashGameTables[1].ShowTableButton.onClick.Invoke();
+
+            var detail = Object.FindObjectOfType<SubPageCashGameDetail>();
+            Assert.True(_f.RunUntil(() => detail.LevelBoardText.text == "NL Hold'em 5/10", 5));
+            Assert.Equal("5 / 10", detail.BlindText.text.Replace(" ", "").Replace("/", " / "));
+            // The Hold'em preview shows the stake's one table (Oslo) with the bot in its seat, the other slots empty.
+            var preview = Object.FindObjectOfType<SubPageCashGameHoldemDetail>();
+            var tables = Enumerable.Range(0, 6).Select(i => preview.CashGameDetailScrollView.GetContext<UIItemCashGameDetailTableColumn>(0).GetPreviewTable(i)).ToArray();
+            Assert.True(_f.RunUntil(() => tables[0].TablePlayerCount.Value == 1, 5));
+            Assert.True(tables[0].JoinButton.gameObject.activeSelf);
+            Assert.All(tables.Skip(1), t => Assert.False(t.JoinButton.gameObject.activeSelf));
+            Assert.StartsWith("Robo", tables[0].GetComponentsInChildren<UIItemTablePlayerPC>().Single(p => p.TablePlayer != null).NameText.text);
+
+            detail.BackButton.onClick.Invoke();
+            _f.Do("toggle HomeToggle");
+        }
+
+        [Fact]
+        public void CashZoneQuickJoinPicksATableOfTheSuggestedStake()
+        {
+            WaitForLobbyData();
+            _f.Do("toggle HomeToggle");
+            var zone = Object.FindObjectOfType<CashGameZone>();
+            // alice's balance buys into 25/50 at most; the count is of both suggested stakes' players.
+            Assert.True(_f.RunUntil(() => zone.TitleText.text == "NL Hold'em 25/50", 5));
+            Assert.Equal("2", zone.PlayerCountText.text);
+
+            zone.PlayHoldemButton.onClick.Invoke();
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.MacauLobby)));
+            var popup = (UIPopupMacauLobby)ManageObjectFacade.PopupManager.Get(PopupStyle.MacauLobby);
+            Assert.True(popup.HoldemToggle.isOn);
+            var row = popup.HoldemTableMediator.MacauTableScrollView.GetContext<MacauTableView>(0);
+            Assert.True(_f.RunUntil(() => row.PreviewViewTableModel != null && row.TableName.text == "NL Hold'em 25/50 1", 5));
+            row.JoinButton.onClick.Invoke();
+            var kyoto = Model.OriginTableForLobbyFromServer.Values.Single(t => t.Name.Id == "Kyoto");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(kyoto.Id) != null, 5));
         }
 
         [Fact]
         public void MacauLobbyListsTheTablesOfTheGameTypeHighestBuyInFirst()
         {
-            Assert.True(_f.RunUntil(() => Model.OriginTableTypesFromServer.Value != null && Model.OriginTableForLobbyFromServer.Count >= 4));
+            WaitForLobbyData();
             var type = Model.GetTableTypes(GameBuyInType.Normal, GameType.Holdem).First();
             SupportCashGame.DoAutoJoin(type);
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.MacauLobby)));

@@ -21,6 +21,32 @@ namespace Tests.Options
             public void Reply(Notice notice, bool today, bool once) { OnReceivedMessage(new UIPopupWebView.RecieveMessage { Url = notice.Url, IsToday = today, IsOnce = once }); }
         }
 
+        /// <summary>The image notices' manager (UIPopupNotice saves its choices through it) with its popup replaced the same way.</summary>
+        class Images : NoticeImageViewManager
+        {
+            public readonly List<Notice> Opened = new List<Notice>();
+            protected override void OpenNotice(Notice notice) { Opened.Add(notice); }
+            public void Check(params Notice[] notices) { CheckNotice(notices); }
+        }
+
+        [Theory]
+        [InlineData(true, false)]
+        [InlineData(false, true)]
+        public void AnImageNoticeAskedNotToShowAgainStaysAway(bool dontShowAgain, bool shownAgain)
+        {
+            var images = new Images();
+            var before = ManageObjectFacade.NoticeImageViewManager;
+            ManageObjectFacade.NoticeImageViewManager = images;
+            try
+            {
+                images.Check(Once);
+                images.SavePlayerPrefebs(Once, dontShowAgain);
+                images.Check(Once);
+                Assert.Equal(shownAgain, images.Opened.Count == 2);
+            }
+            finally { ManageObjectFacade.NoticeImageViewManager = before; images.DeleteKey(); }
+        }
+
         static readonly Notice Daily = new Notice { Id = 1, Url = "http://notice/1", Attribute = AttributeType.Today, AttrPeriod = AttrPeriod.Today };
         static readonly Notice Once = new Notice { Id = 2, Url = "http://notice/2", Attribute = AttributeType.Once, AttrRepeat = AttrRepeat.Once };
         static readonly Notice Plain = new Notice { Id = 3, Url = "http://notice/3" };

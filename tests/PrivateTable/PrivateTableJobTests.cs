@@ -37,7 +37,7 @@ namespace Tests.PrivateTable
             Assert.True(f.RunUntil(() => M.SearchedTables.Value != null && M.SearchedTables.Value.Select(t => t.Name).SequenceEqual(new[] { "Bob Invite Table" })));
         }
 
-        [Fact(Skip = "the cover list needs the PrivateTableCover sprite atlas, which ResourceManager reads from a downloaded asset bundle")]
+        [Fact]
         public void CreatesAPrivateTableFromThePurchaseTablePopup()
         {
             Assert.True(f.RunUntil(() => M.Config != null));
@@ -67,18 +67,50 @@ namespace Tests.PrivateTable
             f.RunUntil(() => !f.IsOpen(PopupStyle.PrivateTableDetail), 2);
         }
 
-        [Fact]
-        public void DeclinesAnInvitationFromTheDetailPopup()
+        [Theory]
+        [InlineData("Bob Invite Table", "RedButton", PrivateTableState.None)]
+        [InlineData("Bob Friday Game", "BlueButton", PrivateTableState.Registered)]
+        public void AnswersAnInvitationFromTheDetailPopupAndLeaves(string name, string button, PrivateTableState expected)
         {
             PrivateTableViewModel table = null;
-            Assert.True(f.RunUntil(() => (table = M.UserPrivateTables.FirstOrDefault(t => t.Name == "Bob Invite Table")) != null));
+            Assert.True(f.RunUntil(() => (table = M.UserPrivateTables.FirstOrDefault(t => t.Name == name)) != null));
             Assert.Equal(PrivateTableState.Invited, table.TableState);
             ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PrivateTableDetail, UIPopupPrivateTableDetail.ConfirmType.Join, table);
-            f.Do("click RedButton");
-            Assert.True(f.RunUntil(() => table.TableState == PrivateTableState.None));
+            f.Do("click " + button);
+            Assert.True(f.RunUntil(() => table.TableState == expected));
+            if (expected == PrivateTableState.None) return;
+            // The PC detail popup offers no leave button; this is what the mobile one sends.
+            SocketClientProtocolSender.Instance.UnregisterPrivateTableMember(table.Id, ManageObjectFacade.HeroModel.UserId);
+            Assert.True(f.RunUntil(() => M.UserPrivateTables.All(t => t.Id != table.Id)));
         }
 
-        [Theory(Skip = "the PC lobby popup has no LobbyView among its children yet, so DumpTableButton is never built")]
+        [Fact(Skip = "the host settings lists need the table's member list (JoiningMembers stays null) and item prefabs for their ReuseComponents; the PC table menus' UpdateTableMenu is never called")]
+        public void HostManagesHisTableFromTheHostSettings()
+        {
+            PrivateTableViewModel mine = null;
+            Assert.True(f.RunUntil(() => (mine = M.OwnerPrivateTables.FirstOrDefault(t => t.Name == "Alice Home Game")) != null));
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PrivateTableDetail, UIPopupPrivateTableDetail.ConfirmType.Enter, mine);
+            f.Do("click BlueButton");
+            var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
+            Assert.True(f.RunUntil(() => tables.Any(t => t != null && t.TableViewModel.TableId == mine.Id)));
+            try
+            {
+                // What the PC table menu's HomeGameSettings entry opens (nothing calls the PC menus' UpdateTableMenu yet).
+                var table = tables.First(t => t != null && t.TableViewModel.TableId == mine.Id);
+                ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.HostSettings, table.gameObject, mine.Id, table.TableMenuMediator.TableProtocolSender, table.PlayerViewModels);
+                Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.HostSettings)));
+                f.Do("click PauseButton");
+                f.Do("click OkButton");
+                Assert.True(f.RunUntil(() => mine.IsPausedWait.Value || mine.IsPaused.Value));
+            }
+            finally
+            {
+                foreach (var t in tables.Where(t => t != null && t.TableViewModel.TableId == mine.Id).ToList())
+                    ManageObjectFacade.MultiTableManager.LeaveTable(t.TableViewModel.TableId);
+            }
+        }
+
+        [Theory]
         [InlineData(50, false)]
         [InlineData(100000, true)]
         public void PracticeTableNeedsABalanceOf100(long balance, bool opens)

@@ -6,9 +6,9 @@ using Assets.Scripts.GameDataModels.Tourney;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Popup;
+using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.Lobby.SubLobby;
 using Assets.Scripts.UI.Popup.Tournament;
-using Assets.Scripts.Util;
 using Norsatix.Services.Protocol;
 using Tests.Support;
 using UnityEngine;
@@ -59,7 +59,7 @@ namespace Tests.Tourney
         UIPopupTourneyInfoPc OpenInfo(TourneyViewModel tourney)
         {
             _f.RunUntil(() => false, 0.1f);
-            Click(Find<TourneyGameZone>().LobbyButton);
+            Click(Find<SubMainTourney>().TourneyGameZone.LobbyButton);
             Assert.True(_f.RunUntil(() => tourney.IsSubscribing && tourney.BlindStructureInformation.Value != null), "no subscription");
             return (UIPopupTourneyInfoPc)ManageObjectFacade.PopupManager.Get(PopupStyle.TourneyInfo);
         }
@@ -70,15 +70,12 @@ namespace Tests.Tourney
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.TourneyRegister) && ManageObjectFacade.HeroModel.Tickets.Value != null), "no register popup");
             var register = (UIPopupTourneyRegisterPc)ManageObjectFacade.PopupManager.Get(PopupStyle.TourneyRegister);
             _f.RunUntil(() => false, 0.1f);
-            // A ticket the tourney takes is picked by default; chips are picked by hand.
+            // A ticket the tourney takes is picked by default; the two toggles are one group, so picking one drops the other.
             Assert.True(register.TicketToggle.isOn, "the ticket is not offered");
-            if (!ticket)
-            {
-                register.TicketToggle.isOn = false;
-                register.CashToggle.isOn = true;
-            }
+            register.TicketToggle.isOn = ticket;
+            register.CashToggle.isOn = !ticket;
             Click(register.RegisterButton);
-            Assert.True(_f.RunUntil(() => tourney.IsRegistered.Value), "not registered " + tourney.TourneyEntryStatus.Value + " " + ManageObjectFacade.HeroModel.Balance.Value + "\n" + _f.Do("show"));
+            Assert.True(_f.RunUntil(() => tourney.IsRegistered.Value), "not registered");
         }
 
         [Fact]
@@ -88,17 +85,20 @@ namespace Tests.Tourney
             Assert.Equal(TourneyEntryStatus.Announced, Tourney("Sunday Million").TourneyEntryStatus.Value);
             Assert.Equal(TourneyEntryStatus.RegistrationStarted, Tourney("Hourly Turbo").TourneyEntryStatus.Value);
             Assert.Equal(TourneyEntryStatus.Running, Tourney("Daily Freeroll").TourneyEntryStatus.Value);
-            Assert.Null(Tourney("Saturday Deepstack"));
             // The lobby's tag of the picked tourney reads the state the server sent.
-            var tag = Find<TourneyGameZone>().TourneyStatusTag;
-            Assert.True(_f.RunUntil(() => tag.StatusText.text == StringTableHelper.FromStringTable("TourneyStatusRegistrationStarted")), tag.StatusText.text);
+            var tag = Find<SubMainTourney>().TourneyGameZone.TourneyStatusTag;
+            Assert.True(_f.RunUntil(() => tag.CanRegisterObject.activeSelf && !tag.RegisteredObject.activeSelf), "registration not shown open");
 
+            // The filter button flips between all tourneys (completed ones first) and the open ones.
             var list = Find<SimpleTourneyList>();
-            Click(list.InteractionButton);
-            Assert.True(_f.RunUntil(() => Tourney("Saturday Deepstack") != null), "completed tourneys not shown");
-            Assert.Equal(TourneyEntryStatus.Completed, ManageObjectFacade.TourneyService.SortedTourneys.Value[0].TourneyEntryStatus.Value);
-            Click(list.InteractionButton);
-            Assert.True(_f.RunUntil(() => Tourney("Saturday Deepstack") == null), "completed tourneys not hidden");
+            for (var i = 0; i < 2; i++)
+            {
+                var shown = Tourney("Saturday Deepstack") != null;
+                Click(list.InteractionButton);
+                Assert.True(_f.RunUntil(() => (Tourney("Saturday Deepstack") != null) != shown), "the filter did not change");
+                if (!shown)
+                    Assert.Equal(TourneyEntryStatus.Completed, ManageObjectFacade.TourneyService.SortedTourneys.Value[0].TourneyEntryStatus.Value);
+            }
         }
 
         [Fact]

@@ -126,8 +126,8 @@ namespace Assets.TableData
 
             // Cash join: only a fresh join acts here, not a tourney observer or a recovery. A seat
             // index of -1 means no seat was chosen. In that case a seat is reserved with -1, but
-            // only on a public table the local player has not already joined. A chosen seat with
-            // IsOpenBuyin opens the buy-in popup instead of reserving.
+            // only on a public table the local player has not already joined. A chosen seat is
+            // reserved too, or with IsOpenBuyin opens the buy-in popup instead.
             if (_tableJoinRequestItem.JoinGameType == JoinGameType.Manual)
             {
                 if (!_tableJoinRequestItem.IsTourneyObserver &&  !_tableJoinRequestItem.IsRecovery)
@@ -146,6 +146,11 @@ namespace Assets.TableData
                     else if (_tableJoinRequestItem.IsOpenBuyin)
                     {
                         OpenBuyinPopup(_tableJoinRequestItem.SeatIndex);
+                    }
+                    else
+                    {
+                        // A seat picked in the lobby is reserved; the reply opens the buy-in.
+                        _tableProtocolSender.ReserveSeat(response.Table.Id, LocalPlayerUserId, _tableJoinRequestItem.SeatIndex);
                     }
                 }
             }

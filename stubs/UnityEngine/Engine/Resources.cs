@@ -6,8 +6,9 @@
 // A prefab path gives a prefab whose root component is the type named by the last path segment
 // ("UI/Popup/Lobby/SubPageMain" -> SubPageMain), or by the text of a Roots/<path>.prefab file where the two differ;
 // Instantiate builds a fresh object from it. Further lines of a .prefab file add children before anything wakes:
-// "PATH: Type Type" (an object at PATH below the root with those components; "Slot*3" makes Slot0..Slot2) and
-// "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components).
+// "PATH: Type Type" (an object at PATH below the root with those components; "Slot*3" makes Slot0..Slot2, "Row*2/Slot*3" six) and
+// "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components;
+// a component property, e.g. InputField.placeholder, gets the one child's component).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -111,6 +112,8 @@ namespace UnityEngine
                     foreach (var part in path.Split('/'))
                         t = t.Find(part) ?? new GameObject(part).transform.With(c => c.SetParent(t, false));
                     if (field == null) { foreach (var n in items) if (t.gameObject.GetComponent(FindComponentType(n)) == null) t.gameObject.AddComponent(FindComponentType(n)); continue; }
+                    var one = t.gameObject.GetComponents<Component>().Select(x => new { x, p = x.GetType().GetProperty(field) }).FirstOrDefault(x => x.p != null && typeof(Component).IsAssignableFrom(x.p.PropertyType));
+                    if (one != null) { one.p.SetValue(one.x, t.Find(items[0]).GetComponent(one.p.PropertyType)); continue; }
                     var c = t.gameObject.GetComponents<Component>().Select(x => new { x, f = x.GetType().GetField(field) }).First(x => x.f != null);
                     var et = c.f.FieldType.IsArray ? c.f.FieldType.GetElementType() : c.f.FieldType.GetGenericArguments()[0];
                     var values = items.SelectMany(Expand).Select(n => t.Find(n).gameObject).Select(g => et == typeof(GameObject) ? (object)g : g.GetComponent(et)).ToList();
@@ -123,7 +126,10 @@ namespace UnityEngine
         static IEnumerable<string> Expand(string name)
         {
             var star = name.LastIndexOf('*');
-            return star < 0 ? new[] { name } : Enumerable.Range(0, int.Parse(name.Substring(star + 1))).Select(i => name.Substring(0, star) + i);
+            if (star < 0) return new[] { name };
+            var end = star + 1;
+            while (end < name.Length && char.IsDigit(name[end])) end++;
+            return Expand(name.Substring(0, star)).SelectMany(head => Enumerable.Range(0, int.Parse(name.Substring(star + 1, end - star - 1))).Select(i => head + i + name.Substring(end)));
         }
         static T With<T>(this T o, Action<T> a) { a(o); return o; }
 
@@ -176,11 +182,14 @@ namespace UnityEngine
 
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
         public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        /// <summary>Only text assets can be listed (the files under the folder).</summary>
+        /// <summary>Text assets, or sprites (blank placeholders named after the image files under the folder), can be listed.</summary>
         public static Object[] LoadAll(string path, Type type)
         {
-            if (type != typeof(TextAsset) && type != typeof(Object)) return new Object[0];
             path = (path ?? "").Replace('\\', '/').Trim('/');
+            if (type == typeof(Sprite)) return Roots.Select(r => Path.Combine(r, path)).Where(Directory.Exists).SelectMany(Directory.EnumerateFiles)
+                .Where(f => new[] { ".png", ".jpg" }.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f, StringComparer.Ordinal)
+                .Select(f => Load(path + "/" + Path.GetFileNameWithoutExtension(f), type)).ToArray();
+            if (type != typeof(TextAsset) && type != typeof(Object)) return new Object[0];
             var list = new List<Object>();
             foreach (var root in Roots)
             {

@@ -36,7 +36,8 @@ namespace TMPro
 
         public void AddOptions(List<OptionData> options) { this.options.AddRange(options); }
         public void AddOptions(List<string> options) { foreach (var s in options) this.options.Add(new OptionData(s)); }
-        public void ClearOptions() { options.Clear(); m_Value = 0; }
+        /// <summary>As in the engine of the time: sets value 0 with no options left, which leaves the old index (and sends nothing).</summary>
+        public void ClearOptions() { options.Clear(); value = 0; }
 
         /// <summary>Would open the list; there is no list drawn to pick from.</summary>
         public virtual void OnPointerClick(PointerEventData eventData) { }

@@ -94,7 +94,7 @@ namespace Assets.Scripts.Common
 			var assetBundle = ABFactorySupport.GetAssetBundle(ABFactorySupport.SelectCountryCode.ToString().ToLower(), atlas.ToString());
 			return assetBundle != null ?
 							assetBundle.LoadAllAssets<Sprite>() :
-							null;
+							Resources.LoadAll<Sprite>(atlas.ToString()); // 번들이 없으면 로컬 리소스에서 찾아본다.
 		}
 
 		public static void GetLoadSprites(AtlasName atlas, ref SpriteAtlas spriteAtlas)

@@ -203,7 +203,7 @@ namespace Assets.Scripts.UI
 
             if (data == null)
             {
-                data = new NoticeSaveData { Id = notice.Id };
+                data = new NoticeSaveData { Id = notice.Id, Url = notice.Url };
                 NoticeSaveDatas.Add(data);
             }
 

@@ -74,6 +74,10 @@ namespace Assets.Scripts.Network.Tcp.Serialize
             if (!IsContract(baseType))
                 return;
             PrepareType(baseType);
+            // A base that names this type in a ProtoInclude carries its fields to it already.
+            foreach (ProtoIncludeAttribute include in Attribute.GetCustomAttributes(baseType, typeof(ProtoIncludeAttribute), false))
+                if (include.KnownType == type)
+                    return;
 
             var metaType = Model.Add(type, true);
             foreach (var baseField in Model[baseType].GetFields())

@@ -139,7 +139,8 @@ namespace Assets.Scripts.UI.Popup.Lobby
             // 리프레쉬
             ReuseComponent.SetCount(0);
  
-            if (!gameType.Equals(GameType.UnKnown))
+            // The game type is set on activation, possibly before the server's table types arrive.
+            if (!gameType.Equals(GameType.UnKnown) && ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value != null)
             {
                 _tableTypes = ManageObjectFacade
                     .LobbyTableListModel

@@ -190,7 +190,7 @@ namespace Norsatix.Services.Protocol.GameTable
     public class NotifyTableWinnersParameter : NotifyTableParameter
     {
         public List<GameWinner> Winners;
-        public List<JackpotRecipientInfo> JackpotRecipients;
+        public List<JackpotRecipientInfo> JackpotRecipients = new List<JackpotRecipientInfo>();   // none on the wire when empty
         public List<GamePot> Pots;
     }
 

@@ -56,8 +56,9 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
 
         public override void Initialize()
         {
-            base.Initialize();
+            // Cleared before base.Initialize, which activates the zone at once when the lobby is already up.
             InactiveLobby();
+            base.Initialize();
 
             // Join handlers read the type fields at click time, so they use whatever the latest
             // recommendation chose, which may be null.

@@ -1,0 +1,36 @@
+using Assets.Scripts.GameDataModels;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.UI;
+using Tests.Support;
+using Xunit;
+
+namespace Tests.Options
+{
+    [Collection("client")]
+    public class OptionJobTests
+    {
+        readonly ClientFixture _f;
+        public OptionJobTests(ClientFixture f) { _f = f; }
+
+        [Fact]
+        public void OptionsChosenInTheLobbyPopupAreKeptForTheNextStart()
+        {
+            _f.Do("click OptionButton");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Option), 2));
+            var deck = ManageObjectFacade.LastSettingInfoModel.GameOption.ColorDeckOn;
+            _f.RunUntil(() => false, 0.2f);
+            _f.Do("click OptionColorDeckOn");
+            _f.Do("select TimeZone 3");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.SpritePool.Is4ColorDeck.Value != deck, 2));
+
+            var restarted = new LastSettingInfoModel();
+            restarted.Initialize();
+            var kept = restarted.GameOption;
+            Assert.Equal(!deck, kept.ColorDeckOn);
+            Assert.Equal(3, kept.TimeZone);
+            _f.Do("click ButtonClose");
+            Assert.False(_f.IsOpen(PopupStyle.Option));
+            ManageObjectFacade.LastSettingInfoModel.GameOption.ColorDeckOn = deck;
+        }
+    }
+}

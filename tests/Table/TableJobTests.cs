@@ -1,0 +1,79 @@
+// Issue 10 jobs at the table, through the client's own join path against the stand-in.
+extern alias server;
+using System.Linq;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup;
+using Assets.TableData;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Table
+{
+    [Collection("client")]
+    public class TableJobTests
+    {
+        readonly ClientFixture _f;
+
+        public TableJobTests(ClientFixture f)
+        {
+            _f = f;
+            server::GameServer.StandIn.Pace = 0.2;
+        }
+
+        /// <summary>Opens the named lobby table at a seat and waits for its buy-in popup.</summary>
+        UIPopupBuyIn Join(string name, int seat)
+        {
+            var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
+            Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == name)));
+            ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == name), seat);
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
+            return Object.FindObjectsOfType<UIPopupBuyIn>().Last(p => p.IsActive);
+        }
+
+        void LeaveAll()
+        {
+            ManageObjectFacade.MultiTableManager.TerminateOpenedTable();
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.OpenTableCount == 0));
+        }
+
+        [Fact]
+        public void JoinWithBuyInAndPlayAHand()
+        {
+            var popup = Join("Lisbon", 0);
+            // Stake 1/2: 20 to 100 big blinds.
+            Assert.Equal(40, popup.BuyInSlider.minValue);
+            Assert.Equal(200, popup.BuyInSlider.maxValue);
+            popup.BuyinInpuField.OnDone.Invoke("150");
+            _f.Do("click OkButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            Assert.True(_f.RunUntil(() => table.LocalPlayerViewModel.Value != null));
+            Assert.Equal(0, table.LocalPlayerViewModel.Value.SeatIndex);
+
+            var act = table.TableActionViewModel;
+            Assert.True(_f.RunUntil(() => act.LocalTurnToAct.Value, 15));
+            Assert.True(act.FoldVisibility && (act.CallVisibility || act.CheckVisibility));
+            Assert.True(act.MinBetAmount > act.FlatCallAmount && act.MaxBetAmount >= act.MinBetAmount);
+            var hand = table.TableViewModel.CurrentGameId.Value;
+            while (_f.RunUntil(() => act.LocalTurnToAct.Value || table.TableViewModel.CurrentGameId.Value != hand, 15) && act.LocalTurnToAct.Value)
+                _f.Do(act.CheckVisibility ? "click Check" : "click Call");
+            Assert.NotEqual(hand, table.TableViewModel.CurrentGameId.Value);
+            LeaveAll();
+        }
+
+        [Theory]
+        [InlineData("20", 40)]      // below the minimum: the slider stays where it was
+        [InlineData("120", 120)]
+        [InlineData("99999", 200)]  // above the maximum: clamped to it
+        public void TypedBuyInIsKeptWithinTheStake(string typed, float expected)
+        {
+            var popup = Join("Lisbon", 1);
+            popup.BuyinInpuField.OnDone.Invoke(typed);
+            Assert.Equal(expected, popup.BuyInSlider.value);
+            _f.Do("click CancelButton");
+            Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.BuyIn)));
+            LeaveAll();
+        }
+    }
+}
