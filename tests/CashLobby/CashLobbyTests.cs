@@ -18,7 +18,7 @@ namespace Tests.CashLobby
     public class CashLobbyTests
     {
         readonly ClientFixture _f;
-        public CashLobbyTests(ClientFixture f) { _f = f; }
+        public CashLobbyTests(ClientFixture f) { _f = f; UnityEngine.Application.logMessageReceived += (t, st, ty) => { if (ty != UnityEngine.LogType.Log) System.IO.File.AppendAllText("/tmp/hcash2_log.txt", ty + ": " + t + "\n" + st + "\n"); }; }
 
         static Assets.Scripts.GameDataModels.LobbyTableListModel Model { get { return ManageObjectFacade.LobbyTableListModel; } }
 
@@ -49,7 +49,7 @@ namespace Tests.CashLobby
             // The cash tab lists the stakes two to a row; the spare tile of the last row is hidden.
             _f.Do("toggle CashGameToggle");
             var page = Object.FindObjectOfType<SubMainCashGame>();
-            Assert.True(_f.RunUntil(() => page.ReuseComponent.Count == 2, 5));
+            Assert.True(_f.RunUntil(() => page.ReuseComponent.IsCreated.Value && page.ReuseComponent.Count == 2, 5));
             Assert.Equal(new[] { "NL Hold'em 1/2 (1)", "NL Hold'em 5/10 (1)" }, Row(page, 0));
             Assert.Equal(new[] { "NL Hold'em 25/50 (1)", null }, Row(page, 1));
             page.OmahaToggle.isOn = true;
@@ -65,7 +65,7 @@ namespace Tests.CashLobby
             WaitForLobbyData();
             _f.Do("toggle CashGameToggle");
             var page = Object.FindObjectOfType<SubMainCashGame>();
-            Assert.True(_f.RunUntil(() => page.ReuseComponent.Count == 2, 5));
+            Assert.True(_f.RunUntil(() => page.ReuseComponent.IsCreated.Value && page.ReuseComponent.Count == 2, 5));
             page.ReuseComponent.GetContext<UIItemCashGameTablesColumn>(0).CashGameTables[1].ShowTableButton.onClick.Invoke();
 
             var detail = Object.FindObjectOfType<SubPageCashGameDetail>();
@@ -90,7 +90,8 @@ namespace Tests.CashLobby
             _f.Do("toggle HomeToggle");
             var zone = Object.FindObjectOfType<CashGameZone>();
             // alice's balance buys into 25/50 at most; the count is of both suggested stakes' players.
-            Assert.True(_f.RunUntil(() => zone.TitleText.text == "NL Hold'em 25/50", 5));
+            var ok = _f.RunUntil(() => zone.TitleText.text == "NL Hold'em 25/50", 5);
+            Assert.True(ok, zone.IsActiveLobby + " " + zone.TitleText.text + " " + zone.gameObject.activeInHierarchy + " " + ManageObjectFacade.HeroModel.Balance.Value);
             Assert.Equal("2", zone.PlayerCountText.text);
 
             zone.PlayHoldemButton.onClick.Invoke();

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI;
 using Tests.Support;
@@ -20,14 +21,17 @@ namespace Tests.Start
         public void PcStartEndsInTheLobbyWithItsData()
         {
             var tables = ManageObjectFacade.LobbyTableListModel;
-            Assert.True(_client.RunUntil(() => ManageObjectFacade.FlowManager.CurStyle == PopupStyle.Lobby && ManageObjectFacade.LobbyViewModel.IsInitializedLobby.Value
-                                               && tables.OriginTableTypesFromServer.Value != null
-                                               && tables.OriginTableForLobbyFromServer.Count > 0 && ManageObjectFacade.TourneyService.Tourneys.Count > 0));
-            var screen = _client.Do("show");
+            string screen = "";
+            _client.RunUntil(() => ManageObjectFacade.FlowManager.CurStyle == PopupStyle.Lobby && ManageObjectFacade.LobbyViewModel.IsInitializedLobby.Value
+                                   && tables.OriginTableTypesFromServer.Value != null && tables.OriginTableForLobbyFromServer.Count > 0
+                                   && ManageObjectFacade.TourneyService.Tourneys.Count > 0
+                                   && (screen = _client.Do("show")).Contains("UserInfo/NameText: " + ManageObjectFacade.HeroModel.NickName)
+                                   && Regex.IsMatch(screen, "TopBarBalances/ChipText: [1-9]") && !screen.Contains("popup UIPopupLogin"));
             Assert.Contains("popup UIPopupLobbyPc", screen);
             Assert.DoesNotContain("popup UIPopupLogin", screen);
             Assert.Contains("UserInfo/NameText: " + ManageObjectFacade.HeroModel.NickName, screen);
-            Assert.Matches(@"TopBarBalances/ChipText: [1-9]", screen);
+            Assert.Matches("TopBarBalances/ChipText: [1-9]", screen);
+            Assert.NotEmpty(ManageObjectFacade.TourneyService.Tourneys);
         }
     }
 }
