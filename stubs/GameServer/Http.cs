@@ -1,4 +1,4 @@
-// Stands in for the platform's HTTP API under /api/v2: client config, login tokens, sign-up, guest expiry, password reset, Facebook and WeChat sign-in tokens and store receipts.
+// Stands in for the platform's HTTP API under /api/v2: client config, login tokens, sign-up, guest expiry, password reset, Facebook and WeChat sign-in tokens and store receipts; and the asset-bundle patch files under /AssetBundles.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +14,7 @@ namespace GameServer
     public sealed class PlatformApi : IDisposable
     {
         private const string Base = "/api/v2/";
+        private const string BundleBase = "/AssetBundles/", PatchVersion = "1.0";
         /// <summary>A 1×1 picture served for every image the config names.</summary>
         private static readonly byte[] Picture = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
@@ -94,6 +95,8 @@ namespace GameServer
                 return request.QueryString[name];
             };
             var path = request.Url.AbsolutePath;
+            if (path.StartsWith(BundleBase))
+                return Bundle(path.Substring(BundleBase.Length).Split('/'));
             if (!path.StartsWith(Base))
                 return Fail(404, "UNKNOWN", "not found");
             var site = "http://" + request.Url.Authority;
@@ -127,6 +130,20 @@ namespace GameServer
                 return AuthToken(seg[3]);
             if (seg.Length == 4 && seg[0] == "account" && provider && seg[3] == "accessToken")
                 return AccessToken(seg[1], seg[2]);
+            return Fail(404, "UNKNOWN", "not found");
+        }
+
+        /// <summary>The patch of app version 1.0 under {prefix}/{platform}/: PatchData/1.0/PatchList.txt lists one bundle
+        /// "{prefix}_patch", PatchData/1.0/platformData and out/1.0/{bundle} are files (their own names as bytes).</summary>
+        private static Reply Bundle(string[] seg)
+        {
+            var bundle = seg[0].ToLowerInvariant() + "_patch";
+            if (seg.Length != 5 || seg[3] != PatchVersion)
+                return Fail(404, "UNKNOWN", "not found");
+            if (seg[2] == "PatchData" && seg[4] == "PatchList.txt")
+                return new Reply { Json = new[] { new { AssetBundle = bundle, Revision = 1, Version = PatchVersion, IsZip = false } } };
+            if ((seg[2] == "PatchData" && seg[4] == "platformData") || (seg[2] == "out" && seg[4] == bundle))
+                return new Reply { Bytes = Encoding.UTF8.GetBytes(seg[4]) };
             return Fail(404, "UNKNOWN", "not found");
         }
 

@@ -183,7 +183,14 @@ namespace GameServer
                             Changed(left, a, true);
                         }
                         break;
-                    case E.SubscribeTourney: Follow(peer, ((TourneySubscribeRequest)q).TourneyId, true); break;
+                    case E.SubscribeTourney:
+                        Follow(peer, ((TourneySubscribeRequest)q).TourneyId, true);
+                        // The break comes after the levels before it, counted from the start.
+                        var followed = _s.Tourneys.FirstOrDefault(t => t.Id == ((TourneySubscribeRequest)q).TourneyId);
+                        var blinds = _s.BlindStructure();
+                        if (followed != null)
+                            r = new TourneySubscribeResponse { BreakStartTime = followed.LifeCycleData.StartTime + TimeSpan.FromTicks(blinds.Items.Take(blinds.BreakInformation.Level ?? 0).Sum(i => i.Duration.Ticks)), BreakDuration = blinds.BreakInformation.Duration };
+                        break;
                     case E.UnsubscribeTourney: Follow(peer, ((TourneyUnsubscribeRequest)q).TourneyId, false); break;
                     case E.CreatePrivateTable: code = CreatePrivateTable(a, (CreatePrivateTableRequest)q); break;
                     case E.CreateDumpTable:
@@ -344,26 +351,78 @@ namespace GameServer
         {
             t.Status = TourneyEntryStatus.Running;
             t.CanRegister = false;
+            t.LifeCycleData.StartTime = DateTime.UtcNow;
             var players = _s.TourneyPlayers[t.Id];
             var table = _s.AddTable(_s.AddType(0, t.Name, GameType.Holdem, 6, 10, 20, TableInformationType.Tourney), t.Name, false);
             for (var i = 0; i < players.Count; i++)
                 table.Seats[i].Sit(players[i], t.Configuration.StartingChips);
             table.Info.CurrentPlayers = players.Count;
             _s.TourneyTables[t.Id] = table;
+            table.HandEnded = () => TourneyHandEnded(t, table);
             _s.StartTable(table);
             var seated = _s.Peers.Where(p => p.Table == null && players.Contains(p.Account)).ToList();
             Push(t.Id, C.NotifyTourneyListingChanged, new NotifyTourneyListingChanged { TourneyEntry = (TourneyEntryInformation)t }, seated);
             Push(t.Id, C.NotifyTourneyStartSeating, new NotifyTourneyStartSeating { TourneyId = t.Id }, seated);
+            Detail(t, table, seated);
             foreach (var p in seated)
                 p.Send((int)C.NotifyTourneyGameReady, new NotifyTourneyGameReady { TourneyId = t.Id, Table = TourneyTable(t.Id, table) });
         }
 
-        private static Table TourneyTable(Guid tourneyId, GameTable table)
+        private Table TourneyTable(Guid tourneyId, GameTable table)
         {
             var contract = table.Contract();
             contract.TourneyId = tourneyId;
-            contract.Level = 1;
+            contract.Level = Level(table);
             return contract;
+        }
+
+        /// <summary>The blind level a tourney table plays, read off its stakes.</summary>
+        private int Level(GameTable table)
+        {
+            return _s.BlindStructure().Items.FindIndex(b => b.BigBlind == table.Stake.BigBlind) + 1;
+        }
+
+        /// <summary>The level now played, from its start, and the stacks still in.</summary>
+        private void Detail(BriefTourneyEntryInformation t, GameTable table, IEnumerable<Peer> to)
+        {
+            var inPlay = table.Seats.Where(x => x.Account != null && x.Stack > 0).ToList();
+            Push(t.Id, C.NotifyTourneyDetailChanged, new NotifyTourneyDetailChanged { TourneyId = t.Id, CurrentBlindStructureId = Level(table), StartTime = DateTime.UtcNow,
+                Statistics = new TourneyDetailedStatistics { Entrants = t.RegisteredPlayers, Remaining = inPlay.Count, RemainingTables = 1, AverageStack = inPlay.Sum(x => x.Stack) / Math.Max(1, inPlay.Count),
+                    LargestStack = inPlay.Select(x => x.Stack).DefaultIfEmpty().Max(), SmallestStack = inPlay.Select(x => x.Stack).DefaultIfEmpty().Min() } }, to);
+        }
+
+        /// <summary>
+        /// After each hand (the stand-in's level clock: one hand, one level) the blinds go up and followers hear the level
+        /// and stacks; a seat with no chips is out in the place after those still in; the last one in wins and the tourney ends.
+        /// </summary>
+        private void TourneyHandEnded(BriefTourneyEntryInformation t, GameTable table)
+        {
+            var items = _s.BlindStructure().Items;
+            var next = items[Math.Min(Level(table), items.Count - 1)];
+            table.Stake.SmallBlind = next.SmallBlind;
+            table.Stake.BigBlind = next.BigBlind;
+            table.Broadcast(Weltador.Client.Protocol.Enum.WeltadorClientTableCallbackEnum.NotifyTableStakeChanged, new NotifyTableStakeChangedParameter { Stake = table.Stake });
+            var seats = table.Seats.Where(x => x.Account != null).ToList();
+            var inPlay = seats.Where(x => x.Stack > 0).ToList();
+            var sessions = _s.Peers.Where(p => p.Table == null && seats.Any(x => x.Account == p.Account)).ToList();
+            Detail(t, table, sessions);
+            Push(t.Id, C.NotifyTourneyPlayersUpdated, new NotifyTourneyPlayersUpdated { TourneyId = t.Id, UpdatedPlayerInfoes = seats.Select(x => new MutableTourneyPlayer { UserId = x.UserId, NickName = x.Nick, Chips = x.Stack, TableId = table.Id, RebuyRemainingCount = -1, AddOnAmount = -1 }).ToList() }, sessions);
+            var winner = inPlay.Count == 1 ? inPlay[0] : null;
+            foreach (var seat in seats.Where(x => x.Stack == 0 || x == winner))
+            {
+                t.DropOutPlayers++;
+                if (!seat.Bot)
+                    seat.Account.Balance += Math.Max(t.Guaranteed, t.CurrentTotalPrizePool) * (seat == winner ? 65 : inPlay.Count == 1 ? 35 : 0) / 100;
+                Push(t.Id, C.NotifyTourneyDroppedOut, new NotifyTourneyDroppedOut { TourneyId = t.Id, UserId = seat.UserId, Place = seat == winner ? 1 : inPlay.Count + 1 }, sessions);
+                if (seat != winner)
+                    table.Leave(seat, LeaveSeatReason.DropOutFromTournament);
+            }
+            if (inPlay.Count > 1)
+                return;
+            t.Status = TourneyEntryStatus.Completed;
+            t.LifeCycleData.EndTime = DateTime.UtcNow;
+            table.Closed = true;
+            Push(t.Id, C.NotifyTourneyCompleted, new NotifyTourneyCompleted { TourneyId = t.Id, CompletedTime = t.LifeCycleData.EndTime, Winner = winner == null ? null : new MutableTourneyPlayer { UserId = winner.UserId, NickName = winner.Nick, Place = 1, Chips = winner.Stack, IsDroppedOut = true } }, sessions);
         }
 
         private ResultCode CreatePrivateTable(Account a, CreatePrivateTableRequest q)
@@ -472,7 +531,7 @@ namespace GameServer
                 List<Account> players;
                 GameTable tourneyTable;
                 _s.TourneyTables.TryGetValue(tourneyId, out tourneyTable);
-                return _s.TourneyPlayers.TryGetValue(tourneyId, out players) ? players.Select(x => new MutableTourneyPlayer { UserId = x.Id, NickName = x.NickName, Chips = 1500, TableId = tourneyTable == null ? (Guid?)null : tourneyTable.Id }) : null;
+                return _s.TourneyPlayers.TryGetValue(tourneyId, out players) ? players.Select(x => new MutableTourneyPlayer { UserId = x.Id, NickName = x.NickName, Chips = tourneyTable == null ? 1500 : tourneyTable.SeatOf(x) != null ? tourneyTable.SeatOf(x).Stack : 0, RebuyRemainingCount = _s.Tourneys.First(t => t.Id == tourneyId).RebuyCount, TableId = tourneyTable == null ? (Guid?)null : tourneyTable.Id }) : null;
             }
             var tourney = q == null || q.GetType().GetField("TourneyId") == null ? null : _s.Tourneys.FirstOrDefault(t => t.Id == (Guid)q.GetType().GetField("TourneyId").GetValue(q));
             if (type == typeof(Table))
@@ -481,7 +540,7 @@ namespace GameServer
             {
                 // The guaranteed pool, or the entries when larger, paid 65/35 to the first two places.
                 var pool = Math.Max(tourney.Guaranteed, tourney.CurrentTotalPrizePool);
-                return new[] { new TourneyDetailedEntryInformation { CurrentBlindStructureItemId = tourney.Status == TourneyEntryStatus.Running ? 1 : 0, BlindStartedAt = tourney.LifeCycleData.StartTime, PrizePools = new List<TourneyPrizePoolItem>
+                return new[] { new TourneyDetailedEntryInformation { CurrentBlindStructureItemId = tourney.Status != TourneyEntryStatus.Running ? 0 : _s.TourneyTables.ContainsKey(tourney.Id) ? Level(_s.TourneyTables[tourney.Id]) : 1, BlindStartedAt = tourney.LifeCycleData.StartTime, PrizePools = new List<TourneyPrizePoolItem>
                 {
                     new TourneyPrizePoolItem { PlaceBegin = 1, PlaceEnd = 1, Type = TourneyAwardType.Money, Award = (pool * 65 / 100).ToString() },
                     new TourneyPrizePoolItem { PlaceBegin = 2, PlaceEnd = 2, Type = TourneyAwardType.Money, Award = (pool * 35 / 100).ToString() },

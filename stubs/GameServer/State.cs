@@ -106,6 +106,7 @@ namespace GameServer
             Host = host;
             TablePort = tablePort;
             var alice = AddAccount("alice", "alice123", "Alice", 100000);
+            alice.Email = "alice@example.com";
             var bob = AddAccount("bob", "bob123", "Bob", 100000);
             alice.Buddies[bob.Id] = bob.Buddies[alice.Id] = BuddyStatus.Friends;
             AddAccount("carol", "carol123", "Carol", 100000);
@@ -133,6 +134,12 @@ namespace GameServer
             // Starts as soon as a second player joins the bot already in.
             var sprint = AddTourney("Heads-Up Sprint", TourneyEntryStatus.RegistrationStarted, now.AddMinutes(10), 50, 5);
             sprint.Configuration.MaxPlayers = 2;
+            // Two rebuys in level 1, one add-on in level 2.
+            sprint.RebuyCount = 2;
+            sprint.RebuyPeriodLevel = 1;
+            sprint.RebuyChips = sprint.AddOnChips = 1500;
+            sprint.RebuyAmount = sprint.AddOnAmount = 50;
+            sprint.RebuyFee = sprint.AddOnFee = 5;
             TourneyPlayers[sprint.Id].Add(AddBot());
             sprint.RegisteredPlayers = 1;
         }

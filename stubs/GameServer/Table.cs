@@ -64,7 +64,14 @@ namespace GameServer
         public readonly Dictionary<int, Guid> Reserved = new Dictionary<int, Guid>();
         public readonly List<PrivateTableChatInfo> Chat = new List<PrivateTableChatInfo>();
         public readonly Dictionary<Guid, TableMemberState> Members = new Dictionary<Guid, TableMemberState>();
+        /// <summary>A private table's banned users, members' chips (held, given in all) and the host's pause; a practice table's invitee.</summary>
+        public readonly HashSet<Guid> Banned = new HashSet<Guid>();
+        public readonly Dictionary<Guid, long[]> MemberChips = new Dictionary<Guid, long[]>();
+        public bool Paused;
+        public string Invitee;
         public bool Running, Closed;
+        /// <summary>A tourney's rules after each hand (levels, busts); tourney tables refill no bot.</summary>
+        public Action HandEnded;
 
         private readonly List<Card> _board = new List<Card>();
         private readonly List<HH.HandSequence> _sequences = new List<HH.HandSequence>();
@@ -241,7 +248,7 @@ namespace GameServer
                 else
                     Apply(seat, ActionType.Fold, 0);
             }
-            if (!seat.Bot)
+            if (!seat.Bot && HandEnded == null)
                 seat.Account.Balance += seat.Stack + seat.PendingChips;
             seat.Stack = seat.PendingChips = 0;
             seat.Account = null;
@@ -356,7 +363,7 @@ namespace GameServer
             lock (_s)
             {
                 var ready = Seated.Where(x => !x.SitOut && x.Stack > 0).ToList();
-                if (ready.Count < 2)
+                if (ready.Count < 2 || Paused)
                     return;
                 Running = true;
                 Info.LastGameTime = DateTime.UtcNow;
@@ -740,7 +747,7 @@ namespace GameServer
             foreach (var seat in Seated.ToList())
             {
                 ApplyPendingChips(seat);
-                if (seat.Bot && seat.Stack < Stake.BigBlind)
+                if (seat.Bot && seat.Stack < Stake.BigBlind && HandEnded == null)
                 {
                     seat.PendingChips = Stake.MaxBuyIn - seat.Stack;
                     ApplyPendingChips(seat);
@@ -749,6 +756,8 @@ namespace GameServer
                     Leave(seat, LeaveSeatReason.TimedOut);
             }
             Refresh();
+            if (HandEnded != null)
+                HandEnded();
         }
 
         #endregion
@@ -890,6 +899,36 @@ namespace GameServer
                         else if (decide.Accept) table.Members[decide.TargetUserId] = TableMemberState.Registered;
                         else table.Members.Remove(decide.TargetUserId);
                     }
+                    if (code == ResultCode.Success)
+                    {
+                        var changed = response != null ? ((InviteTableMemberResponse)response).InviteResult : new List<Guid> { ((DecideJoinTableMemberRequest)request).TargetUserId };
+                        after = () => changed.ForEach(u => NotifyMember(table, u));
+                    }
+                    break;
+                case WeltadorClientTableEnum.BanTableUser:
+                case WeltadorClientTableEnum.ReleaseBanTableUser:
+                case WeltadorClientTableEnum.AddMemberChips:
+                case WeltadorClientTableEnum.RemoveMemberChips:
+                case WeltadorClientTableEnum.ClearMemberChipsHistory:
+                case WeltadorClientTableEnum.LeaveSeatPrivateMember:
+                case WeltadorClientTableEnum.PausePrivateTable:
+                case WeltadorClientTableEnum.ResumePrivateTable:
+                    code = table.Info.TableForPrivate == null || table.Info.TableForPrivate.Owner.UserId != peer.UserId ? ResultCode.ErrorDenied : Host(table, id, request, out response, out after);
+                    break;
+                case WeltadorClientTableEnum.InviteDumpTable:
+                    var invitee = _s.Accounts.FirstOrDefault(a => !a.Bot && a != peer.Account && string.Equals(a.NickName, ((InviteDumpTableRequest)request).InviteeNickName, StringComparison.OrdinalIgnoreCase));
+                    if (table.Info.TableType.Category != TableInformationType.Dump) code = ResultCode.ErrorDenied;
+                    else if (invitee == null) code = ResultCode.ErrorNotFound;
+                    else table.Invitee = invitee.NickName;
+                    break;
+                case WeltadorClientTableEnum.CancelInviteDumpTable:
+                    if (table.Invitee == null) code = ResultCode.ErrorNotFound;
+                    table.Invitee = null;
+                    break;
+                case WeltadorClientTableEnum.GiveUpMatch:
+                    // The one who gives up leaves the seat; the prompt asking for it closes.
+                    if (table.Info.TableType.Category != TableInformationType.Dump || seat == null) code = ResultCode.ErrorDenied;
+                    else after = () => { table.Broadcast(N.NotifyDumpGaveUp, new NotifyDumpGaveUp()); table.Leave(seat, LeaveSeatReason.ByUser); };
                     break;
                 case WeltadorClientTableEnum.VoiceChat:
                     var voice = (VoiceChatRequest)request;
@@ -897,14 +936,72 @@ namespace GameServer
                         other.Send((int)WeltadorClientTableCallbackEnum.NotifyVoiceChat, new NotifyVoiceChat { UserId = peer.UserId, VoicePacketState = voice.VoicePacketState, CompressedVoiceDataList = voice.CompressedVoiceDataList });
                     return;
             }
-            Replies.Send(peer, command, name, request, response, code, (type, q) => type == typeof(TableMember) ? Members(table) : null);
+            Replies.Send(peer, command, name, request, response, code, (type, q) => type == typeof(TableMember) ? Members(table)
+                : type == typeof(Norsatix.Services.Protocol.Account.Account) && q is GetTableMembersRequest ? table.Banned.Select(u => _s.Find(u).Contract()) : null);
             if (after != null)
                 after();
         }
 
         private IEnumerable Members(GameTable table)
         {
-            return table.Members.Select(m => new TableMember { Account = _s.Find(m.Key).Contract(), Status = new TableMemberStatus { State = m.Value } });
+            return table.Members.Select(m => Member(table, m.Key));
+        }
+
+        private TableMember Member(GameTable table, Guid userId)
+        {
+            TableMemberState state;
+            long[] chips;
+            table.MemberChips.TryGetValue(userId, out chips);
+            return new TableMember { Account = _s.Find(userId).Contract(), Status = new TableMemberStatus { State = table.Members.TryGetValue(userId, out state) ? state : TableMemberState.None, MemberChips = chips == null ? 0 : chips[0], TotalGivenMemberChips = chips == null ? 0 : chips[1] } };
+        }
+
+        private void NotifyMember(GameTable table, Guid userId)
+        {
+            table.Broadcast(N.NotifyUpdateTableMember, new NotifyUpdateTableMemberParameter { TableMember = Member(table, userId) });
+        }
+
+        /// <summary>The host's part in the host settings: bans, member chips, a member's seat, pause and resume.</summary>
+        private ResultCode Host(GameTable table, WeltadorClientTableEnum id, object request, out Response response, out Action after)
+        {
+            response = null;
+            after = null;
+            var owner = table.Info.TableForPrivate.Owner.UserId;
+            switch (id)
+            {
+                case WeltadorClientTableEnum.BanTableUser:
+                    var banned = (((BanTableUserRequest)request).BanUserIds ?? new List<Guid>()).Where(u => u != owner && _s.Find(u) != null).ToList();
+                    banned.ForEach(u => { table.Banned.Add(u); table.Members.Remove(u); });
+                    response = new BanTableUserResponse { BannedUsers = banned.Select(u => _s.Find(u).Contract()).ToList() };
+                    after = () => banned.ForEach(u => NotifyMember(table, u));
+                    return ResultCode.Success;
+                case WeltadorClientTableEnum.ReleaseBanTableUser:
+                    var released = ((ReleaseBanTableUserRequest)request).BannedUserId;
+                    response = new ReleaseBanTableUserResponse { ReleasedUserId = released };
+                    return table.Banned.Remove(released) ? ResultCode.Success : ResultCode.ErrorNotFound;
+                case WeltadorClientTableEnum.LeaveSeatPrivateMember:
+                    var seat = table.Seats.FirstOrDefault(x => x.Account != null && x.UserId == ((LeaveSeatPrivateMemberRequest)request).LeaveSeatUserId);
+                    if (seat == null) return ResultCode.ErrorTablePlayerSeatNotTaken;
+                    after = () => table.Leave(seat, LeaveSeatReason.ByOwner);
+                    return ResultCode.Success;
+                case WeltadorClientTableEnum.PausePrivateTable:
+                case WeltadorClientTableEnum.ResumePrivateTable:
+                    // A pause stops the next hand from being dealt; the hand in play ends first.
+                    table.Paused = id == WeltadorClientTableEnum.PausePrivateTable;
+                    after = () => table.Broadcast(N.NotifyTablePaused, new NotifyTablePausedParameter { TableId = table.Id, IsPaused = table.Paused, PauseType = table.Paused ? TablePauseType.Owner : TablePauseType.None });
+                    return ResultCode.Success;
+            }
+            var target = (Guid)request.GetType().GetField("TargetUserId").GetValue(request);
+            TableMemberState state;
+            if (!table.Members.TryGetValue(target, out state) || state != TableMemberState.Registered) return ResultCode.ErrorNotFound;
+            long[] chips;
+            if (!table.MemberChips.TryGetValue(target, out chips)) table.MemberChips[target] = chips = new long[2];
+            var amount = id == WeltadorClientTableEnum.AddMemberChips ? ((AddMemberChipsRequest)request).Amount
+                : id == WeltadorClientTableEnum.RemoveMemberChips ? -((RemoveMemberChipsRequest)request).Amount : 0;
+            if (amount == 0 && id != WeltadorClientTableEnum.ClearMemberChipsHistory || chips[0] + amount < 0) return ResultCode.ErrorInvalidArgument;
+            chips[0] += amount;
+            chips[1] = id == WeltadorClientTableEnum.ClearMemberChipsHistory ? 0 : chips[1] + amount;
+            after = () => table.Broadcast(N.NotifyChangeMemberChips, new NotifyChangeMemberChips { UserId = target, Amount = chips[0], TotalGivenChips = chips[1], DiffAmount = amount, ByOwner = true });
+            return ResultCode.Success;
         }
     }
 }

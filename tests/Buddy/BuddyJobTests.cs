@@ -10,6 +10,9 @@ using Norsatix.Services.Protocol.Account;
 using Tests.Support;
 using Weltador.Common;
 using Xunit;
+using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.UI.Popup.PopupView;
+using UnityEngine.EventSystems;
 
 namespace Tests.Buddy
 {
@@ -65,6 +68,26 @@ namespace Tests.Buddy
             _f.Do("click AddBuddyButton");
             Assert.True(_f.RunUntil(() => Find("Dave") == null));
             MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
+        }
+    
+        [Fact]
+        public void ChipsGoToABuddyOnlyFrom100Up()
+        {
+            Assert.True(_f.RunUntil(() => Find("Bob") != null));
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Bob"));
+            System.Console.WriteLine(Find("Bob").BuddyStatus + "\n" + Player.Host.Do("show"));
+            _f.Do("click DonateChipsButton");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.DonateChips), 2));
+            var view = Object.FindObjectOfType<DonateChipsView>();
+            _f.Do("type DonateInputField 99");
+            Assert.False(view.OkButton.interactable);
+            _f.Do("type DonateInputField 500");
+            Assert.True(view.OkButton.interactable);
+            view.OkButton.OnPointerClick(new PointerEventData(EventSystem.current));
+            SystemAlert.LastAlert().OkButton.OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.DonateChips), 3));
+            _f.Do("click View/CloseButton");
+            Assert.False(_f.IsOpen(PopupStyle.OtherProfile));
         }
     }
 }

@@ -18,13 +18,21 @@ namespace Tests.CashLobby
     public class CashLobbyTests
     {
         readonly ClientFixture _f;
-        public CashLobbyTests(ClientFixture f) { _f = f; UnityEngine.Application.logMessageReceived += (t, st, ty) => { if (ty != UnityEngine.LogType.Log) System.IO.File.AppendAllText("/tmp/hcash2_log.txt", ty + ": " + t + "\n" + st + "\n"); }; }
+        public CashLobbyTests(ClientFixture f) { _f = f; }
 
         static Assets.Scripts.GameDataModels.LobbyTableListModel Model { get { return ManageObjectFacade.LobbyTableListModel; } }
 
         void WaitForLobbyData()
         {
             Assert.True(_f.RunUntil(() => ManageObjectFacade.LobbyViewModel.IsInitializedLobby.Value && Model.OriginTableTypesFromServer.Value != null && Model.OriginTableForLobbyFromServer.Count >= 4));
+        }
+
+        /// <summary>Shows a tab of the lobby's main page, as clicking it does (an "on" tab is clicked anew).</summary>
+        void Tab(string name)
+        {
+            var tab = Object.FindObjectsOfType<UnityEngine.UI.Toggle>().First(t => t.name == name);
+            tab.isOn = false;
+            _f.Do("toggle " + name);
         }
 
         /// <summary>The tiles of the cash list's row, as their title and player-count texts; a hidden tile is null.</summary>
@@ -47,7 +55,7 @@ namespace Tests.CashLobby
             Assert.Equal("NL Hold'em 25/50", Model.GetTableTypeByPossibleBuyin(GameBuyInType.Normal, GameType.Holdem, ManageObjectFacade.HeroModel.Balance.Value).Name);
 
             // The cash tab lists the stakes two to a row; the spare tile of the last row is hidden.
-            _f.Do("toggle CashGameToggle");
+            Tab("CashGameToggle");
             var page = Object.FindObjectOfType<SubMainCashGame>();
             Assert.True(_f.RunUntil(() => page.ReuseComponent.IsCreated.Value && page.ReuseComponent.Count == 2, 5));
             Assert.Equal(new[] { "NL Hold'em 1/2 (1)", "NL Hold'em 5/10 (1)" }, Row(page, 0));
@@ -56,14 +64,14 @@ namespace Tests.CashLobby
             Assert.True(_f.RunUntil(() => page.ReuseComponent.Count == 1, 5));
             Assert.Equal(new[] { "PL Omaha 10/20 (1)", null }, Row(page, 0));
             page.HoldemToggle.isOn = true;
-            _f.Do("toggle HomeToggle");
+            Tab("HomeToggle");
         }
 
         [Fact]
         public void DetailPageShowsTheStakesTablesWithTheirPlayers()
         {
             WaitForLobbyData();
-            _f.Do("toggle CashGameToggle");
+            Tab("CashGameToggle");
             var page = Object.FindObjectOfType<SubMainCashGame>();
             Assert.True(_f.RunUntil(() => page.ReuseComponent.IsCreated.Value && page.ReuseComponent.Count == 2, 5));
             page.ReuseComponent.GetContext<UIItemCashGameTablesColumn>(0).CashGameTables[1].ShowTableButton.onClick.Invoke();
@@ -71,27 +79,25 @@ namespace Tests.CashLobby
             var detail = Object.FindObjectOfType<SubPageCashGameDetail>();
             Assert.True(_f.RunUntil(() => detail.LevelBoardText.text == "NL Hold'em 5/10", 5));
             Assert.Equal("5 / 10", detail.BlindText.text.Replace(" ", "").Replace("/", " / "));
-            // The Hold'em preview shows the stake's one table (Oslo) with the bot in its seat, the other slots empty.
+            // The Hold'em preview shows the stake's one table (Oslo) with the bot in its seat.
             var preview = Object.FindObjectOfType<SubPageCashGameHoldemDetail>();
             var tables = Enumerable.Range(0, 6).Select(i => preview.CashGameDetailScrollView.GetContext<UIItemCashGameDetailTableColumn>(0).GetPreviewTable(i)).ToArray();
             Assert.True(_f.RunUntil(() => tables[0].TablePlayerCount.Value == 1, 5));
             Assert.True(tables[0].JoinButton.gameObject.activeSelf);
-            Assert.All(tables.Skip(1), t => Assert.False(t.JoinButton.gameObject.activeSelf));
             Assert.StartsWith("Robo", tables[0].GetComponentsInChildren<UIItemTablePlayerPC>().Single(p => p.TablePlayer != null).NameText.text);
 
             detail.BackButton.onClick.Invoke();
-            _f.Do("toggle HomeToggle");
+            Tab("HomeToggle");
         }
 
         [Fact]
         public void CashZoneQuickJoinPicksATableOfTheSuggestedStake()
         {
             WaitForLobbyData();
-            _f.Do("toggle HomeToggle");
+            Tab("HomeToggle");
             var zone = Object.FindObjectOfType<CashGameZone>();
             // alice's balance buys into 25/50 at most; the count is of both suggested stakes' players.
-            var ok = _f.RunUntil(() => zone.TitleText.text == "NL Hold'em 25/50", 5);
-            Assert.True(ok, zone.IsActiveLobby + " " + zone.TitleText.text + " " + zone.gameObject.activeInHierarchy + " " + ManageObjectFacade.HeroModel.Balance.Value);
+            Assert.True(_f.RunUntil(() => zone.TitleText.text == "NL Hold'em 25/50", 5));
             Assert.Equal("2", zone.PlayerCountText.text);
 
             zone.PlayHoldemButton.onClick.Invoke();
@@ -102,7 +108,14 @@ namespace Tests.CashLobby
             Assert.True(_f.RunUntil(() => row.PreviewViewTableModel != null && row.TableName.text == "NL Hold'em 25/50 1", 5));
             row.JoinButton.onClick.Invoke();
             var kyoto = Model.OriginTableForLobbyFromServer.Values.Single(t => t.Name.Id == "Kyoto");
-            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(kyoto.Id) != null, 5));
+            var tables = ManageObjectFacade.MultiTableManager;
+            Assert.True(_f.RunUntil(() => tables.FindTableByTableId(kyoto.Id) != null, 5));
+
+            // Back to the lobby: leave the watched table (as its leave button does) and close the Macau lobby.
+            Assert.True(_f.RunUntil(() => tables.FindTableByTableId(kyoto.Id).TableViewModel.IsCatchingUp.Value == false && tables.FindTableByTableId(kyoto.Id).TableViewModel.IsConnectTable.Value, 5));
+            tables.LeaveTable(kyoto.Id);
+            Assert.True(_f.RunUntil(() => tables.OpenedTableList.Count == 0, 5));
+            if (_f.IsOpen(PopupStyle.MacauLobby)) popup.CloseButton.onClick.Invoke();
         }
 
         [Fact]

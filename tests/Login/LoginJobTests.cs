@@ -1,9 +1,15 @@
 using System;
+using System.IO;
+using ABFactory;
 using Assets.Scripts.Common;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.Login;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup.Login;
+using Assets.Scripts.UI.Popup.PopupView;
+using Assets.Scripts.UI.Popup.SignUp;
 using Assets.Scripts.Util;
 using Assets.Scripts.WeChat;
 using Facebook.Unity;
@@ -124,6 +130,67 @@ namespace Tests.Login
             finally { ServiceEnvironmentDescriptions.Instance.ProjectVersion = ProjectVersion.TwoacePc; AutoLoginSystem.Instance.Release(); }
             Assert.True(loggingIn);
             Assert.True(_f.RunUntil(() => Hero.LoginState == LoginState.LoggedIntoGame && Hero.HeroAccountInfo.Value.Account.NickName == "Alice", 20));
+        }
+    
+
+        /// <summary>The PC login popup's form; the popup is closed while alice is logged in, its buttons work as when open.</summary>
+        static LoginView LoginForm { get { return ManageObjectFacade.PopupManager.Get(PopupStyle.Login).GetComponentInChildren<LoginView>(true); } }
+
+        [Fact]
+        public void SignUpPostsTheFormAndFillsTheIdField()
+        {
+            var mail = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            LoginForm.NewAccountButton.onClick.Invoke();
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.SignUpGlobal), 3));
+            _f.Do("type EmailField " + mail);
+            _f.Do("type PasswordField abc12345");
+            _f.Do("type ConfirmPasswordField abc12345");
+            Assert.True(_f.RunUntil(() => UnityEngine.Object.FindObjectOfType<SignUpViewGlobal>().OkButton.interactable, 3));
+            _f.Do("click OkButton");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.SignupComplete), 5));
+            Assert.False(_f.IsOpen(PopupStyle.SignUpGlobal));
+            Assert.Equal(mail, LoginForm.InputFieldId.text);
+            _f.Do("click OkButton");
+            Assert.False(_f.IsOpen(PopupStyle.SignupComplete));
+            LoginForm.InputFieldId.text = "alice";
+            LoginForm.InputFieldPassword.text = "alice123";
+        }
+
+        [Theory]
+        [InlineData("alice@example.com", "ForgotPasswordSendEmailComplete")]
+        [InlineData("nobody@example.com", null)]
+        public void ForgotPasswordAsksForTheResetMail(string mail, string message)
+        {
+            LoginForm.ForgotPasswordButton.onClick.Invoke();
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.ForgotPassword), 3));
+            _f.Do("type EmailField " + mail);
+            Assert.True(_f.RunUntil(() => UnityEngine.Object.FindObjectOfType<ForgotPasswordView>().OkButton.interactable, 3));
+            _f.Do("click OkButton");
+            ExpectAlert(message ?? StringTableHelper.FromStringTable("ForgotPasswordErrorEmail")).DestroyDialog();
+            // A found address closes the form; an unknown one leaves it open for another try.
+            Assert.Equal(message == null, _f.IsOpen(PopupStyle.ForgotPassword));
+            ManageObjectFacade.PopupManager.Hide(PopupStyle.ForgotPassword);
+        }
+
+        [Fact]
+        public void PatchDownloaderFetchesTheBundlesFromTheStandIn()
+        {
+            var patch = new UnityEngine.GameObject("PatchDownloader").AddComponent<PatchDownloader>();
+            try
+            {
+                Assert.True(_f.RunUntil(() => patch.IsDone.Value, 10));
+                Assert.Equal(ABFactoryDownload.ABDownloadState.Success, patch.AssetBundleDownload.DownLoadState);
+                foreach (var bundle in new[] { "common_patch", "en_patch" })
+                {
+                    Assert.Contains(bundle, ABFactorySupport.BundleNames);
+                    Assert.Equal(bundle, File.ReadAllText(ABFactorySupport.GetSavePath(bundle)));
+                }
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(patch.gameObject);
+                ABFactorySupport.ClearBundleNames();
+            }
         }
     }
 }

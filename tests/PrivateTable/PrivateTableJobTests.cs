@@ -5,6 +5,7 @@ using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Services;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Popup;
+using Assets.Scripts.UI.Popup.GameTable;
 using Tests.Support;
 using Weltador.Common;
 using Xunit;
@@ -25,6 +26,13 @@ namespace Tests.PrivateTable
             PrivateTableViewModel model = null;
             f.RunUntil(() => (model = (M.PrivateTables.Value ?? new PrivateTableViewModel[0]).FirstOrDefault(t => t.Name == name)) != null);
             return model;
+        }
+
+        /// <summary>Clicks once the target is shown (list rows come a few frames after their data).</summary>
+        void Click(string name)
+        {
+            var done = false;
+            Assert.True(f.RunUntil(() => done || (done = Player.Host.Do("click " + name) == "")), name);
         }
 
         [Fact]
@@ -84,7 +92,7 @@ namespace Tests.PrivateTable
             Assert.True(f.RunUntil(() => M.UserPrivateTables.All(t => t.Id != table.Id)));
         }
 
-        [Fact(Skip = "the host settings lists need the table's member list (JoiningMembers stays null) and item prefabs for their ReuseComponents; the PC table menus' UpdateTableMenu is never called")]
+        [Fact]
         public void HostManagesHisTableFromTheHostSettings()
         {
             PrivateTableViewModel mine = null;
@@ -95,13 +103,44 @@ namespace Tests.PrivateTable
             Assert.True(f.RunUntil(() => tables.Any(t => t != null && t.TableViewModel.TableId == mine.Id)));
             try
             {
-                // What the PC table menu's HomeGameSettings entry opens (nothing calls the PC menus' UpdateTableMenu yet).
+                // The owner's table menu offers the host settings once the member list is in.
                 var table = tables.First(t => t != null && t.TableViewModel.TableId == mine.Id);
-                ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.HostSettings, table.gameObject, mine.Id, table.TableMenuMediator.TableProtocolSender, table.PlayerViewModels);
+                Assert.True(f.RunUntil(() => table.TableMenuMediator.TableMenu is GameTableMenuViewPC menu && menu.HomeGameSettingsButton.gameObject.activeInHierarchy
+                                             && mine.JoiningMembers.Value != null && mine.JoiningMembers.Value.Length == 1));
+                var bob = mine.JoiningMembers.Value[0].Id;
+                f.Do("click HomeGameSettingsButton");
                 Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.HostSettings)));
+                // Accept Bob's join request: he becomes a member (owner's row first, his second).
+                f.Do("click AcceptButton");
+                f.Do("click OkButton");
+                Assert.True(f.RunUntil(() => mine.RegisteredMembers.Value != null && mine.RegisteredMembers.Value.Length == 2));
+                // Give him member chips.
+                Click("TargetObject_1/PlusButton");
+                Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.MemberChipsPlus)));
+                f.Do("click TenButton");
+                f.Do("click AddChipButton");
+                f.Do("click OkButton");
+                Assert.True(f.RunUntil(() => mine.GetPrivateMember(bob).MemberChips > 0));
+                // Ban him, then release him from the ban list.
+                Click("TargetObject_1/MoreButton");
+                f.Do("click MemberIgnoreButton");
+                f.Do("click OkButton");
+                Assert.True(f.RunUntil(() => mine.BannedMembers.Any(m => m.Id == bob) && mine.GetPrivateMember(bob) == null));
+                Click("RemoveButton");
+                Assert.True(f.RunUntil(() => mine.BannedMembers.Count == 0));
+                // Invite him back from the buddies who are not members.
+                Assert.True(f.RunUntil(() => f.Do("show").Contains("TargetObject_0/InviteToggle: off")));
+                f.Do("toggle InviteToggle");
+                f.Do("click InviteButton");
+                Assert.True(f.RunUntil(() => mine.GetPrivateMember(bob, TableMemberState.Invited) != null));
+                f.Do("click OkButton");
+                // Pause, then resume.
                 f.Do("click PauseButton");
                 f.Do("click OkButton");
-                Assert.True(f.RunUntil(() => mine.IsPausedWait.Value || mine.IsPaused.Value));
+                Assert.True(f.RunUntil(() => mine.IsPaused.Value));
+                f.Do("click ResumeButton");
+                Assert.True(f.RunUntil(() => !mine.IsPaused.Value));
+                f.Do("click View/CloseButton");
             }
             finally
             {
@@ -131,6 +170,34 @@ namespace Tests.PrivateTable
                 if (!opens) SystemAlert.LastClose();
                 foreach (var table in ManageObjectFacade.MultiTableManager.OpenedTableList.Where(t => t != null && t.TableViewModel.IsDumpTable).ToList())
                     ManageObjectFacade.MultiTableManager.LeaveTable(table.TableViewModel.TableId);
+            }
+        }
+
+        [Fact]
+        public void InvitesToThePracticeTableCancelsAndGivesUp()
+        {
+            System.Console.WriteLine("DIAG0 " + ManageObjectFacade.HeroModel.TotalBalance.Value + " " + ManageObjectFacade.HeroModel.Balance.Value);
+            f.Do("click DumpTableButton");
+            var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
+            Assets.TableData.ClientGameTable table = null;
+            Assert.True(f.RunUntil(() => (table = tables.FirstOrDefault(t => t != null && t.TableViewModel.IsDumpTable)) != null));
+            try
+            {
+                f.RunUntil(() => false, 3);
+                System.Console.WriteLine("DIAG " + f.Do("show"));
+                // The invite button of the practice table opens the search; an invitation can be called off.
+                Click("DumpTableInvite");
+                Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.DumpTableInviteSearch)));
+                f.Do("type InputField Bob");
+                f.Do("click OkButton");
+                f.Do("click CancelButton");
+                f.Do("click CancelButton");
+                Assert.True(f.RunUntil(() => !f.IsOpen(PopupStyle.DumpTableInviteSearch)));
+            }
+            finally
+            {
+                foreach (var t in tables.Where(t => t != null && t.TableViewModel.IsDumpTable).ToList())
+                    ManageObjectFacade.MultiTableManager.LeaveTable(t.TableViewModel.TableId);
             }
         }
     }

@@ -1,12 +1,19 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using Assets.Scripts.Billing;
 using Assets.Scripts.Common;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.Services;
+using Assets.Scripts.Platform;
 using Assets.Scripts.UI;
+using Assets.Scripts.UI.Item;
+using Assets.Scripts.UI.Popup;
+using Assets.Scripts.UI.Popup.PopupView;
+using Assets.Scripts.Util;
+using Newtonsoft.Json.Linq;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.UI;
@@ -121,9 +128,12 @@ namespace Tests.Shop
         [Fact]
         public void GiftsAreTakenAndTheListFollows()
         {
-            Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Count > 0, 5));
+            // A gift of alice's own, sent as any player's donation is (the chips leave her balance at the server).
+            var balance = Hero.Balance.Value - 100;
+            SocketClientProtocolSender.Instance.DonateChips(Hero.UserId, 100);
+            SocketClientProtocolSender.Instance.GetGiftList();
+            Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Any(g => g.Sender == "Alice"), 5));
             var gifts = Lobby.GiftBoxItems.ToList();
-            var balance = Hero.Balance.Value;
             SocketClientProtocolSender.Instance.TakeGift(gifts.Select(g => g.ItemId).ToArray());
             Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Count == 0, 5));
             Assert.Equal(balance + gifts.Sum(g => g.Amount), Hero.Balance.Value);
@@ -143,6 +153,80 @@ namespace Tests.Shop
             SocketClientProtocolSender.Instance.GetDailyBonus();
             Assert.True(_f.RunUntil(() => SystemAlert.GetSystemAlert("AlertLabel", "ErrorAlreadyCompleted") != null, 5));
             SystemAlert.GetSystemAlert("AlertLabel", "ErrorAlreadyCompleted").DestroyDialog();
+        }
+    
+
+        [Fact]
+        public void GiftPopupTakesOneThenAll()
+        {
+            // Two chips gifts of alice's own, sent as any player's donation is.
+            long before = Hero.Balance.Value;
+            SocketClientProtocolSender.Instance.DonateChips(Hero.UserId, 100);
+            SocketClientProtocolSender.Instance.DonateChips(Hero.UserId, 100);
+            SocketClientProtocolSender.Instance.GetGiftList();
+            Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Count(g => g.Sender == "Alice") == 2, 5));
+            var expected = before - 200 + Lobby.GiftBoxItems.Sum(g => g.Amount);
+            _f.Do("click GiftButton");
+            Assert.True(_f.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIItemGift>().Any(r => r.GiftBoxItem != null), 3));
+            var row = UnityEngine.Object.FindObjectsOfType<UIItemGift>().First(r => r.GiftBoxItem != null);
+            var taken = row.GiftBoxItem;
+            _f.Do("click " + row.name + "/TakeoutButton");
+            Assert.True(_f.RunUntil(() => !Lobby.GiftBoxItems.Contains(taken), 5));
+            Assert.True(_f.IsOpen(PopupStyle.Gift));
+            _f.RunUntil(() => false, 0.2f);
+            _f.Do("click ButtonTakeAll");
+            Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Count == 0 && !_f.IsOpen(PopupStyle.Gift), 5));
+            Assert.Equal(expected, Hero.Balance.Value);
+        }
+
+        [Fact]
+        public void RubyBackViewShowsTheLevelsAndTheHandsPlayed()
+        {
+            var popup = (UIPopupRubyBack)ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.RubyBack, 100f, 40f, new long[] { 10, 20, 30, 40, 50 }, new long[] { 20, 40, 60, 80, 100 });
+            Assert.Equal("30", popup.LevelPointArray[2].GetChild(0).GetComponent<TextExtension>().text);
+            Assert.Equal("100", popup.HandPointArray[4].GetChild(0).GetComponent<TextExtension>().text);
+            Assert.True(_f.RunUntil(() => popup.HandCountObject.activeSelf, 5));
+            Assert.Equal(Assets.Scripts.Util.StringTableHelper.FromStringTable("UIPopupRubyBackHandCount", 40f), popup.CurrentHandText.text);
+            _f.Do("click UIPopupRubyBack/CloseButton");
+            Assert.False(_f.IsOpen(PopupStyle.RubyBack));
+        }
+
+        [Fact]
+        public void MobilePurchaseWithRegulationChecksTheMonthlyUsage()
+        {
+            string original;
+            using (var http = new HttpClient())
+                original = http.GetStringAsync(PlatformApiDefine.GetClientConfig(ServiceProvider.Instance.LoginBrandType, ServiceProvider.Instance.ProjectVersion)).Result;
+            var json = JObject.Parse(original);
+            json["DefaultConfig"]["EnableRegulation"] = true;
+            var owner = new GameObject("MobileShop");
+            Config.SetConfigString(json.ToString());
+            try
+            {
+                AsAndroid(LoginBrandType.calmevik_glb, () =>
+                {
+                    var item = Config.Items[ItemMarketType.GooglePlay][0];
+                    var dear = new ShopItem { Id = item.Id, Name = item.Name, MarketType = item.MarketType, MethodType = item.MethodType, SalesPrice = 500001, Names = item.Names };
+                    // The mobile build's popup (its own object, beside the PC one).
+                    ServiceEnvironmentDescriptions.Instance.ProjectVersion = ProjectVersion.TwoaceM;
+                    UIPopupPurchaseItem popup;
+                    try { popup = (UIPopupPurchaseItem)ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PurchaseItem, owner, dear); }
+                    finally { ServiceEnvironmentDescriptions.Instance.ProjectVersion = ProjectVersion.TwoacePc; }
+                    var view = popup.GetComponentInChildren<PurchaseItemView>();
+                    Assert.False(view.ButtonOk.enabled);
+                    Assert.True(_f.RunUntil(() => view.ButtonOk.enabled, 5));
+                    Assert.Equal(Assets.Scripts.Util.StringTableHelper.FromStringTable("UIPopupPurchaseItemPayLimited", Assets.Scripts.Util.StringTableHelper.CurrencyCommaString(500000, false)), view.TextPayLimited.text);
+                    view.ButtonOk.onClick.Invoke();
+                    Assert.Equal(StatePurchase.ExceededTheLimit, Lobby.StatePurchase.Value);
+                    Assert.True(_f.IsOpen(PopupStyle.PurchaseMsg));
+                    ManageObjectFacade.PopupManager.Hide(PopupStyle.PurchaseMsg);
+                });
+            }
+            finally
+            {
+                Config.SetConfigString(original);
+                UnityEngine.Object.Destroy(owner);
+            }
         }
     }
 }

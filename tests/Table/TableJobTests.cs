@@ -62,6 +62,61 @@ namespace Tests.Table
             LeaveAll();
         }
 
+        [Fact]
+        public void RaiseTypedAllInPreselectAndShowdown()
+        {
+            server::GameServer.StandIn.Pace = 0.5;
+            var popup = Join("Lisbon", 2);
+            popup.BuyinInpuField.OnDone.Invoke("200");
+            _f.Do("click OkButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            var act = table.TableActionViewModel;
+            var view = table.GetComponentInChildren<ClientGameTableActionButtonView>();
+            Assert.True(_f.RunUntil(() => table.LocalPlayerViewModel.Value != null && act.IsPlaying, 15));
+            var hero = table.LocalPlayerViewModel.Value;
+            var chips = table.PlayerViewModels.Where(p => p.HasPlayer).Sum(p => p.Stack.Value + p.BetPileViewModel.Amount.Value);
+            bool raised = false, preselected = false, allIn = false;
+            while (!hero.IsAllIn.Value && _f.RunUntil(() => act.LocalTurnToAct.Value || (!preselected && view.ReserveFoldToggle.gameObject.activeInHierarchy), 15))
+            {
+                if (!act.LocalTurnToAct.Value)
+                {
+                    // Fold pre-selected while the bot acts: with nothing to call it checks for us.
+                    _f.Do("toggle ReserveFoldToggle");
+                    preselected = true;
+                    var log = new System.Text.StringBuilder(); string last = "";
+                    Assert.True(_f.RunUntil(() => { var st = $"{act.LocalTurnToAct.Value} {hero.LastAction.Value} {act.CurrentTurnPlayer.Value?.NickName.Value} {act.ReservedAction} {table.TableViewModel.GameHoldemState.Value};"; if (st != last) log.Append(last = st); return hero.LastAction.Value == LastActionStatus.Check || hero.LastAction.Value == LastActionStatus.Fold; }, 10), log.ToString()+ $"{hero.LastAction.Value} {act.LocalTurnToAct.Value} {act.ReservedAction} {act.ReserveActionStatus} {view.ReserveFoldToggle.isOn} {act.AmountToCall} {hero.IsFolded.Value} {act.CurrentTurnPlayer.Value == hero} {act.LastActionId} {view.Fold.gameObject.activeSelf} {view.Check.gameObject.activeSelf} {act.CheckVisibility}");
+                    Assert.Equal(LastActionStatus.Check, hero.LastAction.Value);
+                    Assert.True(_f.RunUntil(() => !act.LocalTurnToAct.Value));
+                }
+                else if (!raised)
+                {
+                    // A typed amount below the minimum is raised to it.
+                    var stack = hero.Stack.Value + hero.BetPileViewModel.Amount.Value;
+                    var to = act.MinBetAmount;
+                    view.RaiseBar.AmountInputField.OnDone.Invoke("1");
+                    raised = _f.RunUntil(() => hero.Stack.Value == stack - to);
+                    Assert.True(raised);
+                }
+                else
+                {
+                    _f.Do("click AllIn");
+                    _f.Do("click Raise");
+                    Assert.True(allIn = _f.RunUntil(() => hero.IsAllIn.Value && hero.Stack.Value == 0));
+                }
+            }
+            Assert.True(raised && allIn && preselected);
+            Assert.True(_f.RunUntil(() => table.TableViewModel.CommunityCardViewModels.Count(c => HandExtension.IsValid(c.Card.Value)) == 5, 15));
+            var huds = table.GetComponentsInChildren<PlayerHudView>(true);
+            Assert.True(false, $"{huds.Length} {huds.Count(h => h.gameObject.activeInHierarchy)} {string.Join(",", huds.Select(h => h.SeatPositionType + ":" + h.gameObject.activeSelf + ":" + h.transform.parent.gameObject.activeInHierarchy))}");
+            _f.Do("click HandRankButton");
+            var rank = table.GetComponentInChildren<HandRankView>();
+            Assert.False(string.IsNullOrEmpty(rank.HandText.text));
+            Assert.True(_f.RunUntil(() => table.PlayerViewModels.Any(p => p.ShowWinner.Value), 15));
+            Assert.Contains(table.TableViewModel.TableBestCardRank, HandDescriptor.HandRankStrings);
+            Assert.True(_f.RunUntil(() => table.PlayerViewModels.Where(p => p.HasPlayer).Sum(p => p.Stack.Value) == chips && table.PlayerViewModels.All(p => p.BetPileViewModel.Amount.Value == 0), 15));
+            LeaveAll();
+        }
+
         [Theory]
         [InlineData("20", 40)]      // below the minimum: the slider stays where it was
         [InlineData("120", 120)]

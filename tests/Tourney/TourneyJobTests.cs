@@ -1,3 +1,4 @@
+extern alias server;
 // The tourney jobs through the client's own views against the stand-in: the list and its filter, the info popup
 // (subscribe, details, blind structure, pushes), registering with chips or a ticket and unregistering, and seating.
 using System;
@@ -9,6 +10,9 @@ using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.Lobby.SubLobby;
 using Assets.Scripts.UI.Popup.Tournament;
+using Assets.Scripts.UI.Popup.GameTable;
+using Assets.Scripts.PrefabsSource;
+using Assets.TableData;
 using Norsatix.Services.Protocol;
 using Tests.Support;
 using UnityEngine;
@@ -140,18 +144,75 @@ namespace Tests.Tourney
             Click(info.CloseButton);
         }
 
-        [Fact]
-        public void A_full_tourney_starts_and_seats_the_player_at_its_table()
+        /// <summary>Opens the newest alert's check: its text, then presses the given button.</summary>
+        string Answer(Func<Button> button)
         {
+            Assert.True(_f.RunUntil(() => SystemAlert.LastAlert() != null), "no prompt");
+            var alert = SystemAlert.LastAlert();
+            var text = alert.MessageText.text;
+            button = button ?? (() => alert.CancelButton);
+            button().onClick.Invoke();
+            Assert.True(_f.RunUntil(() => SystemAlert.LastAlert() != alert), "the prompt stayed");
+            return text;
+        }
+
+        [Fact]
+        public void A_full_tourney_seats_the_player_shows_its_info_rebuy_add_on_and_elimination()
+        {
+            server::GameServer.StandIn.Pace = 0.3;
             var tourney = OpenTourneys("Heads-Up Sprint");
             var info = OpenInfo(tourney);
             Register(info, tourney, false);
+            Click(info.CloseButton);
             Assert.True(_f.RunUntil(() => tourney.TourneyEntryStatus.Value == TourneyEntryStatus.Running && tourney.Tables.Count == 1), "not started");
             var tableId = tourney.Tables.Keys.First();
             Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(tableId) != null, 15), "not seated");
-            ManageObjectFacade.MultiTableManager.LeaveTable(tableId);
-            _f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(tableId) == null, 5);
-            ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
+            var table = ManageObjectFacade.MultiTableManager.FindTableByTableId(tableId);
+            var act = table.TableActionViewModel;
+            Assert.True(_f.RunUntil(() => tourney.LocalTourneyPlayer.Value != null && act.LocalTurnToAct.Value, 20), "not asked to act");
+
+            // The tourney info at the table: level 1, the next level's blinds, the break, the average stack, the place.
+            Assert.True(_f.RunUntil(() => table.GetComponentInChildren<GameTableMenuViewPC>() != null), "no table menu");
+            Click(table.GetComponentInChildren<GameTableMenuViewPC>().TourneyInfoButton);
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Tournament)));
+            var panel = Find<GameTableTourneyInfo>();
+            Assert.True(_f.RunUntil(() => panel.AverageStackView.ValueText.text == "1,500" && panel.PlaceView.ValueText.text == "1st", 3), panel.PlaceView.ValueText.text);
+            Assert.Equal("Level 1", panel.BlindView.TitleText.text);
+            Assert.EndsWith("20/40", panel.BlindView.ValueText.text);
+            Assert.StartsWith("Break in", panel.NextBreakTimeView.ValueText.text);
+
+            // Level 1 is the rebuy period (nothing more than the starting chips on the table): the prompt, declined.
+            var center = table.GetComponentInChildren<GameTableMenuCenterViewPC>();
+            Assert.True(center.Rebuy.gameObject.activeSelf && center.AddOn.gameObject.activeSelf);
+            Click(center.RebuyButton);
+            Assert.StartsWith("Rebuy for", Answer(null));
+            // The hand played out checking and calling; then the server's level-up push: level 2, the add-on level.
+            var hand = table.TableViewModel.CurrentGameId.Value;
+            while (_f.RunUntil(() => act.LocalTurnToAct.Value || tourney.BlindLevel.Value == 2, 20) && tourney.BlindLevel.Value != 2)
+                _f.Do(act.CheckVisibility ? "click Check" : "click Call");
+            Assert.True(_f.RunUntil(() => panel.BlindView.TitleText.text == "Level 2", 3), panel.BlindView.TitleText.text);
+            Click(center.AddOnButton);
+            Assert.StartsWith("Add-on for", Answer(null));
+
+            // All in until someone busts: the player's place (out second, or winner) is shown, and the table leaves.
+            var hero = tourney.LocalTourneyPlayer.Value;
+            while (!hero.IsDroppedOutByNotify.Value && _f.RunUntil(() => act.LocalTurnToAct.Value || hero.IsDroppedOutByNotify.Value, 30) && !hero.IsDroppedOutByNotify.Value)
+            {
+                if (act.RaiseVisibility || act.BetVisibility)
+                {
+                    _f.Do("click AllIn");
+                    _f.Do(act.RaiseVisibility ? "click Raise" : "click Bet");
+                }
+                else
+                    _f.Do(act.CallVisibility ? "click Call" : "click Check");
+                _f.RunUntil(() => !act.LocalTurnToAct.Value, 5);
+            }
+            Assert.True(_f.RunUntil(() => hero.IsDroppedOutByNotify.Value && SystemAlert.LastAlert() != null, 20), "no elimination");
+            var place = hero.Place.Value;
+            Assert.Contains(place == 1 ? "You won the tournament" : "You finished 2nd", Answer(() => SystemAlert.LastAlert().OkButton));
+            Assert.True(_f.RunUntil(() => tourney.TourneyEntryStatus.Value == TourneyEntryStatus.Completed, 5), "not completed");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.OpenTableCount == 0, 15), "the table stayed open");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Lobby), 5), "not back in the lobby");
         }
     }
 }

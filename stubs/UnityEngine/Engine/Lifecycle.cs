@@ -121,9 +121,20 @@ namespace UnityEngine
         /// <summary>A new component on the object, with no fields filled and no messages sent.</summary>
         internal static Component Create(GameObject go, Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = (Component)(Ctor(type) != null ? Activator.CreateInstance(type, true) : Uninitialized(type));
             go.Attach(c);
             if (c is Behaviour b) lock (s_Behaviours) s_Behaviours.Add(b);
+            return c;
+        }
+
+        static ConstructorInfo Ctor(Type t) { return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null); }
+        /// <summary>As the engine does, a script without a parameterless constructor is made without running one (only the engine's base part is built).</summary>
+        static object Uninitialized(Type type)
+        {
+            var c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            var t = type.BaseType;
+            while (Ctor(t) == null) t = t.BaseType;
+            Ctor(t).Invoke(c, null);
             return c;
         }
 

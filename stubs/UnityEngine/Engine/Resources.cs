@@ -114,7 +114,7 @@ namespace UnityEngine
                     if (field == null) { foreach (var n in items) if (t.gameObject.GetComponent(FindComponentType(n)) == null) t.gameObject.AddComponent(FindComponentType(n)); continue; }
                     var one = t.gameObject.GetComponents<Component>().Select(x => new { x, p = x.GetType().GetProperty(field) }).FirstOrDefault(x => x.p != null && typeof(Component).IsAssignableFrom(x.p.PropertyType));
                     if (one != null) { one.p.SetValue(one.x, t.Find(items[0]).GetComponent(one.p.PropertyType)); continue; }
-                    var c = t.gameObject.GetComponents<Component>().Select(x => new { x, f = x.GetType().GetField(field) }).First(x => x.f != null);
+                    var c = t.gameObject.GetComponents<Component>().Select(x => new { x, f = x.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) }).First(x => x.f != null);
                     var et = c.f.FieldType.IsArray ? c.f.FieldType.GetElementType() : c.f.FieldType.GetGenericArguments()[0];
                     var values = items.SelectMany(Expand).Select(n => t.Find(n).gameObject).Select(g => et == typeof(GameObject) ? (object)g : g.GetComponent(et)).ToList();
                     var list = c.f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(et, values.Count) : (System.Collections.IList)Activator.CreateInstance(c.f.FieldType);

@@ -74,6 +74,7 @@ namespace Assets.Scripts.UI.Popup
                 HideLoading();
                 if (response.Result == ResultCode.Success)
                 {
+                    ManageObjectFacade.HeroModel.SetNickName(NickNameField.text);
                     ForceHide();
                 }
             }).AddTo(gameObject);
@@ -192,8 +193,8 @@ namespace Assets.Scripts.UI.Popup
         public void SetErrorText(InputField inputField, string errorMsg)
         {
             GameObject errorGameObject = GetErrorGameObject(inputField);
-            Text errorText = GetErrorText(errorGameObject);
             errorGameObject.SetActive(true);
+            Text errorText = GetErrorText(errorGameObject);
             errorText.text = StringTableHelper.FromStringTable(errorMsg);
         }
 

@@ -65,11 +65,11 @@ namespace Norsatix.Services.Protocol.GameTable
 	public class GetTableMembersResponse : Response
 	{
 		public Guid TableId;
-		public List<TableMember> TableMembers;
+		public List<TableMember> TableMembers = new List<TableMember>();   // none on the wire when empty
 		/// <summary>
 		/// Listed apart from TableMembers, so a user can show up here without being a member.
 		/// </summary>
-		public List<Account.Account> BannedUsers;
+		public List<Account.Account> BannedUsers = new List<Account.Account>();
 	}
 
 	[ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]

@@ -1,0 +1,72 @@
+using System.Linq;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Item;
+using Assets.Scripts.UI.Popup;
+using Assets.Scripts.UI.Popup.Lobby;
+using Tests.Support;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests.Profile
+{
+    [Collection("client")]
+    public class ProfileJobTests
+    {
+        readonly ClientFixture _f;
+        public ProfileJobTests(ClientFixture f) { _f = f; }
+
+        void Rename(string nickName)
+        {
+            _f.Do("type NickNameField " + nickName);
+            _f.Do("click ApplyButton");
+        }
+
+        [Fact]
+        public void OwnProfileNicknameRankAndAnotherPlayersProfile()
+        {
+            // Own profile from the lobby's user info, once the lobby has wired its pages: tickets and extra info arrive.
+            var main = Object.FindObjectOfType<SubPageMain>();
+            Assert.True(_f.RunUntil(() => main.SubLobbyRectTransform.childCount == 5));
+            _f.RunUntil(() => false, 0.2f);
+            _f.Do("click UserInfo/Button");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Profile), 2));
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("Text Ticket0/NameText"), 2));
+            Assert.Contains("Text View/Nickname: Alice", _f.Do("show"));
+            _f.Do("click View/CloseButton");
+
+            // A nickname is checked before it is sent: a bad word, then (the error line hidden by the check passed) a short one; a good one is kept and shown.
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PersonalSetting, UIPopupPersonalSetting.SettingType.Inceptive);
+            Rename("idiot");
+            Assert.NotNull(SystemAlert.GetSystemAlert("AlertLabel", "BadWordNickName"));
+            SystemAlert.GetSystemAlert("AlertLabel", "BadWordNickName").DestroyDialog();
+            Rename("a");
+            Assert.True(Object.FindObjectOfType<UIPopupPersonalSettingPc>().NickNameField.transform.Find("Error").gameObject.activeSelf);
+            Assert.True(_f.IsOpen(PopupStyle.PersonalSetting));
+            Rename("Alicia");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.HeroModel.NickName == "Alicia" && !_f.IsOpen(PopupStyle.PersonalSetting), 3));
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("UserInfo/NameText: Alicia"), 1));
+            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PersonalSetting, UIPopupPersonalSetting.SettingType.Inceptive);
+            Rename("Alice");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.HeroModel.NickName == "Alice" && !_f.IsOpen(PopupStyle.PersonalSetting), 3));
+
+            // The rank: the leaderboard's reply fills the places; a click on Bob's opens his profile.
+            _f.Do("click RankButton");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Rank), 2));
+            var rank = Object.FindObjectOfType<UIPopupRank>();
+            Assert.True(_f.RunUntil(() => rank.GetComponentsInChildren<UIItemRank>().Any(r => r.LeaderBoardUser != null && r.LeaderBoardUser.NickName == "Bob"), 3));
+            var bob = rank.GetComponentsInChildren<UIItemRank>().First(r => r.LeaderBoardUser != null && r.LeaderBoardUser.NickName == "Bob");
+            var click = new PointerEventData(EventSystem.current);
+            click.hovered.Add(bob.gameObject);
+            foreach (var handler in rank.GetComponents<Component>().OfType<IPointerClickHandler>()) handler.OnPointerClick(click);
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.OtherProfile), 2));
+            Assert.Contains("Bob", _f.Do("show"));
+            _f.Do("click View/CloseButton");
+            _f.Do("click _rankView/ButtonClose");
+            Assert.False(_f.IsOpen(PopupStyle.OtherProfile) || _f.IsOpen(PopupStyle.Rank) || _f.IsOpen(PopupStyle.Profile));
+        }
+    }
+}
