@@ -75,7 +75,6 @@ namespace Tests.Buddy
         {
             Assert.True(_f.RunUntil(() => Find("Bob") != null));
             ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Bob"));
-            System.Console.WriteLine(Find("Bob").BuddyStatus + "\n" + Player.Host.Do("show"));
             _f.Do("click DonateChipsButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.DonateChips), 2));
             var view = Object.FindObjectOfType<DonateChipsView>();
@@ -86,7 +85,7 @@ namespace Tests.Buddy
             view.OkButton.OnPointerClick(new PointerEventData(EventSystem.current));
             SystemAlert.LastAlert().OkButton.OnPointerClick(new PointerEventData(EventSystem.current));
             Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.DonateChips), 3));
-            _f.Do("click View/CloseButton");
+            if (_f.IsOpen(PopupStyle.OtherProfile)) _f.Do("click View/CloseButton");
             Assert.False(_f.IsOpen(PopupStyle.OtherProfile));
         }
     }

@@ -3,6 +3,8 @@ using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI;
 using Tests.Support;
 using Xunit;
+using Assets.Scripts.UI.Popup.Option;
+using Object = UnityEngine.Object;
 
 namespace Tests.Options
 {
@@ -21,6 +23,10 @@ namespace Tests.Options
             _f.RunUntil(() => false, 0.2f);
             _f.Do("click OptionColorDeckOn");
             _f.Do("select TimeZone 3");
+            var languages = Object.FindObjectOfType<OptionViewPc>().LanguageDropdown;
+            int language = languages.value, other = (language + 1) % languages.options.Count;
+            var country = ManageObjectFacade.LastSettingInfoModel.GameOption.CountryCode;
+            _f.Do("select LanguageDropdown " + other);
             Assert.True(_f.RunUntil(() => ManageObjectFacade.SpritePool.Is4ColorDeck.Value != deck, 2));
 
             var restarted = new LastSettingInfoModel();
@@ -28,6 +34,9 @@ namespace Tests.Options
             var kept = restarted.GameOption;
             Assert.Equal(!deck, kept.ColorDeckOn);
             Assert.Equal(3, kept.TimeZone);
+            Assert.NotEqual(country, kept.CountryCode);
+            _f.Do("select LanguageDropdown " + language);
+            Assert.Equal(country, ManageObjectFacade.LastSettingInfoModel.GameOption.CountryCode);
             _f.Do("click ButtonClose");
             Assert.False(_f.IsOpen(PopupStyle.Option));
             ManageObjectFacade.LastSettingInfoModel.GameOption.ColorDeckOn = deck;

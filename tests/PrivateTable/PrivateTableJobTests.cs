@@ -176,7 +176,7 @@ namespace Tests.PrivateTable
         [Fact]
         public void InvitesToThePracticeTableCancelsAndGivesUp()
         {
-            System.Console.WriteLine("DIAG0 " + ManageObjectFacade.HeroModel.TotalBalance.Value + " " + ManageObjectFacade.HeroModel.Balance.Value);
+            Assert.True(f.RunUntil(() => ManageObjectFacade.HeroModel.TotalBalance.Value >= 100));
             f.Do("click DumpTableButton");
             var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
             Assets.TableData.ClientGameTable table = null;

@@ -144,7 +144,7 @@ namespace Tests.Tourney
             Click(info.CloseButton);
         }
 
-        /// <summary>Opens the newest alert's check: its text, then presses the given button.</summary>
+        /// <summary>The newest alert's text, after pressing its given button (else Cancel).</summary>
         string Answer(Func<Button> button)
         {
             Assert.True(_f.RunUntil(() => SystemAlert.LastAlert() != null), "no prompt");
@@ -152,7 +152,7 @@ namespace Tests.Tourney
             var text = alert.MessageText.text;
             button = button ?? (() => alert.CancelButton);
             button().onClick.Invoke();
-            Assert.True(_f.RunUntil(() => SystemAlert.LastAlert() != alert), "the prompt stayed");
+            Assert.True(_f.RunUntil(() => !ReferenceEquals(SystemAlert.LastAlert(), alert)), "the prompt stayed");
             return text;
         }
 

@@ -186,8 +186,9 @@ namespace UnityEngine
             {
                 b.m_EnabledCalled = true;
                 Call(b, info.OnEnable);
-                if (!b.m_Started && !b.m_StartQueued) { b.m_StartQueued = true; lock (s_StartQueue) s_StartQueue.Add(b); }
             }
+            // Also when turned off before its first frame (Start skipped) and on again.
+            if (b.enabled && !b.m_Started && !b.m_StartQueued) { b.m_StartQueued = true; lock (s_StartQueue) s_StartQueue.Add(b); }
         }
         static void Deactivate(Behaviour b, bool stopCoroutines)
         {
@@ -200,7 +201,7 @@ namespace UnityEngine
             GameObject.Walk(go.transform, t =>
             {
                 var g = t.gameObject;
-                if ((!g.activeSelf && g != go) || g.m_Destroyed) return false;   // the object turned off itself is disabled too
+                if (!g.activeSelf || g.m_Destroyed) return false;
                 foreach (var c in g.m_Components.ToArray())
                 {
                     if (!(c is Behaviour b) || b.m_Destroyed) continue;
