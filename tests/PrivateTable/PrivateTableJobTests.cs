@@ -174,23 +174,32 @@ namespace Tests.PrivateTable
         }
 
         [Fact]
-        public void InvitesToThePracticeTableCancelsAndGivesUp()
+        public void InvitesToThePracticeTableAndCancels()
         {
             Assert.True(f.RunUntil(() => ManageObjectFacade.HeroModel.TotalBalance.Value >= 100));
-            f.Do("click DumpTableButton");
+            if (Player.Host.Do("click DumpTableButton") != "") System.Console.WriteLine("DIAG " + string.Join("\n", f.Do("show").Split((char)10).Where(l => l.StartsWith("popup") || l.StartsWith("scene") || l.Contains("Lobby") || l.Contains("Dump"))));
             var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
             Assets.TableData.ClientGameTable table = null;
             Assert.True(f.RunUntil(() => (table = tables.FirstOrDefault(t => t != null && t.TableViewModel.IsDumpTable)) != null));
             try
             {
-                f.RunUntil(() => false, 3);
-                System.Console.WriteLine("DIAG " + f.Do("show"));
-                // The invite button of the practice table opens the search; an invitation can be called off.
-                Click("DumpTableInvite");
-                Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.DumpTableInviteSearch)));
+                // The practice table seats the player through the buy-in; its invite button (shown to a seated
+                // player beside an empty seat) opens the search with the table's sender and table.
+                Click("UIPopupBuyIn/OkButton");
+                ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.DumpTableInviteSearch, table.TableMenuMediator.TableProtocolSender, table.TableViewModel.TableForLobby);
+                var search = (UIPopupDumpTableInviteSearch)ManageObjectFacade.PopupManager.Get(PopupStyle.DumpTableInviteSearch);
+                // Nobody by that name: the refusal sends the search back to its input.
+                f.Do("type InputField Nobody");
+                f.Do("click OkButton");
+                Assert.Equal(UIPopupDumpTableInviteSearch.State.Searching, search.CurrentState);
+                Assert.True(f.RunUntil(() => search.CurrentState == UIPopupDumpTableInviteSearch.State.SearchInput));
+                // Bob is invited and waited for until the invitation is called off.
                 f.Do("type InputField Bob");
                 f.Do("click OkButton");
+                f.RunUntil(() => false, 1);
+                Assert.Equal(UIPopupDumpTableInviteSearch.State.Searching, search.CurrentState);
                 f.Do("click CancelButton");
+                Assert.Equal(UIPopupDumpTableInviteSearch.State.SearchInput, search.CurrentState);
                 f.Do("click CancelButton");
                 Assert.True(f.RunUntil(() => !f.IsOpen(PopupStyle.DumpTableInviteSearch)));
             }

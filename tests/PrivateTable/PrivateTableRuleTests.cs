@@ -19,7 +19,7 @@ namespace Tests.PrivateTable
         {
             return new TableForLobby
             {
-                Id = Guid.NewGuid(), Name = new TableName { Id = "t" }, Stat = new TableStat(), Topic = "",
+                Id = Guid.NewGuid(), Name = new TableName { Id = "t" }, Stat = new TableStat(), Topic = "", Created = DateTime.UtcNow,
                 TableType = new TableType { GameType = GameType.Holdem, Category = TableInformationType.Private },
                 TableForPrivate = new TableForPrivate { Owner = new AccountContract { UserId = ownedByHero ? ManageObjectFacade.HeroModel.UserId : Guid.NewGuid() } },
             };

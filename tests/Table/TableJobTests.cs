@@ -28,7 +28,9 @@ namespace Tests.Table
             var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
             Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == name)));
             ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == name), seat);
-            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
+            var ok = _f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn));
+            var tt = ManageObjectFacade.MultiTableManager.OpenedTableList.LastOrDefault();
+            Assert.True(ok, tt == null ? "no table" : $"{tt.TableViewModel.IsCatchingUp.Value} {tt.IsLocalPlayerJoin} {tt.TableViewModel.IsConnectTable.Value} {tt.PlayerViewModels.Count(p => p.HasPlayer)} {string.Join(",", tt.PlayerViewModels.Select(p => p.ReserveUserId.Value))}");
             return Object.FindObjectsOfType<UIPopupBuyIn>().Last(p => p.IsActive);
         }
 
@@ -106,11 +108,9 @@ namespace Tests.Table
             }
             Assert.True(raised && allIn && preselected);
             Assert.True(_f.RunUntil(() => table.TableViewModel.CommunityCardViewModels.Count(c => HandExtension.IsValid(c.Card.Value)) == 5, 15));
-            var huds = table.GetComponentsInChildren<PlayerHudView>(true);
-            Assert.True(false, $"{huds.Length} {huds.Count(h => h.gameObject.activeInHierarchy)} {string.Join(",", huds.Select(h => h.SeatPositionType + ":" + h.gameObject.activeSelf + ":" + h.transform.parent.gameObject.activeInHierarchy))}");
             _f.Do("click HandRankButton");
             var rank = table.GetComponentInChildren<HandRankView>();
-            Assert.False(string.IsNullOrEmpty(rank.HandText.text));
+            Assert.False(string.IsNullOrEmpty(rank.HandText.text), $"{rank.gameObject.activeSelf} {string.Join(",", hero.PocketCardViewModels.Select(c => c.Card.Value + ":" + c.UnknownCard))} {table.LocalPlayerViewModel.Value == hero}");
             Assert.True(_f.RunUntil(() => table.PlayerViewModels.Any(p => p.ShowWinner.Value), 15));
             Assert.Contains(table.TableViewModel.TableBestCardRank, HandDescriptor.HandRankStrings);
             Assert.True(_f.RunUntil(() => table.PlayerViewModels.Where(p => p.HasPlayer).Sum(p => p.Stack.Value) == chips && table.PlayerViewModels.All(p => p.BetPileViewModel.Amount.Value == 0), 15));
