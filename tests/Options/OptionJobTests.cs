@@ -17,6 +17,8 @@ namespace Tests.Options
         [Fact]
         public void OptionsChosenInTheLobbyPopupAreKeptForTheNextStart()
         {
+            var timeZone = ManageObjectFacade.LastSettingInfoModel.GameOption.TimeZone;
+            var offset = ManageObjectFacade.TimeZoneService.Offset;
             _f.Do("click OptionButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Option), 2));
             var deck = ManageObjectFacade.LastSettingInfoModel.GameOption.ColorDeckOn;
@@ -40,6 +42,8 @@ namespace Tests.Options
             _f.Do("click ButtonClose");
             Assert.False(_f.IsOpen(PopupStyle.Option));
             ManageObjectFacade.LastSettingInfoModel.GameOption.ColorDeckOn = deck;
+            ManageObjectFacade.LastSettingInfoModel.GameOption.TimeZone = timeZone;
+            ManageObjectFacade.TimeZoneService.SetTimeZoneOffset(ManageObjectFacade.TimeZoneService.GetTimeZoneIndex(offset));
         }
     }
 }

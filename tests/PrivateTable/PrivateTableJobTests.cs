@@ -35,6 +35,19 @@ namespace Tests.PrivateTable
             Assert.True(f.RunUntil(() => done || (done = Player.Host.Do("click " + name) == "")), name);
         }
 
+        /// <summary>Leaves those tables once caught up (no leaving before that) and goes back to the lobby's home, as the table menu's Home entry does.</summary>
+        void Leave(System.Func<Assets.TableData.ClientGameTable, bool> which)
+        {
+            var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
+            foreach (var t in tables.Where(t => t != null && which(t)).ToList())
+            {
+                f.RunUntil(() => !t.TableViewModel.IsCatchingUp.Value, 3);
+                ManageObjectFacade.MultiTableManager.LeaveTable(t.TableViewModel.TableId);
+            }
+            Assert.True(f.RunUntil(() => !tables.Any(t => t != null && which(t))));
+            ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby, Assets.Scripts.UI.Popup.Lobby.LobbyName.Home);
+        }
+
         [Fact]
         public void ListsAndSearchesPrivateTables()
         {
@@ -142,11 +155,7 @@ namespace Tests.PrivateTable
                 Assert.True(f.RunUntil(() => !mine.IsPaused.Value));
                 f.Do("click View/CloseButton");
             }
-            finally
-            {
-                foreach (var t in tables.Where(t => t != null && t.TableViewModel.TableId == mine.Id).ToList())
-                    ManageObjectFacade.MultiTableManager.LeaveTable(t.TableViewModel.TableId);
-            }
+            finally { Leave(t => t.TableViewModel.TableId == mine.Id); }
         }
 
         [Theory]
@@ -168,8 +177,7 @@ namespace Tests.PrivateTable
             {
                 hero.TotalBalance.Value = real;
                 if (!opens) SystemAlert.LastClose();
-                foreach (var table in ManageObjectFacade.MultiTableManager.OpenedTableList.Where(t => t != null && t.TableViewModel.IsDumpTable).ToList())
-                    ManageObjectFacade.MultiTableManager.LeaveTable(table.TableViewModel.TableId);
+                Leave(t => t.TableViewModel.IsDumpTable);
             }
         }
 
@@ -177,8 +185,8 @@ namespace Tests.PrivateTable
         public void InvitesToThePracticeTableAndCancels()
         {
             Assert.True(f.RunUntil(() => ManageObjectFacade.HeroModel.TotalBalance.Value >= 100));
-            if (Player.Host.Do("click DumpTableButton") != "") System.Console.WriteLine("DIAG " + string.Join("\n", f.Do("show").Split((char)10).Where(l => l.StartsWith("popup") || l.StartsWith("scene") || l.Contains("Lobby") || l.Contains("Dump"))));
             var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
+            Click("DumpTableButton");
             Assets.TableData.ClientGameTable table = null;
             Assert.True(f.RunUntil(() => (table = tables.FirstOrDefault(t => t != null && t.TableViewModel.IsDumpTable)) != null));
             try
@@ -189,25 +197,21 @@ namespace Tests.PrivateTable
                 ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.DumpTableInviteSearch, table.TableMenuMediator.TableProtocolSender, table.TableViewModel.TableForLobby);
                 var search = (UIPopupDumpTableInviteSearch)ManageObjectFacade.PopupManager.Get(PopupStyle.DumpTableInviteSearch);
                 // Nobody by that name: the refusal sends the search back to its input.
-                f.Do("type InputField Nobody");
-                f.Do("click OkButton");
+                f.Do("type View/InputField Nobody");
+                f.Do("click View/OkButton");
                 Assert.Equal(UIPopupDumpTableInviteSearch.State.Searching, search.CurrentState);
                 Assert.True(f.RunUntil(() => search.CurrentState == UIPopupDumpTableInviteSearch.State.SearchInput));
                 // Bob is invited and waited for until the invitation is called off.
-                f.Do("type InputField Bob");
-                f.Do("click OkButton");
+                f.Do("type View/InputField Bob");
+                f.Do("click View/OkButton");
                 f.RunUntil(() => false, 1);
                 Assert.Equal(UIPopupDumpTableInviteSearch.State.Searching, search.CurrentState);
-                f.Do("click CancelButton");
+                f.Do("click View/CancelButton");
                 Assert.Equal(UIPopupDumpTableInviteSearch.State.SearchInput, search.CurrentState);
-                f.Do("click CancelButton");
+                f.Do("click View/CancelButton");
                 Assert.True(f.RunUntil(() => !f.IsOpen(PopupStyle.DumpTableInviteSearch)));
             }
-            finally
-            {
-                foreach (var t in tables.Where(t => t != null && t.TableViewModel.IsDumpTable).ToList())
-                    ManageObjectFacade.MultiTableManager.LeaveTable(t.TableViewModel.TableId);
-            }
+            finally { Leave(t => t.TableViewModel.IsDumpTable); }
         }
     }
 }

@@ -28,9 +28,7 @@ namespace Tests.Table
             var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
             Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == name)));
             ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == name), seat);
-            var ok = _f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn));
-            var tt = ManageObjectFacade.MultiTableManager.OpenedTableList.LastOrDefault();
-            Assert.True(ok, tt == null ? "no table" : $"{tt.TableViewModel.IsCatchingUp.Value} {tt.IsLocalPlayerJoin} {tt.TableViewModel.IsConnectTable.Value} {tt.PlayerViewModels.Count(p => p.HasPlayer)} {string.Join(",", tt.PlayerViewModels.Select(p => p.ReserveUserId.Value))}");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
             return Object.FindObjectsOfType<UIPopupBuyIn>().Last(p => p.IsActive);
         }
 
@@ -85,8 +83,7 @@ namespace Tests.Table
                     // Fold pre-selected while the bot acts: with nothing to call it checks for us.
                     _f.Do("toggle ReserveFoldToggle");
                     preselected = true;
-                    var log = new System.Text.StringBuilder(); string last = "";
-                    Assert.True(_f.RunUntil(() => { var st = $"{act.LocalTurnToAct.Value} {hero.LastAction.Value} {act.CurrentTurnPlayer.Value?.NickName.Value} {act.ReservedAction} {table.TableViewModel.GameHoldemState.Value};"; if (st != last) log.Append(last = st); return hero.LastAction.Value == LastActionStatus.Check || hero.LastAction.Value == LastActionStatus.Fold; }, 10), log.ToString()+ $"{hero.LastAction.Value} {act.LocalTurnToAct.Value} {act.ReservedAction} {act.ReserveActionStatus} {view.ReserveFoldToggle.isOn} {act.AmountToCall} {hero.IsFolded.Value} {act.CurrentTurnPlayer.Value == hero} {act.LastActionId} {view.Fold.gameObject.activeSelf} {view.Check.gameObject.activeSelf} {act.CheckVisibility}");
+                    Assert.True(_f.RunUntil(() => hero.LastAction.Value == LastActionStatus.Check || hero.LastAction.Value == LastActionStatus.Fold, 10));
                     Assert.Equal(LastActionStatus.Check, hero.LastAction.Value);
                     Assert.True(_f.RunUntil(() => !act.LocalTurnToAct.Value));
                 }
@@ -108,9 +105,9 @@ namespace Tests.Table
             }
             Assert.True(raised && allIn && preselected);
             Assert.True(_f.RunUntil(() => table.TableViewModel.CommunityCardViewModels.Count(c => HandExtension.IsValid(c.Card.Value)) == 5, 15));
-            _f.Do("click HandRankButton");
-            var rank = table.GetComponentInChildren<HandRankView>();
-            Assert.False(string.IsNullOrEmpty(rank.HandText.text), $"{rank.gameObject.activeSelf} {string.Join(",", hero.PocketCardViewModels.Select(c => c.Card.Value + ":" + c.UnknownCard))} {table.LocalPlayerViewModel.Value == hero}");
+            _f.Do("click MainHud_Hero_7/HandRankButton");
+            var rank = table.GetComponentInChildren<HandRankView>(true);
+            Assert.False(string.IsNullOrEmpty(rank.HandText.text));
             Assert.True(_f.RunUntil(() => table.PlayerViewModels.Any(p => p.ShowWinner.Value), 15));
             Assert.Contains(table.TableViewModel.TableBestCardRank, HandDescriptor.HandRankStrings);
             Assert.True(_f.RunUntil(() => table.PlayerViewModels.Where(p => p.HasPlayer).Sum(p => p.Stack.Value) == chips && table.PlayerViewModels.All(p => p.BetPileViewModel.Amount.Value == 0), 15));

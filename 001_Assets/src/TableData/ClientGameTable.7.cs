@@ -121,7 +121,7 @@ namespace Assets.TableData
                 return;
             }
 
-            try { TableViewModel.TableForLobby = response.Table.GetTableForLobby(); } catch (Exception e) { System.Console.WriteLine("DBGX " + e); }
+            TableViewModel.TableForLobby = response.Table.GetTableForLobby();
             TableViewModel.RubyBackGauge.Value = response.RubyBackGauge;
 
             // Cash join: only a fresh join acts here, not a tourney observer or a recovery. A seat
