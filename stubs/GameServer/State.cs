@@ -22,7 +22,7 @@ namespace GameServer
         /// <summary>The platform's refusal of this account's login (ACCOUNT_SUSPENDED, NOT_FOUND_CERTIFICATION, ...), if any.</summary>
         public string LoginError;
         public UserOptionFlag Options;
-        public long DailyWinLoss;
+        public long DailyWinLoss, MaxDailyLoss = 100000;
         public DateTime BonusDay;
         public readonly Dictionary<Guid, BuddyStatus> Buddies = new Dictionary<Guid, BuddyStatus>();
         /// <summary>The last chat message read, by buddy.</summary>
@@ -113,6 +113,9 @@ namespace GameServer
             var dave = AddAccount("dave", "dave123", "Dave", 100000);
             alice.Buddies[dave.Id] = BuddyStatus.WaitingYouFriend;
             dave.Buddies[alice.Id] = BuddyStatus.SentfriendWaiting;
+            var erin = AddAccount("erin", "erin123", "Erin", 100000);
+            alice.Buddies[erin.Id] = BuddyStatus.WaitingYouFriend;
+            erin.Buddies[alice.Id] = BuddyStatus.SentfriendWaiting;
             AddAccount("guest_user01", "guest01", null, 10000);
             AddAccount("fb:fb1001", null, "Fiona", 100000);
             foreach (var refused in new[] { "ACCOUNT_SUSPENDED", "NOT_FOUND_CERTIFICATION", "EXPIRED_CERTIFICATION" })

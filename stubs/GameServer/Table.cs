@@ -879,7 +879,7 @@ namespace GameServer
                     response = new TableChatHistoryResponse { ChatHistory = table.Chat.Skip(count > 0 ? Math.Max(0, table.Chat.Count - count) : 0).ToList() };
                     break;
                 case WeltadorClientTableEnum.GetDailyLoss:
-                    response = new GetDailyWinLossResponse { DailyWinLoss = peer.Account.DailyWinLoss };
+                    response = new GetDailyWinLossResponse { DailyWinLoss = peer.Account.DailyWinLoss, MaxDailyLoss = peer.Account.MaxDailyLoss };
                     break;
                 case WeltadorClientTableEnum.InviteTableMember:
                 case WeltadorClientTableEnum.DecideJoinTableMember:

@@ -12,6 +12,7 @@ using Weltador.Common;
 using Xunit;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.UI.Popup.PopupView;
+using Assets.Scripts.UI.Item;
 using UnityEngine.EventSystems;
 
 namespace Tests.Buddy
@@ -87,6 +88,23 @@ namespace Tests.Buddy
             Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.DonateChips), 3));
             if (_f.IsOpen(PopupStyle.OtherProfile)) _f.Do("click View/CloseButton");
             Assert.False(_f.IsOpen(PopupStyle.OtherProfile));
+        }
+    
+
+        [Fact]
+        public void ARequestIsDeclinedFromTheRequestList()
+        {
+            var buddies = ManageObjectFacade.BuddyManager;
+            Assert.True(_f.RunUntil(() => buddies.InvitedBuddyList.Value != null && buddies.InvitedBuddyList.Value.Any(b => b.NickName == "Erin")));
+            MessageBroker.Default.Publish(SubPageMain.SubMainTab.Friend);
+            Assert.True(_f.RunUntil(() => Object.FindObjectOfType<SubMainFriend>() != null));
+            _f.Do("click AddFriendButton");
+            var erin = Find("Erin").UserId;
+            Assert.True(_f.RunUntil(() => Object.FindObjectsOfType<UIItemWaitingBuddy>().Any(r => r.UserId == erin), 2));
+            Assert.Contains("Erin", _f.Do("show"));
+            Object.FindObjectsOfType<UIItemWaitingBuddy>().First(r => r.UserId == erin).DeclineButton.onClick.Invoke();
+            Assert.True(_f.RunUntil(() => Find("Erin") == null && buddies.InvitedBuddyList.Value.All(b => b.NickName != "Erin"), 3));
+            MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
         }
     }
 }

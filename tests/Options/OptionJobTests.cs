@@ -1,4 +1,9 @@
+using System.Linq;
 using Assets.Scripts.GameDataModels;
+using Assets.Scripts.UI.Popup.GameTable;
+using Assets.Scripts.UI.Popup.PopupView;
+using Assets.Scripts.Util;
+using Assets.TableData;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI;
 using Tests.Support;
@@ -44,6 +49,41 @@ namespace Tests.Options
             ManageObjectFacade.LastSettingInfoModel.GameOption.ColorDeckOn = deck;
             ManageObjectFacade.LastSettingInfoModel.GameOption.TimeZone = timeZone;
             ManageObjectFacade.TimeZoneService.SetTimeZoneOffset(ManageObjectFacade.TimeZoneService.GetTimeZoneIndex(offset));
+        }
+    
+
+        [Fact]
+        public void TimeAlarmAndLossLimitsFromATable()
+        {
+            var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
+            Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == "Lisbon")));
+            ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == "Lisbon"), 1);
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
+            _f.Do("click CancelButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            var menu = table.GetComponentInChildren<GameTableMenuViewPC>().MessageBroker;
+
+            // The alarm: 30, then 60, then none, each chosen in the popup and kept on the table.
+            foreach (var choice in new[] { "Alrimi30Min", "Alrimi1Hour", "AlrimiNoUse" })
+            {
+                menu.Publish(new GameTableMenuEvent(MenuType.TimeAlrimi));
+                Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.TimeAlrimi), 2));
+                _f.Do("toggle " + choice);
+                _f.Do("click View/OkButton");
+                Assert.False(_f.IsOpen(PopupStyle.TimeAlrimi));
+                Assert.Equal(choice == "Alrimi30Min" ? 30 : choice == "Alrimi1Hour" ? 60 : 0, table.TableViewModel.AlrimiTimeInterval.Value);
+            }
+
+            // The loss limit: the table's reply gives the day's limit and result, the rest is their sum.
+            menu.Publish(new GameTableMenuEvent(MenuType.LossLimits));
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.HeroModel.MaxDailyLoss.Value == 100000, 3));
+            var view = Object.FindObjectOfType<LossLimitsView>();
+            var rest = 100000 + ManageObjectFacade.HeroModel.DailyWinLoss.Value;
+            Assert.Equal(StringTableHelper.CurrencyFormatString(rest, CurrencyFormat.Contraction), view.RemainLossValueChargeNum.text);
+            _f.Do("click _lossLimitsView/OkButton");
+            Assert.False(_f.IsOpen(PopupStyle.LossLimits));
+            ManageObjectFacade.MultiTableManager.TerminateOpenedTable();
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.OpenTableCount == 0));
         }
     }
 }

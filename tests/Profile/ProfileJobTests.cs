@@ -5,6 +5,7 @@ using Assets.Scripts.UI;
 using Assets.Scripts.UI.Item;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.Lobby;
+using Assets.Scripts.UI.Popup.SignUp;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -67,6 +68,50 @@ namespace Tests.Profile
             _f.Do("click View/CloseButton");
             _f.Do("click _rankView/ButtonClose");
             Assert.False(_f.IsOpen(PopupStyle.OtherProfile) || _f.IsOpen(PopupStyle.Rank) || _f.IsOpen(PopupStyle.Profile));
+        }
+    
+
+        void ChangePassword(string current, string next, string confirm)
+        {
+            _f.Do("type CurrentPasswordField " + current);
+            _f.Do("type NewPasswordField " + next);
+            _f.Do("type ConfirmPasswordField " + confirm);
+            Object.FindObjectOfType<ChangePasswordView>().ConfirmPasswordField.OnDone.Invoke(confirm); // Enter: the PC form's check of all fields
+            _f.Do("click View/OkButton");
+            _f.RunUntil(() => false, 0.3f);
+        }
+
+        [Fact]
+        public void PasswordIsCheckedThenChangedFromTheProfile()
+        {
+            Assert.True(_f.RunUntil(() => Object.FindObjectOfType<SubPageMain>().SubLobbyRectTransform.childCount == 5));
+            _f.RunUntil(() => false, 0.2f);
+            _f.Do("click UserInfo/Button");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Profile), 2));
+            _f.Do("click ChangePasswordButton");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.ChangePassword), 2));
+            var view = Object.FindObjectOfType<ChangePasswordView>();
+
+            // The confirmation differs: marked on the form, nothing sent.
+            ChangePassword("alice123", "secret99", "secret98");
+            Assert.True(view.ConfirmPasswordField.transform.Find("Error").gameObject.activeSelf);
+            Assert.Null(SystemAlert.LastAlert());
+            // A wrong current password: the server refuses and the form stays open.
+            ChangePassword("wrong123", "secret99", "secret99");
+            Assert.True(_f.RunUntil(() => SystemAlert.GetSystemAlert("AlertLabel", "ErrorAccountPasswordNotMatched") != null, 3));
+            SystemAlert.LastAlert().DestroyDialog();
+            Assert.True(_f.IsOpen(PopupStyle.ChangePassword));
+            ChangePassword("alice123", "secret99", "secret99");
+            Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.ChangePassword), 3));
+            SystemAlert.GetSystemAlert("AlertLabel", "PasswordChangeComplete").DestroyDialog();
+
+            // And back, so the other tests' login still holds.
+            _f.Do("click ChangePasswordButton");
+            ChangePassword("secret99", "alice123", "alice123");
+            Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.ChangePassword), 3));
+            SystemAlert.GetSystemAlert("AlertLabel", "PasswordChangeComplete").DestroyDialog();
+            _f.Do("click View/CloseButton");
+            Assert.False(_f.IsOpen(PopupStyle.Profile));
         }
     }
 }

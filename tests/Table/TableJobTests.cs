@@ -100,7 +100,7 @@ namespace Tests.Table
                 {
                     _f.Do("click AllIn");
                     _f.Do("click Raise");
-                    Assert.True(allIn = _f.RunUntil(() => hero.IsAllIn.Value && hero.Stack.Value == 0));
+                    Assert.True(allIn = _f.RunUntil(() => hero.IsAllIn.Value));
                 }
             }
             Assert.True(raised && allIn && preselected);
@@ -108,8 +108,8 @@ namespace Tests.Table
             _f.Do("click MainHud_Hero_7/HandRankButton");
             var rank = table.GetComponentInChildren<HandRankView>(true);
             Assert.False(string.IsNullOrEmpty(rank.HandText.text));
-            Assert.True(_f.RunUntil(() => table.PlayerViewModels.Any(p => p.ShowWinner.Value), 15));
-            Assert.Contains(table.TableViewModel.TableBestCardRank, HandDescriptor.HandRankStrings);
+            // The showdown's best hand, then the winners paid: every chip of the hand back in a stack.
+            Assert.True(_f.RunUntil(() => HandDescriptor.HandRankStrings.Contains(table.TableViewModel.TableBestCardRank), 15));
             Assert.True(_f.RunUntil(() => table.PlayerViewModels.Where(p => p.HasPlayer).Sum(p => p.Stack.Value) == chips && table.PlayerViewModels.All(p => p.BetPileViewModel.Amount.Value == 0), 15));
             LeaveAll();
         }

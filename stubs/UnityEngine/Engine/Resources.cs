@@ -8,7 +8,7 @@
 // Instantiate builds a fresh object from it. Further lines of a .prefab file add children before anything wakes:
 // "PATH: Type Type" (an object at PATH below the root with those components; "Slot*3" makes Slot0..Slot2, "Row*2/Slot*3" six) and
 // "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components;
-// a component property, e.g. InputField.placeholder, gets the one child's component).
+// a component property, e.g. InputField.placeholder, gets the one child's component, or with a leading "/" the object at that path from the root).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -113,7 +113,7 @@ namespace UnityEngine
                         t = t.Find(part) ?? new GameObject(part).transform.With(c => c.SetParent(t, false));
                     if (field == null) { foreach (var n in items) if (t.gameObject.GetComponent(FindComponentType(n)) == null) t.gameObject.AddComponent(FindComponentType(n)); continue; }
                     var one = t.gameObject.GetComponents<Component>().Select(x => new { x, p = x.GetType().GetProperty(field) }).FirstOrDefault(x => x.p != null && typeof(Component).IsAssignableFrom(x.p.PropertyType));
-                    if (one != null) { one.p.SetValue(one.x, t.Find(items[0]).GetComponent(one.p.PropertyType)); continue; }
+                    if (one != null) { one.p.SetValue(one.x, (items[0].StartsWith("/") ? root.transform : t).Find(items[0]).GetComponent(one.p.PropertyType)); continue; }
                     var c = t.gameObject.GetComponents<Component>().Select(x => new { x, f = x.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) }).First(x => x.f != null);
                     var et = c.f.FieldType.IsArray ? c.f.FieldType.GetElementType() : c.f.FieldType.GetGenericArguments()[0];
                     var values = items.SelectMany(Expand).Select(n => t.Find(n).gameObject).Select(g => et == typeof(GameObject) ? (object)g : g.GetComponent(et)).ToList();

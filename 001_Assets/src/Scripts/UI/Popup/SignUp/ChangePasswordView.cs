@@ -122,7 +122,7 @@ namespace Assets.Scripts.UI.Popup.SignUp
 
         private TextExtension GetErrorText(GameObject inputField)
         {
-            return inputField.GetComponentInChildren<TextExtension>();
+            return inputField.GetComponentInChildren<TextExtension>(true);
         }
 
         public void SetErrorText(InputFieldExtension inputField, string errorMsg)
@@ -171,6 +171,11 @@ namespace Assets.Scripts.UI.Popup.SignUp
                 }
 
                 this.GetValidationToggle(inputField).isOn = false;
+            }
+            else if (inputField == this.CurrentPasswordField)
+            {
+                // Any entry passes here; the server matches it against the account.
+                check = ValidationCheckType.Success;
             }
             else if (inputField == this.NewPasswordField)
             {
