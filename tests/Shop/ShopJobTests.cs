@@ -160,12 +160,12 @@ namespace Tests.Shop
         public void GiftPopupTakesOneThenAll()
         {
             // Two chips gifts of alice's own, sent as any player's donation is.
+            long before = Hero.Balance.Value;
             SocketClientProtocolSender.Instance.DonateChips(Hero.UserId, 100);
             SocketClientProtocolSender.Instance.DonateChips(Hero.UserId, 100);
             SocketClientProtocolSender.Instance.GetGiftList();
             Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Count(g => g.Sender == "Alice") == 2, 5));
-            _f.RunUntil(() => false, 0.5f);
-            var expected = Hero.Balance.Value + Lobby.GiftBoxItems.Sum(g => g.Amount);
+            var expected = before - 200 + Lobby.GiftBoxItems.Sum(g => g.Amount);
             _f.Do("click GiftButton");
             Assert.True(_f.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIItemGift>().Any(r => r.GiftBoxItem != null), 3));
             var row = UnityEngine.Object.FindObjectsOfType<UIItemGift>().First(r => r.GiftBoxItem != null);
