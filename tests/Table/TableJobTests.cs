@@ -4,6 +4,11 @@ using System.Linq;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Popup;
+using Assets.Scripts.UI.Item;
+using Assets.Scripts.Util;
+using Assets.Scripts.GameDataModels;
+using Assets.Scripts.UI.Popup.GameTable;
+using Weltador.Holdem.Utility;
 using Assets.TableData;
 using Tests.Support;
 using UnityEngine;
@@ -125,6 +130,79 @@ namespace Tests.Table
             Assert.Equal(expected, popup.BuyInSlider.value);
             _f.Do("click CancelButton");
             Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.BuyIn)));
+            LeaveAll();
+        }
+
+        [Fact]
+        public void ChatEmoticonSitOutAddChipsAndLeaveWithConfirmation()
+        {
+            Join("Oslo", 0).BuyinInpuField.OnDone.Invoke("500");
+            _f.Do("click OkButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            Assert.True(_f.RunUntil(() => table.LocalPlayerViewModel.Value != null));
+            var hero = table.LocalPlayerViewModel.Value;
+            var chat = table.TableEtcMediator.TableChat;
+            chat.InputFieldExtension.text = "hello table";
+            chat.InputFieldExtension.OnDone.Invoke("hello table");
+            Assert.True(_f.RunUntil(() => table.TableViewModel.TableChatList.Any(m => m.Message == "hello table")));
+            _f.Do("click EmoticonButton");
+            Assert.True(table.TableActionMediator.EmoticonView.IsOpen);
+            table.TableActionMediator.EmoticonView.OnEmoticonClick.Invoke(new Pair<int, int>(1, 2));
+            Assert.True(_f.RunUntil(() => hero.BubbleMessage.Value != null && hero.BubbleMessage.Value.SendBubbleType == SendBubbleType.Emoticon));
+            _f.Do("toggle SitoutToggle");
+            Assert.True(_f.RunUntil(() => hero.IsSitOut.Value == true));
+            _f.Do("toggle SitoutToggle");
+            Assert.True(_f.RunUntil(() => hero.IsSitOut.Value == false));
+            var before = hero.Stack.Value + hero.BetPileViewModel.Amount.Value;
+            _f.Do("click AddChipButton");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
+            Object.FindObjectsOfType<UIPopupBuyIn>().Last(p => p.IsActive).BuyinInpuField.OnDone.Invoke("200");
+            _f.Do("click OkButton");
+            Assert.True(_f.RunUntil(() => hero.Stack.Value + hero.BetPileViewModel.Amount.Value >= before + 200, 15));
+            // Seated in a hand, leaving asks first.
+            Assert.True(_f.RunUntil(() => table.TableActionViewModel.IsPlaying, 15));
+            _f.Do("click LeaveTableButton");
+            _f.Do("click OkButton");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.OpenTableCount == 0));
+        }
+
+        [Fact]
+        public void HandHistoryListAndReplay()
+        {
+            Join("Kyoto", 0).BuyinInpuField.OnDone.Invoke("2000");
+            _f.Do("click OkButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            var act = table.TableActionViewModel;
+            Assert.True(_f.RunUntil(() => act.LocalTurnToAct.Value, 15));
+            _f.Do("click Fold");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.HandHistoryManager.Count(table.TableId) > 0, 15));
+            _f.Do("click HandHistory");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.HandHistoryList)));
+            var item = Object.FindObjectsOfType<UIItemHandHistory>().First(i => i.gameObject.activeInHierarchy);
+            item.InfoButton.onClick.Invoke();
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.HandHistory)));
+            ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistory).Hide();
+            ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistoryList).Hide();
+            LeaveAll();
+        }
+
+        [Fact]
+        public void TwoTablesSwitchTabsAndTheTableLimit()
+        {
+            var mtm = ManageObjectFacade.MultiTableManager;
+            Join("Lisbon", 4);
+            _f.Do("click CancelButton");
+            ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
+            Join("Quito", 1);
+            _f.Do("click CancelButton");
+            Assert.Equal(2, mtm.OpenTableCount);
+            var tabs = Object.FindObjectsOfType<OpenedTableItemMediator>().Where(t => t.gameObject.activeInHierarchy).ToList();
+            Assert.Equal(2, tabs.Count);
+            foreach (var i in new[] { 0, 1 })
+            {
+                tabs[i].ItemView.NotSelectedTableImage.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                Assert.True(_f.RunUntil(() => mtm.LastSelectTable.Value != null && mtm.LastSelectTable.Value.TableEnabled.Value && mtm.OpenedTableList.Count(t => t.TableEnabled.Value) == 1));
+            }
             LeaveAll();
         }
     }

@@ -64,8 +64,13 @@ namespace Assets.Scripts.Services
             return GetLocalToTimeZoneTime();
         }
 
+        /// <summary>
+        /// An unset time (DateTime.MinValue or MaxValue) stays as it is.
+        /// </summary>
         public DateTime GetServerToLocaleTime(DateTime serverTime)
         {
+            if (serverTime == DateTime.MinValue || serverTime == DateTime.MaxValue)
+                return serverTime;
             var utc = serverTime.Kind == DateTimeKind.Local ? serverTime.ToUniversalTime() : serverTime;
             return DateTime.SpecifyKind(utc + Offset, DateTimeKind.Unspecified);
         }
