@@ -164,6 +164,7 @@ namespace Tests.PrivateTable
         public void PracticeTableNeedsABalanceOf100(long balance, bool opens)
         {
             var hero = ManageObjectFacade.HeroModel;
+            Assert.True(f.RunUntil(() => hero.TotalBalance.Value >= 100));
             var real = hero.TotalBalance.Value;
             var alert = SystemAlert.LastAlert();
             hero.TotalBalance.Value = balance;
