@@ -39,12 +39,16 @@ namespace Tests.PrivateTable
         void Leave(System.Func<Assets.TableData.ClientGameTable, bool> which)
         {
             var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
-            foreach (var t in tables.Where(t => t != null && which(t)).ToList())
+            var leaving = tables.Where(t => t != null && which(t)).ToList();
+            foreach (var t in leaving)
             {
                 f.RunUntil(() => !t.TableViewModel.IsCatchingUp.Value, 3);
                 ManageObjectFacade.MultiTableManager.LeaveTable(t.TableViewModel.TableId);
             }
-            Assert.True(f.RunUntil(() => !tables.Any(t => t != null && which(t))));
+            // A table still waiting for its buy-in stays open after LeaveTable: it is closed as the lobby closes all tables.
+            if (!f.RunUntil(() => !tables.Any(t => leaving.Contains(t)), 3))
+                ManageObjectFacade.MultiTableManager.TerminateOpenedTable();
+            Assert.True(f.RunUntil(() => !tables.Any(t => leaving.Contains(t))));
             ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby, Assets.Scripts.UI.Popup.Lobby.LobbyName.Home);
         }
 

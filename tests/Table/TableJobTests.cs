@@ -8,6 +8,7 @@ using Assets.Scripts.UI.Item;
 using Assets.Scripts.Util;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.UI.Popup.GameTable;
+using Assets.Scripts.UI.Popup.HandHistory;
 using Weltador.Holdem.Utility;
 using Assets.TableData;
 using Tests.Support;
@@ -33,7 +34,7 @@ namespace Tests.Table
             var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
             Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == name)));
             ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == name), seat);
-            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
+            Assert.True(_f.RunUntil(() => Object.FindObjectsOfType<UIPopupBuyIn>().Any(p => p.IsActive)));
             return Object.FindObjectsOfType<UIPopupBuyIn>().Last(p => p.IsActive);
         }
 
@@ -143,8 +144,8 @@ namespace Tests.Table
             var hero = table.LocalPlayerViewModel.Value;
             var chat = table.TableEtcMediator.TableChat;
             chat.InputFieldExtension.text = "hello table";
-            chat.InputFieldExtension.OnDone.Invoke("hello table");
-            Assert.True(_f.RunUntil(() => table.TableViewModel.TableChatList.Any(m => m.Message == "hello table")));
+            chat.SendButton.onClick.Invoke();
+            Assert.True(_f.RunUntil(() => table.TableViewModel.TableChatList.Any(m => m.Message == "hello table")), "DBG [" + chat.InputFieldExtension.text + "] " + string.Join("/", chat.GetComponentsInParent<Transform>(true).Select(t => t.name + (t.gameObject.activeSelf ? "" : "(off)"))) + chat.InputFieldExtension.gameObject.activeInHierarchy + (chat.MessageSender != null) + " " + string.Join(",", table.TableViewModel.TableChatList.Select(m => m.SendBubbleType + m.Message)));
             _f.Do("click EmoticonButton");
             Assert.True(table.TableActionMediator.EmoticonView.IsOpen);
             table.TableActionMediator.EmoticonView.OnEmoticonClick.Invoke(new Pair<int, int>(1, 2));
@@ -169,7 +170,7 @@ namespace Tests.Table
         [Fact]
         public void HandHistoryListAndReplay()
         {
-            Join("Kyoto", 0).BuyinInpuField.OnDone.Invoke("2000");
+            Join("Oslo", 3).BuyinInpuField.OnDone.Invoke("200");
             _f.Do("click OkButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
             var act = table.TableActionViewModel;
@@ -181,6 +182,9 @@ namespace Tests.Table
             var item = Object.FindObjectsOfType<UIItemHandHistory>().First(i => i.gameObject.activeInHierarchy);
             item.InfoButton.onClick.Invoke();
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.HandHistory)));
+            // The replay's hand: the hero among its players, with the seat it sat in.
+            var replayed = ManageObjectFacade.HandHistoryManager.GetTableList(table.TableId).Single(h => h.Selected.Value);
+            Assert.Contains(replayed.HandHistoryPlayerViewModels, p => p.NickName == ManageObjectFacade.HeroModel.NickName);
             ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistory).Hide();
             ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistoryList).Hide();
             LeaveAll();
@@ -196,12 +200,13 @@ namespace Tests.Table
             Join("Quito", 1);
             _f.Do("click CancelButton");
             Assert.Equal(2, mtm.OpenTableCount);
-            var tabs = Object.FindObjectsOfType<OpenedTableItemMediator>().Where(t => t.gameObject.activeInHierarchy).ToList();
-            Assert.Equal(2, tabs.Count);
-            foreach (var i in new[] { 0, 1 })
+            // One tab per open table in slot order (the next slot offers a new table).
+            var tabs = Object.FindObjectsOfType<OpenedTableItemMediator>().Where(t => t.gameObject.activeInHierarchy).OrderBy(t => t.transform.parent.name).ToList();
+            foreach (var i in new[] { 0, 1, 0 })
             {
                 tabs[i].ItemView.NotSelectedTableImage.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-                Assert.True(_f.RunUntil(() => mtm.LastSelectTable.Value != null && mtm.LastSelectTable.Value.TableEnabled.Value && mtm.OpenedTableList.Count(t => t.TableEnabled.Value) == 1));
+                Assert.True(_f.RunUntil(() => mtm.LastSelectTable.Value == mtm.OpenedTableList[i]));
+                Assert.Equal(new[] { i == 0, i == 1 }, mtm.OpenedTableList.Select(t => t.TableEnabled.Value));
             }
             LeaveAll();
         }
