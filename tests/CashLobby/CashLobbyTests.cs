@@ -18,7 +18,7 @@ namespace Tests.CashLobby
     public class CashLobbyTests
     {
         readonly ClientFixture _f;
-        public CashLobbyTests(ClientFixture f) { _f = f; }
+        public CashLobbyTests(ClientFixture f) { _f = f; _f.Home(); }
 
         static Assets.Scripts.GameDataModels.LobbyTableListModel Model { get { return ManageObjectFacade.LobbyTableListModel; } }
 

@@ -19,7 +19,7 @@ namespace Tests.PrivateTable
         readonly ClientFixture f;
         static PrivateTableManager M { get { return ManageObjectFacade.PrivateTableManager; } }
 
-        public PrivateTableJobTests(ClientFixture fixture) { f = fixture; }
+        public PrivateTableJobTests(ClientFixture fixture) { f = fixture; f.Home(); }
 
         PrivateTableViewModel Listed(string name)
         {

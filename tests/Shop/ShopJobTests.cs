@@ -26,7 +26,7 @@ namespace Tests.Shop
     public class ShopJobTests
     {
         readonly ClientFixture _f;
-        public ShopJobTests(ClientFixture f) { _f = f; }
+        public ShopJobTests(ClientFixture f) { _f = f; _f.Home(); }
 
         static HeroModel Hero { get { return ManageObjectFacade.HeroModel; } }
         static ClientConfigModel Config { get { return ManageObjectFacade.ClientConfigModel; } }

@@ -11,7 +11,7 @@ namespace Tests.Start
     {
         readonly ClientFixture _client;
 
-        public StartTests(ClientFixture client) { _client = client; }
+        public StartTests(ClientFixture client) { _client = client; _client.Home(); }
 
         /// <summary>
         /// The fixture's PC start through the Player's scene registry (SceneSplashPc, the config from the platform, the Login

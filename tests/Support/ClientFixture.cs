@@ -6,6 +6,7 @@ using System.Linq;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.Util;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -36,6 +37,26 @@ namespace Tests.Support
             Do("click LoginButton");
             if (!RunUntil(() => ManageObjectFacade.HeroModel.LoginState == LoginState.LoggedIntoGame, 30))
                 throw new InvalidOperationException("the login did not finish");
+        }
+
+        /// <summary>
+        /// Back to the lobby's home page with no table, popup or alert left open by an earlier test: every test
+        /// that opens tables starts from here, so one test's failure doesn't become the next one's.
+        /// </summary>
+        public void Home()
+        {
+            var tables = ManageObjectFacade.MultiTableManager;
+            if (tables.OpenTableCount > 0)
+            {
+                tables.TerminateOpenedTable();
+                RunUntil(() => tables.OpenTableCount == 0, 5);
+            }
+            while (SystemAlert.LastAlert() != null)
+                SystemAlert.LastClose();
+            foreach (var popup in ManageObjectFacade.PopupManager.GetPopupListAll().Where(p => p != null && p.IsActive && !(p is PcLobbyBase) && !(p is Assets.Scripts.UI.Popup.UIPopupLobbyPc)).ToList())
+                popup.Hide();
+            ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby, LobbyName.Home);
+            RunUntil(() => false, 0.3f);
         }
 
         /// <summary>Runs frames until the condition holds or the seconds pass; returns the condition.</summary>

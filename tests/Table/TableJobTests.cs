@@ -26,6 +26,7 @@ namespace Tests.Table
         {
             _f = f;
             server::GameServer.StandIn.Pace = 0.2;
+            _f.Home();
         }
 
         /// <summary>Opens the named lobby table at a seat and waits for its buy-in popup.</summary>

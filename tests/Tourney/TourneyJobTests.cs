@@ -29,6 +29,7 @@ namespace Tests.Tourney
         public TourneyJobTests(ClientFixture fixture)
         {
             _f = fixture;
+            _f.Home();
         }
 
         static T Find<T>() where T : Component
