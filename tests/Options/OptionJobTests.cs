@@ -56,8 +56,8 @@ namespace Tests.Options
         public void TimeAlarmAndLossLimitsFromATable()
         {
             var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
-            Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == "Lisbon")));
-            ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == "Lisbon"), 1);
+            Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == "Kyoto")));
+            ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == "Kyoto"), 1);
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
             _f.Do("click CancelButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
@@ -75,6 +75,7 @@ namespace Tests.Options
             }
 
             // The loss limit: the table's reply gives the day's limit and result, the rest is their sum.
+            var limit = ManageObjectFacade.HeroModel.MaxDailyLoss.Value;
             menu.Publish(new GameTableMenuEvent(MenuType.LossLimits));
             Assert.True(_f.RunUntil(() => ManageObjectFacade.HeroModel.MaxDailyLoss.Value == 100000, 3));
             var view = Object.FindObjectOfType<LossLimitsView>();
@@ -84,6 +85,7 @@ namespace Tests.Options
             Assert.False(_f.IsOpen(PopupStyle.LossLimits));
             ManageObjectFacade.MultiTableManager.TerminateOpenedTable();
             Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.OpenTableCount == 0));
+            ManageObjectFacade.HeroModel.MaxDailyLoss.Value = limit;
         }
     }
 }
