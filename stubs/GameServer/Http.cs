@@ -179,6 +179,7 @@ namespace GameServer
                 {
                     new { Id = 1, Title = "Shop", ImageUrl = file("banner_1.png"), UpdatedAt = past, ActionParam = "type=Shop", ActionType = "Page" },
                     new { Id = 2, Title = "Tourneys", ImageUrl = file("banner_2.png"), UpdatedAt = past, ActionParam = "type=Tourney", ActionType = "Page" },
+                    new { Id = 3, Title = "News", ImageUrl = file("banner_2.png"), UpdatedAt = past, ActionParam = site + "/news", ActionType = "Link" },
                 },
                 PaidItems = _s.Items.Where(i => i.MarketType != "Platform").Select(item),
                 GameItems = _s.Items.Where(i => i.MarketType == "Platform").Select(item),

@@ -343,7 +343,7 @@ namespace GameServer
         private void Changed(BriefTourneyEntryInformation t, Account a, bool removed)
         {
             Push(t.Id, C.NotifyTourneyLobbyPlayerChanged, new NotifyTourneyLobbyPlayerChanged { TourneyId = t.Id, RegisteredPlayers = t.RegisteredPlayers, DroppedOutPlayers = t.DropOutPlayers, CurrentPrizePool = t.CurrentTotalPrizePool, PrizeSummary = new PrizeSummary() });
-            Push(t.Id, C.NotifyTourneyPlayersUpdated, new NotifyTourneyPlayersUpdated { TourneyId = t.Id, IsDeleted = removed, UpdatedPlayerInfoes = new List<MutableTourneyPlayer> { new MutableTourneyPlayer { UserId = a.Id, NickName = a.NickName, Chips = t.Configuration.StartingChips } } });
+            Push(t.Id, C.NotifyTourneyPlayersUpdated, new NotifyTourneyPlayersUpdated { TourneyId = t.Id, IsDeleted = removed, UpdatedPlayerInfoes = new List<MutableTourneyPlayer> { new MutableTourneyPlayer { UserId = a.Id, NickName = a.NickName, Chips = t.Configuration.StartingChips, RebuyRemainingCount = t.RebuyCount } } });
         }
 
         /// <summary>A full tourney starts: one table seats its players, and each player's session is sent there.</summary>
@@ -359,6 +359,9 @@ namespace GameServer
             table.Info.CurrentPlayers = players.Count;
             _s.TourneyTables[t.Id] = table;
             table.HandEnded = () => TourneyHandEnded(t, table);
+            table.TourneyBuy = (seat, q) => Buy(t, table, seat, q);
+            // The one table seats all the players left: it is the final table.
+            table.FinalTable = true;
             _s.StartTable(table);
             var seated = _s.Peers.Where(p => p.Table == null && players.Contains(p.Account)).ToList();
             Push(t.Id, C.NotifyTourneyListingChanged, new NotifyTourneyListingChanged { TourneyEntry = (TourneyEntryInformation)t }, seated);
@@ -366,6 +369,61 @@ namespace GameServer
             Detail(t, table, seated);
             foreach (var p in seated)
                 p.Send((int)C.NotifyTourneyGameReady, new NotifyTourneyGameReady { TourneyId = t.Id, Table = TourneyTable(t.Id, table) });
+        }
+
+        /// <summary>
+        /// A rebuy (in the rebuy levels, while the player has rebuys left and started the hand with no more than the starting
+        /// chips) or the one add-on (the level after them), paid with a ticket or amount and fee from the balance; the chips
+        /// join the stack once no hand is on, and followers and the player's session hear the prize pool and the player.
+        /// </summary>
+        private ResultCode Buy(BriefTourneyEntryInformation t, GameTable table, Seat seat, object q)
+        {
+            var rebuy = q as TourneyRebuyRequest;
+            if (rebuy != null && rebuy.Cancel)
+                return ResultCode.Success;
+            var key = Tuple.Create(t.Id, seat.UserId);
+            int rebuys;
+            _s.TourneyRebuys.TryGetValue(key, out rebuys);
+            var level = Level(table);
+            var rebuyLevels = t.RebuyPeriodLevel ?? 0;
+            if (rebuy != null && level > rebuyLevels)
+                return ResultCode.ErrorTourneyIsNotRebuyPeriod;
+            if (rebuy != null && t.RebuyCount != 999 && rebuys >= t.RebuyCount)
+                return ResultCode.ErrorTourneyPlayerNoRemainingRebuy;
+            if (rebuy != null && seat.PendingChips > 0)
+                return ResultCode.ErrorTourneyAlreadyExistingPendingRebuy;
+            if (rebuy != null && (table.Running && seat.InHand ? seat.StartStack : seat.Stack) > t.Configuration.StartingChips)
+                return ResultCode.ErrorTourneyTooManyChipsRebuyNotAllowed;
+            if (rebuy == null && level != rebuyLevels + 1)
+                return ResultCode.ErrorTourneyIsNotAddonPeriod;
+            if (rebuy == null && _s.TourneyAddOns.Contains(key))
+                return ResultCode.ErrorTourneyPlayerAlreadyAddedOn;
+            var type = rebuy != null ? rebuy.RebuyType : ((TourneyAddOnRequest)q).AddOnType;
+            var amount = (rebuy != null ? t.RebuyAmount : t.AddOnAmount) ?? 0;
+            var cost = amount + ((rebuy != null ? t.RebuyFee : t.AddOnFee) ?? 0);
+            var a = seat.Account;
+            if (type == TourneyBuyInType.Ticket)
+            {
+                var ticket = a.Tickets.FirstOrDefault(x => t.TicketTemplateList.Contains(x.TicketTemplateId) && x.ExpirationTime > DateTime.UtcNow);
+                if (ticket == null)
+                    return ResultCode.ErrorTourneyTicketNotFound;
+                a.Tickets.Remove(ticket);
+            }
+            else if (a.Balance < cost)
+                return ResultCode.ErrorInsufficientFunds;
+            else
+                a.Balance -= cost;
+            if (rebuy != null)
+                _s.TourneyRebuys[key] = ++rebuys;
+            else
+                _s.TourneyAddOns.Add(key);
+            seat.PendingChips += rebuy != null ? t.RebuyChips : t.AddOnChips;
+            t.CurrentTotalPrizePool += amount;
+            var session = _s.Peers.Where(p => p.Table == null && p.Account == a).ToList();
+            Push(t.Id, C.NotifyTourneyLobbyPlayerChanged, new NotifyTourneyLobbyPlayerChanged { TourneyId = t.Id, RegisteredPlayers = t.RegisteredPlayers, DroppedOutPlayers = t.DropOutPlayers, CurrentPrizePool = t.CurrentTotalPrizePool, PrizeSummary = new PrizeSummary() }, session);
+            Push(t.Id, C.NotifyTourneyPlayersUpdated, new NotifyTourneyPlayersUpdated { TourneyId = t.Id, UpdatedPlayerInfoes = new List<MutableTourneyPlayer> { new MutableTourneyPlayer { UserId = a.Id, NickName = seat.Nick,
+                Chips = seat.Stack + seat.PendingChips, TableId = table.Id, RebuyRemainingCount = rebuy != null ? t.RebuyCount - rebuys : -1, AddOnAmount = rebuy != null ? -1 : amount } } }, session);
+            return ResultCode.Success;
         }
 
         private Table TourneyTable(Guid tourneyId, GameTable table)
@@ -531,7 +589,7 @@ namespace GameServer
                 List<Account> players;
                 GameTable tourneyTable;
                 _s.TourneyTables.TryGetValue(tourneyId, out tourneyTable);
-                return _s.TourneyPlayers.TryGetValue(tourneyId, out players) ? players.Select(x => new MutableTourneyPlayer { UserId = x.Id, NickName = x.NickName, Chips = tourneyTable == null ? 1500 : tourneyTable.SeatOf(x) != null ? tourneyTable.SeatOf(x).Stack : 0, RebuyRemainingCount = _s.Tourneys.First(t => t.Id == tourneyId).RebuyCount, TableId = tourneyTable == null ? (Guid?)null : tourneyTable.Id }) : null;
+                return _s.TourneyPlayers.TryGetValue(tourneyId, out players) ? players.Select(x => new MutableTourneyPlayer { UserId = x.Id, NickName = x.NickName, Chips = tourneyTable == null ? 1500 : tourneyTable.SeatOf(x) != null ? tourneyTable.SeatOf(x).Stack : 0, RebuyRemainingCount = _s.Tourneys.First(t => t.Id == tourneyId).RebuyCount - _s.TourneyRebuys.GetValueOrDefault(Tuple.Create(tourneyId, x.Id)), TableId = tourneyTable == null ? (Guid?)null : tourneyTable.Id }) : null;
             }
             var tourney = q == null || q.GetType().GetField("TourneyId") == null ? null : _s.Tourneys.FirstOrDefault(t => t.Id == (Guid)q.GetType().GetField("TourneyId").GetValue(q));
             if (type == typeof(Table))

@@ -71,6 +71,9 @@ namespace GameServer
         public readonly Dictionary<Guid, List<Peer>> TourneyFollowers = new Dictionary<Guid, List<Peer>>();
         public readonly Dictionary<Guid, GameTable> TourneyTables = new Dictionary<Guid, GameTable>();
         public readonly Dictionary<Tuple<Guid, Guid>, Ticket> TourneyTickets = new Dictionary<Tuple<Guid, Guid>, Ticket>();
+        /// <summary>The rebuys each player of a tourney took, and those who took its add-on, by (tourney, user).</summary>
+        public readonly Dictionary<Tuple<Guid, Guid>, int> TourneyRebuys = new Dictionary<Tuple<Guid, Guid>, int>();
+        public readonly HashSet<Tuple<Guid, Guid>> TourneyAddOns = new HashSet<Tuple<Guid, Guid>>();
         public readonly List<TourneyBrand> Brands = new List<TourneyBrand> { new TourneyBrand { TourneyBrandId = 1, JoinType = TourneyJoinType.Public } };
         public readonly List<TicketTemplate> TicketTemplates = new List<TicketTemplate>
         {

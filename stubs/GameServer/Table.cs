@@ -26,6 +26,10 @@ namespace GameServer
         public string Nick;
         public bool Bot, SitOut;
         public DateTime KickOut;
+        /// <summary>Seconds of extra time left once a turn's betting time is spent; what is used of it is gone.</summary>
+        public double TimeBank;
+        /// <summary>What the player asked the server to do for them (sit out next hand, wait for the big blind).</summary>
+        public AutoActionFlag Flags;
         public long Stack, PendingChips;
         // The hand being played.
         public bool InHand, Folded, AllIn, Acted, Shown;
@@ -40,6 +44,8 @@ namespace GameServer
             Bot = account.Bot;
             Stack = stack;
             SitOut = false;
+            TimeBank = 10;
+            Flags = 0;
         }
 
         public void ResetHand(bool inHand)
@@ -72,6 +78,9 @@ namespace GameServer
         public bool Running, Closed;
         /// <summary>A tourney's rules after each hand (levels, busts); tourney tables refill no bot.</summary>
         public Action HandEnded;
+        /// <summary>A tourney's rebuy or add-on for a seat (checked and paid; the chips wait in PendingChips); its final table, told to each client entering.</summary>
+        public Func<Seat, object, ResultCode> TourneyBuy;
+        public bool FinalTable;
 
         private readonly List<Card> _board = new List<Card>();
         private readonly List<HH.HandSequence> _sequences = new List<HH.HandSequence>();
@@ -105,7 +114,7 @@ namespace GameServer
             return new Table
             {
                 Id = Id, Name = Info.Name, TableType = Info.TableType, ServiceConnectInfo = Info.ServiceConnectInfo, Stat = Info.Stat, Stake = Stake,
-                CurrentPlayers = Info.CurrentPlayers, DecayTime = Info.Created.AddHours(_s.PrivateConfig.DecayTime),
+                CurrentPlayers = Info.CurrentPlayers, DecayTime = Info.Created.AddHours(_s.PrivateConfig.DecayTime), IsFinalTable = FinalTable,
             };
         }
 
@@ -168,6 +177,8 @@ namespace GameServer
                 peer.Send((int)N.NotifyReserveSeat, new NotifyTableReserveSeatParameter { SeatIndex = reserved.Key, ReservedPlayerId = reserved.Value });
             peer.Send((int)N.NotifyTableInitialPlayers, new NotifyTableInitialPlayersParameter { Players = Seated.Select(Player).ToList() });
             peer.Send((int)N.NotifyCatchUpEvent, new NotifyTableCatchUpEventParameter { IsCatchUpStart = false });
+            if (FinalTable)
+                peer.Send((int)N.NotifyTableClients, new NotifyTableClientsRequest { Message = "FinalTable" });
         }
 
         public void Exit(Peer peer, LeaveTableReason reason)
@@ -196,6 +207,9 @@ namespace GameServer
             Guid other;
             if (Occupied(Seats[index]) || (Reserved.TryGetValue(index, out other) && other != account.Id))
                 return ResultCode.ErrorSeatAlreadyTaken;
+            // The practice table asks twice (on entering and on the player list): the held seat stays held.
+            if (Reserved.ContainsKey(index))
+                return ResultCode.ErrorAlreadyReserved;
             CancelReservation(account);
             Reserved[index] = account.Id;
             return ResultCode.Success;
@@ -362,6 +376,8 @@ namespace GameServer
             int first;
             lock (_s)
             {
+                foreach (var seat in Seated.Where(x => !x.SitOut && (x.Flags & AutoActionFlag.SitOutNextHand) != 0).ToList())
+                    SetSitOut(seat, true);
                 var ready = Seated.Where(x => !x.SitOut && x.Stack > 0).ToList();
                 if (ready.Count < 2 || Paused)
                     return;
@@ -468,7 +484,7 @@ namespace GameServer
         }
 
         /// <summary>Asks seat after seat until the street is settled; the bot checks or calls, a player who lets the
-        /// time run out checks or folds and is sat out.</summary>
+        /// time and the time bank run out checks or folds and is sat out.</summary>
         private async Task BettingAsync(int start, CancellationToken stop)
         {
             while (true)
@@ -487,13 +503,15 @@ namespace GameServer
                     _toAct = seat;
                     _pending = pending = new TaskCompletionSource<DoActionRequest>(TaskCreationOptions.RunContinuationsAsynchronously);
                 }
+                var asked = DateTime.UtcNow;
                 if (seat.Bot)
                     await Pause(1.2, stop);
                 else
-                    await Task.WhenAny(pending.Task, Pause(BettingTime + 3, stop));
+                    await Task.WhenAny(pending.Task, Pause(BettingTime + seat.TimeBank + 1, stop));
                 stop.ThrowIfCancellationRequested();
                 lock (_s)
                 {
+                    seat.TimeBank = Math.Max(0, seat.TimeBank - Math.Max(0, (DateTime.UtcNow - asked).TotalSeconds / StandIn.Pace - BettingTime));
                     _toAct = null;
                     _pending = null;
                     var call = Math.Min(_currentBet - seat.Street, seat.Stack);
@@ -528,10 +546,16 @@ namespace GameServer
             var raise = MaxTotal(seat) - seat.Street - call;
             return new NotifyTableAskActionParameter
             {
-                GameId = _gameId, ActionId = ++_actionId, SeatIndex = (uint)seat.Index, AskedTime = DateTime.UtcNow, BettingTime = BettingTime,
+                GameId = _gameId, ActionId = ++_actionId, SeatIndex = (uint)seat.Index, AskedTime = DateTime.UtcNow, BettingTime = Paced(BettingTime), SandGlassTime = Paced(seat.TimeBank),
                 AvailableActionTypes = mask, CallAmount = call, CommittedAmount = seat.Street, MinBetAmount = Math.Min(_currentBet == 0 ? Stake.BigBlind : _minRaise, raise),
                 MaxBetAmount = raise, SmallBlind = Stake.SmallBlind, BigBlind = Stake.BigBlind,
             };
+        }
+
+        /// <summary>Whole seconds of the client's turn timer at the stand-in's pace.</summary>
+        private static int Paced(double seconds)
+        {
+            return (int)Math.Ceiling(seconds * StandIn.Pace);
         }
 
         /// <summary>Checks the action the client sends for the seat asked; a valid one ends the wait.</summary>
@@ -852,8 +876,19 @@ namespace GameServer
                     if (code == ResultCode.Success)
                         after = () => table.ApplyPendingChips(seat);
                     break;
+                case WeltadorClientTableEnum.TourneyRebuy:
+                case WeltadorClientTableEnum.TourneyAddOn:
+                    code = table.TourneyBuy == null || seat == null ? ResultCode.ErrorDenied : table.TourneyBuy(seat, request);
+                    if (code == ResultCode.Success)
+                        after = () => table.ApplyPendingChips(seat);
+                    break;
                 case WeltadorClientTableEnum.DoAction:
                     code = table.TryAct(peer.Account, (DoActionRequest)request);
+                    break;
+                case WeltadorClientTableEnum.SetAutoActionFlags:
+                    var flags = (SetPlayerAutoActionFlagsRequest)request;
+                    if (seat == null) code = ResultCode.ErrorTablePlayerSeatNotTaken;
+                    else seat.Flags = flags.IsAdd ? seat.Flags | flags.ChangingFlag : seat.Flags & ~flags.ChangingFlag;
                     break;
                 case WeltadorClientTableEnum.ShowMuck:
                     after = () => table.ShowMuck(seat, ((ShowMuckRequest)request).ShowCardsIndex);

@@ -186,7 +186,7 @@ namespace Tests.PrivateTable
             }
         }
 
-        [Fact(Skip = "passes alone; after the cash-table tests on the shared client the practice table's buy-in never shows - not found yet")]
+        [Fact]
         public void InvitesToThePracticeTableAndCancels()
         {
             Assert.True(f.RunUntil(() => ManageObjectFacade.HeroModel.TotalBalance.Value >= 100));
@@ -200,6 +200,7 @@ namespace Tests.PrivateTable
                 // player beside an empty seat) opens the search with the table's sender and table.
                 Assert.True(f.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIPopupBuyIn>().Any(p => p.IsActive)));
                 f.Do("click OkButton");
+                Assert.True(f.RunUntil(() => table.IsLocalPlayerJoin));
                 ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.DumpTableInviteSearch, table.TableMenuMediator.TableProtocolSender, table.TableViewModel.TableForLobby);
                 var search = (UIPopupDumpTableInviteSearch)ManageObjectFacade.PopupManager.Get(PopupStyle.DumpTableInviteSearch);
                 // Nobody by that name: the refusal sends the search back to its input.

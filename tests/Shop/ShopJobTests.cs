@@ -160,12 +160,10 @@ namespace Tests.Shop
         public void GiftPopupTakesOneThenAll()
         {
             // Two chips gifts of alice's own, sent as any player's donation is.
-            long before = Hero.Balance.Value;
             SocketClientProtocolSender.Instance.DonateChips(Hero.UserId, 100);
             SocketClientProtocolSender.Instance.DonateChips(Hero.UserId, 100);
             SocketClientProtocolSender.Instance.GetGiftList();
             Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Count(g => g.Sender == "Alice") == 2, 5));
-            var expected = before - 200 + Lobby.GiftBoxItems.Sum(g => g.Amount);
             _f.Do("click GiftButton");
             Assert.True(_f.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIItemGift>().Any(r => r.GiftBoxItem != null), 3));
             var row = UnityEngine.Object.FindObjectsOfType<UIItemGift>().First(r => r.GiftBoxItem != null);
@@ -174,6 +172,8 @@ namespace Tests.Shop
             Assert.True(_f.RunUntil(() => !Lobby.GiftBoxItems.Contains(taken), 5));
             Assert.True(_f.IsOpen(PopupStyle.Gift));
             _f.RunUntil(() => false, 0.2f);
+            // The balance the take's reply brought, plus the rest (the one before may be older than the server's).
+            var expected = Hero.Balance.Value + Lobby.GiftBoxItems.Sum(g => g.Amount);
             _f.Do("click ButtonTakeAll");
             Assert.True(_f.RunUntil(() => Lobby.GiftBoxItems.Count == 0 && !_f.IsOpen(PopupStyle.Gift), 5));
             Assert.Equal(expected, Hero.Balance.Value);

@@ -7,12 +7,14 @@ using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Item;
 using Assets.Scripts.Util;
 using Assets.Scripts.GameDataModels;
+using Assets.Scripts.GameDataModels.Table;
 using Assets.Scripts.UI.Popup.GameTable;
 using Assets.Scripts.UI.Popup.HandHistory;
 using Weltador.Holdem.Utility;
 using Assets.TableData;
 using Tests.Support;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests.Table
@@ -135,33 +137,69 @@ namespace Tests.Table
             LeaveAll();
         }
 
-        [Fact(Skip = "issue 10 job 4 not running yet: the PC centre menu's EmoticonButton is not shown; ChattingView's send never fires")]
-        public void EmoticonSitOutAddChipsAndLeaveWithConfirmation()
+        [Fact]
+        public void ChatEmoticonTimeBankSitOutAddChipsAndLeaveWithConfirmation()
         {
             Join("Oslo", 0).BuyinInpuField.OnDone.Invoke("500");
             _f.Do("click OkButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
             Assert.True(_f.RunUntil(() => table.LocalPlayerViewModel.Value != null));
             var hero = table.LocalPlayerViewModel.Value;
+            var act = table.TableActionViewModel;
+            // The PC centre menu (emoticon, add chips) shows once the hero is seated.
+            var centre = (GameTableMenuCenterViewPC)table.TableMenuMediator.TableMenuCenter;
+            Assert.True(_f.RunUntil(() => centre.EmoticonButton.gameObject.activeInHierarchy && centre.AddChip.gameObject.activeInHierarchy));
             _f.Do("click EmoticonButton");
             Assert.True(table.TableActionMediator.EmoticonView.IsOpen);
-            table.TableActionMediator.EmoticonView.OnEmoticonClick.Invoke(new Pair<int, int>(1, 2));
+            // The first emoticon of the first page, clicked through its own button.
+            table.TableActionMediator.EmoticonView.GetComponentInChildren<UIItemEmoticonCategory>().Emoticons.Keys.First().Button.onClick.Invoke();
             Assert.True(_f.RunUntil(() => hero.BubbleMessage.Value != null && hero.BubbleMessage.Value.SendBubbleType == SendBubbleType.Emoticon));
-            _f.Do("toggle SitoutToggle");
-            Assert.True(_f.RunUntil(() => hero.IsSitOut.Value == true));
-            _f.Do("toggle SitoutToggle");
-            Assert.True(_f.RunUntil(() => hero.IsSitOut.Value == false));
-            var before = hero.Stack.Value + hero.BetPileViewModel.Amount.Value;
+            _f.Do("type ChattingView/InputFieldExtension hello table");
+            _f.Do("click SendButton");
+            Assert.True(_f.RunUntil(() => hero.BubbleMessage.Value != null && hero.BubbleMessage.Value.Message == "hello table"));
+            // The hero lets the turn run out into the time bank, then the server sits the hero out
+            // (on PC a public table offers no sit-out toggle; deal-me-in comes back with the kick-out countdown).
+            Assert.True(_f.RunUntil(() => act.LocalTurnToAct.Value, 15));
+            Assert.True(_f.RunUntil(() => hero.BettingTimeType.Value == BettingTimeTypes.Extra, 10));
+            // The hero's seat shows the time bank running.
+            var bank = table.GetComponentsInChildren<PlayerSeatMediator>().Single(s => s.PlayerViewModel == hero).CurrentHudView.PlayerTimeBank;
+            Assert.True(_f.RunUntil(() => bank.gameObject.activeInHierarchy && bank.BettingType.Value == BettingTimeTypes.Extra));
+            Assert.True(_f.RunUntil(() => hero.IsSitOut.Value == true, 10));
+            Assert.InRange(act.KickOutRemainingSeconds.Value, 61, 300);
+            // Sat out, the hand over: chips added land at once.
+            Assert.True(_f.RunUntil(() => !act.IsPlaying, 15));
+            var before = hero.Stack.Value;
             _f.Do("click AddChipButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
             Object.FindObjectsOfType<UIPopupBuyIn>().Last(p => p.IsActive).BuyinInpuField.OnDone.Invoke("200");
             _f.Do("click OkButton");
-            Assert.True(_f.RunUntil(() => hero.Stack.Value + hero.BetPileViewModel.Amount.Value >= before + 200, 15));
+            Assert.True(_f.RunUntil(() => hero.Stack.Value == before + 200));
+            _f.Do("click DealMeIn");
+            Assert.True(_f.RunUntil(() => hero.IsSitOut.Value == false));
             // Seated in a hand, leaving asks first.
             Assert.True(_f.RunUntil(() => table.TableActionViewModel.IsPlaying, 15));
             _f.Do("click LeaveTableButton");
             _f.Do("click OkButton");
             Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.OpenTableCount == 0));
+        }
+
+        [Fact]
+        public void APlayersProfileFromASeat()
+        {
+            Join("Lisbon", 5).BuyinInpuField.OnDone.Invoke("100");
+            _f.Do("click OkButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            Assert.True(_f.RunUntil(() => table.LocalPlayerViewModel.Value != null));
+            var hero = table.LocalPlayerViewModel.Value;
+            // A bot's avatar opens that player's profile.
+            var bot = table.GetComponentsInChildren<PlayerSeatMediator>().First(s => s.PlayerViewModel != null && s.PlayerViewModel.HasPlayer && s.PlayerViewModel != hero);
+            ExecuteEvents.Execute(bot.CurrentHudView.AvatarImage.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.OtherProfile)));
+            var profile = ManageObjectFacade.PopupManager.Get(PopupStyle.OtherProfile);
+            var name = profile.GetComponentInChildren<Assets.Scripts.UI.Popup.Profile.OtherProfileView>(true).UserNameText;
+            Assert.True(_f.RunUntil(() => name.text == bot.PlayerViewModel.NickName.Value));
+            profile.Hide();
+            LeaveAll();
         }
 
         [Fact]

@@ -11,12 +11,14 @@ using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.Lobby.SubLobby;
 using Assets.Scripts.UI.Popup.Tournament;
 using Assets.Scripts.UI.Popup.GameTable;
+using Assets.Scripts.Util;
 using Assets.Scripts.PrefabsSource;
 using Assets.TableData;
 using Norsatix.Services.Protocol;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.UI;
+using UniRx;
 using Xunit;
 
 namespace Tests.Tourney
@@ -170,7 +172,15 @@ namespace Tests.Tourney
             Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(tableId) != null, 15), "not seated");
             var table = ManageObjectFacade.MultiTableManager.FindTableByTableId(tableId);
             var act = table.TableActionViewModel;
-            Assert.True(_f.RunUntil(() => tourney.LocalTourneyPlayer.Value != null && act.LocalTurnToAct.Value, 20), "not asked to act");
+            // The player's turn: asked, and (a frame later) the action buttons shown.
+            var fold = table.TableActionMediator.ActionButtonView.Fold.gameObject;
+            Func<bool> myTurn = () => act.LocalTurnToAct.Value && fold.activeInHierarchy;
+            // The one table holds all the players left: the table's notice shows it is the final table (checked later,
+            // as it waits its turn behind the other notices and the player is asked to act meanwhile).
+            var finalTable = false;
+            var notice = table.TableNoticeMediator.GameTableNoticeMessageView.ObserveEveryValueChanged(n => n.MessageText.text)
+                .Subscribe(text => finalTable |= text == StringTableHelper.FromStringTable("TourneyNoticeFinalTable", new object[0]));
+            Assert.True(_f.RunUntil(() => tourney.LocalTourneyPlayer.Value != null && myTurn(), 20), "not asked to act");
 
             // The tourney info at the table: level 1, the next level's blinds, the break, the average stack, the place.
             Assert.True(_f.RunUntil(() => table.GetComponentInChildren<GameTableMenuViewPC>() != null), "no table menu");
@@ -182,22 +192,30 @@ namespace Tests.Tourney
             Assert.EndsWith("20/40", panel.BlindView.ValueText.text);
             Assert.StartsWith("Break in", panel.NextBreakTimeView.ValueText.text);
 
-            // Level 1 is the rebuy period (nothing more than the starting chips on the table): the prompt, declined.
+            // Level 1 is the rebuy period (nothing more than the starting chips on the table): the prompt, accepted.
             var center = table.GetComponentInChildren<GameTableMenuCenterViewPC>();
             Assert.True(center.Rebuy.gameObject.activeSelf && center.AddOn.gameObject.activeSelf);
             Click(center.RebuyButton);
-            Assert.StartsWith("Rebuy for", Answer(null));
-            // The hand played out checking and calling; then the server's level-up push: level 2, the add-on level.
-            var hand = table.TableViewModel.CurrentGameId.Value;
-            while (_f.RunUntil(() => act.LocalTurnToAct.Value || tourney.BlindLevel.Value == 2, 20) && tourney.BlindLevel.Value != 2)
+            Assert.StartsWith("Rebuy for", Answer(() => SystemAlert.LastAlert().OkButton));
+            // The hand played out checking and calling (at most a big blind moves); then the server's level-up push.
+            while (_f.RunUntil(() => myTurn() || tourney.BlindLevel.Value == 2, 20) && tourney.BlindLevel.Value != 2)
                 _f.Do(act.CheckVisibility ? "click Check" : "click Call");
+            // The rebuy's 1,500 chips joined the stack at the hand's end; level 2 is the add-on level: accepted, 1,500 more
+            // in the player's tourney chips at once (at the table when the hand ends).
+            var seat = table.LocalPlayerViewModel.Value;
+            Assert.True(_f.RunUntil(() => seat.Stack.Value > 2900, 3), seat.Stack.Value.ToString());
             Assert.True(_f.RunUntil(() => panel.BlindView.TitleText.text == "Level 2", 3), panel.BlindView.TitleText.text);
+            notice.Dispose();
+            Assert.True(finalTable, "no final-table notice");
             Click(center.AddOnButton);
-            Assert.StartsWith("Add-on for", Answer(null));
-
-            // All in until someone busts: the player's place (out second, or winner) is shown, and the table leaves.
+            Assert.StartsWith("Add-on for", Answer(() => SystemAlert.LastAlert().OkButton));
             var hero = tourney.LocalTourneyPlayer.Value;
-            while (!hero.IsDroppedOutByNotify.Value && _f.RunUntil(() => act.LocalTurnToAct.Value || hero.IsDroppedOutByNotify.Value, 30) && !hero.IsDroppedOutByNotify.Value)
+            Assert.True(_f.RunUntil(() => hero.AddOnAmount.Value > 0 && hero.Chips.Value > 4300, 3), hero.Chips.Value.ToString());
+
+            // All in until someone busts (hands dealt quicker: the player now acts at once): the player's place (out
+            // second, or winner) is shown, and the table leaves.
+            server::GameServer.StandIn.Pace = 0.2;
+            while (!hero.IsDroppedOutByNotify.Value && _f.RunUntil(() => myTurn() || hero.IsDroppedOutByNotify.Value, 30) && !hero.IsDroppedOutByNotify.Value)
             {
                 if (act.RaiseVisibility || act.BetVisibility)
                 {

@@ -353,10 +353,10 @@ namespace Assets.TableData
 			this._viewModelBindDisposer = new CompositeDisposable();
 			this.LocalPlayerViewModel.ObserveEveryValueChanged((ReactiveProperty<TablePlayerViewModel> v) => v.Value).Subscribe(this.BindLocalPlayerViewModel).AddTo(this._viewModelBindDisposer);
 			IObservable<bool> dumpTableStarted = this.TableViewModel.IsDumpTableStartd.ObserveEveryValueChanged((ReactiveProperty<bool> v) => v.Value).Where((bool value) => value);
-			IObservable<bool> dumpTableEnded = this.TableViewModel.IsDumpTableStartd.ObserveEveryValueChanged((ReactiveProperty<bool> v) => v.Value).Where((bool value) => !value);
-			// Buffer emits on every false value of the flag, including the first one observed,
-			// whether or not a start was buffered. The guard plus IsDumpTable decide whether the
-			// table is actually left.
+			IObservable<bool> dumpTableEnded = this.TableViewModel.IsDumpTableStartd.ObserveEveryValueChanged((ReactiveProperty<bool> v) => v.Value).Skip(1).Where((bool value) => !value);
+			// Buffer emits when the flag turns false after binding (the value seen at binding is
+			// skipped: a table bound as it opens would be left at once). The guard plus
+			// IsDumpTable decide whether the table is actually left.
 			dumpTableStarted.Buffer(dumpTableEnded).Where((IList<bool> _) => this.TableViewModel.IsConnectTable.Value && !this.TableViewModel.TableId.Equals(Guid.Empty)).Subscribe(delegate(IList<bool> _)
 			{
 				this.LeaveDumpTableUser();

@@ -192,8 +192,8 @@ namespace Assets.TableData
                     {
                         this.TableViewModel.ChipAnimationTransforms.TablePotTransform = this._tablePotView.gameObject.transform;
                         // There is one target per side-pot slot, taken from the first Image in
-                        // that slot.
-                        this.TableViewModel.ChipAnimationTransforms.TableSidePotPositions = this._tablePotView.PotPositionList.Select(go => go.GetComponentInChildren<Image>().transform).ToArray();
+                        // that slot (hidden slots too: SetPotCount hides the unused ones between tables).
+                        this.TableViewModel.ChipAnimationTransforms.TableSidePotPositions = this._tablePotView.PotPositionList.Select(go => go.GetComponentInChildren<Image>(true).transform).ToArray();
 
                         this.LoadRing(this.TableViewModel.MaxPlayers);
 

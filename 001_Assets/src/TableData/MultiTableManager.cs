@@ -89,8 +89,8 @@ namespace Assets.TableData
             CreateGameTablePool();
             BindViewModel();
 
-            // The MaxTable popup for this platform calls back into OnConnect.
-            if (NonMonoInstance<ServiceProvider>.Instance.ProjectVersion.Equals(ProjectVersion.CalmevikPc))
+            // The MaxTable popup for this platform calls back into OnConnect (both PC builds open UIPopupMaxTablePc).
+            if (NonMonoInstance<ServiceProvider>.Instance.ProjectVersion.Equals(ProjectVersion.CalmevikPc) || NonMonoInstance<ServiceProvider>.Instance.ProjectVersion.Equals(ProjectVersion.TwoacePc))
                 UIPopupMaxTablePc.OnConnect = OnConnect;
             else
                 UIPopupMaxTable.OnConnect = OnConnect;

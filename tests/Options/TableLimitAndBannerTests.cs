@@ -1,0 +1,67 @@
+// Issue 10 job 6 / issue 13 jobs 3-4: a cash table over the table limit, and the lobby banner's tap.
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.GameDataModels;
+using Assets.Scripts.ManageObject;
+using Assets.Scripts.PrefabsSource;
+using Assets.Scripts.UI;
+using Assets.Scripts.UI.Popup;
+using Assets.Scripts.UI.Popup.Lobby;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests.Options
+{
+    [Collection("client")]
+    public class TableLimitAndBannerTests
+    {
+        readonly ClientFixture _f;
+        public TableLimitAndBannerTests(ClientFixture f) { _f = f; _f.Home(); }
+
+        [Fact]
+        public void ACashTableOverTheLimitIsRefusedWithAnAlert()
+        {
+            // The server's limit taken down to one table for this test.
+            var config = ((DefaultConfigOrigin)typeof(ClientConfigModel).GetProperty("DefaultConfigOrigin", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(ManageObjectFacade.ClientConfigModel)).DefaultConfig;
+            var limit = config.MaxMultiTableCount;
+            config.MaxMultiTableCount = 1;
+            try
+            {
+                var mtm = ManageObjectFacade.MultiTableManager;
+                var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
+                Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == "Quito")));
+                mtm.JoinTableForLobby(tables.Values.First(t => t.Name.Id == "Quito"), 2);
+                Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
+                _f.Do("click CancelButton");
+                ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
+                mtm.JoinTableForLobby(tables.Values.First(t => t.Name.Id == "Oslo"), 2);
+                Assert.NotNull(SystemAlert.GetSystemAlert("AlertLabel", "TooManyTables"));
+                _f.RunUntil(() => false, 0.5f);
+                Assert.Equal(1, mtm.OpenTableCount);
+                Assert.Null(mtm.FindTableByTableId(tables.Values.First(t => t.Name.Id == "Oslo").Id));
+            }
+            finally
+            {
+                config.MaxMultiTableCount = limit;
+                _f.Home();
+            }
+        }
+
+        [Fact]
+        public void ABannersTapOpensItsPageOrItsLink()
+        {
+            Assert.Equal(3, ManageObjectFacade.ClientConfigModel.Banners.Length);
+            // The first banner (its dot picked) opens the shop page; the third opens its link.
+            _f.Do("click DotPrefab_0/DotButton");
+            _f.Do("click Banner/WebViewButton");
+            Assert.Equal(LobbyName.Shop, ManageObjectFacade.LobbyViewModel.CurrentLobby.Value);
+            ManageObjectFacade.LobbyViewModel.CurrentLobby.Value = LobbyName.Home;
+            _f.Do("click DotPrefab_2/DotButton");
+            _f.Do("click Banner/WebViewButton");
+            Assert.EndsWith("/news", Application.OpenedUrls.Last());
+        }
+    }
+}
