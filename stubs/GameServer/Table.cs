@@ -33,6 +33,8 @@ namespace GameServer
         public long Stack, PendingChips;
         // The hand being played.
         public bool InHand, Folded, AllIn, Acted, Shown;
+        /// <summary>Sat down during a hand: waits for the big blind (flag WaitForBigBlind) or joins the next hand posting one.</summary>
+        public bool WaitForJoin;
         public long Street, Total, StartStack, Won, PostedSmallBlind, PostedBigBlind;
         public readonly List<Card> Cards = new List<Card>();
 
@@ -46,6 +48,7 @@ namespace GameServer
             SitOut = false;
             TimeBank = 10;
             Flags = 0;
+            WaitForJoin = false;
         }
 
         public void ResetHand(bool inHand)
@@ -138,7 +141,7 @@ namespace GameServer
                 PlayerStatus = x.SitOut ? GamePlayerStatus.SittingOut : Running && x.InHand ? GamePlayerStatus.Playing : GamePlayerStatus.Waiting,
                 KickOutEndTime = x.SitOut ? x.KickOut : DateTime.UtcNow, CountryCode = x.Account == null ? null : x.Account.CountryCode,
                 AvatarId = x.Account == null ? 1 : x.Account.AvatarId, AvatarType = "DEFAULT",
-                PlayerPosition = x.Index == _button ? PlayerPositionType.Dealer : PlayerPositionType.None,
+                PlayerPosition = x.Index == _button ? PlayerPositionType.Dealer : PlayerPositionType.None, IsWaitForJoin = x.WaitForJoin,
             };
         }
 
@@ -246,6 +249,7 @@ namespace GameServer
             Reserved.Remove(index);
             seat = Seats[index];
             seat.Sit(account, request.BuyInAmount);
+            seat.WaitForJoin = Running && HandEnded == null;
             Refresh();
             return ResultCode.Success;
         }
@@ -315,7 +319,8 @@ namespace GameServer
         /// <summary>Shows the cards of the last hand on the player's request.</summary>
         public void ShowMuck(Seat seat, List<int> indexes)
         {
-            if (seat == null || seat.Shown || seat.Cards.Count == 0 || (Running && seat.InHand && !seat.Folded))
+            // A live hand is shown only once it is decided (the last one left, e.g. won without a showdown).
+            if (seat == null || seat.Shown || seat.Cards.Count == 0 || (Running && seat.InHand && !seat.Folded && Seats.Count(x => x.InHand && !x.Folded) > 1))
                 return;
             seat.Shown = true;
             Broadcast(N.NotifyShowSelectedCards, new NotifyTableShowSelectedCardsParameter
@@ -381,15 +386,25 @@ namespace GameServer
                 var ready = Seated.Where(x => !x.SitOut && x.Stack > 0).ToList();
                 if (ready.Count < 2 || Paused)
                     return;
+                // Who waits for the big blind sits this hand out unless the big blind reaches the seat (or the game needs them).
+                var waiters = ready.Where(x => x.WaitForJoin && (x.Flags & AutoActionFlag.WaitForBigBlind) != 0).ToList();
+                var dealt = ready.Except(waiters).ToList();
+                if (dealt.Count < 2)
+                    waiters.Clear();
                 Running = true;
                 Info.LastGameTime = DateTime.UtcNow;
+                _button = After(_button, dealt).Index;
+                var small = dealt.Count == 2 ? Seats[_button] : After(_button, dealt);
+                var big = After(small.Index, ready);
+                waiters.Remove(big);
+                ready = ready.Except(waiters).ToList();
                 foreach (var seat in Seats)
                     seat.ResetHand(ready.Contains(seat));
                 for (var i = 0; i < ready.Count; i++)
                     ready[i].HandIndex = i;
-                _button = After(_button, ready).Index;
-                var small = ready.Count == 2 ? Seats[_button] : After(_button, ready);
-                var big = After(small.Index, ready);
+                var joining = ready.Where(x => x.WaitForJoin && x != small && x != big).ToList();
+                foreach (var seat in ready)
+                    seat.WaitForJoin = false;
                 _gameId++;
                 _handId = Interlocked.Increment(ref _handIds);
                 _sequences.Clear();
@@ -398,7 +413,11 @@ namespace GameServer
                 _next = 0;
                 Broadcast(N.NotifyGameHoldemNewState, NewState(GameHoldemState.Opening));
                 Sequence(GameHoldemState.PreFlop);
+                if (waiters.Count > 0)
+                    Broadcast(N.NotifyWaitForBlindPlayers, new NotifyTableWaitForBlindPlayersParameter { WaitingForPostBlindPlayers = waiters.ToDictionary(x => x.UserId, x => BlindType.BigBlind) });
                 var blinds = new List<PostedBlind> { Post(small, Stake.SmallBlind, BlindType.SmallBlind), Post(big, Stake.BigBlind, BlindType.BigBlind) };
+                // Who joins now rather than wait posts a big blind out of turn.
+                blinds.AddRange(joining.Select(x => Post(x, Stake.BigBlind, BlindType.BigBlind)));
                 _currentBet = Stake.BigBlind;
                 _minRaise = Stake.BigBlind;
                 Broadcast(N.NotifyBlindsPosted, new NotifyTableBlindsPostedParameter { Blinds = blinds });
@@ -440,12 +459,15 @@ namespace GameServer
                 await BettingAsync(first, stop);
             }
             lock (_s)
+            {
                 Finish();
+                // The offer to show the cards goes with the winners: the client withdraws it 2.5 s after them.
+                Broadcast(N.NotifyShowMuck, new NotifyTableShowMuckParameter());
+            }
             await Pause(3, stop);
             lock (_s)
             {
                 Broadcast(N.NotifyGameHoldemNewState, NewState(GameHoldemState.Closing));
-                Broadcast(N.NotifyShowMuck, new NotifyTableShowMuckParameter());
                 foreach (var peer in Watchers.ToList())
                     peer.Send((int)N.NotifyCreateHandHistory, new NotifyCreateHandHistoryParameter { HandHistory = History(peer.UserId) });
                 Info.Stat.HandCount++;

@@ -211,6 +211,12 @@ namespace Tests.Table
             var act = table.TableActionViewModel;
             Assert.True(_f.RunUntil(() => act.LocalTurnToAct.Value, 15));
             _f.Do("click Fold");
+            // Folded, the hero may still show the cards once the hand is over: every seat sees them.
+            var show = table.GetComponentInChildren<ClientGameTableActionButtonView>().ShowMuckButton;
+            Assert.True(_f.RunUntil(() => show.gameObject.activeInHierarchy, 15));
+            _f.Do("click ShowMuckButton");
+            var hero = table.LocalPlayerViewModel.Value;
+            Assert.True(_f.RunUntil(() => hero.PocketCardViewModels[0].ShowCard.Value == CardViewModel.ShowCardStyle.ShowMuck));
             Assert.True(_f.RunUntil(() => ManageObjectFacade.HandHistoryManager.Count(table.TableId) > 0, 15));
             _f.Do("click HandHistory");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.HandHistoryList)));
