@@ -148,6 +148,11 @@ namespace GameServer
             sprint.RebuyFee = sprint.AddOnFee = 5;
             TourneyPlayers[sprint.Id].Add(AddBot());
             sprint.RegisteredPlayers = 1;
+            // Another like it, without rebuys (for the max-table popup).
+            var dash = AddTourney("Heads-Up Dash", TourneyEntryStatus.RegistrationStarted, now.AddMinutes(15), 50, 5);
+            dash.Configuration.MaxPlayers = 2;
+            TourneyPlayers[dash.Id].Add(AddBot());
+            dash.RegisteredPlayers = 1;
         }
 
         public Account AddAccount(string name, string password, string nickName, long balance)

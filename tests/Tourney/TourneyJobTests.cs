@@ -3,6 +3,8 @@ extern alias server;
 // (subscribe, details, blind structure, pushes), registering with chips or a ticket and unregistering, and seating.
 using System;
 using System.Linq;
+using System.Reflection;
+using Assets.Scripts.GameDataModels;
 using Assets.Scripts.GameDataModels.Tourney;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI;
@@ -232,6 +234,54 @@ namespace Tests.Tourney
             Assert.True(_f.RunUntil(() => tourney.TourneyEntryStatus.Value == TourneyEntryStatus.Completed, 5), "not completed");
             Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.OpenTableCount == 0, 15), "the table stayed open");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Lobby), 5), "not back in the lobby");
+        }
+
+        [Fact]
+        public void A_tourney_starting_at_the_table_limit_asks_which_table_to_close()
+        {
+            server::GameServer.StandIn.Pace = 0.2;
+            // The server's limit taken down to two tables; two cash tables opened as a watcher (buy-in cancelled).
+            var config = ((DefaultConfigOrigin)typeof(ClientConfigModel).GetProperty("DefaultConfigOrigin", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(ManageObjectFacade.ClientConfigModel)).DefaultConfig;
+            var limit = config.MaxMultiTableCount;
+            config.MaxMultiTableCount = 2;
+            try
+            {
+                var mtm = ManageObjectFacade.MultiTableManager;
+                var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
+                Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == "Kyoto")));
+                foreach (var name in new[] { "Lisbon", "Kyoto" })
+                {
+                    mtm.JoinTableForLobby(tables.Values.First(t => t.Name.Id == name), 4);
+                    Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)), name);
+                    _f.Do("click CancelButton");
+                    ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
+                }
+                Assert.Equal(2, mtm.OpenTableCount);
+                var lisbon = mtm.OpenedTableList[0].TableId;
+
+                // Registering fills the tourney: it starts, and with no table free the popup offers the open ones.
+                var tourney = OpenTourneys("Heads-Up Dash");
+                var info = OpenInfo(tourney);
+                Register(info, tourney, false);
+                Click(info.CloseButton);
+                Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.MaxTable)), "no max-table popup");
+                var popup = (UIPopupMaxTablePc)ManageObjectFacade.PopupManager.Get(PopupStyle.MaxTable);
+                Assert.Equal(new[] { "1/2 Holdem", "25/50 Holdem" }, popup.Buttons.Where(b => b.activeSelf).Select(b => b.GetComponentInChildren<TextExtension>().text));
+
+                // The first picked and applied: that table closes and the tourney's opens.
+                _f.Do("toggle Table0");
+                _f.Do("click ApplyButton");
+                var tableId = tourney.Tables.Keys.First();
+                Assert.True(_f.RunUntil(() => mtm.FindTableByTableId(tableId) != null && !_f.IsOpen(PopupStyle.MaxTable), 10), "the tourney table did not open");
+                Assert.Null(mtm.FindTableByTableId(lisbon));
+                Assert.Equal(2, mtm.OpenTableCount);
+            }
+            finally
+            {
+                config.MaxMultiTableCount = limit;
+                _f.Home();
+            }
         }
     }
 }
