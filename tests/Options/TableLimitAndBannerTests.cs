@@ -1,6 +1,5 @@
 // Issue 10 job 6 / issue 13 jobs 3-4: a cash table over the table limit, and the lobby banner's tap.
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.PrefabsSource;
@@ -24,8 +23,7 @@ namespace Tests.Options
         public void ACashTableOverTheLimitIsRefusedWithAnAlert()
         {
             // The server's limit taken down to one table for this test.
-            var config = ((DefaultConfigOrigin)typeof(ClientConfigModel).GetProperty("DefaultConfigOrigin", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(ManageObjectFacade.ClientConfigModel)).DefaultConfig;
+            var config = _f.ServerConfig;
             var limit = config.MaxMultiTableCount;
             config.MaxMultiTableCount = 1;
             try

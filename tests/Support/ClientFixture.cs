@@ -59,6 +59,17 @@ namespace Tests.Support
             RunUntil(() => false, 0.3f);
         }
 
+        /// <summary>The client's copy of the server's config (a test may lower MaxMultiTableCount, and restores it).</summary>
+        public Assets.Scripts.GameDataModels.DefaultConfig ServerConfig
+        {
+            get
+            {
+                return ((Assets.Scripts.GameDataModels.DefaultConfigOrigin)typeof(Assets.Scripts.GameDataModels.ClientConfigModel)
+                    .GetProperty("DefaultConfigOrigin", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .GetValue(ManageObjectFacade.ClientConfigModel)).DefaultConfig;
+            }
+        }
+
         /// <summary>Runs frames until the condition holds or the seconds pass; returns the condition.</summary>
         public bool RunUntil(Func<bool> condition, float seconds = 10)
         {

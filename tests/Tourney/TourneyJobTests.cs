@@ -3,7 +3,6 @@ extern alias server;
 // (subscribe, details, blind structure, pushes), registering with chips or a ticket and unregistering, and seating.
 using System;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.GameDataModels.Tourney;
 using Assets.Scripts.ManageObject;
@@ -241,8 +240,7 @@ namespace Tests.Tourney
         {
             server::GameServer.StandIn.Pace = 0.2;
             // The server's limit taken down to two tables; two cash tables opened as a watcher (buy-in cancelled).
-            var config = ((DefaultConfigOrigin)typeof(ClientConfigModel).GetProperty("DefaultConfigOrigin", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(ManageObjectFacade.ClientConfigModel)).DefaultConfig;
+            var config = _f.ServerConfig;
             var limit = config.MaxMultiTableCount;
             config.MaxMultiTableCount = 2;
             try
