@@ -55,10 +55,7 @@ namespace Tests.Options
         [Fact]
         public void TimeAlarmAndLossLimitsFromATable()
         {
-            var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
-            Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == "Kyoto")));
-            ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == "Kyoto"), 1);
-            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
+            _f.Join("Kyoto", 1);
             _f.Do("click CancelButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
             var menu = table.GetComponentInChildren<GameTableMenuViewPC>().MessageBroker;

@@ -30,9 +30,7 @@ namespace Tests.Options
             {
                 var mtm = ManageObjectFacade.MultiTableManager;
                 var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
-                Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == "Quito")));
-                mtm.JoinTableForLobby(tables.Values.First(t => t.Name.Id == "Quito"), 2);
-                Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
+                _f.Join("Quito", 2);
                 _f.Do("click CancelButton");
                 ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
                 mtm.JoinTableForLobby(tables.Values.First(t => t.Name.Id == "Oslo"), 2);

@@ -59,6 +59,16 @@ namespace Tests.Support
             RunUntil(() => false, 0.3f);
         }
 
+        /// <summary>Opens the named lobby table at a seat and waits for its buy-in popup.</summary>
+        public Assets.Scripts.UI.Popup.UIPopupBuyIn Join(string name, int seat)
+        {
+            var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
+            Assert.True(RunUntil(() => tables.Values.Any(t => t.Name.Id == name)));
+            ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == name), seat);
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<Assets.Scripts.UI.Popup.UIPopupBuyIn>().Any(p => p.IsActive)), name);
+            return UnityEngine.Object.FindObjectsOfType<Assets.Scripts.UI.Popup.UIPopupBuyIn>().Last(p => p.IsActive);
+        }
+
         /// <summary>The client's copy of the server's config (a test may lower MaxMultiTableCount, and restores it).</summary>
         public Assets.Scripts.GameDataModels.DefaultConfig ServerConfig
         {

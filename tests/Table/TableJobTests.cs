@@ -31,16 +31,6 @@ namespace Tests.Table
             _f.Home();
         }
 
-        /// <summary>Opens the named lobby table at a seat and waits for its buy-in popup.</summary>
-        UIPopupBuyIn Join(string name, int seat)
-        {
-            var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
-            Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == name)));
-            ManageObjectFacade.MultiTableManager.JoinTableForLobby(tables.Values.First(t => t.Name.Id == name), seat);
-            Assert.True(_f.RunUntil(() => Object.FindObjectsOfType<UIPopupBuyIn>().Any(p => p.IsActive)));
-            return Object.FindObjectsOfType<UIPopupBuyIn>().Last(p => p.IsActive);
-        }
-
         void LeaveAll()
         {
             ManageObjectFacade.MultiTableManager.TerminateOpenedTable();
@@ -50,7 +40,7 @@ namespace Tests.Table
         [Fact]
         public void JoinWithBuyInAndPlayAHand()
         {
-            var popup = Join("Lisbon", 0);
+            var popup = _f.Join("Lisbon", 0);
             // Stake 1/2: 20 to 100 big blinds.
             Assert.Equal(40, popup.BuyInSlider.minValue);
             Assert.Equal(200, popup.BuyInSlider.maxValue);
@@ -75,7 +65,7 @@ namespace Tests.Table
         public void RaiseTypedAllInPreselectAndShowdown()
         {
             server::GameServer.StandIn.Pace = 0.5;
-            var popup = Join("Lisbon", 2);
+            var popup = _f.Join("Lisbon", 2);
             popup.BuyinInpuField.OnDone.Invoke("200");
             _f.Do("click OkButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
@@ -129,7 +119,7 @@ namespace Tests.Table
         [InlineData("99999", 200)]  // above the maximum: clamped to it
         public void TypedBuyInIsKeptWithinTheStake(string typed, float expected)
         {
-            var popup = Join("Lisbon", 1);
+            var popup = _f.Join("Lisbon", 1);
             popup.BuyinInpuField.OnDone.Invoke(typed);
             Assert.Equal(expected, popup.BuyInSlider.value);
             _f.Do("click CancelButton");
@@ -140,7 +130,7 @@ namespace Tests.Table
         [Fact]
         public void ChatEmoticonTimeBankSitOutAddChipsAndLeaveWithConfirmation()
         {
-            Join("Oslo", 0).BuyinInpuField.OnDone.Invoke("500");
+            _f.Join("Oslo", 0).BuyinInpuField.OnDone.Invoke("500");
             _f.Do("click OkButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
             Assert.True(_f.RunUntil(() => table.LocalPlayerViewModel.Value != null));
@@ -186,7 +176,7 @@ namespace Tests.Table
         [Fact]
         public void APlayersProfileFromASeat()
         {
-            Join("Lisbon", 5).BuyinInpuField.OnDone.Invoke("100");
+            _f.Join("Lisbon", 5).BuyinInpuField.OnDone.Invoke("100");
             _f.Do("click OkButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
             Assert.True(_f.RunUntil(() => table.LocalPlayerViewModel.Value != null));
@@ -205,7 +195,7 @@ namespace Tests.Table
         [Fact]
         public void HandHistoryListAndReplay()
         {
-            Join("Oslo", 3).BuyinInpuField.OnDone.Invoke("200");
+            _f.Join("Oslo", 3).BuyinInpuField.OnDone.Invoke("200");
             _f.Do("click OkButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
             var act = table.TableActionViewModel;
@@ -235,10 +225,10 @@ namespace Tests.Table
         public void TwoTablesSwitchTabsAndTheTableLimit()
         {
             var mtm = ManageObjectFacade.MultiTableManager;
-            Join("Lisbon", 4);
+            _f.Join("Lisbon", 4);
             _f.Do("click CancelButton");
             ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
-            Join("Quito", 1);
+            _f.Join("Quito", 1);
             _f.Do("click CancelButton");
             Assert.Equal(2, mtm.OpenTableCount);
             // One tab per open table in slot order (the next slot offers a new table).

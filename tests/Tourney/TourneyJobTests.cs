@@ -246,12 +246,9 @@ namespace Tests.Tourney
             try
             {
                 var mtm = ManageObjectFacade.MultiTableManager;
-                var tables = ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer;
-                Assert.True(_f.RunUntil(() => tables.Values.Any(t => t.Name.Id == "Kyoto")));
                 foreach (var name in new[] { "Lisbon", "Kyoto" })
                 {
-                    mtm.JoinTableForLobby(tables.Values.First(t => t.Name.Id == name), 4);
-                    Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)), name);
+                    _f.Join(name, 4);
                     _f.Do("click CancelButton");
                     ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
                 }
