@@ -301,10 +301,9 @@ namespace GameServer
                 return ResultCode.ErrorAlreadyExists;
             if (q.BuyInType == TourneyBuyInType.Ticket)
             {
-                var ticket = a.Tickets.FirstOrDefault(t => (q.BuyInTicketId == null || t.Id == q.BuyInTicketId) && tourney.TicketTemplateList.Contains(t.TicketTemplateId) && t.ExpirationTime > DateTime.UtcNow);
+                var ticket = TakeTicket(a, tourney, q.BuyInTicketId);
                 if (ticket == null)
                     return ResultCode.ErrorNotFound;
-                a.Tickets.Remove(ticket);
                 _s.TourneyTickets[Tuple.Create(tourney.Id, a.Id)] = ticket;
             }
             else if (a.Balance < tourney.BuyIn + tourney.EntranceFee)
@@ -342,7 +341,7 @@ namespace GameServer
         /// <summary>A player in or out: the followers see the new count, prize pool and player list.</summary>
         private void Changed(BriefTourneyEntryInformation t, Account a, bool removed)
         {
-            Push(t.Id, C.NotifyTourneyLobbyPlayerChanged, new NotifyTourneyLobbyPlayerChanged { TourneyId = t.Id, RegisteredPlayers = t.RegisteredPlayers, DroppedOutPlayers = t.DropOutPlayers, CurrentPrizePool = t.CurrentTotalPrizePool, PrizeSummary = new PrizeSummary() });
+            Push(t.Id, C.NotifyTourneyLobbyPlayerChanged, LobbyPlayerChanged(t));
             Push(t.Id, C.NotifyTourneyPlayersUpdated, new NotifyTourneyPlayersUpdated { TourneyId = t.Id, IsDeleted = removed, UpdatedPlayerInfoes = new List<MutableTourneyPlayer> { new MutableTourneyPlayer { UserId = a.Id, NickName = a.NickName, Chips = t.Configuration.StartingChips, RebuyRemainingCount = t.RebuyCount } } });
         }
 
@@ -386,17 +385,20 @@ namespace GameServer
             _s.TourneyRebuys.TryGetValue(key, out rebuys);
             var level = Level(table);
             var rebuyLevels = t.RebuyPeriodLevel ?? 0;
-            if (rebuy != null && level > rebuyLevels)
-                return ResultCode.ErrorTourneyIsNotRebuyPeriod;
-            if (rebuy != null && t.RebuyCount != 999 && rebuys >= t.RebuyCount)
-                return ResultCode.ErrorTourneyPlayerNoRemainingRebuy;
-            if (rebuy != null && seat.PendingChips > 0)
-                return ResultCode.ErrorTourneyAlreadyExistingPendingRebuy;
-            if (rebuy != null && (table.Running && seat.InHand ? seat.StartStack : seat.Stack) > t.Configuration.StartingChips)
-                return ResultCode.ErrorTourneyTooManyChipsRebuyNotAllowed;
-            if (rebuy == null && level != rebuyLevels + 1)
+            if (rebuy != null)
+            {
+                if (level > rebuyLevels)
+                    return ResultCode.ErrorTourneyIsNotRebuyPeriod;
+                if (t.RebuyCount != 999 && rebuys >= t.RebuyCount)
+                    return ResultCode.ErrorTourneyPlayerNoRemainingRebuy;
+                if (seat.PendingChips > 0)
+                    return ResultCode.ErrorTourneyAlreadyExistingPendingRebuy;
+                if ((table.Running && seat.InHand ? seat.StartStack : seat.Stack) > t.Configuration.StartingChips)
+                    return ResultCode.ErrorTourneyTooManyChipsRebuyNotAllowed;
+            }
+            else if (level != rebuyLevels + 1)
                 return ResultCode.ErrorTourneyIsNotAddonPeriod;
-            if (rebuy == null && _s.TourneyAddOns.Contains(key))
+            else if (_s.TourneyAddOns.Contains(key))
                 return ResultCode.ErrorTourneyPlayerAlreadyAddedOn;
             var type = rebuy != null ? rebuy.RebuyType : ((TourneyAddOnRequest)q).AddOnType;
             var amount = (rebuy != null ? t.RebuyAmount : t.AddOnAmount) ?? 0;
@@ -404,10 +406,8 @@ namespace GameServer
             var a = seat.Account;
             if (type == TourneyBuyInType.Ticket)
             {
-                var ticket = a.Tickets.FirstOrDefault(x => t.TicketTemplateList.Contains(x.TicketTemplateId) && x.ExpirationTime > DateTime.UtcNow);
-                if (ticket == null)
+                if (TakeTicket(a, t, null) == null)
                     return ResultCode.ErrorTourneyTicketNotFound;
-                a.Tickets.Remove(ticket);
             }
             else if (a.Balance < cost)
                 return ResultCode.ErrorInsufficientFunds;
@@ -420,10 +420,24 @@ namespace GameServer
             seat.PendingChips += rebuy != null ? t.RebuyChips : t.AddOnChips;
             t.CurrentTotalPrizePool += amount;
             var session = _s.Peers.Where(p => p.Table == null && p.Account == a).ToList();
-            Push(t.Id, C.NotifyTourneyLobbyPlayerChanged, new NotifyTourneyLobbyPlayerChanged { TourneyId = t.Id, RegisteredPlayers = t.RegisteredPlayers, DroppedOutPlayers = t.DropOutPlayers, CurrentPrizePool = t.CurrentTotalPrizePool, PrizeSummary = new PrizeSummary() }, session);
+            Push(t.Id, C.NotifyTourneyLobbyPlayerChanged, LobbyPlayerChanged(t), session);
             Push(t.Id, C.NotifyTourneyPlayersUpdated, new NotifyTourneyPlayersUpdated { TourneyId = t.Id, UpdatedPlayerInfoes = new List<MutableTourneyPlayer> { new MutableTourneyPlayer { UserId = a.Id, NickName = seat.Nick,
                 Chips = seat.Stack + seat.PendingChips, TableId = table.Id, RebuyRemainingCount = rebuy != null ? t.RebuyCount - rebuys : -1, AddOnAmount = rebuy != null ? -1 : amount } } }, session);
             return ResultCode.Success;
+        }
+
+        /// <summary>The player's ticket of the tourney (the one named, if any) that hasn't expired, taken from the account; null if none.</summary>
+        private static Ticket TakeTicket(Account a, BriefTourneyEntryInformation t, Guid? id)
+        {
+            var ticket = a.Tickets.FirstOrDefault(x => (id == null || x.Id == id) && t.TicketTemplateList.Contains(x.TicketTemplateId) && x.ExpirationTime > DateTime.UtcNow);
+            if (ticket != null)
+                a.Tickets.Remove(ticket);
+            return ticket;
+        }
+
+        private static NotifyTourneyLobbyPlayerChanged LobbyPlayerChanged(BriefTourneyEntryInformation t)
+        {
+            return new NotifyTourneyLobbyPlayerChanged { TourneyId = t.Id, RegisteredPlayers = t.RegisteredPlayers, DroppedOutPlayers = t.DropOutPlayers, CurrentPrizePool = t.CurrentTotalPrizePool, PrizeSummary = new PrizeSummary() };
         }
 
         private Table TourneyTable(Guid tourneyId, GameTable table)
