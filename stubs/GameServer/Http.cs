@@ -150,6 +150,9 @@ namespace GameServer
         private object Config(string site)
         {
             var past = DateTime.UtcNow.Date.AddDays(-1);
+            // The settings POKER_MAINTENANCE_START and POKER_MAINTENANCE_END (UTC) set the maintenance window.
+            Func<string, DateTime, DateTime> time = (name, fallback) => Environment.GetEnvironmentVariable(name) == null ? fallback
+                : DateTime.Parse(Environment.GetEnvironmentVariable(name), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal);
             Func<string, string> file = name => site + Base + "files/" + name;
             // A notice offers "not today" or "never again" (once), as its attribute says.
             Func<int, string, string, string, bool, object> notice = (id, title, text, page, once) => new
@@ -168,13 +171,14 @@ namespace GameServer
             {
                 DefaultConfig = new
                 {
-                    LatestAppVersion = "1.0", MinAppVersion = "1.0", MaxMultiTableCount = 4, EnableMultiTableView = true,
+                    LatestAppVersion = Environment.GetEnvironmentVariable("POKER_LATEST_APP_VERSION") ?? "1.0", MinAppVersion = Environment.GetEnvironmentVariable("POKER_MIN_APP_VERSION") ?? "1.0", MaxMultiTableCount = 4, EnableMultiTableView = true,
                     SignupUrl = site + "/signup", TermsUrl = site + "/terms", ForgotPasswordUrl = site + "/forgot", ChangePasswordUrl = site + "/password",
                     EnableRegulation = false, AppDownloadUrl = site + "/download", AppArchiveUrl = site + "/archive", EnableAutoPatch = false,
-                    MaintenanceStartTime = past, MaintenanceEndTime = past.AddHours(2), SystemMaintenanceStartTime = past, SystemMaintenanceEndTime = past.AddHours(2),
+                    MaintenanceStartTime = time("POKER_MAINTENANCE_START", past), MaintenanceEndTime = time("POKER_MAINTENANCE_END", past.AddHours(2)), SystemMaintenanceStartTime = past, SystemMaintenanceEndTime = past.AddHours(2),
                     DisplayName = "Weltador Poker", AppName = "Weltador Poker", EnableAffiliateCode = true, CountryCodeSet = "en,ko",
                 },
-                Notices = new[] { notice(1, "Welcome to the tables", "Cash games run around the clock.", "Home", false), notice(2, "Hourly Turbo", "Registration is open.", "Tourney", true) },
+                Notices = new[] { notice(1, "Welcome to the tables", "Cash games run around the clock.", "Home", false), notice(2, "Hourly Turbo", "Registration is open.", "Tourney", true),
+                    notice(3, "Chips on sale", "Every chip pack comes with a bonus.", "Shop", false) },
                 Banners = new[]
                 {
                     new { Id = 1, Title = "Shop", ImageUrl = file("banner_1.png"), UpdatedAt = past, ActionParam = "type=Shop", ActionType = "Page" },

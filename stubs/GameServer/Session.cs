@@ -191,6 +191,12 @@ namespace GameServer
                         if (followed != null)
                             r = new TourneySubscribeResponse { BreakStartTime = followed.LifeCycleData.StartTime + TimeSpan.FromTicks(blinds.Items.Take(blinds.BreakInformation.Level ?? 0).Sum(i => i.Duration.Ticks)), BreakDuration = blinds.BreakInformation.Duration };
                         break;
+                    case E.GetTourneyReconnectInformation:
+                        // The tourneys the player is in, and the tables of those started where the player still sits.
+                        var entered = _s.Tourneys.Where(t => t.Status != TourneyEntryStatus.Completed && _s.TourneyPlayers[t.Id].Contains(a)).ToList();
+                        r = new TourneyGetReconnectInformationResponse { TourneyIdAndPlaces = entered.Select(t => new Weltador.Holdem.Tuple<Guid, int?>(t.Id, null)).ToList(),
+                            Tables = entered.Where(t => _s.TourneyTables.ContainsKey(t.Id) && _s.TourneyTables[t.Id].SeatOf(a) != null).Select(t => TourneyTable(t.Id, _s.TourneyTables[t.Id])).ToList() };
+                        break;
                     case E.UnsubscribeTourney: Follow(peer, ((TourneyUnsubscribeRequest)q).TourneyId, false); break;
                     case E.CreatePrivateTable: code = CreatePrivateTable(a, (CreatePrivateTableRequest)q); break;
                     case E.CreateDumpTable:
@@ -210,7 +216,7 @@ namespace GameServer
                         else r = new JoinCashGameResponse { Table = open.Info };
                         break;
                     case E.GetUserTables:
-                        r = new GetUserTablesResponse { UserTables = Tables(a, q).Where(t => t.Info.TableForPrivate != null).Select(t => new UserTable { Table = t.Info, State = t.Members[a.Id] }).ToList() };
+                        r = new GetUserTablesResponse { UserTables = _s.UserTables(a.Id) };
                         break;
                     case E.ClosePrivateTable:
                     case E.GetPrivateTableInfo:
@@ -244,6 +250,7 @@ namespace GameServer
                 r.CurrentLevel = a.Level;
                 r.MaxLevel = 50;
                 r.PartnerLevel = true; // every stand-in player may open practice tables
+                r.RemainPromotionCount = a.BonusDay == DateTime.UtcNow.Date ? 0 : 1;
             }
             peer.Send((int)E.Login, r);
         }
@@ -583,7 +590,7 @@ namespace GameServer
                 return _s.TableTypes;
             if (type == typeof(LobbyPlayer))
                 return _s.Peers.Where(p => p.Account != null && p.Table == null).Select(p => p.Account).Distinct().Select(x => new LobbyPlayer { UserId = x.Id, NickName = x.NickName, AvatarId = x.AvatarId });
-            if (type == typeof(BuddyInformation))
+            if (type == typeof(BuddyInformation) && !(q is SearchBuddyRequest))
                 return a.Buddies.Keys.Select(_s.Find).Where(b => b != null).Select(b => Buddy(a, b));
             if (type == typeof(BuddyChatInformation))
                 return a.Buddies.Keys.Select(b => new BuddyChatInformation { UserId = b, LastChat = _s.Messages.LastOrDefault(m => m.ChannelId == Channel(a.Id, b)), LastReadChatSeq = a.LastRead.ContainsKey(b) ? a.LastRead[b] : 0 }).Where(c => c.LastChat != null);
@@ -641,8 +648,6 @@ namespace GameServer
                 if (list.PageSize.HasValue)
                     tables = tables.Skip(Math.Max(0, list.PageIndex - 1) * list.PageSize.Value).Take(list.PageSize.Value);
             }
-            else if (q is GetUserTablesRequest)
-                tables = tables.Where(t => t.Members.ContainsKey(a.Id));
             else if (q is SearchTableRequest)
             {
                 var search = (SearchTableRequest)q;

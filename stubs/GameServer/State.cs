@@ -120,6 +120,9 @@ namespace GameServer
             alice.Buddies[erin.Id] = BuddyStatus.WaitingYouFriend;
             erin.Buddies[alice.Id] = BuddyStatus.SentfriendWaiting;
             AddAccount("guest_user01", "guest01", null, 10000);
+            // Under 100 chips (the free chips), with a second gift (take all).
+            var frank = AddAccount("frank", "frank123", "Frank", 50);
+            frank.Gifts.Add(new GiftBoxItem { ItemId = frank.Number * 10 + 1, GiftType = PlatformGiftType.Donate, ItemType = PlatformItemType.Chips, ItemName = "Chips", Amount = 500, Sender = "Alice", AcquisitionAt = DateTime.UtcNow, ExpiredDate = DateTime.UtcNow.AddDays(30) });
             AddAccount("fb:fb1001", null, "Fiona", 100000);
             foreach (var refused in new[] { "ACCOUNT_SUSPENDED", "NOT_FOUND_CERTIFICATION", "EXPIRED_CERTIFICATION" })
                 AddAccount(refused.ToLowerInvariant(), "refused1", null, 0).LoginError = refused;
@@ -186,6 +189,12 @@ namespace GameServer
             var token = Guid.NewGuid().ToString("N");
             Tokens[token] = account;
             return token;
+        }
+
+        /// <summary>The private tables a user is a member of, invited to or asking to join, each with that state.</summary>
+        public List<UserTable> UserTables(Guid userId)
+        {
+            return Tables.Values.Where(t => !t.Closed && t.Info.TableForPrivate != null && t.Members.ContainsKey(userId)).Select(t => new UserTable { Table = t.Info, State = t.Members[userId] }).ToList();
         }
 
         public TableType AddType(uint id, string name, GameType gameType, uint maxPlayers, long smallBlind, long bigBlind, TableInformationType category)

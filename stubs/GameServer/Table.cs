@@ -774,7 +774,7 @@ namespace GameServer
                 Players = players.Select(x => new HH.Player
                 {
                     Id = x.UserId, NickName = x.Nick, SeatIndex = x.Index, AvatarId = x.Account == null ? 1 : x.Account.AvatarId, AvatarType = "DEFAULT",
-                    InitialBalance = x.StartStack, TotalEarnedAmount = x.Won, PostedSmallBlind = x.PostedSmallBlind, PostedBigBlind = x.PostedBigBlind,
+                    InitialBalance = x.StartStack, TotalEarnedAmount = x.Stack - x.StartStack, PostedSmallBlind = x.PostedSmallBlind, PostedBigBlind = x.PostedBigBlind,
                     HoleCards = x.Shown || x.UserId == viewer ? x.Cards.ToArray() : null, ShowCardsIndex = x.Shown ? Enumerable.Range(0, x.Cards.Count).ToArray() : null,
                     PositionType = x.Index == _button ? PlayerPositionType.Dealer : x.PostedSmallBlind > 0 ? PlayerPositionType.SmallBlind : x.PostedBigBlind > 0 ? PlayerPositionType.BigBlind : PlayerPositionType.None,
                     IsWinner = x.Won > 0, IsShowCard = x.Shown, IsDealtPlayer = true, IsFolded = x.Folded,
@@ -1015,6 +1015,9 @@ namespace GameServer
         private void NotifyMember(GameTable table, Guid userId)
         {
             table.Broadcast(N.NotifyUpdateTableMember, new NotifyUpdateTableMemberParameter { TableMember = Member(table, userId) });
+            // The member's lobby hears the new state with its tables (the client reads it from that reply only).
+            foreach (var session in _s.Peers.Where(p => p.Table == null && p.UserId == userId).ToList())
+                session.Send((int)WeltadorClientSessionEnum.GetUserTables, new GetUserTablesResponse { UserTables = _s.UserTables(userId) });
         }
 
         /// <summary>The host's part in the host settings: bans, member chips, a member's seat, pause and resume.</summary>

@@ -144,8 +144,8 @@ namespace Norsatix.Services.Protocol
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class TourneyGetReconnectInformationResponse : Response
     {
-        public List<Weltador.Holdem.Tuple<Guid, int?>> TourneyIdAndPlaces;
-        public List<Table> Tables;
+        public List<Weltador.Holdem.Tuple<Guid, int?>> TourneyIdAndPlaces = new List<Weltador.Holdem.Tuple<Guid, int?>>();
+        public List<Table> Tables = new List<Table>();
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]

@@ -23,7 +23,7 @@ namespace Norsatix.Services.Protocol.GameTable
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class NotifyTableInitialPlayersParameter : NotifyTableParameter
     {
-        public List<TablePlayer> Players;
+        public List<TablePlayer> Players = new List<TablePlayer>();
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]

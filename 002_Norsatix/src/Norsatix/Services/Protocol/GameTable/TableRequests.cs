@@ -301,7 +301,7 @@ namespace Norsatix.Services.Protocol.GameTable
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class TableChatHistoryResponse : Response
     {
-        public List<PrivateTableChatInfo> ChatHistory;
+        public List<PrivateTableChatInfo> ChatHistory = new List<PrivateTableChatInfo>();
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
