@@ -54,6 +54,9 @@ namespace Tests.Buddy
             _f.Do("click SearchButton");
             Assert.True(_f.RunUntil(() => buddies.SearchBuddyList.Value != null && buddies.SearchBuddyList.Value.Any(b => b.NickName == "Carol")));
             var carol = buddies.SearchBuddyList.Value.First(b => b.NickName == "Carol");
+            _f.Do("type SearchInput zzzz");
+            _f.Do("click SearchButton");
+            Assert.True(_f.RunUntil(() => buddies.SearchBuddyList.Value.Length == 0), "a name matching nobody lists someone");
             ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, carol);
             _f.Do("click AddBuddyButton");
             Assert.True(_f.RunUntil(() => Find("Carol") != null && Find("Carol").BuddyStatus == BuddyStatus.SentfriendWaiting));

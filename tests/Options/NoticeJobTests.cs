@@ -26,6 +26,12 @@ namespace Tests.Options
             ManageObjectFacade.NoticeWebViewManager.CheckNotice(OpenType.Page, OpenPageType.Home);
             _f.RunUntil(() => false, 0.5f);
             Assert.False(_f.IsOpen(PopupStyle.WebView));
+
+            // The shop's own notice shows as the shop opens.
+            _f.Do("click ChipAddButton");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.WebView), 2));
+            Assert.Contains("Chips on sale", _f.Do("show"));
+            _f.Home();
         }
     }
 }

@@ -146,10 +146,13 @@ namespace Tests.Shop
         public void FreeChipsOpenTheBonusPopupOncePerDay()
         {
             var balance = Hero.Balance.Value;
+            // The login's count of free chips left shows the button; taken, it goes.
+            Assert.Contains("View/FreeChipButton", _f.Do("show"));
             SocketClientProtocolSender.Instance.GetDailyBonus();
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.DailyBonus), 5));
             Assert.True(Hero.Balance.Value >= balance + 1000);
             Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.DailyBonus), 5), "the bonus popup closes by itself");
+            Assert.DoesNotContain("View/FreeChipButton", _f.Do("show"));
             SocketClientProtocolSender.Instance.GetDailyBonus();
             Assert.True(_f.RunUntil(() => SystemAlert.GetSystemAlert("AlertLabel", "ErrorAlreadyCompleted") != null, 5));
             SystemAlert.GetSystemAlert("AlertLabel", "ErrorAlreadyCompleted").DestroyDialog();

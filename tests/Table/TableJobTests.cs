@@ -216,6 +216,8 @@ namespace Tests.Table
             // The replay's hand: the hero among its players, with the seat it sat in.
             var replayed = ManageObjectFacade.HandHistoryManager.GetTableList(table.TableId).Single(h => h.Selected.Value);
             Assert.Contains(replayed.HandHistoryPlayerViewModels, p => p.NickName == ManageObjectFacade.HeroModel.NickName);
+            // Each result is the player's net of the hand, so the results add up to nothing.
+            Assert.Equal(0, replayed.HandHistoryPlayerViewModels.Sum(p => p.TotalEarnedAmount));
             ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistory).Hide();
             ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistoryList).Hide();
             LeaveAll();

@@ -142,6 +142,10 @@ namespace Tests.Tourney
             Register(info, tourney, ticket);
             // The pushes to a subscriber: the new count and the player list.
             Assert.True(_f.RunUntil(() => tourney.PlayerCount.Value == players + 1 && tourney.GetTourneyPlayer(ManageObjectFacade.HeroModel.UserId) != null), "no push");
+            // What a new login asks for keeps the registration.
+            tourney.IsRegistered.Value = false;
+            Assets.Scripts.Services.SocketClientProtocolSender.Instance.GetTourneyReconnectInformation();
+            Assert.True(_f.RunUntil(() => tourney.IsRegistered.Value), "the reconnect information lost the registration");
 
             Click(info.GetComponentInChildren<TourneyInfoViewPc>().TourneyRegistrationView.UnregistrationButton);
             Assert.True(_f.RunUntil(() => !tourney.IsRegistered.Value && tourney.PlayerCount.Value == players), "not unregistered");
