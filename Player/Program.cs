@@ -3,6 +3,7 @@
 extern alias server;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -70,12 +71,12 @@ namespace Player
             return go;
         }
 
-        static string PathOf(Transform t) { return t.parent == null ? t.name : t.parent.name + "/" + t.name; }
+        static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
-        /// <summary>The newest active component of that type whose object is named NAME (or PARENT/NAME).</summary>
+        /// <summary>The newest active component of that type whose object is named NAME, or whose path ends in NAME (A/B/C).</summary>
         static T Find<T>(string name) where T : Component
         {
-            return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => c.name == name || PathOf(c.transform) == name);
+            return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => ("/" + PathOf(c.transform)).EndsWith("/" + name));
         }
 
         /// <summary>Runs one command; returns what it prints.</summary>
@@ -87,9 +88,10 @@ namespace Player
             switch (a[0])
             {
                 case "click":
-                    var button = Find<Button>(name);
-                    if (button == null) break;
-                    button.OnPointerClick(new PointerEventData(EventSystem.current));
+                    // As a mouse click: to the named button, else to the first object from the named one upwards that takes a click
+                    // (`is null`: the object that took it may be destroyed by now).
+                    var target = Find<Button>(name)?.gameObject ?? Find<Transform>(name)?.gameObject;
+                    if (ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler) is null) break;
                     return "";
                 case "type":
                     var field = Find<InputField>(name);
@@ -118,17 +120,27 @@ namespace Player
             return "no active " + a[0] + " target named " + name + "\n";
         }
 
-        /// <summary>The active scene, the active objects with a text or a control, and the open popups.</summary>
+        /// <summary>
+        /// The active scene, the active objects with a text, a control or a click handler, and the open popups. Each object
+        /// goes by the end of its path (PARENT/NAME, longer where another shown object's path ends the same).
+        /// </summary>
         static string Show()
         {
             var s = new StringBuilder("scene " + SceneManager.GetActiveScene().name + "\n");
+            var shown = new List<(Component c, string path, string text)>();
             foreach (var c in UnityEngine.Object.FindObjectsOfType<Component>())
             {
                 string text = c is Text t ? t.text : c is TMP_Text tmp ? tmp.text : c is InputField f ? f.text : c is TMP_InputField tf ? tf.text
                     : c is Toggle tg ? (tg.isOn ? "on" : "off") : c is Dropdown d ? d.value.ToString()
-                    : c is TMP_Dropdown td ? td.value.ToString() : c is Button ? "" : null;
-                if (text == null || (text == "" && !(c is Selectable))) continue;
-                s.Append("  ").Append(c.GetType().Name).Append(' ').Append(PathOf(c.transform)).Append(text == "" ? "" : ": " + text.Replace("\n", " ")).Append('\n');
+                    : c is TMP_Dropdown td ? td.value.ToString() : c is IPointerClickHandler ? "" : null;
+                if (text == null || (text == "" && !(c is IPointerClickHandler))) continue;
+                shown.Add((c, "/" + PathOf(c.transform), text));
+            }
+            foreach (var (c, path, text) in shown)
+            {
+                int i = path.LastIndexOf('/', Math.Max(path.LastIndexOf('/') - 1, 0));
+                while (i > 0 && shown.Any(o => o.path != path && o.path.EndsWith(path.Substring(i)))) i = path.LastIndexOf('/', i - 1);
+                s.Append("  ").Append(c.GetType().Name).Append(' ').Append(path.Substring(Math.Max(i, 0) + 1)).Append(text == "" ? "" : ": " + text.Replace("\n", " ")).Append('\n');
             }
             if (ManageObjectFacade.PopupManager != null)
                 foreach (var p in ManageObjectFacade.PopupManager.GetPopupListAll().Where(p => p != null && p.IsActive))
