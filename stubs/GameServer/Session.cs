@@ -197,6 +197,7 @@ namespace GameServer
                         if (a.Balance < 100) code = ResultCode.ErrorInsufficientFunds;
                         else r = new CreateDumpTableResponse { Table = Practice(a).Info };
                         break;
+                    case E.DecideDumpTableInvitation: code = DecidePractice(a, (DecideDumpTableInvitationRequest)q, out r); break;
                     case E.GetTables:
                         var get = (GetTablesRequest)q;
                         var listed = _s.Tables.Values.Count(t => !t.Closed && t.Info.TableType.Category == get.Category && (get.GameType == null || t.Info.TableType.GameType == get.GameType));
@@ -521,13 +522,36 @@ namespace GameServer
             return ResultCode.Success;
         }
 
-        /// <summary>A practice table: the player and a bot, heads-up.</summary>
+        /// <summary>A practice table: the player and, heads-up, a bot sitting out on the seat an invited player takes.</summary>
         private GameTable Practice(Account a)
         {
             var table = _s.AddTable(_s.AddType(0, "Practice", GameType.Holdem, 2, 1, 2, TableInformationType.Dump), a.NickName ?? a.Name, true);
+            table.SetSitOut(table.Seats.First(x => x.Bot), true);
             table.Members[a.Id] = TableMemberState.Joined;
             _s.StartTable(table);
             return table;
+        }
+
+        /// <summary>The invited player's answer: on accept the bot's seat is theirs; either way the inviter is told.</summary>
+        private ResultCode DecidePractice(Account a, DecideDumpTableInvitationRequest q, out Response r)
+        {
+            r = null;
+            GameTable table;
+            if (!_s.Tables.TryGetValue(q.TableId, out table) || table.Closed || table.Invitee != a.NickName)
+                return ResultCode.ErrorNotFound;
+            table.Invitee = null;
+            var code = ResultCode.Success;
+            Seat seat = null, bot = table.Seats.FirstOrDefault(x => x.Bot);
+            if (q.IsAccept && bot != null)
+            {
+                table.Leave(bot, LeaveSeatReason.ByUser);
+                code = table.TakeSeat(a, new TakeSeatRequest { SeatIndex = bot.Index, BuyInAmount = Math.Min(table.Stake.MaxBuyIn, a.Balance) }, out seat);
+            }
+            if (seat != null)
+                table.Broadcast(Weltador.Client.Protocol.Enum.WeltadorClientTableCallbackEnum.NotifyTakeSeat, new NotifyTableTakeSeatParameter { Player = table.Player(seat) });
+            table.Broadcast(Weltador.Client.Protocol.Enum.WeltadorClientTableCallbackEnum.NotifyDecideDumpTableInvitation, new NotifyDecideDumpTableInvitationParameter { IsAccept = seat != null });
+            r = new DecideDumpTableInvitationResponse { IsAccept = seat != null, Table = table.Info };
+            return code;
         }
 
         private ResultCode PrivateTable(Account a, E id, object q, out Response r)

@@ -165,7 +165,7 @@ namespace GameServer
 
         #region seats
 
-        /// <summary>Catch-up for a client entering: every occupied seat and reservation, between catch-up start and end.</summary>
+        /// <summary>Catch-up for a client entering: every occupied seat (sitting out or not) and reservation, between catch-up start and end.</summary>
         public void Enter(Peer peer)
         {
             if (!Watchers.Contains(peer))
@@ -175,7 +175,11 @@ namespace GameServer
             }
             peer.Send((int)N.NotifyCatchUpEvent, new NotifyTableCatchUpEventParameter { IsCatchUpStart = true });
             foreach (var seat in Seated)
+            {
                 peer.Send((int)N.NotifyTakeSeat, new NotifyTableTakeSeatParameter { Player = Player(seat) });
+                if (seat.SitOut)
+                    peer.Send((int)N.NotifySitOut2, new NotifyTableSitOutParameter { PlayerId = seat.UserId, KickOutTime = seat.KickOut });
+            }
             foreach (var reserved in Reserved)
                 peer.Send((int)N.NotifyReserveSeat, new NotifyTableReserveSeatParameter { SeatIndex = reserved.Key, ReservedPlayerId = reserved.Value });
             peer.Send((int)N.NotifyTableInitialPlayers, new NotifyTableInitialPlayersParameter { Players = Seated.Select(Player).ToList() });
@@ -308,6 +312,10 @@ namespace GameServer
                 Broadcast(N.NotifySitOut2, new NotifyTableSitOutParameter { PlayerId = seat.UserId, KickOutTime = seat.KickOut });
             else
                 Broadcast(N.NotifySitIn2, new NotifyTableSitInParameter { Player = Player(seat) });
+            // A practice-table player who sits out: the other seated player is asked to give up the match.
+            if (sitOut && !seat.Bot && Info.TableType.Category == TableInformationType.Dump)
+                foreach (var peer in Watchers.Where(p => p.Account != seat.Account && SeatOf(p.Account) != null).ToList())
+                    peer.Send((int)N.NotifyAskingForGiveUp, new NotifyAskingForGiveUpParameter());
         }
 
         public void Say(Account account, string message)
@@ -976,7 +984,12 @@ namespace GameServer
                     var invitee = _s.Accounts.FirstOrDefault(a => !a.Bot && a != peer.Account && string.Equals(a.NickName, ((InviteDumpTableRequest)request).InviteeNickName, StringComparison.OrdinalIgnoreCase));
                     if (table.Info.TableType.Category != TableInformationType.Dump) code = ResultCode.ErrorDenied;
                     else if (invitee == null) code = ResultCode.ErrorNotFound;
-                    else table.Invitee = invitee.NickName;
+                    else
+                    {
+                        table.Invitee = invitee.NickName;
+                        foreach (var session in _s.Peers.Where(p => p.Account == invitee && p.Table == null).ToList())
+                            session.Send((int)WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, new NotifyDumpTableInvitation { InviterNickName = peer.Account.NickName, TableId = table.Id });
+                    }
                     break;
                 case WeltadorClientTableEnum.CancelInviteDumpTable:
                     if (table.Invitee == null) code = ResultCode.ErrorNotFound;

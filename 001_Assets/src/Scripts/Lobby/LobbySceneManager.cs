@@ -247,7 +247,7 @@ namespace Assets.Scripts.Lobby
 
         /// <summary>
         /// Session notifications: the pushes the code has handlers for (TourneyService's
-        /// NotifyTourney*).
+        /// NotifyTourney*, the practice table's invitation).
         /// </summary>
         protected void BindNotifyProtocols()
         {
@@ -266,6 +266,7 @@ namespace Assets.Scripts.Lobby
             Notify<NotifyTourneyRegistration>(WeltadorClientSessionCallbackEnum.NotifyTourneyRegistration, n => ManageObjectFacade.TourneyService.OnNotifyTourneyRegistration(n));
             Notify<NotifyTourneyStopRegistration>(WeltadorClientSessionCallbackEnum.NotifyTourneyStopRegistration, n => ManageObjectFacade.TourneyService.OnNotifyTourneyStopRegistration(n));
             Notify<NotifyTourneyCompleted>(WeltadorClientSessionCallbackEnum.NotifyTourneyCompleted, n => ManageObjectFacade.TourneyService.OnNotifyTourneyCompleted(n));
+            Notify<NotifyDumpTableInvitation>(WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, n => ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.DumpTableInviteConfirm, n.InviterNickName, n.TableId));
         }
 
         /// <summary>

@@ -22,6 +22,7 @@ namespace Assets.Scripts.UI
         ImageCropping,
         HandHistory,
         DumpTableInviteSearch,
+        DumpTableInviteConfirm,
         BuyIn,
         TourneyRegister,
         StageInfo,

@@ -103,6 +103,17 @@ namespace Norsatix.Services.Protocol.GameTable
 	{
 	}
 
+	/// <summary>
+	/// Pushed on the session to the invited player.
+	/// </summary>
+	[Preserve(AllMembers = true)]
+	[ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
+	public class NotifyDumpTableInvitation
+	{
+		public string InviterNickName;
+		public Guid TableId;
+	}
+
 	[ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
 	[Preserve(AllMembers = true)]
 	public class CancelInviteDumpTableRequest

@@ -131,6 +131,7 @@ namespace Weltador.Client.Protocol.Enum
         NotifyTourneyRegistration = 2513,
         NotifyTourneyStopRegistration = 2514,
         NotifyTourneyCompleted = 2515,
+        NotifyDumpTableInvitation = 2603,
     }
     
     /// <summary>
