@@ -93,7 +93,7 @@ namespace GameServer
         private int _next, _button = -1;
         private uint _gameId, _actionId;
         private long _handId, _currentBet, _minRaise;
-        private Seat _toAct;
+        private Seat _toAct, _away;
         private TaskCompletionSource<DoActionRequest> _pending;
 
         public GameTable(State state, TableType type, string name)
@@ -312,10 +312,6 @@ namespace GameServer
                 Broadcast(N.NotifySitOut2, new NotifyTableSitOutParameter { PlayerId = seat.UserId, KickOutTime = seat.KickOut });
             else
                 Broadcast(N.NotifySitIn2, new NotifyTableSitInParameter { Player = Player(seat) });
-            // A practice-table player who sits out: the other seated player is asked to give up the match.
-            if (sitOut && !seat.Bot && Info.TableType.Category == TableInformationType.Dump)
-                foreach (var peer in Watchers.Where(p => p.Account != seat.Account && SeatOf(p.Account) != null).ToList())
-                    peer.Send((int)N.NotifyAskingForGiveUp, new NotifyAskingForGiveUpParameter());
         }
 
         public void Say(Account account, string message)
@@ -393,7 +389,16 @@ namespace GameServer
                     SetSitOut(seat, true);
                 var ready = Seated.Where(x => !x.SitOut && x.Stack > 0).ToList();
                 if (ready.Count < 2 || Paused)
+                {
+                    // A practice table's hand not dealt as a player sits out: the other seated player is asked, once, to give up the match.
+                    var away = Seated.FirstOrDefault(x => x.SitOut && !x.Bot);
+                    if (away != null && away != _away && Info.TableType.Category == TableInformationType.Dump)
+                        foreach (var peer in Watchers.Where(p => ready.Contains(SeatOf(p.Account))).ToList())
+                            peer.Send((int)N.NotifyAskingForGiveUp, new NotifyAskingForGiveUpParameter());
+                    _away = away;
                     return;
+                }
+                _away = null;
                 // Who waits for the big blind sits this hand out unless the big blind reaches the seat (or the game needs them).
                 var waiters = ready.Where(x => x.WaitForJoin && (x.Flags & AutoActionFlag.WaitForBigBlind) != 0).ToList();
                 var dealt = ready.Except(waiters).ToList();

@@ -1,3 +1,4 @@
+extern alias server;
 using System.Linq;
 using Assets.Scripts.GameDataModels.PrivateTable;
 using Assets.Scripts.ManageObject;
@@ -7,6 +8,8 @@ using Assets.Scripts.UI;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.GameTable;
 using Tests.Support;
+using Norsatix.Services.Protocol.GameTable;
+using Weltador.Client.Protocol.Enum;
 using Weltador.Common;
 using Xunit;
 
@@ -186,22 +189,29 @@ namespace Tests.PrivateTable
             }
         }
 
-        [Fact]
-        public void InvitesToThePracticeTableAndCancels()
+        /// <summary>Opens a practice table and sits through the buy-in; its invite button (shown to a seated player beside
+        /// a seat sitting out) opens the search.</summary>
+        Assets.TableData.ClientGameTable PracticeTableWithSearch()
         {
             Assert.True(f.RunUntil(() => ManageObjectFacade.HeroModel.TotalBalance.Value >= 100));
             var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
             Click("DumpTableButton");
             Assets.TableData.ClientGameTable table = null;
             Assert.True(f.RunUntil(() => (table = tables.FirstOrDefault(t => t != null && t.TableViewModel.IsDumpTable)) != null));
+            Assert.True(f.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIPopupBuyIn>().Any(p => p.IsActive)));
+            f.Do("click OkButton");
+            Assert.True(f.RunUntil(() => table.IsLocalPlayerJoin));
+            Click("DumpTableInvite");
+            Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.DumpTableInviteSearch)));
+            return table;
+        }
+
+        [Fact]
+        public void InvitesToThePracticeTableAndCancels()
+        {
             try
             {
-                // The practice table seats the player through the buy-in; its invite button (shown to a seated
-                // player beside an empty seat) opens the search with the table's sender and table.
-                Assert.True(f.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UIPopupBuyIn>().Any(p => p.IsActive)));
-                f.Do("click OkButton");
-                Assert.True(f.RunUntil(() => table.IsLocalPlayerJoin));
-                ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.DumpTableInviteSearch, table.TableMenuMediator.TableProtocolSender, table.TableViewModel.TableForLobby);
+                PracticeTableWithSearch();
                 var search = (UIPopupDumpTableInviteSearch)ManageObjectFacade.PopupManager.Get(PopupStyle.DumpTableInviteSearch);
                 // Nobody by that name: the refusal sends the search back to its input.
                 f.Do("type View/InputField Nobody");
@@ -219,6 +229,55 @@ namespace Tests.PrivateTable
                 Assert.True(f.RunUntil(() => !f.IsOpen(PopupStyle.DumpTableInviteSearch)));
             }
             finally { Leave(t => t.TableViewModel.IsDumpTable); }
+        }
+
+        /// <summary>Bob invites Alice to his practice table: she declines in the confirm popup, then accepts and sits there.</summary>
+        [Fact]
+        public void AnswersAPracticeTableInvitation()
+        {
+            using (var bob = new SecondClient(f, "bob", "bob123"))
+            try
+            {
+                var table = bob.Ask<CreateDumpTableResponse>(bob.Session, (int)WeltadorClientSessionEnum.CreateDumpTable, new CreateDumpTableRequest()).Table;
+                bob.Enter(table);
+                foreach (var accept in new[] { false, true })
+                {
+                    bob.Table.Send((int)WeltadorClientTableEnum.InviteDumpTable, new InviteDumpTableRequest { TableId = table.Id, InviteeNickName = "Alice" });
+                    Assert.True(f.RunUntil(() => f.Do("show").Contains("InvitedOwnerText: Bob ")));
+                    f.Do(accept ? "click View/OkButton" : "click View/CancelButton");
+                    Assert.Equal(accept, bob.Ask<NotifyDecideDumpTableInvitationParameter>(bob.Table, (int)WeltadorClientTableCallbackEnum.NotifyDecideDumpTableInvitation, null).IsAccept);
+                }
+                Assert.True(f.RunUntil(() => ManageObjectFacade.MultiTableManager.OpenedTableList.Any(t => t != null && t.TableViewModel.TableId == table.Id && t.IsLocalPlayerJoin)));
+            }
+            finally { Leave(t => t.TableViewModel.IsDumpTable); }
+        }
+
+        /// <summary>Bob accepts Alice's invitation and never acts: his turn runs out, he sits out the next hand, and Alice,
+        /// asked to give up the match, leaves her seat with OK.</summary>
+        [Fact]
+        public void AsksToGiveUpWhenTheOtherPlayerSitsOut()
+        {
+            server::GameServer.StandIn.Pace = 0.2;
+            using (var bob = new SecondClient(f, "bob", "bob123"))
+            try
+            {
+                var table = PracticeTableWithSearch();
+                f.Do("type View/InputField Bob");
+                f.Do("click View/OkButton");
+                var invitation = bob.Ask<NotifyDumpTableInvitation>(bob.Session, (int)WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, null);
+                Assert.Equal("Alice", invitation.InviterNickName);
+                bob.Ask<DecideDumpTableInvitationResponse>(bob.Session, (int)WeltadorClientSessionEnum.DecideDumpTableInvitation, new DecideDumpTableInvitationRequest { IsAccept = true, TableId = invitation.TableId });
+                // Alice, first to act, folds; Bob's turn then runs out.
+                Click("ActionButtonView/Fold");
+                Assert.True(f.RunUntil(() => SystemAlert.GetSystemAlert("AlertLabel", "DumpTableAskGaveUpMatch") != null, 20));
+                f.Do("click SystemAlert(Clone)/OkButton");
+                Assert.True(f.RunUntil(() => !table.IsLocalPlayerJoin));
+            }
+            finally
+            {
+                server::GameServer.StandIn.Pace = 1;
+                Leave(t => t.TableViewModel.IsDumpTable);
+            }
         }
     }
 }

@@ -22,13 +22,14 @@ namespace Tests.Support
     public sealed class ClientFixture : IDisposable
     {
         readonly IDisposable _standIn;
+        /// <summary>The stand-in's session address and platform API, for a second client.</summary>
+        public readonly string Server, Platform;
 
         public ClientFixture()
         {
             Application.persistentDataPath = Directory.CreateTempSubdirectory("poker-tests").FullName;
-            string server, platform;
-            _standIn = Player.Host.StartStandIn(out server, out platform);
-            Player.Host.Setup(server, platform, ProjectVersion.TwoacePc);
+            _standIn = Player.Host.StartStandIn(out Server, out Platform);
+            Player.Host.Setup(Server, Platform, ProjectVersion.TwoacePc);
             SceneManager.LoadScene(Player.Host.FirstScene);
             if (!RunUntil(() => IsOpen(PopupStyle.Login), 30))
                 throw new InvalidOperationException("the login popup did not open");
