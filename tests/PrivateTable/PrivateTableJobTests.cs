@@ -266,7 +266,8 @@ namespace Tests.PrivateTable
                 f.Do("click View/OkButton");
                 var invitation = bob.Ask<NotifyDumpTableInvitation>(bob.Session, (int)WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, null);
                 Assert.Equal("Alice", invitation.InviterNickName);
-                bob.Ask<DecideDumpTableInvitationResponse>(bob.Session, (int)WeltadorClientSessionEnum.DecideDumpTableInvitation, new DecideDumpTableInvitationRequest { IsAccept = true, TableId = invitation.TableId });
+                // He watches the table too, so his seat is left as he goes.
+                bob.Enter(bob.Ask<DecideDumpTableInvitationResponse>(bob.Session, (int)WeltadorClientSessionEnum.DecideDumpTableInvitation, new DecideDumpTableInvitationRequest { IsAccept = true, TableId = invitation.TableId }).Table);
                 // Alice, first to act, folds; Bob's turn then runs out.
                 Click("ActionButtonView/Fold");
                 Assert.True(f.RunUntil(() => SystemAlert.GetSystemAlert("AlertLabel", "DumpTableAskGaveUpMatch") != null, 20));
