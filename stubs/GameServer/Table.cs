@@ -93,7 +93,7 @@ namespace GameServer
         private int _next, _button = -1;
         private uint _gameId, _actionId;
         private long _handId, _currentBet, _minRaise;
-        private Seat _toAct;
+        private Seat _toAct, _away;
         private TaskCompletionSource<DoActionRequest> _pending;
 
         public GameTable(State state, TableType type, string name)
@@ -165,7 +165,7 @@ namespace GameServer
 
         #region seats
 
-        /// <summary>Catch-up for a client entering: every occupied seat and reservation, between catch-up start and end.</summary>
+        /// <summary>Catch-up for a client entering: every occupied seat (sitting out or not) and reservation, between catch-up start and end.</summary>
         public void Enter(Peer peer)
         {
             if (!Watchers.Contains(peer))
@@ -175,7 +175,11 @@ namespace GameServer
             }
             peer.Send((int)N.NotifyCatchUpEvent, new NotifyTableCatchUpEventParameter { IsCatchUpStart = true });
             foreach (var seat in Seated)
+            {
                 peer.Send((int)N.NotifyTakeSeat, new NotifyTableTakeSeatParameter { Player = Player(seat) });
+                if (seat.SitOut)
+                    peer.Send((int)N.NotifySitOut2, new NotifyTableSitOutParameter { PlayerId = seat.UserId, KickOutTime = seat.KickOut });
+            }
             foreach (var reserved in Reserved)
                 peer.Send((int)N.NotifyReserveSeat, new NotifyTableReserveSeatParameter { SeatIndex = reserved.Key, ReservedPlayerId = reserved.Value });
             peer.Send((int)N.NotifyTableInitialPlayers, new NotifyTableInitialPlayersParameter { Players = Seated.Select(Player).ToList() });
@@ -385,7 +389,16 @@ namespace GameServer
                     SetSitOut(seat, true);
                 var ready = Seated.Where(x => !x.SitOut && x.Stack > 0).ToList();
                 if (ready.Count < 2 || Paused)
+                {
+                    // A practice table's hand not dealt as a player sits out: the other seated player is asked, once, to give up the match.
+                    var away = Seated.FirstOrDefault(x => x.SitOut && !x.Bot);
+                    if (away != null && away != _away && Info.TableType.Category == TableInformationType.Dump)
+                        foreach (var peer in Watchers.Where(p => ready.Contains(SeatOf(p.Account))).ToList())
+                            peer.Send((int)N.NotifyAskingForGiveUp, new NotifyAskingForGiveUpParameter());
+                    _away = away;
                     return;
+                }
+                _away = null;
                 // Who waits for the big blind sits this hand out unless the big blind reaches the seat (or the game needs them).
                 var waiters = ready.Where(x => x.WaitForJoin && (x.Flags & AutoActionFlag.WaitForBigBlind) != 0).ToList();
                 var dealt = ready.Except(waiters).ToList();
@@ -976,7 +989,12 @@ namespace GameServer
                     var invitee = _s.Accounts.FirstOrDefault(a => !a.Bot && a != peer.Account && string.Equals(a.NickName, ((InviteDumpTableRequest)request).InviteeNickName, StringComparison.OrdinalIgnoreCase));
                     if (table.Info.TableType.Category != TableInformationType.Dump) code = ResultCode.ErrorDenied;
                     else if (invitee == null) code = ResultCode.ErrorNotFound;
-                    else table.Invitee = invitee.NickName;
+                    else
+                    {
+                        table.Invitee = invitee.NickName;
+                        foreach (var session in _s.Peers.Where(p => p.Account == invitee && p.Table == null).ToList())
+                            session.Send((int)WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, new NotifyDumpTableInvitation { InviterNickName = peer.Account.NickName, TableId = table.Id });
+                    }
                     break;
                 case WeltadorClientTableEnum.CancelInviteDumpTable:
                     if (table.Invitee == null) code = ResultCode.ErrorNotFound;
