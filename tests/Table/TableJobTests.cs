@@ -106,7 +106,8 @@ namespace Tests.Table
             Assert.True(_f.RunUntil(() => table.TableViewModel.CommunityCardViewModels.Count(c => HandExtension.IsValid(c.Card.Value)) == 5, 15));
             _f.Do("click MainHud_Hero_7/HandRankButton");
             var rank = table.GetComponentInChildren<HandRankView>(true);
-            Assert.False(string.IsNullOrEmpty(rank.HandText.text));
+            // The hand named in words from the string table, not its code (1P, 3K, S).
+            Assert.Matches("^(Royal flush|Straight flush|Four of a kind|Full house|Flush|Straight|Three of a kind|Two pair|One pair|High card)", rank.HandText.text);
             // The showdown's best hand, then the winners paid: every chip of the hand back in a stack.
             Assert.True(_f.RunUntil(() => HandDescriptor.HandRankStrings.Contains(table.TableViewModel.TableBestCardRank), 15));
             Assert.True(_f.RunUntil(() => table.PlayerViewModels.Where(p => p.HasPlayer).Sum(p => p.Stack.Value) == chips && table.PlayerViewModels.All(p => p.BetPileViewModel.Amount.Value == 0), 15));
