@@ -262,7 +262,7 @@ namespace Tests.Tourney
                 Click(info.CloseButton);
                 Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.MaxTable)), "no max-table popup");
                 var popup = (UIPopupMaxTablePc)ManageObjectFacade.PopupManager.Get(PopupStyle.MaxTable);
-                Assert.Equal(new[] { "1/2 Holdem", "25/50 Holdem" }, popup.Buttons.Where(b => b.activeSelf).Select(b => b.GetComponentInChildren<TextExtension>().text));
+                Assert.Equal(new[] { "1/2 Hold'em", "25/50 Hold'em" }, popup.Buttons.Where(b => b.activeSelf).Select(b => b.GetComponentInChildren<TextExtension>().text));
 
                 // The first picked and applied: that table closes and the tourney's opens.
                 _f.Do("toggle Table0");
