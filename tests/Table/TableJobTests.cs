@@ -44,6 +44,7 @@ namespace Tests.Table
             // Stake 1/2: 20 to 100 big blinds.
             Assert.Equal(40, popup.BuyInSlider.minValue);
             Assert.Equal(200, popup.BuyInSlider.maxValue);
+            Assert.Equal("40", popup.SmallBlindText.text);
             popup.BuyinInpuField.OnDone.Invoke("150");
             _f.Do("click OkButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();

@@ -157,7 +157,12 @@ namespace UnityEngine
                     else if (ft.IsGenericType) value = Activator.CreateInstance(ft);
                     else if (ft == typeof(GameObject)) value = Child(c, f.Name);
                     else if (typeof(Transform).IsAssignableFrom(ft)) value = Child(c, f.Name).transform;
-                    else if (typeof(Component).IsAssignableFrom(ft)) value = AddComponent(Child(c, f.Name), ft);
+                    else if (typeof(Component).IsAssignableFrom(ft))
+                    {
+                        var child = Child(c, f.Name);
+                        if (ft.Name == "TextExtension") AddComponent(child, typeof(UI.Text));   // the game's text wrapper comes with the Text it wraps
+                        value = AddComponent(child, ft);
+                    }
                     else { var asset = (Object)Activator.CreateInstance(ft, true); asset.name = f.Name; value = asset; }
                     f.SetValue(c, value);
                 }
