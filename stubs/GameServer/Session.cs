@@ -56,6 +56,7 @@ namespace GameServer
                         var image = (UploadPlayerImageRequest)q;
                         a.AvatarId = image.AvatarId;
                         a.StatusText = image.StatusText ?? a.StatusText;
+                        _s.Push(a, C.NotifyUpdatePlayerAvatarId, new NotifyUpdatePlayerAvatarIdParameter { UserId = a.Id, AvatarId = a.AvatarId, AvatarType = "DEFAULT" });
                         break;
                     case E.UpdateUserOption: a.Options = ((UpdateUserOptionRequest)q).UserOptionFlag; break;
                     case E.GetUserOption: r = new GetUserOptionResponse { UserOptionFlag = a.Options }; break;
@@ -105,6 +106,8 @@ namespace GameServer
                         {
                             a.Balance -= donate.Amount;
                             receiver.Gifts.Add(new GiftBoxItem { ItemId = DateTime.UtcNow.Ticks, GiftType = PlatformGiftType.Donate, ItemType = PlatformItemType.Chips, ItemName = "Chips", Amount = donate.Amount, Sender = a.NickName, AcquisitionAt = DateTime.UtcNow, ExpiredDate = DateTime.UtcNow.AddDays(30) });
+                            _s.PushBalance(a);
+                            _s.PushBalance(receiver);
                         }
                         r = new DonateChipsResponse { Amount = donate.Amount };
                         break;
@@ -341,6 +344,7 @@ namespace GameServer
         /// <summary>A player in or out: the followers see the new count, prize pool and player list.</summary>
         private void Changed(BriefTourneyEntryInformation t, Account a, bool removed)
         {
+            _s.PushBalance(a);
             Push(t.Id, C.NotifyTourneyLobbyPlayerChanged, LobbyPlayerChanged(t));
             Push(t.Id, C.NotifyTourneyPlayersUpdated, new NotifyTourneyPlayersUpdated { TourneyId = t.Id, IsDeleted = removed, UpdatedPlayerInfoes = new List<MutableTourneyPlayer> { new MutableTourneyPlayer { UserId = a.Id, NickName = a.NickName, Chips = t.Configuration.StartingChips, RebuyRemainingCount = t.RebuyCount } } });
         }
@@ -419,6 +423,7 @@ namespace GameServer
                 _s.TourneyAddOns.Add(key);
             seat.PendingChips += rebuy != null ? t.RebuyChips : t.AddOnChips;
             t.CurrentTotalPrizePool += amount;
+            _s.PushBalance(a);
             var session = _s.Peers.Where(p => p.Table == null && p.Account == a).ToList();
             Push(t.Id, C.NotifyTourneyLobbyPlayerChanged, LobbyPlayerChanged(t), session);
             Push(t.Id, C.NotifyTourneyPlayersUpdated, new NotifyTourneyPlayersUpdated { TourneyId = t.Id, UpdatedPlayerInfoes = new List<MutableTourneyPlayer> { new MutableTourneyPlayer { UserId = a.Id, NickName = seat.Nick,
@@ -485,6 +490,7 @@ namespace GameServer
                 t.DropOutPlayers++;
                 if (!seat.Bot)
                     seat.Account.Balance += Math.Max(t.Guaranteed, t.CurrentTotalPrizePool) * (seat == winner ? 65 : inPlay.Count == 1 ? 35 : 0) / 100;
+                _s.PushBalance(seat.Account);
                 Push(t.Id, C.NotifyTourneyDroppedOut, new NotifyTourneyDroppedOut { TourneyId = t.Id, UserId = seat.UserId, Place = seat == winner ? 1 : inPlay.Count + 1 }, sessions);
                 if (seat != winner)
                     table.Leave(seat, LeaveSeatReason.DropOutFromTournament);

@@ -9,6 +9,7 @@ using Norsatix.Services.Protocol.GameTable;
 using Weltador.Common;
 using Weltador.Common.Utilities;
 using AccountContract = Norsatix.Services.Protocol.Account.Account;
+using C = Weltador.Client.Protocol.Enum.WeltadorClientSessionCallbackEnum;
 
 namespace GameServer
 {
@@ -179,6 +180,19 @@ namespace GameServer
         public Account FindByName(string name)
         {
             return name == null ? null : Accounts.FirstOrDefault(a => !a.Bot && (string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(a.Email, name, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        /// <summary>The account's chips, ruby and level, pushed to its lobby sessions after its wallet changed.</summary>
+        public void PushBalance(Account a)
+        {
+            Push(a, C.NotifyBalance, new NotifyBalanceParameter { UserId = a.Id, Balance = a.Balance, Ruby = a.Ruby, CurrentLevel = a.Level, MaxLevel = 50 });
+        }
+
+        /// <summary>A push to the account's lobby sessions.</summary>
+        public void Push(Account a, C id, object notify)
+        {
+            foreach (var p in Peers.Where(p => p.Account == a && p.Table == null).ToList())
+                p.Send((int)id, notify);
         }
 
         public string IssueToken(Account account)

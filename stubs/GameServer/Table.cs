@@ -246,6 +246,7 @@ namespace GameServer
             if (request.BuyInAmount > account.Balance)
                 return ResultCode.ErrorInsufficientFunds;
             account.Balance -= request.BuyInAmount;
+            _s.PushBalance(account);
             Reserved.Remove(index);
             seat = Seats[index];
             seat.Sit(account, request.BuyInAmount);
@@ -268,6 +269,7 @@ namespace GameServer
             }
             if (!seat.Bot && HandEnded == null)
                 seat.Account.Balance += seat.Stack + seat.PendingChips;
+            _s.PushBalance(seat.Account);
             seat.Stack = seat.PendingChips = 0;
             seat.Account = null;
             seat.SitOut = false;
@@ -286,6 +288,7 @@ namespace GameServer
             if (amount > seat.Account.Balance)
                 return ResultCode.ErrorInsufficientFunds;
             seat.Account.Balance -= amount;
+            _s.PushBalance(seat.Account);
             seat.PendingChips += amount;
             return ResultCode.Success;
         }

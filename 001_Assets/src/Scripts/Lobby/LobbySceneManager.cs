@@ -247,7 +247,7 @@ namespace Assets.Scripts.Lobby
 
         /// <summary>
         /// Session notifications: the pushes the code has handlers for (TourneyService's
-        /// NotifyTourney*).
+        /// NotifyTourney*), and the hero's own balance and avatar.
         /// </summary>
         protected void BindNotifyProtocols()
         {
@@ -266,6 +266,13 @@ namespace Assets.Scripts.Lobby
             Notify<NotifyTourneyRegistration>(WeltadorClientSessionCallbackEnum.NotifyTourneyRegistration, n => ManageObjectFacade.TourneyService.OnNotifyTourneyRegistration(n));
             Notify<NotifyTourneyStopRegistration>(WeltadorClientSessionCallbackEnum.NotifyTourneyStopRegistration, n => ManageObjectFacade.TourneyService.OnNotifyTourneyStopRegistration(n));
             Notify<NotifyTourneyCompleted>(WeltadorClientSessionCallbackEnum.NotifyTourneyCompleted, n => ManageObjectFacade.TourneyService.OnNotifyTourneyCompleted(n));
+            Notify<NotifyBalanceParameter>(WeltadorClientSessionCallbackEnum.NotifyBalance, n =>
+            {
+                SetBalance(n.Balance, n.Ruby);
+                ManageObjectFacade.HeroModel.Level.Value = n.CurrentLevel;
+                ManageObjectFacade.HeroModel.MaxLevel.Value = n.MaxLevel;
+            });
+            Notify<NotifyUpdatePlayerAvatarIdParameter>(WeltadorClientSessionCallbackEnum.NotifyUpdatePlayerAvatarId, n => ManageObjectFacade.HeroModel.SetAvatarId(n.AvatarId, n.AvatarType, n.ImageUrl, ManageObjectFacade.HeroModel.AccountViewModel.Value.SelfIntroduction));
         }
 
         /// <summary>

@@ -131,6 +131,8 @@ namespace Weltador.Client.Protocol.Enum
         NotifyTourneyRegistration = 2513,
         NotifyTourneyStopRegistration = 2514,
         NotifyTourneyCompleted = 2515,
+        NotifyBalance = 2601,
+        NotifyUpdatePlayerAvatarId = 2602,
     }
     
     /// <summary>
