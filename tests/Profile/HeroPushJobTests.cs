@@ -28,6 +28,8 @@ namespace Tests.Profile
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
             Assert.True(_f.RunUntil(() => hero.Balance.Value == before - 150 && table.LocalPlayerViewModel.Value != null
                 && hero.TotalBalance.Value == hero.Balance.Value + table.LocalPlayerViewModel.Value.Stack.Value));
+            // Seated in a hand, leaving asks first.
+            Assert.True(_f.RunUntil(() => table.TableActionViewModel.IsPlaying, 15));
             _f.Do("click LeaveTableButton");
             _f.Do("click OkButton");
             // The stack comes back to the wallet.
