@@ -250,6 +250,7 @@ namespace GameServer
             if (request.BuyInAmount > account.Balance)
                 return ResultCode.ErrorInsufficientFunds;
             account.Balance -= request.BuyInAmount;
+            _s.PushBalance(account);
             Reserved.Remove(index);
             seat = Seats[index];
             seat.Sit(account, request.BuyInAmount);
@@ -272,6 +273,7 @@ namespace GameServer
             }
             if (!seat.Bot && HandEnded == null)
                 seat.Account.Balance += seat.Stack + seat.PendingChips;
+            _s.PushBalance(seat.Account);
             seat.Stack = seat.PendingChips = 0;
             seat.Account = null;
             seat.SitOut = false;
@@ -290,6 +292,7 @@ namespace GameServer
             if (amount > seat.Account.Balance)
                 return ResultCode.ErrorInsufficientFunds;
             seat.Account.Balance -= amount;
+            _s.PushBalance(seat.Account);
             seat.PendingChips += amount;
             return ResultCode.Success;
         }

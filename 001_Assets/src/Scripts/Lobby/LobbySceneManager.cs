@@ -247,7 +247,7 @@ namespace Assets.Scripts.Lobby
 
         /// <summary>
         /// Session notifications: the pushes the code has handlers for (TourneyService's
-        /// NotifyTourney*, the practice table's invitation).
+        /// NotifyTourney*, the practice table's invitation), and the hero's own balance and avatar.
         /// </summary>
         protected void BindNotifyProtocols()
         {
@@ -267,6 +267,13 @@ namespace Assets.Scripts.Lobby
             Notify<NotifyTourneyStopRegistration>(WeltadorClientSessionCallbackEnum.NotifyTourneyStopRegistration, n => ManageObjectFacade.TourneyService.OnNotifyTourneyStopRegistration(n));
             Notify<NotifyTourneyCompleted>(WeltadorClientSessionCallbackEnum.NotifyTourneyCompleted, n => ManageObjectFacade.TourneyService.OnNotifyTourneyCompleted(n));
             Notify<NotifyDumpTableInvitation>(WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, n => ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.DumpTableInviteConfirm, n.InviterNickName, n.TableId));
+            Notify<NotifyBalanceParameter>(WeltadorClientSessionCallbackEnum.NotifyBalance, n =>
+            {
+                SetBalance(n.Balance, n.Ruby);
+                ManageObjectFacade.HeroModel.Level.Value = n.CurrentLevel;
+                ManageObjectFacade.HeroModel.MaxLevel.Value = n.MaxLevel;
+            });
+            Notify<NotifyUpdatePlayerAvatarIdParameter>(WeltadorClientSessionCallbackEnum.NotifyUpdatePlayerAvatarId, n => ManageObjectFacade.HeroModel.SetAvatarId(n.AvatarId, n.AvatarType, n.ImageUrl, ManageObjectFacade.HeroModel.AccountViewModel.Value.SelfIntroduction));
         }
 
         /// <summary>
