@@ -119,7 +119,7 @@ namespace Assets.Scripts.UI.Popup.SignUp
         {
             // Takes the first Text under the error object, so the error object should hold only
             // one.
-            return inputField.GetComponentInChildren<Text>();
+            return inputField.GetComponentInChildren<Text>(true);
         }
 
         public void SetErrorText(InputFieldEx inputField, string errorMsg)

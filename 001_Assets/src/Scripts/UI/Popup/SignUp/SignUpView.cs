@@ -146,7 +146,7 @@ namespace Assets.Scripts.UI.Popup.SignUp
         private Text GetErrorText(GameObject inputField)
         {
             // Uses the first Text found under the error object.
-            return inputField.GetComponentInChildren<Text>();
+            return inputField.GetComponentInChildren<Text>(true);
         }
 
         public void SetErrorText(InputFieldEx inputField, string errorMsg)

@@ -104,7 +104,7 @@ namespace Assets.Scripts.UI.Popup.SignUp
 
         private Text GetErrorText(GameObject inputField)
         {
-            return inputField.GetComponentInChildren<Text>();
+            return inputField.GetComponentInChildren<Text>(true);
         }
 
         public void SetErrorText(InputFieldEx inputField, string errorMsg)
