@@ -31,6 +31,7 @@ namespace Assets.Scripts.UI.Popup
         private Image _hideCheckBackground;
 
         private SettingType _settingType;
+        private Action _onNickNameSet;
 
         public override void Initialize()
         {
@@ -60,6 +61,7 @@ namespace Assets.Scripts.UI.Popup
                 if (response.Result == ResultCode.Success)
                 {
                     ForceHide();
+                    if (_onNickNameSet != null) _onNickNameSet();
                 }
             }).AddTo(gameObject);
 
@@ -173,6 +175,7 @@ namespace Assets.Scripts.UI.Popup
                 return;
             }
             _settingType = data[0].GetType() == typeof (SettingType) ? (SettingType) data[0] : SettingType.Normal;
+            _onNickNameSet = data.Length > 1 ? data[1] as Action : null;
             if (_settingType.Equals(SettingType.Inceptive))
             {
                 _personalSettingView.NickNameField.text = string.Empty;

@@ -40,6 +40,7 @@ namespace Assets.Scripts.UI.Popup
         private List<Avatar> _avatarList;
 
         private UIPopupPersonalSetting.SettingType _settingType;
+        private Action _onNickNameSet;
 
         public override void Initialize()
         {
@@ -76,6 +77,7 @@ namespace Assets.Scripts.UI.Popup
                 {
                     ManageObjectFacade.HeroModel.SetNickName(NickNameField.text);
                     ForceHide();
+                    if (_onNickNameSet != null) _onNickNameSet();
                 }
             }).AddTo(gameObject);
 
@@ -153,6 +155,7 @@ namespace Assets.Scripts.UI.Popup
                 return;
             }
             _settingType = data[0].GetType() == typeof (UIPopupPersonalSetting.SettingType) ? (UIPopupPersonalSetting.SettingType) data[0] : UIPopupPersonalSetting.SettingType.Normal;
+            _onNickNameSet = data.Length > 1 ? data[1] as Action : null;
             if (_settingType.Equals(UIPopupPersonalSetting.SettingType.Inceptive))
             {
                 NickNameField.text = string.Empty;
