@@ -129,11 +129,12 @@ namespace Assets.Scripts.UI.Popup
             _optionView.TimeZone.AddOptions(timeZoneOffsetDescription);
             // The stored TimeZone is a dropdown index. Setting it also fires the change handler,
             // which updates the service offset and the stored value.
+            var storedTimeZone = ManageObjectFacade.LastSettingInfoModel.GameOption.TimeZone;
             _optionView.TimeZone.value = ManageObjectFacade.LastSettingInfoModel.GameOption.TimeZone;
 
             // -1 means no zone was ever chosen. In that case the device's current UTC offset picks
             // the entry, and the change handler then saves it.
-            if (_optionView.TimeZone.value.Equals(-1))
+            if (storedTimeZone.Equals(-1))
             {
                 var timeZone = TimeZone.CurrentTimeZone;
                 var currentOffSet = timeZone.GetUtcOffset(DateTime.Now);

@@ -100,11 +100,12 @@ namespace Assets.Scripts.UI.Popup
             _optionView.TimeZone.AddOptions(timeZoneOffsetDescription);
             // The stored TimeZone is a dropdown index; the change handler keeps the service offset
             // and the stored option in step with it.
+            var storedTimeZone = ManageObjectFacade.LastSettingInfoModel.GameOption.TimeZone;
             _optionView.TimeZone.value = ManageObjectFacade.LastSettingInfoModel.GameOption.TimeZone;
 
             // -1 means no zone was saved, so the device's current UTC offset selects the entry
             // instead.
-            if (_optionView.TimeZone.value.Equals(-1))
+            if (storedTimeZone.Equals(-1))
             {
                 var timeZone = TimeZone.CurrentTimeZone;
                 var currentOffSet = timeZone.GetUtcOffset(DateTime.Now);
