@@ -143,7 +143,7 @@ namespace Assets.Scripts.Lobby
                 // the tourney list.
                 ManageObjectFacade.TourneyService.TourneyBrands.ObserveEveryValueChanged(v => v).ThrottleFrame(1).Take(1).Subscribe(_ =>
                 {
-                    SocketClientProtocolSender.Instance.GetTourneyList(false);
+                    SocketClientProtocolSender.Instance.GetTourneyList(ManageObjectFacade.TourneyService.IncludeCompletedTourney.Value);
                 }).AddTo(gameObject);
                 SocketClientProtocolSender.Instance.GetTourneyBrandList();
                 SocketClientProtocolSender.Instance.GetPrivateTableTemplate();
