@@ -252,7 +252,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
             // Only one source feeds ScrollTableList at a time. The other mode's subscription is
             // disposed before the new one is made, so a late normal update can't overwrite search
             // results and the reverse.
-            _searchMode.ObserveEveryValueChanged(v => v.Value)
+            _searchMode
                        .Subscribe(searchMode =>
                        {
                            if (searchMode == false)

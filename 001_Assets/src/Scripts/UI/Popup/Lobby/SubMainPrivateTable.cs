@@ -194,7 +194,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
 					}
 				}).AddTo(this._disposable);
 
-			this._searchMode.ObserveEveryValueChanged(v => v.Value).Subscribe(
+			this._searchMode.Subscribe(
 				searchMode =>
 				{
 					if (searchMode == false)
