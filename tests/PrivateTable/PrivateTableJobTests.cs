@@ -52,40 +52,59 @@ namespace Tests.PrivateTable
             ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby, Assets.Scripts.UI.Popup.Lobby.LobbyName.Home);
         }
 
-        [Fact]
-        public void ListsAndSearchesPrivateTables()
+        /// <summary>The lobby's private-table page, three tiles a row.</summary>
+        void OpenPage()
         {
-            M.GetPrivateTablePage(1);
-            Assert.NotNull(Listed("Bob Home Game"));
-            Assert.False(M.IsShowMore);
-            SocketClientProtocolSender.Instance.SearchTable("Invite", TableInformationType.Private);
-            Assert.True(f.RunUntil(() => M.SearchedTables.Value != null && M.SearchedTables.Value.Select(t => t.Name).SequenceEqual(new[] { "Bob Invite Table" })));
+            f.Do("toggle HomeGameToggle");
+            Assert.True(f.RunUntil(() => f.Do("show").Contains("Tile0/TableNameText: Bob Home Game")));
         }
 
         [Fact]
-        public void CreatesAPrivateTableFromThePurchaseTablePopup()
+        public void ListsAndSearchesPrivateTables()
+        {
+            OpenPage();
+            Assert.Contains("TableNameText: Alice Home Game", f.Do("show"));
+            // The first search shows only its match (the reply is not the value skipped).
+            f.Do("type SearchInput Invite");
+            f.Do("click SubMainPrivateTable(Clone)/SearchButton");
+            Assert.True(f.RunUntil(() => !f.Do("show").Contains("Bob Home Game")));
+            Assert.Contains("Tile0/TableNameText: Bob Invite Table", f.Do("show"));
+            f.Do("click SearchCancelButton");
+        }
+
+        [Fact]
+        public void CreatesPrivateTablesUpToTheLimitFromThePage()
         {
             Assert.True(f.RunUntil(() => M.Config != null));
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PurchaseTable);
-            Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.PurchaseTable)));
-            f.Do("type TitleInput Alice Club");
-            f.Do("click CreateButton");
-            PrivateTableViewModel mine = null;
-            Assert.True(f.RunUntil(() => (mine = M.OwnerPrivateTables.FirstOrDefault(t => t.Name == "Alice Club")) != null));
-            Assert.Equal(PrivateTableState.MyRoom, mine.TableState);
-            SocketClientProtocolSender.Instance.ClosePrivateTable(mine.Id);
-            Assert.True(f.RunUntil(() => M.GetPrivateTable(mine.Id) == null));
+            OpenPage();
+            // Alice owns one table; two more reach the limit of three, and a fourth is not offered.
+            foreach (var title in new[] { "Alice Club", "Alice Two" })
+            {
+                f.Do("click SubMainPrivateTable(Clone)/CreateButton");
+                Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.PurchaseTable)));
+                f.Do("type TitleInput " + title);
+                f.Do("click PrivateTableSetting(Clone)/CreateButton");
+                Assert.True(f.RunUntil(() => f.Do("show").Contains("TableNameText: " + title)));
+            }
+            var mine = M.OwnerPrivateTables.Where(t => t.Name != "Alice Home Game").ToList();
+            Assert.Equal(PrivateTableState.MyRoom, mine[0].TableState);
+            f.Do("click SubMainPrivateTable(Clone)/CreateButton");
+            Assert.NotNull(SystemAlert.GetSystemAlert("AlertLabel", "ErrorPrivateLimitExceeded"));
+            Assert.False(f.IsOpen(PopupStyle.PurchaseTable));
+            SystemAlert.LastClose();
+            foreach (var t in mine) SocketClientProtocolSender.Instance.ClosePrivateTable(t.Id);
+            Assert.True(f.RunUntil(() => M.OwnerPrivateTables.Count == 1));
         }
 
         [Fact]
         public void AsksToJoinAndCancelsFromTheDetailPopup()
         {
-            M.GetPrivateTablePage(1);
+            OpenPage();
             var table = Listed("Bob Home Game");
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PrivateTableDetail, UIPopupPrivateTableDetail.ConfirmType.Join, table);
+            f.Do("click TargetObject_0/Tile0");
             f.Do("click BlueButton");
             Assert.True(f.RunUntil(() => table.TableState == PrivateTableState.Joined));
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PrivateTableDetail, UIPopupPrivateTableDetail.ConfirmType.Wait, table);
+            f.Do("click TargetObject_0/Tile0");
             f.Do("click RedButton");
             f.Do("click OkButton");
             Assert.True(f.RunUntil(() => table.TableState == PrivateTableState.None));

@@ -56,6 +56,7 @@ namespace Tests.Support
             foreach (var popup in ManageObjectFacade.PopupManager.GetPopupListAll().Where(p => p != null && p.IsActive && !(p is PcLobbyBase) && !(p is Assets.Scripts.UI.Popup.UIPopupLobbyPc)).ToList())
                 popup.Hide();
             ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby, LobbyName.Home);
+            UniRx.MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
             RunUntil(() => false, 0.3f);
         }
 
