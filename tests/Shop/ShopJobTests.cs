@@ -98,7 +98,12 @@ namespace Tests.Shop
         {
             var item = Config.Items[ItemMarketType.Platform][0];
             long ruby = Hero.Ruby.Value, balance = Hero.Balance.Value;
-            Buy(item);
+            // From the lobby's chip "+": the shop's grid, whose last tile is the ruby exchange.
+            _f.Do("click ChipAddButton");
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("ItemNameText: " + item.Name), 2));
+            _f.Do("click m_Content/ShopItem/ShopItem");
+            _f.RunUntil(() => false, 0.6f);
+            _f.Do("click _buttonOk");
             Assert.True(_f.RunUntil(() => Lobby.StatePurchase.Value == StatePurchase.Success, 10));
             Assert.Equal(ruby - (long)item.SalesPrice, Hero.Ruby.Value);
             Assert.Equal(balance + item.ItemAmount + item.ItemBonusAmount, Hero.Balance.Value);
