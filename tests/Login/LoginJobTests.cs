@@ -137,21 +137,46 @@ namespace Tests.Login
         static LoginView LoginForm { get { return ManageObjectFacade.PopupManager.Get(PopupStyle.Login).GetComponentInChildren<LoginView>(true); } }
 
         [Fact]
-        public void SignUpPostsTheFormAndFillsTheIdField()
+        public void SignUpThenTheNewAccountsNicknameLoadsItsLobby()
         {
             var mail = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            var thrown = 0;
+            UnityEngine.Application.LogCallback count = (m, s, t) => { if (t == UnityEngine.LogType.Exception) thrown++; };
+            UnityEngine.Application.logMessageReceived += count;
             LoginForm.NewAccountButton.onClick.Invoke();
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.SignUpGlobal), 3));
+            // A field's error shows on its line.
+            _f.Do("type EmailField nomail");
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("EmailField/Error: " + StringTableHelper.FromStringTable("ErrorEmailInvalid")), 2));
             _f.Do("type EmailField " + mail);
             _f.Do("type PasswordField abc12345");
             _f.Do("type ConfirmPasswordField abc12345");
             Assert.True(_f.RunUntil(() => UnityEngine.Object.FindObjectOfType<SignUpViewGlobal>().OkButton.interactable, 3));
+            UnityEngine.Application.logMessageReceived -= count;
+            Assert.Equal(0, thrown);
             _f.Do("click OkButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.SignupComplete), 5));
             Assert.False(_f.IsOpen(PopupStyle.SignUpGlobal));
             Assert.Equal(mail, LoginForm.InputFieldId.text);
             _f.Do("click OkButton");
             Assert.False(_f.IsOpen(PopupStyle.SignupComplete));
+
+            // The new account has no nickname: the lobby waits for it. It is checked before it is sent: a bad word, a short one.
+            Hero.LoginState = LoginState.Logout;
+            LoginSceneManager.Instance.BrandLogin(Brand, mail, "abc12345");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.PersonalSetting), 20));
+            _f.Do("type NickNameField idiot");
+            _f.Do("click ApplyButton");
+            ExpectAlert("BadWordNickName").DestroyDialog();
+            _f.Do("type NickNameField a");
+            _f.Do("click ApplyButton");
+            Assert.Contains("NickNameField/Error:", _f.Do("show"));
+            // A good one closes the popup and the lobby loads: the new account's (empty) buddy list replaces alice's.
+            Assert.NotEmpty(ManageObjectFacade.BuddyManager.BuddyList);
+            _f.Do("type NickNameField N" + mail.Substring(3, 8));
+            _f.Do("click ApplyButton");
+            Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.PersonalSetting) && ManageObjectFacade.BuddyManager.BuddyList.Count == 0, 5));
+            LoginAlice();
             LoginForm.InputFieldId.text = "alice";
             LoginForm.InputFieldPassword.text = "alice123";
         }

@@ -24,8 +24,11 @@ namespace Tests.Options
         {
             var timeZone = ManageObjectFacade.LastSettingInfoModel.GameOption.TimeZone;
             var offset = ManageObjectFacade.TimeZoneService.Offset;
+            // With no zone saved yet (a first start), the popup selects the device's offset.
+            ManageObjectFacade.LastSettingInfoModel.GameOption.TimeZone = -1;
             _f.Do("click OptionButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Option), 2));
+            Assert.Equal(ManageObjectFacade.TimeZoneService.GetTimeZoneIndex(System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.Now)), Object.FindObjectOfType<OptionViewPc>().TimeZone.value);
             var deck = ManageObjectFacade.LastSettingInfoModel.GameOption.ColorDeckOn;
             _f.RunUntil(() => false, 0.2f);
             _f.Do("click OptionColorDeckOn");

@@ -20,14 +20,8 @@ namespace Tests.Profile
         readonly ClientFixture _f;
         public ProfileJobTests(ClientFixture f) { _f = f; }
 
-        void Rename(string nickName)
-        {
-            _f.Do("type NickNameField " + nickName);
-            _f.Do("click ApplyButton");
-        }
-
         [Fact]
-        public void OwnProfileNicknameRankAndAnotherPlayersProfile()
+        public void OwnProfileMessageAvatarRankAndAnotherPlayersProfile()
         {
             // Own profile from the lobby's user info, once the lobby has wired its pages: tickets and extra info arrive.
             var main = Object.FindObjectOfType<SubPageMain>();
@@ -37,22 +31,27 @@ namespace Tests.Profile
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Profile), 2));
             Assert.True(_f.RunUntil(() => _f.Do("show").Contains("Text Ticket0/NameText"), 2));
             Assert.Contains("Text View/Nickname: Alice", _f.Do("show"));
-            _f.Do("click View/CloseButton");
 
-            // A nickname is checked before it is sent: a bad word, then (the error line hidden by the check passed) a short one; a good one is kept and shown.
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PersonalSetting, UIPopupPersonalSetting.SettingType.Inceptive);
-            Rename("idiot");
-            Assert.NotNull(SystemAlert.GetSystemAlert("AlertLabel", "BadWordNickName"));
-            SystemAlert.GetSystemAlert("AlertLabel", "BadWordNickName").DestroyDialog();
-            Rename("a");
-            Assert.True(Object.FindObjectOfType<UIPopupPersonalSettingPc>().NickNameField.transform.Find("Error").gameObject.activeSelf);
-            Assert.True(_f.IsOpen(PopupStyle.PersonalSetting));
-            Rename("Alicia");
-            Assert.True(_f.RunUntil(() => ManageObjectFacade.HeroModel.NickName == "Alicia" && !_f.IsOpen(PopupStyle.PersonalSetting), 3));
-            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("UserInfo/NameText: Alicia"), 1));
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PersonalSetting, UIPopupPersonalSetting.SettingType.Inceptive);
-            Rename("Alice");
-            Assert.True(_f.RunUntil(() => ManageObjectFacade.HeroModel.NickName == "Alice" && !_f.IsOpen(PopupStyle.PersonalSetting), 3));
+            // Edit: the message popup sends the text, which the profile shows when opened again.
+            _f.Do("click EditButton");
+            Assert.True(_f.IsOpen(PopupStyle.ProfileMessage));
+            _f.Do("type SelfIntroductionField Hello table");
+            _f.Do("click UIPopupProfileMessagePc/View/ApplyButton");
+            Assert.False(_f.IsOpen(PopupStyle.ProfileMessage));
+            _f.Do("click View/CloseButton");
+            _f.Do("click UserInfo/Button");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.HeroModel.AccountViewModel.Value.SelfIntroduction == "Hello table", 3));
+
+            // Change avatar: the list's cells are picked and the choice shows it.
+            _f.Do("click ChangeAvatarButton");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.PersonalSetting), 2));
+            _f.Do("toggle TargetObject_0/Avatar2/ToggleButton");
+            var setting = Object.FindObjectOfType<UIPopupPersonalSettingPc>();
+            var picked = setting.AvatarScrollView.GetContext<UIItemPersonalSettingAvatarList>(0).AvatarItemList[2];
+            Assert.True(_f.RunUntil(() => setting.ChoiceAvatar.AvatarImage.sprite == ManageObjectFacade.SpritePool.GetAvatarSpriteById(picked.AvatarId), 1));
+            _f.Do("click UIPopupPersonalSettingPc/ApplyButton");
+            Assert.False(_f.IsOpen(PopupStyle.PersonalSetting));
+            _f.Do("click View/CloseButton");
 
             // The rank: the leaderboard's reply fills the places; a click on Bob's opens his profile.
             _f.Do("click RankButton");

@@ -97,8 +97,9 @@ namespace Tests.Tourney
             var tag = Find<SubMainTourney>().TourneyGameZone.TourneyStatusTag;
             Assert.True(_f.RunUntil(() => tag.CanRegisterObject.activeSelf && !tag.RegisteredObject.activeSelf), "registration not shown open");
 
-            // The filter button flips between all tourneys (completed ones first) and the open ones.
+            // The filter button flips between all tourneys (completed ones first, as at the start) and the open ones.
             var list = Find<SimpleTourneyList>();
+            Assert.NotNull(Tourney("Saturday Deepstack"));
             for (var i = 0; i < 2; i++)
             {
                 var shown = Tourney("Saturday Deepstack") != null;
