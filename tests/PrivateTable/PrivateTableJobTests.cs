@@ -64,9 +64,10 @@ namespace Tests.PrivateTable
         {
             OpenPage();
             Assert.Contains("TableNameText: Alice Home Game", f.Do("show"));
-            // The first search shows only its match (the reply is not the value skipped).
+            // The first search shows only its match, also when the reply comes before the next frame.
             f.Do("type SearchInput Invite");
             f.Do("click SubMainPrivateTable(Clone)/SearchButton");
+            System.Threading.Thread.Sleep(300);
             Assert.True(f.RunUntil(() => !f.Do("show").Contains("Bob Home Game")));
             Assert.Contains("Tile0/TableNameText: Bob Invite Table", f.Do("show"));
             f.Do("click SearchCancelButton");
