@@ -73,10 +73,21 @@ namespace Player
 
         static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
-        /// <summary>The newest active component of that type whose object is named NAME, or whose path ends in NAME (A/B/C).</summary>
+        /// <summary>
+        /// Not on screen: a camera or raycaster is off on the object, one of its parents, or beside one of them (an open table
+        /// stays active with its own turned off while another table is shown, ClientGameTable.SetEnabled).
+        /// </summary>
+        static bool Hidden(Transform t)
+        {
+            for (; t != null; t = t.parent)
+                if (t.Cast<Transform>().Append(t).Any(o => o.GetComponents<Behaviour>().Any(b => (b is Camera || b is GraphicRaycaster) && !b.enabled))) return true;
+            return false;
+        }
+
+        /// <summary>The newest active component on screen of that type whose object is named NAME, or whose path ends in NAME (A/B/C).</summary>
         static T Find<T>(string name) where T : Component
         {
-            return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => ("/" + PathOf(c.transform)).EndsWith("/" + name));
+            return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => ("/" + PathOf(c.transform)).EndsWith("/" + name) && !Hidden(c.transform));
         }
 
         /// <summary>Runs one command; returns what it prints.</summary>
@@ -121,7 +132,7 @@ namespace Player
         }
 
         /// <summary>
-        /// The active scene, the active objects with a text, a control or a click handler, and the open popups. Each object
+        /// The active scene, the active objects on screen with a text, a control or a click handler, and the open popups. Each object
         /// goes by the end of its path (PARENT/NAME, longer where another shown object's path ends the same).
         /// </summary>
         static string Show()
@@ -133,7 +144,7 @@ namespace Player
                 string text = c is Text t ? t.text : c is TMP_Text tmp ? tmp.text : c is InputField f ? f.text : c is TMP_InputField tf ? tf.text
                     : c is Toggle tg ? (tg.isOn ? "on" : "off") : c is Dropdown d ? d.value.ToString()
                     : c is TMP_Dropdown td ? td.value.ToString() : c is IPointerClickHandler ? "" : null;
-                if (text == null || (text == "" && !(c is IPointerClickHandler))) continue;
+                if (text == null || (text == "" && !(c is IPointerClickHandler)) || Hidden(c.transform)) continue;
                 shown.Add((c, "/" + PathOf(c.transform), text));
             }
             foreach (var (c, path, text) in shown)
