@@ -39,8 +39,8 @@ namespace Tests.Buddy
             // Bob's message waits unread; opening the chat shows it masked and marks it read.
             var chat = buddies.GetBuddyMessageModel(Find("Bob"));
             Assert.True(_f.RunUntil(() => chat.UnreadCount == 1));
-            MessageBroker.Default.Publish(SubPageMain.SubMainTab.Friend);
-            Assert.True(_f.RunUntil(() => Object.FindObjectOfType<SubMainFriend>() != null));
+            _f.Do("toggle FriendToggle");
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("TargetObject_0/NickNameText: Bob")));
             Object.FindObjectOfType<SubMainFriend>().FriendListZone.SelectChattingBuddyProperty.SetValueAndForceNotify(Find("Bob"));
             _f.RunUntil(() => false, 0.5f);
             var screen = _f.Do("show");
@@ -52,7 +52,7 @@ namespace Tests.Buddy
             _f.Do("click OnlinePlayerButton");
             _f.Do("type SearchInput caro");
             _f.Do("click SearchButton");
-            Assert.True(_f.RunUntil(() => buddies.SearchBuddyList.Value != null && buddies.SearchBuddyList.Value.Any(b => b.NickName == "Carol")));
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("Player0/NickNameText: Carol")));
             var carol = buddies.SearchBuddyList.Value.First(b => b.NickName == "Carol");
             ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, carol);
             _f.Do("click AddBuddyButton");
