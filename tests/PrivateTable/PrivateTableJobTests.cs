@@ -56,7 +56,7 @@ namespace Tests.PrivateTable
         void OpenPage()
         {
             f.Do("toggle HomeGameToggle");
-            Assert.True(f.RunUntil(() => f.Do("show").Contains("Tile0/TableNameText: Bob Home Game")));
+            Assert.True(f.RunUntil(() => f.Do("show").Contains("PrivatePc0/TableNameText: Bob Home Game")));
         }
 
         [Fact]
@@ -69,7 +69,7 @@ namespace Tests.PrivateTable
             f.Do("click SubMainPrivateTable(Clone)/SearchButton");
             System.Threading.Thread.Sleep(300);
             Assert.True(f.RunUntil(() => !f.Do("show").Contains("Bob Home Game")));
-            Assert.Contains("Tile0/TableNameText: Bob Invite Table", f.Do("show"));
+            Assert.Contains("PrivatePc0/TableNameText: Bob Invite Table", f.Do("show"));
             f.Do("click SearchCancelButton");
         }
 
@@ -102,10 +102,10 @@ namespace Tests.PrivateTable
         {
             OpenPage();
             var table = Listed("Bob Home Game");
-            f.Do("click TargetObject_0/Tile0");
+            f.Do("click TargetObject_0/PrivatePc0");
             f.Do("click BlueButton");
             Assert.True(f.RunUntil(() => table.TableState == PrivateTableState.Joined));
-            f.Do("click TargetObject_0/Tile0");
+            f.Do("click TargetObject_0/PrivatePc0");
             f.Do("click RedButton");
             f.Do("click OkButton");
             Assert.True(f.RunUntil(() => table.TableState == PrivateTableState.None));
