@@ -105,11 +105,12 @@ namespace Player
                     if (ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler) is null) break;
                     return "";
                 case "type":
+                    // As a user: the field selected and focused, the text, then Return, which ends the edit.
                     var field = Find<InputField>(name);
-                    if (field != null) { field.text = arg; field.onEndEdit.Invoke(arg); return ""; }
+                    if (field != null) { field.Select(); field.ActivateInputField(); field.text = arg; Input.PressKey(KeyCode.Return); field.DeactivateInputField(); return ""; }
                     var tmpField = Find<TMP_InputField>(name);
                     if (tmpField == null) break;
-                    tmpField.text = arg; tmpField.onEndEdit.Invoke(arg);
+                    tmpField.Select(); tmpField.ActivateInputField(); tmpField.text = arg; Input.PressKey(KeyCode.Return); tmpField.DeactivateInputField();
                     return "";
                 case "toggle":
                     var toggle = Find<Toggle>(name);

@@ -76,7 +76,6 @@ namespace Tests.Profile
             _f.Do("type CurrentPasswordField " + current);
             _f.Do("type NewPasswordField " + next);
             _f.Do("type ConfirmPasswordField " + confirm);
-            Object.FindObjectOfType<ChangePasswordView>().ConfirmPasswordField.OnDone.Invoke(confirm); // Enter: the PC form's check of all fields
             _f.Do("click View/OkButton");
             _f.RunUntil(() => false, 0.3f);
         }

@@ -161,7 +161,9 @@ namespace Tests.Table
             var before = hero.Stack.Value;
             _f.Do("click AddChipButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.BuyIn)));
-            Object.FindObjectsOfType<UIPopupBuyIn>().Last(p => p.IsActive).BuyinInpuField.OnDone.Invoke("200");
+            _f.Do("click BuyinButton");
+            _f.RunUntil(() => false, 0.1f);
+            _f.Do("type BuyinInpuField 200");
             _f.Do("click OkButton");
             Assert.True(_f.RunUntil(() => hero.Stack.Value == before + 200));
             _f.Do("click DealMeIn");

@@ -94,9 +94,13 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    /// <summary>No device: nothing is ever pressed or touched.</summary>
+    /// <summary>No device: nothing is touched, and a key is down only when the host presses it.</summary>
     public static class Input
     {
+        static KeyCode s_Pressed;
+        static int s_PressedFrame = -1;
+        /// <summary>Host: the key goes down now, between frames, and reads as down until the next frame ends.</summary>
+        public static void PressKey(KeyCode key) { s_Pressed = key; s_PressedFrame = Time.frameCount + 1; }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
         public static bool anyKey { get { return false; } }
@@ -110,7 +114,7 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKey(string name) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return key == s_Pressed && Time.frameCount <= s_PressedFrame; }
         public static bool GetKeyDown(string name) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetKeyUp(string name) { return false; }
