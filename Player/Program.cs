@@ -4,6 +4,7 @@ extern alias server;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -27,7 +28,7 @@ namespace Player
     public static class Host
     {
         const string Usage = "usage: Player (--standin | --server IP:PORT --platform http://IP:PORT/api/v2) [--version TwoacePc|TwoaceM] [--log]\n" +
-                             "commands: click NAME | type NAME TEXT | toggle NAME | select NAME INDEX | show | wait SECONDS | quit";
+                             "commands: click NAME | type NAME TEXT | toggle NAME | select NAME INDEX | scroll NAME POSITION | show | wait SECONDS | quit";
         static string s_Server, s_PlatformApiUrl;
         static ProjectVersion s_Version;
 
@@ -126,6 +127,14 @@ namespace Player
                     if (tmpDropdown == null) break;
                     tmpDropdown.value = index;
                     return "";
+                case "scroll":
+                    float to;
+                    if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out to)) return Usage + "\n";
+                    var scroll = Find<ScrollRect>(name);
+                    if (scroll == null) break;
+                    // 0 shows the first rows (top, or left), 1 the last; the lists follow through onValueChanged.
+                    if (scroll.vertical) scroll.verticalNormalizedPosition = 1 - to; else scroll.horizontalNormalizedPosition = to;
+                    return "";
                 case "show": return Show();
                 default: return Usage + "\n";
             }
@@ -144,7 +153,8 @@ namespace Player
             {
                 string text = c is Text t ? t.text : c is TMP_Text tmp ? tmp.text : c is InputField f ? f.text : c is TMP_InputField tf ? tf.text
                     : c is Toggle tg ? (tg.isOn ? "on" : "off") : c is Dropdown d ? d.value.ToString()
-                    : c is TMP_Dropdown td ? td.value.ToString() : c is IPointerClickHandler ? "" : null;
+                    : c is TMP_Dropdown td ? td.value.ToString() : c is IPointerClickHandler ? ""
+                    : c is ScrollRect sr ? (sr.vertical ? 1 - sr.verticalNormalizedPosition : sr.horizontalNormalizedPosition).ToString("0.##", CultureInfo.InvariantCulture) : null;
                 if (text == null || (text == "" && !(c is IPointerClickHandler)) || Hidden(c.transform)) continue;
                 shown.Add((c, "/" + PathOf(c.transform), text));
             }
@@ -190,7 +200,7 @@ namespace Player
                 var a = line.Trim().Split(' ');
                 if (a[0] == "quit") return true;
                 float seconds;
-                if (a[0] == "wait" && a.Length > 1 && float.TryParse(a[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) resume = Time.realtimeSinceStartup + seconds;
+                if (a[0] == "wait" && a.Length > 1 && float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) resume = Time.realtimeSinceStartup + seconds;
                 else Console.Write(Do(line));
                 return false;
             });
