@@ -27,10 +27,11 @@ namespace Player
 {
     public static class Host
     {
-        const string Usage = "usage: Player (--standin | --server IP:PORT --platform http://IP:PORT/api/v2) [--version TwoacePc|TwoaceM] [--log]\n" +
+        const string Usage = "usage: Player (--standin | --server IP:PORT --platform http://IP:PORT/api/v2) [--version TwoacePc|TwoaceM] [--brand NAME] [--log]\n" +
                              "commands: click NAME | type NAME TEXT | toggle NAME | select NAME INDEX | scroll NAME POSITION | show | wait SECONDS | quit";
         static string s_Server, s_PlatformApiUrl;
         static ProjectVersion s_Version;
+        static LoginBrandType? s_Brand;
 
         /// <summary>Registers the scenes the code loads, each with the root components it holds.</summary>
         public static void Setup(string server, string platformApiUrl, ProjectVersion version)
@@ -60,6 +61,7 @@ namespace Player
             var env = Root("ServiceEnvironment", typeof(ServiceEnvironmentScript)).GetComponent<ServiceEnvironmentScript>();
             env.Environment = ServerEnvironmentType.Custom;
             env.ProjectVersion = s_Version;
+            if (s_Brand != null) env.LoginBrandType = s_Brand.Value;
             env.PlatformApiUrl = s_PlatformApiUrl;
             env.PlatformUrl = s_PlatformApiUrl.Split(new[] { "api" }, StringSplitOptions.None)[0];
             env.GameServerAddresses = new[] { s_Server };
@@ -181,7 +183,12 @@ namespace Player
             string server = Option(args, "--server", null), platform = Option(args, "--platform", null);
             if (args.Contains("--standin")) StartStandIn(out server, out platform);
             ProjectVersion version;
-            if (server == null || platform == null || !Enum.TryParse(Option(args, "--version", "TwoacePc"), out version)) { Console.Error.WriteLine(Usage); return 2; }
+            LoginBrandType brand = 0;
+            if (server == null || platform == null || !Enum.TryParse(Option(args, "--version", "TwoacePc"), out version)
+                || (args.Contains("--brand") && !Enum.TryParse(Option(args, "--brand", ""), out brand))) { Console.Error.WriteLine(Usage); return 2; }
+            if (args.Contains("--brand")) s_Brand = brand;
+            // The mobile build runs as on a phone.
+            if (version == ProjectVersion.TwoaceM) Application.platform = RuntimePlatform.Android;
             UnityEngine.Debug.WriteToConsole = args.Contains("--log");
             if (!args.Contains("--log"))
                 Application.logMessageReceivedThreaded += (text, stack, type) => { if (type != LogType.Log && type != LogType.Warning) Console.Error.WriteLine(type + ": " + text); };
