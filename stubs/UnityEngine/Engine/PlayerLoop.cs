@@ -11,6 +11,7 @@
 //   PlayerLoop.Update / LateUpdate / EndOfFrame   per-frame hooks (events), raised after the scripts' phase of that name.
 //   PlayerLoop.Quit(), PlayerLoop.Pause(bool), PlayerLoop.Focus(bool)   send OnApplicationQuit / OnApplicationPause / OnApplicationFocus.
 //   SceneManager.Register(name, build)    see SceneManager.cs.
+//   Input.PressKey(key)                   a key pressed between frames: Input.GetKeyDown reports it until the next frame ends.
 //   Settings (settable statics): Application.persistentDataPath (default env UNITY_PERSISTENT_DATA_PATH, else a temp folder;
 //   PlayerPrefs live there), Application.platform (WindowsPlayer), .version, .internetReachability, .targetFrameRate,
 //   Screen.width/height (1280x720), Resources.Roots (text asset folders), Debug.WriteToConsole; Application.OpenedUrls records OpenURL.
