@@ -40,10 +40,10 @@ public class LobbyPanelView : MonoBehaviour
 
     private void Start()
     {
-        // List order fixes each page's slot: the page at index i sits at x = i * -960. Descendants
-        // named like this object are left out.
+        // List order fixes each page's slot: the page at index i sits at x = i * -960. Only the
+        // pages, the panel's direct children, are listed.
         var comp = _lobbyTransform.GetComponentsInChildren<Transform>();
-        var list = comp.Where(t => !t.name.Equals(transform.name));
+        var list = comp.Where(t => t.parent == _lobbyTransform);
         list.ToList().ForEach(tran => ListLobbyPositions.Add(tran.gameObject));
 
         SelectLobby(LobbyName.Home, true);

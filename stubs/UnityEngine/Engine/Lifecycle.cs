@@ -61,7 +61,8 @@ namespace UnityEngine
         static bool Fillable(Type t)
         {
             if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))) return true;
-            if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(Object)) return false;
+            if (!typeof(Object).IsAssignableFrom(t)) return t.IsClass && !t.IsAbstract && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false) && Ctor(t) != null;   // a [Serializable] class field is never null
+            if (t.IsAbstract || t == typeof(Object)) return false;
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) return true;
             return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
@@ -158,6 +159,7 @@ namespace UnityEngine
                     else if (ft == typeof(GameObject)) value = Child(c, f.Name);
                     else if (typeof(Transform).IsAssignableFrom(ft)) value = Child(c, f.Name).transform;
                     else if (typeof(Component).IsAssignableFrom(ft)) value = AddComponent(Child(c, f.Name), ft);
+                    else if (!typeof(Object).IsAssignableFrom(ft)) value = Activator.CreateInstance(ft, true);
                     else { var asset = (Object)Activator.CreateInstance(ft, true); asset.name = f.Name; value = asset; }
                     f.SetValue(c, value);
                 }
