@@ -31,6 +31,7 @@ namespace Assets.Scripts.UI.Popup
         private Image _hideCheckBackground;
 
         private SettingType _settingType;
+        private Action _onNickNameSet;
 
         public override void Initialize()
         {
@@ -59,7 +60,10 @@ namespace Assets.Scripts.UI.Popup
                 HideLoading();
                 if (response.Result == ResultCode.Success)
                 {
+                    // A new account's lobby starts once its nickname is set (the lobby passes its start in Show).
+                    ManageObjectFacade.HeroModel.SetNickName(_personalSettingView.NickNameField.text);
                     ForceHide();
+                    if (_onNickNameSet != null) _onNickNameSet();
                 }
             }).AddTo(gameObject);
 
@@ -173,6 +177,7 @@ namespace Assets.Scripts.UI.Popup
                 return;
             }
             _settingType = data[0].GetType() == typeof (SettingType) ? (SettingType) data[0] : SettingType.Normal;
+            _onNickNameSet = data.Length > 1 ? data[1] as Action : null;
             if (_settingType.Equals(SettingType.Inceptive))
             {
                 _personalSettingView.NickNameField.text = string.Empty;
