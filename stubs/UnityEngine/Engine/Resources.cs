@@ -4,7 +4,8 @@
 // AppContext.BaseDirectory). Load<TextAsset>("Data/x") reads the first Roots/Data/x.* file (names matched ignoring case),
 // else a resource embedded from a Resources folder (manifest name ending ".Resources.Data.x.<ext>").
 // A prefab path gives a prefab whose root component is the type named by the last path segment
-// ("UI/Popup/Lobby/SubPageMain" -> SubPageMain), or by the text of a Roots/<path>.prefab file where the two differ;
+// ("UI/Popup/Lobby/SubPageMain" -> SubPageMain), or by the text of a Roots/<path>.prefab file where the two differ
+// (on a mobile platform Roots/<path>.mobile.prefab comes first: where the builds look up different assets on one path);
 // Instantiate builds a fresh object from it. Further lines of a .prefab file add children before anything wakes:
 // "PATH: Type Type" (an object at PATH below the root with those components; "Slot*3" makes Slot0..Slot2, "Row*2/Slot*3" six) and
 // "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components;
@@ -85,7 +86,7 @@ namespace UnityEngine
             var name = LastSegment(path);
             var go = new GameObject(name) { m_IsAsset = true };
             var type = FindComponentType(name);
-            var file = FindFile(path);
+            var file = (Application.isMobilePlatform ? FindFile(path + ".mobile") : null) ?? FindFile(path);
             if (file != null && file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase))
             {
                 go.m_Recipe = File.ReadAllLines(file).Select(l => l.Split('#')[0].Trim()).Where(l => l.Length > 0).ToArray();

@@ -1,0 +1,35 @@
+// The mobile build (TwoaceM) runs in a Player process of its own (the engine stand-in holds one world a process):
+// the commands go to its standard input, and what it printed comes back.
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Tests.Mobile
+{
+    static class MobilePlayer
+    {
+        public const string Login = "wait 8\ntype InputFieldId alice\ntype InputFieldPassword alice123\nclick LoginButton\nwait 5\n";
+
+        public static string Run(string script)
+        {
+            var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" --standin --version TwoaceM")
+                { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            start.Environment["UNITY_PERSISTENT_DATA_PATH"] = Directory.CreateTempSubdirectory("poker-mobile").FullName;
+            using (var p = Process.Start(start))
+            {
+                var output = p.StandardOutput.ReadToEndAsync();
+                p.StandardError.ReadToEndAsync();
+                p.StandardInput.Write(script + "quit\n");
+                p.StandardInput.Close();
+                if (!p.WaitForExit(120000)) p.Kill(true);
+                return output.Result;
+            }
+        }
+
+        /// <summary>The screen printed by the n-th show (from 0).</summary>
+        public static string Screen(string output, int n)
+        {
+            return ("\n" + output).Split("\nscene ")[n + 1];
+        }
+    }
+}
