@@ -102,7 +102,9 @@ namespace Player
                     // As a mouse click: to the named button, else to the first object from the named one upwards that takes a click
                     // (`is null`: the object that took it may be destroyed by now).
                     var target = Find<Button>(name)?.gameObject ?? Find<Transform>(name)?.gameObject;
-                    if (ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler) is null) break;
+                    // Under the pointer (hovered): the named object and its parents, as a row's list reads it.
+                    var pointer = new PointerEventData(EventSystem.current) { hovered = target == null ? new List<GameObject>() : target.GetComponentsInParent<Transform>(true).Select(t => t.gameObject).ToList() };
+                    if (ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerClickHandler) is null) break;
                     return "";
                 case "type":
                     var field = Find<InputField>(name);
