@@ -89,16 +89,19 @@ namespace Tests.Table
                 }
                 else if (!raised)
                 {
-                    // A typed amount below the minimum is raised to it.
+                    // An amount typed in the field opened by AmountButton, below the minimum, is raised to it.
                     var stack = hero.Stack.Value + hero.BetPileViewModel.Amount.Value;
                     var to = act.MinBetAmount;
+                    _f.Do("click AmountButton");
                     view.RaiseBar.AmountInputField.OnDone.Invoke("1");
                     raised = _f.RunUntil(() => hero.Stack.Value == stack - to);
                     Assert.True(raised);
                 }
                 else
                 {
+                    // After the typed raise the hidden amount field no longer sets the amount: All-in sends the stack.
                     _f.Do("click AllIn");
+                    _f.RunUntil(() => false, 0.1f);
                     _f.Do("click Raise");
                     Assert.True(allIn = _f.RunUntil(() => hero.IsAllIn.Value));
                 }

@@ -206,7 +206,7 @@ namespace UnityEngine
             GameObject.Walk(go.transform, t =>
             {
                 var g = t.gameObject;
-                if (!g.activeSelf || g.m_Destroyed) return false;
+                if ((!g.activeSelf && g != go) || g.m_Destroyed) return false;   // the object turned off itself is disabled too
                 foreach (var c in g.m_Components.ToArray())
                 {
                     if (!(c is Behaviour b) || b.m_Destroyed) continue;
