@@ -61,7 +61,8 @@ namespace UnityEngine
         static bool Fillable(Type t)
         {
             if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))) return true;
-            if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(Object)) return false;
+            if (!typeof(Object).IsAssignableFrom(t)) return t.IsClass && !t.IsAbstract && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false) && Ctor(t) != null;   // a [Serializable] class field is never null
+            if (t.IsAbstract || t == typeof(Object)) return false;
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) return true;
             return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
@@ -163,6 +164,7 @@ namespace UnityEngine
                         if (ft.Name == "TextExtension") AddComponent(child, typeof(UI.Text));   // the game's text wrapper comes with the Text it wraps
                         value = AddComponent(child, ft);
                     }
+                    else if (!typeof(Object).IsAssignableFrom(ft)) value = Activator.CreateInstance(ft, true);
                     else { var asset = (Object)Activator.CreateInstance(ft, true); asset.name = f.Name; value = asset; }
                     f.SetValue(c, value);
                 }
@@ -206,7 +208,7 @@ namespace UnityEngine
             GameObject.Walk(go.transform, t =>
             {
                 var g = t.gameObject;
-                if (!g.activeSelf || g.m_Destroyed) return false;
+                if ((!g.activeSelf && g != go) || g.m_Destroyed) return false;   // the object turned off itself is disabled too
                 foreach (var c in g.m_Components.ToArray())
                 {
                     if (!(c is Behaviour b) || b.m_Destroyed) continue;

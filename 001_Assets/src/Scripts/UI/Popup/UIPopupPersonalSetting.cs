@@ -60,6 +60,8 @@ namespace Assets.Scripts.UI.Popup
                 HideLoading();
                 if (response.Result == ResultCode.Success)
                 {
+                    // A new account's lobby starts once its nickname is set (the lobby passes its start in Show).
+                    ManageObjectFacade.HeroModel.SetNickName(_personalSettingView.NickNameField.text);
                     ForceHide();
                     if (_onNickNameSet != null) _onNickNameSet();
                 }
