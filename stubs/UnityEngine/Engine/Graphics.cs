@@ -151,6 +151,8 @@ namespace UnityEngine
     public sealed class Animation : Behaviour, IEnumerable
     {
         readonly List<AnimationState> m_States = new List<AnimationState>();
+        [SerializeField] AnimationClip[] m_Animations;   // the clips set in the prefab, in their order
+        void Awake() { foreach (var c in m_Animations) AddClip(c, c.name); }
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }

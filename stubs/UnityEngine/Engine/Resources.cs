@@ -7,7 +7,8 @@
 // ("UI/Popup/Lobby/SubPageMain" -> SubPageMain), or by the text of a Roots/<path>.prefab file where the two differ;
 // Instantiate builds a fresh object from it. Further lines of a .prefab file add children before anything wakes:
 // "PATH: Type Type" (an object at PATH below the root with those components; "Slot*3" makes Slot0..Slot2, "Row*2/Slot*3" six) and
-// "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components;
+// "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components, or of
+// an asset type blank assets by those names, e.g. "Card.m_Animations: Flip Shade" gives an Animation its clips;
 // a component property, e.g. InputField.placeholder, gets the one child's component, or with a leading "/" the object at that path from the root).
 using System;
 using System.Collections.Generic;
@@ -116,7 +117,8 @@ namespace UnityEngine
                     if (one != null) { one.p.SetValue(one.x, (items[0].StartsWith("/") ? root.transform : t).Find(items[0]).GetComponent(one.p.PropertyType)); continue; }
                     var c = t.gameObject.GetComponents<Component>().Select(x => new { x, f = x.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) }).First(x => x.f != null);
                     var et = c.f.FieldType.IsArray ? c.f.FieldType.GetElementType() : c.f.FieldType.GetGenericArguments()[0];
-                    var values = items.SelectMany(Expand).Select(n => t.Find(n).gameObject).Select(g => et == typeof(GameObject) ? (object)g : g.GetComponent(et)).ToList();
+                    var values = items.SelectMany(Expand).Select(n => et == typeof(GameObject) ? (object)t.Find(n).gameObject
+                        : typeof(Component).IsAssignableFrom(et) ? t.Find(n).GetComponent(et) : ((Object)Activator.CreateInstance(et, true)).Named(n)).ToList();
                     var list = c.f.FieldType.IsArray ? (System.Collections.IList)Array.CreateInstance(et, values.Count) : (System.Collections.IList)Activator.CreateInstance(c.f.FieldType);
                     for (int i = 0; i < values.Count; i++) if (list.IsFixedSize) list[i] = values[i]; else list.Add(values[i]);
                     c.f.SetValue(c.x, list);
