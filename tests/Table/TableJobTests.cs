@@ -221,7 +221,8 @@ namespace Tests.Table
             var replayed = ManageObjectFacade.HandHistoryManager.GetTableList(table.TableId).Single(h => h.Selected.Value);
             Assert.Contains(replayed.HandHistoryPlayerViewModels, p => p.NickName == ManageObjectFacade.HeroModel.NickName);
             ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistory).Hide();
-            ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistoryList).Hide();
+            _f.Do("click _closeButton");
+            Assert.False(_f.IsOpen(PopupStyle.HandHistoryList));
             LeaveAll();
         }
 

@@ -85,7 +85,7 @@ namespace UnityEngine
         public bool loop { get { return false; } }
     }
 
-    /// <summary>Keeps its parameters and the state last asked to play; no clips are run.</summary>
+    /// <summary>Keeps its parameters and the state last asked to play; no clips are run (a trigger's clip ends at once).</summary>
     public sealed class Animator : Behaviour
     {
         readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
@@ -99,7 +99,8 @@ namespace UnityEngine
         public bool isInitialized { get { return true; } }
         public static int StringToHash(string name) { unchecked { int h = 17; foreach (var c in name ?? "") h = h * 31 + c; return h; } }
 
-        public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
+        internal readonly Dictionary<string, string> m_EndEvents = new Dictionary<string, string>();   // trigger -> the event its clip sends at its end (from a recipe)
+        public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; if (isActiveAndEnabled && m_EndEvents.TryGetValue(name, out var e)) gameObject.SendMessage(e); }
         public void SetTrigger(int id) { m_Params[id] = true; }
         public void ResetTrigger(string name) { m_Params[StringToHash(name)] = false; }
         public void ResetTrigger(int id) { m_Params[id] = false; }

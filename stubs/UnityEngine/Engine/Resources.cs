@@ -6,10 +6,12 @@
 // A prefab path gives a prefab whose root component is the type named by the last path segment
 // ("UI/Popup/Lobby/SubPageMain" -> SubPageMain), or by the text of a Roots/<path>.prefab file where the two differ;
 // Instantiate builds a fresh object from it. Further lines of a .prefab file add children before anything wakes:
-// "PATH: Type Type" (an object at PATH below the root with those components; "Slot*3" makes Slot0..Slot2, "Row*2/Slot*3" six) and
+// "PATH: Type Type" (an object at PATH below the root, or the root where PATH is empty, with those components; "Slot*3" makes Slot0..Slot2, "Row*2/Slot*3" six) and
 // "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components, or of
 // an asset type blank assets by those names, e.g. "Card.m_Animations: Flip Shade" gives an Animation its clips;
-// a component property, e.g. InputField.placeholder, gets the one child's component, or with a leading "/" the object at that path from the root).
+// a component property or field, e.g. InputField.placeholder, gets the one child's component, or with a leading "/" the object at that
+// path from the root, "/" the root itself), and "PATH@Trigger: Event" (the Animator on PATH sends Event to its object's scripts at the
+// end of the clip Trigger starts; the controller is art).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -104,18 +106,21 @@ namespace UnityEngine
             foreach (var line in recipe.Skip(1))
             {
                 var colon = line.IndexOf(':');
-                string left = line.Substring(0, colon).Trim(), field = null;
+                string left = line.Substring(0, colon).Trim(), field = null, trigger = null;
                 var items = line.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (left.Contains('@')) { trigger = left.Substring(left.IndexOf('@') + 1); left = left.Substring(0, left.IndexOf('@')); }
                 if (left.Contains('.')) { field = left.Substring(left.IndexOf('.') + 1); left = left.Substring(0, left.IndexOf('.')); }
                 foreach (var path in Expand(left))
                 {
                     var t = root.transform;
                     foreach (var part in path.Split('/'))
                         t = t.Find(part) ?? new GameObject(part).transform.With(c => c.SetParent(t, false));
+                    if (trigger != null) { t.gameObject.GetComponent<Animator>().m_EndEvents[trigger] = items[0]; continue; }
                     if (field == null) { foreach (var n in items) if (t.gameObject.GetComponent(FindComponentType(n)) == null) t.gameObject.AddComponent(FindComponentType(n)); continue; }
                     var one = t.gameObject.GetComponents<Component>().Select(x => new { x, p = x.GetType().GetProperty(field) }).FirstOrDefault(x => x.p != null && typeof(Component).IsAssignableFrom(x.p.PropertyType));
                     if (one != null) { one.p.SetValue(one.x, (items[0].StartsWith("/") ? root.transform : t).Find(items[0]).GetComponent(one.p.PropertyType)); continue; }
                     var c = t.gameObject.GetComponents<Component>().Select(x => new { x, f = x.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) }).First(x => x.f != null);
+                    if (typeof(Component).IsAssignableFrom(c.f.FieldType)) { c.f.SetValue(c.x, (items[0].StartsWith("/") ? root.transform : t).Find(items[0]).GetComponent(c.f.FieldType)); continue; }
                     var et = c.f.FieldType.IsArray ? c.f.FieldType.GetElementType() : c.f.FieldType.GetGenericArguments()[0];
                     var values = items.SelectMany(Expand).Select(n => et == typeof(GameObject) ? (object)t.Find(n).gameObject
                         : typeof(Component).IsAssignableFrom(et) ? t.Find(n).GetComponent(et) : ((Object)Activator.CreateInstance(et, true)).Named(n)).ToList();
