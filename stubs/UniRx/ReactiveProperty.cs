@@ -88,6 +88,7 @@ namespace UniRx
         }
 
         public void Dispose() { _observers.OnCompleted(); }
+        public override string ToString() { return _value == null ? "(null)" : _value.ToString(); }
     }
 
     [Serializable] public class BoolReactiveProperty : ReactiveProperty<bool>
