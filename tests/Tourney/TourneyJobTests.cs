@@ -79,9 +79,9 @@ namespace Tests.Tourney
             var register = (UIPopupTourneyRegisterPc)ManageObjectFacade.PopupManager.Get(PopupStyle.TourneyRegister);
             _f.RunUntil(() => false, 0.1f);
             // A ticket the tourney takes is picked by default; the two toggles are one group, so picking one drops the other.
-            Assert.True(register.TicketToggle.isOn, "the ticket is not offered");
-            register.TicketToggle.isOn = ticket;
-            register.CashToggle.isOn = !ticket;
+            Assert.True(register.TicketToggle.isOn && !register.CashToggle.isOn, "the ticket is not offered alone");
+            if (!ticket) _f.Do("toggle CashToggle");
+            Assert.Equal(ticket, register.TicketToggle.isOn);
             Click(register.RegisterButton);
             Assert.True(_f.RunUntil(() => tourney.IsRegistered.Value), "not registered");
         }

@@ -27,8 +27,9 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                // In a group that allows no switch-off the last toggle on stays on; one turned on turns the others off.
-                if (m_Group != null && IsActive() && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
+                // In a group that allows no switch-off the last toggle on stays on; one turned on turns the others off
+                // (once enabled, i.e. registered in the group).
+                if (m_Group != null && m_Group.m_Toggles.Contains(this) && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
                 {
                     m_IsOn = true;
                     m_Group.NotifyToggleOn(this);
@@ -61,7 +62,7 @@ namespace UnityEngine.UI
     [DisallowMultipleComponent]
     public class ToggleGroup : UIBehaviour
     {
-        readonly List<Toggle> m_Toggles = new List<Toggle>();
+        internal readonly List<Toggle> m_Toggles = new List<Toggle>();
 
         public bool allowSwitchOff { get; set; }
 
