@@ -226,7 +226,8 @@ namespace Tests.Table
             // Each result is the player's net of the hand, so the results add up to nothing.
             Assert.Equal(0, replayed.HandHistoryPlayerViewModels.Sum(p => p.TotalEarnedAmount));
             ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistory).Hide();
-            ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistoryList).Hide();
+            _f.Do("click _closeButton");
+            Assert.False(_f.IsOpen(PopupStyle.HandHistoryList));
             LeaveAll();
         }
 
