@@ -1,0 +1,44 @@
+using Xunit;
+
+namespace Tests.Mobile
+{
+    /// <summary>The mobile build's account jobs (nickname, gifts, options, profile) and buddies, each run a Player process of its own.</summary>
+    public class MobileAccountTests
+    {
+        /// <summary>A new account sets its nickname, takes a gift, changes its password, writes its message and is asked before it quits.</summary>
+        [Fact]
+        public void NicknameGiftPasswordMessageAndLogout()
+        {
+            var output = MobilePlayer.Run("wait 8\ntype InputFieldId guest_user01\ntype InputFieldPassword guest01\nclick LoginButton\nwait 5\n" +
+                "type NickNameField Gusto\nclick ApplyButton\nwait 2\nclick GiftButton\nwait 2\nclick TakeoutButton\nwait 2\nclick View/ButtonClose\nshow\n" +
+                "click OptionButton\nwait 1\nclick ChangePasswordButton\nwait 1\ntype CurrentPasswordField guest01\ntype NewPasswordField secret99\n" +
+                "type ConfirmPasswordField secret99\nclick View/OkButton\nwait 2\nshow\nclick SystemAlert(Clone)/OkButton\nclick View/ButtonClose\n" +
+                "click UserInfo/Button\nwait 1\nclick ButtonEdit\nwait 1\ntype SelfIntroductionField Hello there\nclick ApplyButton\nwait 1\n" +
+                "click View/ButtonClose\nclick UserInfo/Button\nwait 2\nshow\nclick View/ButtonClose\nclick OptionButton\nwait 1\nclick LogoutButton\nshow\n");
+            Assert.Contains("UserInfo/NameText: Gusto", MobilePlayer.Screen(output, 0));
+            Assert.Contains("Balances/ChipText: 15K", MobilePlayer.Screen(output, 0));
+            Assert.Contains("MessageText: PasswordChangeComplete", MobilePlayer.Screen(output, 1));
+            Assert.Contains("View/SelfIntroduction: Hello there", MobilePlayer.Screen(output, 2));
+            Assert.Contains("MessageText: Quit the game?", MobilePlayer.Screen(output, 3));
+        }
+
+        /// <summary>A buddy's chat, a request taken and one declined, a player found and asked, chips given to a buddy from his profile.</summary>
+        [Fact]
+        public void BuddiesChatRequestsSearchAndDonate()
+        {
+            var output = MobilePlayer.Run(MobilePlayer.Login + "click Tab3\nwait 1\nclick TargetObject_0/NickNameText\nwait 1\nshow\n" +
+                "click _buddyChattingView/BackButton\nclick WaitingForAcceptButton\nwait 1\nclick TargetObject_0/AcceptButton\nwait 1\n" +
+                "click TargetObject_0/DeclineButton\nwait 1\nshow\nclick View/BackButton\nclick AddBuddyButton\nwait 1\ntype SearchInput caro\n" +
+                "click View/SearchButton\nwait 1\nclick Player0\nwait 1\nclick View/AddBuddyButton\nwait 1\nshow\nclick UIPopupOnlinePlayers/View/BackButton\n" +
+                "click TargetObject_0/AvatarImage\nwait 1\nclick DonateChipsButton\nwait 1\ntype DonateInputField 5000\n" +
+                "click UIPopupDonateChips/View/OkButton\nshow\nclick SystemAlert(Clone)/OkButton\nwait 2\nshow\n");
+            Assert.Contains("_messageText: Good game, you *****!", MobilePlayer.Screen(output, 0));
+            Assert.Contains("TargetObject_1/NickNameText: Dave", MobilePlayer.Screen(output, 1));
+            Assert.Contains("MessageText: Buddy Declined", MobilePlayer.Screen(output, 1));
+            Assert.Contains("Player0/NickNameText: Carol", MobilePlayer.Screen(output, 2));
+            Assert.Contains("MessageText: Request Buddy", MobilePlayer.Screen(output, 2));
+            Assert.Contains("MessageText: Give 5K to Bob?", MobilePlayer.Screen(output, 3));
+            Assert.DoesNotContain("popup UIPopupDonateChips", MobilePlayer.Screen(output, 4));
+        }
+    }
+}
