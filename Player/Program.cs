@@ -4,6 +4,7 @@ extern alias server;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -26,10 +27,11 @@ namespace Player
 {
     public static class Host
     {
-        const string Usage = "usage: Player (--standin | --server IP:PORT --platform http://IP:PORT/api/v2) [--version TwoacePc|TwoaceM] [--log]\n" +
-                             "commands: click NAME | type NAME TEXT | toggle NAME | select NAME INDEX | show | wait SECONDS | quit";
+        const string Usage = "usage: Player (--standin | --server IP:PORT --platform http://IP:PORT/api/v2) [--version TwoacePc|TwoaceM] [--brand NAME] [--log]\n" +
+                             "commands: click NAME | type NAME TEXT | toggle NAME | select NAME INDEX | scroll NAME POSITION | show | wait SECONDS | quit";
         static string s_Server, s_PlatformApiUrl;
         static ProjectVersion s_Version;
+        static LoginBrandType? s_Brand;
 
         /// <summary>Registers the scenes the code loads, each with the root components it holds.</summary>
         public static void Setup(string server, string platformApiUrl, ProjectVersion version)
@@ -59,6 +61,7 @@ namespace Player
             var env = Root("ServiceEnvironment", typeof(ServiceEnvironmentScript)).GetComponent<ServiceEnvironmentScript>();
             env.Environment = ServerEnvironmentType.Custom;
             env.ProjectVersion = s_Version;
+            if (s_Brand != null) env.LoginBrandType = s_Brand.Value;
             env.PlatformApiUrl = s_PlatformApiUrl;
             env.PlatformUrl = s_PlatformApiUrl.Split(new[] { "api" }, StringSplitOptions.None)[0];
             env.GameServerAddresses = new[] { s_Server };
@@ -128,6 +131,14 @@ namespace Player
                     if (tmpDropdown == null) break;
                     tmpDropdown.value = index;
                     return "";
+                case "scroll":
+                    float to;
+                    if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out to)) return Usage + "\n";
+                    var scroll = Find<ScrollRect>(name);
+                    if (scroll == null) break;
+                    // 0 shows the first rows (top, or left), 1 the last; the lists follow through onValueChanged.
+                    if (scroll.vertical) scroll.verticalNormalizedPosition = 1 - to; else scroll.horizontalNormalizedPosition = to;
+                    return "";
                 case "show": return Show();
                 default: return Usage + "\n";
             }
@@ -146,7 +157,8 @@ namespace Player
             {
                 string text = c is Text t ? t.text : c is TMP_Text tmp ? tmp.text : c is InputField f ? f.text : c is TMP_InputField tf ? tf.text
                     : c is Toggle tg ? (tg.isOn ? "on" : "off") : c is Dropdown d ? d.value.ToString()
-                    : c is TMP_Dropdown td ? td.value.ToString() : c is IPointerClickHandler ? "" : null;
+                    : c is TMP_Dropdown td ? td.value.ToString() : c is IPointerClickHandler ? ""
+                    : c is ScrollRect sr ? (sr.vertical ? 1 - sr.verticalNormalizedPosition : sr.horizontalNormalizedPosition).ToString("0.##", CultureInfo.InvariantCulture) : null;
                 if (text == null || (text == "" && !(c is IPointerClickHandler)) || Hidden(c.transform)) continue;
                 shown.Add((c, "/" + PathOf(c.transform), text));
             }
@@ -173,7 +185,12 @@ namespace Player
             string server = Option(args, "--server", null), platform = Option(args, "--platform", null);
             if (args.Contains("--standin")) StartStandIn(out server, out platform);
             ProjectVersion version;
-            if (server == null || platform == null || !Enum.TryParse(Option(args, "--version", "TwoacePc"), out version)) { Console.Error.WriteLine(Usage); return 2; }
+            LoginBrandType brand = 0;
+            if (server == null || platform == null || !Enum.TryParse(Option(args, "--version", "TwoacePc"), out version)
+                || (args.Contains("--brand") && !Enum.TryParse(Option(args, "--brand", ""), out brand))) { Console.Error.WriteLine(Usage); return 2; }
+            if (args.Contains("--brand")) s_Brand = brand;
+            // The mobile build runs as on a phone.
+            if (version == ProjectVersion.TwoaceM) Application.platform = RuntimePlatform.Android;
             UnityEngine.Debug.WriteToConsole = args.Contains("--log");
             if (!args.Contains("--log"))
                 Application.logMessageReceivedThreaded += (text, stack, type) => { if (type != LogType.Log && type != LogType.Warning) Console.Error.WriteLine(type + ": " + text); };
@@ -192,7 +209,7 @@ namespace Player
                 var a = line.Trim().Split(' ');
                 if (a[0] == "quit") return true;
                 float seconds;
-                if (a[0] == "wait" && a.Length > 1 && float.TryParse(a[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) resume = Time.realtimeSinceStartup + seconds;
+                if (a[0] == "wait" && a.Length > 1 && float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) resume = Time.realtimeSinceStartup + seconds;
                 else Console.Write(Do(line));
                 return false;
             });
