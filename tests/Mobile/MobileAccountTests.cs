@@ -5,21 +5,24 @@ namespace Tests.Mobile
     /// <summary>The mobile build's account jobs (nickname, gifts, options, profile) and buddies, each run a Player process of its own.</summary>
     public class MobileAccountTests
     {
-        /// <summary>A new account sets its nickname, takes a gift, changes its password, writes its message and is asked before it quits.</summary>
+        /// <summary>A new account sets its nickname, takes a gift, buys chips with rubies in the shop, changes its password, writes its message and is asked before it quits.</summary>
         [Fact]
-        public void NicknameGiftPasswordMessageAndLogout()
+        public void NicknameGiftShopPasswordMessageAndLogout()
         {
             var output = MobilePlayer.Run("wait 8\ntype InputFieldId guest_user01\ntype InputFieldPassword guest01\nclick LoginButton\nwait 5\n" +
                 "type NickNameField Gusto\nclick ApplyButton\nwait 2\nclick GiftButton\nwait 2\nclick TakeoutButton\nwait 2\nclick View/ButtonClose\nshow\n" +
+                "click Tab1\nwait 1\nclick ShopItem\nwait 1\nclick View/ButtonOk\nwait 2\nshow\nclick _buttonOk\nclick Tab0\nwait 1\n" +
                 "click OptionButton\nwait 1\nclick ChangePasswordButton\nwait 1\ntype CurrentPasswordField guest01\ntype NewPasswordField secret99\n" +
                 "type ConfirmPasswordField secret99\nclick View/OkButton\nwait 2\nshow\nclick SystemAlert(Clone)/OkButton\nclick View/ButtonClose\n" +
                 "click UserInfo/Button\nwait 1\nclick ButtonEdit\nwait 1\ntype SelfIntroductionField Hello there\nclick ApplyButton\nwait 1\n" +
                 "click View/ButtonClose\nclick UserInfo/Button\nwait 2\nshow\nclick View/ButtonClose\nclick OptionButton\nwait 1\nclick LogoutButton\nshow\n");
             Assert.Contains("UserInfo/NameText: Gusto", MobilePlayer.Screen(output, 0));
             Assert.Contains("Balances/ChipText: 15K", MobilePlayer.Screen(output, 0));
-            Assert.Contains("MessageText: PasswordChangeComplete", MobilePlayer.Screen(output, 1));
-            Assert.Contains("View/SelfIntroduction: Hello there", MobilePlayer.Screen(output, 2));
-            Assert.Contains("MessageText: Quit the game?", MobilePlayer.Screen(output, 3));
+            Assert.Contains("_textDesc: Exchange complete.", MobilePlayer.Screen(output, 1));
+            Assert.Contains("Balances/ChipText: 65K", MobilePlayer.Screen(output, 1));
+            Assert.Contains("MessageText: PasswordChangeComplete", MobilePlayer.Screen(output, 2));
+            Assert.Contains("View/SelfIntroduction: Hello there", MobilePlayer.Screen(output, 3));
+            Assert.Contains("MessageText: Quit the game?", MobilePlayer.Screen(output, 4));
         }
 
         /// <summary>A buddy's chat, a request taken and one declined, a player found and asked, chips given to a buddy from his profile.</summary>
