@@ -25,16 +25,19 @@ namespace Tests.Mobile
             Assert.Contains("MessageText: Quit the game?", MobilePlayer.Screen(output, 4));
         }
 
-        /// <summary>A buddy's chat, a request taken and one declined, a player found and asked, chips given to a buddy from his profile.</summary>
+        /// <summary>A buddy's chat, a request taken and one declined, a player found and asked, chips given to a buddy from his profile; at a table, the time alarm and loss limits.</summary>
         [Fact]
-        public void BuddiesChatRequestsSearchAndDonate()
+        public void BuddiesChatRequestsSearchDonateThenTimeAlarmAndLossLimits()
         {
             var output = MobilePlayer.Run(MobilePlayer.Login + "click Tab3\nwait 1\nclick TargetObject_0/NickNameText\nwait 1\nshow\n" +
                 "click _buddyChattingView/BackButton\nclick WaitingForAcceptButton\nwait 1\nclick TargetObject_0/AcceptButton\nwait 1\n" +
                 "click TargetObject_0/DeclineButton\nwait 1\nshow\nclick View/BackButton\nclick AddBuddyButton\nwait 1\ntype SearchInput caro\n" +
                 "click View/SearchButton\nwait 1\nclick Player0\nwait 1\nclick View/AddBuddyButton\nwait 1\nshow\nclick UIPopupOnlinePlayers/View/BackButton\n" +
                 "click TargetObject_0/AvatarImage\nwait 1\nclick DonateChipsButton\nwait 1\ntype DonateInputField 5000\n" +
-                "click UIPopupDonateChips/View/OkButton\nshow\nclick SystemAlert(Clone)/OkButton\nwait 2\nshow\n");
+                "click UIPopupDonateChips/View/OkButton\nshow\nclick SystemAlert(Clone)/OkButton\nwait 2\nshow\n" +
+                "click Tab0\nwait 1\nclick HoldemButton\nwait 2\nclick TargetObject_2/JoinButton\nwait 3\nclick UIPopupBuyIn/OkButton\nwait 2\n" +
+                "click GameTableMenu/AlrimiButton\nwait 1\ntoggle View/Alrimi30Min\nclick UIPopupTimeAlrimi/View/OkButton\nwait 1\n" +
+                "click GameTableMenu/AlrimiButton\nwait 1\nshow\nclick UIPopupTimeAlrimi/View/CloseButton\nclick GameTableMenu/LossLimitsButton\nwait 2\nshow\n");
             Assert.Contains("_messageText: Good game, you *****!", MobilePlayer.Screen(output, 0));
             Assert.Contains("TargetObject_1/NickNameText: Dave", MobilePlayer.Screen(output, 1));
             Assert.Contains("MessageText: Buddy Declined", MobilePlayer.Screen(output, 1));
@@ -42,6 +45,9 @@ namespace Tests.Mobile
             Assert.Contains("MessageText: Request Buddy", MobilePlayer.Screen(output, 2));
             Assert.Contains("MessageText: Give 5K to Bob?", MobilePlayer.Screen(output, 3));
             Assert.DoesNotContain("popup UIPopupDonateChips", MobilePlayer.Screen(output, 4));
+            // The time alarm and loss limits: on the mobile build in the table's menu.
+            Assert.Contains("View/Alrimi30Min: on", MobilePlayer.Screen(output, 5));
+            Assert.Contains("_lossLimitsView/OneDayLimitValueChargeNum: 100K", MobilePlayer.Screen(output, 6));
         }
     }
 }
