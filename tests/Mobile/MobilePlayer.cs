@@ -8,7 +8,7 @@ namespace Tests.Mobile
 {
     static class MobilePlayer
     {
-        public const string Login = "wait 8\ntype InputFieldId alice\ntype InputFieldPassword alice123\nclick LoginButton\nwait 5\n";
+        public const string LogIn = "wait 8\ntype InputFieldId alice\ntype InputFieldPassword alice123\nclick LoginButton\nwait 5\n";
 
         public static string Run(string script)
         {

@@ -1,0 +1,57 @@
+using System;
+using Xunit;
+using static Tests.Mobile.MobilePlayer;
+
+namespace Tests.Mobile
+{
+    /// <summary>The mobile build's jobs, a few to a Player process of their own, each started from the login as a user does.</summary>
+    public class MobileJobTests
+    {
+        /// <summary>The lobby shows the hero and the balance, and its five tabs bring up the shop, tourney, buddy and private table pages.</summary>
+        [Fact]
+        public void LobbyShowsTheHeroAndEachTabItsPage()
+        {
+            var output = Run(LogIn + "show\nclick Tab1\nwait 1\nshow\nclick Tab2\nwait 1\nshow\nclick Tab3\nwait 1\nshow\nclick Tab4\nwait 1\nshow\n");
+            Assert.Contains("UserInfo/NameText: Alice", Screen(output, 0));
+            Assert.Contains("Balances/ChipText: 100K", Screen(output, 0));
+            Assert.Contains("ItemNameText: 10,000 Chips", Screen(output, 1));
+            Assert.Contains("BrandNameText: Daily Freeroll", Screen(output, 2));
+            Assert.Contains("NickNameText: Bob", Screen(output, 3));
+            Assert.Contains("TableNameText: Alice Home Game", Screen(output, 4));
+            Assert.DoesNotContain("BrandNameText", Screen(output, 4));
+        }
+
+        /// <summary>A new account signs up, logs in and is asked its nickname; once set, the lobby gets its data (the tourney list).</summary>
+        [Fact]
+        public void ANewAccountSetsItsNicknameAndGetsTheLobby()
+        {
+            var mail = "m" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            var output = Run("wait 8\nclick NewAccountButton\nwait 1\ntype EmailField " + mail + "\ntype PasswordField abc12345\ntype ConfirmPasswordField abc12345\nwait 1\nclick OkButton\nwait 3\n"
+                             + "click OkButton\nwait 1\ntype InputFieldPassword abc12345\nclick LoginButton\nwait 5\nshow\ntype NickNameField Neoman\nclick ApplyButton\nwait 3\nclick Tab2\nwait 1\nshow\n");
+            Assert.Contains("popup UIPopupPersonalSetting", Screen(output, 0));
+            Assert.Contains("NickNameField/Error: NICKNAME_LENGTH_NOT_SATISFIABLE", Screen(output, 0));
+            Assert.DoesNotContain("popup UIPopupPersonalSetting", Screen(output, 1));
+            Assert.Contains("BrandNameText: Daily Freeroll", Screen(output, 1));
+        }
+
+        /// <summary>
+        /// The cash list, a 9-seat table joined with its buy-in and a hand played (folded); the table menu's last hand and hand
+        /// rows, then a second table added from the menu: both tables open.
+        /// </summary>
+        [Fact]
+        public void CashTableBuyInHandLastHandAndASecondTable()
+        {
+            var output = Run(LogIn + "click HoldemButton\nwait 2\nshow\nclick HoldemTableMediator/MacauTableScrollView/TargetObject_1/JoinButton\nwait 3\nclick OkButton\nwait 12\nshow\n"
+                             + "click Fold\nwait 6\nclick GameTableMenu/LsstHandButton\nwait 2\nshow\nclick UIPopupHandHistory/_closeButton\nclick GameTableMenu/AddTableButton\nwait 2\n"
+                             + "click HoldemTableMediator/MacauTableScrollView/TargetObject_2/JoinButton\nwait 3\nclick OkButton\nwait 3\nshow\n");
+            Assert.Contains("TargetObject_1/TableName: NL Hold'em 5/10 1", Screen(output, 0));
+            Assert.Contains("MainHud_Hero_9/NickName: Alice", Screen(output, 1));
+            Assert.Contains("ActionButtonView/Fold", Screen(output, 1));
+            Assert.Contains("popup UIPopupHandHistory", Screen(output, 2));
+            Assert.Contains("UIPopupHandHistory/_tableName: NL Hold'em 5/10 1", Screen(output, 2));
+            Assert.Contains("HandHistorySimpleList/TargetObject_0/WinnerNickName", Screen(output, 2));
+            Assert.Contains("Tab0/OpenedTableButton(Clone)/TableName: NL Hold'em 5/10 1", Screen(output, 3));
+            Assert.Contains("Tab1/OpenedTableButton(Clone)/TableName: NL Hold'em 1/2 1", Screen(output, 3));
+        }
+    }
+}
