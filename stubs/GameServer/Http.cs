@@ -174,7 +174,8 @@ namespace GameServer
                     MaintenanceStartTime = past, MaintenanceEndTime = past.AddHours(2), SystemMaintenanceStartTime = past, SystemMaintenanceEndTime = past.AddHours(2),
                     DisplayName = "Weltador Poker", AppName = "Weltador Poker", EnableAffiliateCode = true, CountryCodeSet = "en,ko",
                 },
-                Notices = new[] { notice(1, "Welcome to the tables", "Cash games run around the clock.", "Home", false), notice(2, "Hourly Turbo", "Registration is open.", "Tourney", true) },
+                Notices = new[] { notice(1, "Welcome to the tables", "Cash games run around the clock.", "Home", false), notice(2, "Hourly Turbo", "Registration is open.", "Tourney", true),
+                    notice(3, "Chips on sale", "Every chip pack comes with a bonus.", "Shop", false) },
                 Banners = new[]
                 {
                     new { Id = 1, Title = "Shop", ImageUrl = file("banner_1.png"), UpdatedAt = past, ActionParam = "type=Shop", ActionType = "Page" },

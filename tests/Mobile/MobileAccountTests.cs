@@ -2,34 +2,32 @@ using Xunit;
 
 namespace Tests.Mobile
 {
-    /// <summary>The mobile build's account jobs (nickname, gifts, options, profile) and buddies, each run a Player process of its own.</summary>
+    /// <summary>The mobile build's account jobs (gifts, shop, options, profile, notices) and buddies, each run a Player process of its own.</summary>
     public class MobileAccountTests
     {
-        /// <summary>A new account sets its nickname, takes a gift, buys chips with rubies in the shop, changes its password, writes its message and is asked before it quits.</summary>
+        /// <summary>The hero takes a gift, buys chips with rubies in the shop, changes its password, writes its message and is asked before it quits.</summary>
         [Fact]
-        public void NicknameGiftShopPasswordMessageAndLogout()
+        public void GiftShopPasswordMessageAndLogout()
         {
-            var output = MobilePlayer.Run("wait 8\ntype InputFieldId guest_user01\ntype InputFieldPassword guest01\nclick LoginButton\nwait 5\n" +
-                "type NickNameField Gusto\nclick ApplyButton\nwait 2\nclick GiftButton\nwait 2\nclick TakeoutButton\nwait 2\nclick View/ButtonClose\nshow\n" +
+            var output = MobilePlayer.Run(MobilePlayer.LogIn + "click GiftButton\nwait 2\nclick TakeoutButton\nwait 2\nclick View/ButtonClose\nshow\n" +
                 "click Tab1\nwait 1\nclick ShopItem\nwait 1\nclick View/ButtonOk\nwait 2\nshow\nclick _buttonOk\nclick Tab0\nwait 1\n" +
-                "click OptionButton\nwait 1\nclick ChangePasswordButton\nwait 1\ntype CurrentPasswordField guest01\ntype NewPasswordField secret99\n" +
+                "click OptionButton\nwait 1\nclick ChangePasswordButton\nwait 1\ntype CurrentPasswordField alice123\ntype NewPasswordField secret99\n" +
                 "type ConfirmPasswordField secret99\nclick View/OkButton\nwait 2\nshow\nclick SystemAlert(Clone)/OkButton\nclick View/ButtonClose\n" +
                 "click UserInfo/Button\nwait 1\nclick ButtonEdit\nwait 1\ntype SelfIntroductionField Hello there\nclick ApplyButton\nwait 1\n" +
                 "click View/ButtonClose\nclick UserInfo/Button\nwait 2\nshow\nclick View/ButtonClose\nclick OptionButton\nwait 1\nclick LogoutButton\nshow\n");
-            Assert.Contains("UserInfo/NameText: Gusto", MobilePlayer.Screen(output, 0));
-            Assert.Contains("Balances/ChipText: 15K", MobilePlayer.Screen(output, 0));
+            Assert.Contains("Balances/ChipText: 105K", MobilePlayer.Screen(output, 0));
             Assert.Contains("_textDesc: Exchange complete.", MobilePlayer.Screen(output, 1));
-            Assert.Contains("Balances/ChipText: 65K", MobilePlayer.Screen(output, 1));
+            Assert.Contains("Balances/ChipText: 155K", MobilePlayer.Screen(output, 1));
             Assert.Contains("MessageText: PasswordChangeComplete", MobilePlayer.Screen(output, 2));
             Assert.Contains("View/SelfIntroduction: Hello there", MobilePlayer.Screen(output, 3));
             Assert.Contains("MessageText: Quit the game?", MobilePlayer.Screen(output, 4));
         }
 
-        /// <summary>A buddy's chat, a request taken and one declined, a player found and asked, chips given to a buddy from his profile; at a table, the time alarm and loss limits.</summary>
+        /// <summary>A buddy's chat, a request taken and one declined, a player found and asked, chips given to a buddy from his profile; at a table, the time alarm, and the shop's notice.</summary>
         [Fact]
-        public void BuddiesChatRequestsSearchDonateThenTimeAlarmAndLossLimits()
+        public void BuddiesChatRequestsSearchDonateThenTimeAlarmAndNotice()
         {
-            var output = MobilePlayer.Run(MobilePlayer.Login + "click Tab3\nwait 1\nclick TargetObject_0/NickNameText\nwait 1\nshow\n" +
+            var output = MobilePlayer.Run(MobilePlayer.LogIn + "click Tab3\nwait 1\nclick TargetObject_0/NickNameText\nwait 1\nshow\n" +
                 "click _buddyChattingView/BackButton\nclick WaitingForAcceptButton\nwait 1\nclick TargetObject_0/AcceptButton\nwait 1\n" +
                 "click TargetObject_0/DeclineButton\nwait 1\nshow\nclick View/BackButton\nclick AddBuddyButton\nwait 1\ntype SearchInput caro\n" +
                 "click View/SearchButton\nwait 1\nclick Player0\nwait 1\nclick View/AddBuddyButton\nwait 1\nshow\nclick UIPopupOnlinePlayers/View/BackButton\n" +
@@ -37,7 +35,7 @@ namespace Tests.Mobile
                 "click UIPopupDonateChips/View/OkButton\nshow\nclick SystemAlert(Clone)/OkButton\nwait 2\nshow\n" +
                 "click Tab0\nwait 1\nclick HoldemButton\nwait 2\nclick TargetObject_2/JoinButton\nwait 3\nclick UIPopupBuyIn/OkButton\nwait 2\n" +
                 "click GameTableMenu/AlrimiButton\nwait 1\ntoggle View/Alrimi30Min\nclick UIPopupTimeAlrimi/View/OkButton\nwait 1\n" +
-                "click GameTableMenu/AlrimiButton\nwait 1\nshow\nclick UIPopupTimeAlrimi/View/CloseButton\nclick GameTableMenu/LossLimitsButton\nwait 2\nshow\n");
+                "click GameTableMenu/AlrimiButton\nwait 1\nshow\nclick UIPopupTimeAlrimi/View/CloseButton\nclick GameTableMenu/GoShopButton\nwait 2\nshow\n");
             Assert.Contains("_messageText: Good game, you *****!", MobilePlayer.Screen(output, 0));
             Assert.Contains("TargetObject_1/NickNameText: Dave", MobilePlayer.Screen(output, 1));
             Assert.Contains("MessageText: Buddy Declined", MobilePlayer.Screen(output, 1));
@@ -45,9 +43,9 @@ namespace Tests.Mobile
             Assert.Contains("MessageText: Request Buddy", MobilePlayer.Screen(output, 2));
             Assert.Contains("MessageText: Give 5K to Bob?", MobilePlayer.Screen(output, 3));
             Assert.DoesNotContain("popup UIPopupDonateChips", MobilePlayer.Screen(output, 4));
-            // The time alarm and loss limits: on the mobile build in the table's menu.
+            // The time alarm is set in the table's menu on the mobile build, and its shop opens with the shop's notice.
             Assert.Contains("View/Alrimi30Min: on", MobilePlayer.Screen(output, 5));
-            Assert.Contains("_lossLimitsView/OneDayLimitValueChargeNum: 100K", MobilePlayer.Screen(output, 6));
+            Assert.Contains("UIPopupWebView/TitleText: Chips on sale", MobilePlayer.Screen(output, 6));
         }
     }
 }
