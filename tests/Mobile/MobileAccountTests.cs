@@ -5,22 +5,26 @@ namespace Tests.Mobile
     /// <summary>The mobile build's account jobs (gifts, shop, options, profile, notices) and buddies, each run a Player process of its own.</summary>
     public class MobileAccountTests
     {
-        /// <summary>The hero takes a gift, buys chips with rubies in the shop, changes its password, writes its message and is asked before it quits.</summary>
+        /// <summary>The hero takes a gift; in the shop a store purchase is answered unpaid and credits nothing, chips bought with rubies are credited; it changes its password, writes its message and is asked before it quits.</summary>
         [Fact]
-        public void GiftShopPasswordMessageAndLogout()
+        public void GiftStoreAndRubyPurchasePasswordMessageAndLogout()
         {
             var output = MobilePlayer.Run(MobilePlayer.LogIn + "click GiftButton\nwait 2\nclick TakeoutButton\nwait 2\nclick View/ButtonClose\nshow\n" +
-                "click Tab1\nwait 1\nclick ShopItem\nwait 1\nclick View/ButtonOk\nwait 2\nshow\nclick _buttonOk\nclick Tab0\nwait 1\n" +
+                "click Tab1\nwait 1\nclick CurrencySimbolText\nwait 1\nclick View/ButtonOk\nwait 2\nshow\nclick SystemAlert(Clone)/OkButton\n" +
+                "click ItemNameText\nwait 1\nclick View/ButtonOk\nwait 2\nshow\nclick _buttonOk\nclick Tab0\nwait 1\n" +
                 "click OptionButton\nwait 1\nclick ChangePasswordButton\nwait 1\ntype CurrentPasswordField alice123\ntype NewPasswordField secret99\n" +
                 "type ConfirmPasswordField secret99\nclick View/OkButton\nwait 2\nshow\nclick SystemAlert(Clone)/OkButton\nclick View/ButtonClose\n" +
                 "click UserInfo/Button\nwait 1\nclick ButtonEdit\nwait 1\ntype SelfIntroductionField Hello there\nclick ApplyButton\nwait 1\n" +
-                "click View/ButtonClose\nclick UserInfo/Button\nwait 2\nshow\nclick View/ButtonClose\nclick OptionButton\nwait 1\nclick LogoutButton\nshow\n");
+                "click View/ButtonClose\nclick UserInfo/Button\nwait 2\nshow\nclick View/ButtonClose\nclick OptionButton\nwait 1\nclick LogoutButton\nshow\n", "--brand calmevik_glb");
             Assert.Contains("Balances/ChipText: 105K", MobilePlayer.Screen(output, 0));
-            Assert.Contains("_textDesc: Exchange complete.", MobilePlayer.Screen(output, 1));
-            Assert.Contains("Balances/ChipText: 155K", MobilePlayer.Screen(output, 1));
-            Assert.Contains("MessageText: PasswordChangeComplete", MobilePlayer.Screen(output, 2));
-            Assert.Contains("View/SelfIntroduction: Hello there", MobilePlayer.Screen(output, 3));
-            Assert.Contains("MessageText: Quit the game?", MobilePlayer.Screen(output, 4));
+            // A brand with store billing on Android (calmevik_glb): the store's tile goes to the billing stand-in.
+            Assert.Contains("MessageText: BILLING_RESPONSE_RESULT_USER_CANCELED", MobilePlayer.Screen(output, 1));
+            Assert.Contains("Balances/ChipText: 105K", MobilePlayer.Screen(output, 1));
+            Assert.Contains("_textDesc: Exchange complete.", MobilePlayer.Screen(output, 2));
+            Assert.Contains("Balances/ChipText: 155K", MobilePlayer.Screen(output, 2));
+            Assert.Contains("MessageText: PasswordChangeComplete", MobilePlayer.Screen(output, 3));
+            Assert.Contains("View/SelfIntroduction: Hello there", MobilePlayer.Screen(output, 4));
+            Assert.Contains("MessageText: Quit the game?", MobilePlayer.Screen(output, 5));
         }
 
         /// <summary>A buddy's chat, a request taken and one declined, a player found and asked, chips given to a buddy from his profile; at a table, the time alarm, and the shop's notice.</summary>

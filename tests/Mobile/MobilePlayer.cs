@@ -10,9 +10,9 @@ namespace Tests.Mobile
     {
         public const string LogIn = "wait 8\ntype InputFieldId alice\ntype InputFieldPassword alice123\nclick LoginButton\nwait 5\n";
 
-        public static string Run(string script)
+        public static string Run(string script, string options = "")
         {
-            var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" --standin --version TwoaceM")
+            var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" --standin --version TwoaceM " + options)
                 { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             start.Environment["UNITY_PERSISTENT_DATA_PATH"] = Directory.CreateTempSubdirectory("poker-mobile").FullName;
             using (var p = Process.Start(start))
