@@ -67,5 +67,41 @@ namespace Tests.Mobile
             Assert.Contains("popup UIPopupGameTableMain", Screen(output, 0));
             Assert.DoesNotContain("popup UIPopupGameTableMain", Screen(output, 1));
         }
+
+        /// <summary>The tourney page: a tourney's info, registered with chips (its player count goes up), then unregistered.</summary>
+        [Fact]
+        public void TourneyInfoRegisterAndUnregister()
+        {
+            var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
+                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\nshow\n");
+            Assert.Contains("TourneyInfoView/NameText: Hourly Turbo", Screen(output, 0));
+            Assert.Contains("TargetObject_4/PlayersText: 1", Screen(output, 1));
+            Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 1));
+            Assert.Contains("TargetObject_4/PlayersText: 0", Screen(output, 2));
+            Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton", Screen(output, 2));
+        }
+
+        /// <summary>
+        /// Private tables: one created, a search (typed with Return, then the button: the first reply comes before the page
+        /// has switched to search and is dropped), a table's detail from its row, entered, and its host settings beside the table; then the
+        /// practice table with its buy-in.
+        /// </summary>
+        [Fact]
+        public void PrivateTablesCreateSearchDetailHostSettingsAndPractice()
+        {
+            var output = Run(LogIn + "click Tab4\nwait 2\nclick PrivateListView/CreateButton\nwait 2\ntype PrivateTableSetting(Clone)/TitleInput Friday Club\n"
+                             + "click PrivateTableSetting(Clone)/CloseAndCreateButton\nwait 3\nshow\ntype PrivateListView/SearchInput Invite\nwait 1\nclick PrivateListView/SearchButton\nwait 2\nshow\n"
+                             + "click PrivateListView/SearchCancelButton\nwait 2\nclick NormalListView/TargetObject_4\nwait 2\nshow\nclick View/BlueButton\nwait 4\n"
+                             + "click GameTableScrollButtonView/LeftMenuButton\nwait 2\nshow\nclick GameTableMenu/GoHomeButton\nwait 2\nclick Tab0\nwait 1\nclick Home/DumpTableButton\nwait 6\nshow\n");
+            Assert.Contains("TableNameText: Friday Club", Screen(output, 0));
+            Assert.Contains("TargetObject_0/TableNameText: Bob Invite Table", Screen(output, 1));
+            Assert.DoesNotContain("TableNameText: Friday Club", Screen(output, 1));
+            Assert.Contains("popup UIPopupPrivateTableDetail", Screen(output, 2));
+            Assert.Contains("View/TitleText: Alice Home Game", Screen(output, 2));
+            Assert.Contains("Table/_titleText: Alice Home Game", Screen(output, 3));
+            Assert.Contains("PrivateTableSetting(Clone)/TitleInput: Alice Home Game", Screen(output, 3));
+            Assert.Contains("Table/_titleText: DumpTableName", Screen(output, 4));
+            Assert.Contains("popup UIPopupBuyIn", Screen(output, 4));
+        }
     }
 }
