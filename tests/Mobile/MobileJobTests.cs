@@ -103,5 +103,27 @@ namespace Tests.Mobile
             Assert.Contains("Table/_titleText: DumpTableName", Screen(output, 4));
             Assert.Contains("popup UIPopupBuyIn", Screen(output, 4));
         }
+
+        /// <summary>
+        /// Buddies: a request accepted, a player found among the online players and opened, a buddy's chat from its row, and
+        /// chips donated from the buddy's profile (its avatar).
+        /// </summary>
+        [Fact]
+        public void BuddiesAcceptSearchChatAndDonate()
+        {
+            var output = Run(LogIn + "click Tab3\nwait 2\nclick BuddyListView/WaitingForAcceptButton\nwait 2\nclick TargetObject_0/AcceptButton\nwait 2\n"
+                             + "click UIPopupWaitingForAcceptBuddy/View/BackButton\nwait 1\nshow\nclick BuddyListView/AddBuddyButton\nwait 2\ntype View/SearchInput Car\nwait 2\nclick Player0\nwait 2\nshow\n"
+                             + "click UIPopupOtherProfile/View/CloseButton\nclick UIPopupOnlinePlayers/View/BackButton\nwait 1\nclick NormalListView/TargetObject_0\nwait 2\nshow\n"
+                             + "click _buddyChattingView/BackButton\nwait 1\nclick NormalListView/TargetObject_0/AvatarImage\nwait 2\nclick View/DonateChipsButton\nwait 2\n"
+                             + "type View/DonateInputField 500\nclick UIPopupDonateChips/View/OkButton\nwait 1\nshow\nclick SystemAlert(Clone)/OkButton\nwait 2\nshow\n");
+            Assert.Contains("BuddyListView/BuddyCountText: 2/100", Screen(output, 0));
+            Assert.Contains("TargetObject_1/NickNameText: Dave", Screen(output, 0));
+            Assert.Contains("Player0/NickNameText: Carol", Screen(output, 1));
+            Assert.Contains("View/UserNameText: Carol", Screen(output, 1));
+            Assert.Contains("popup UIPopupBuddyChatting", Screen(output, 2));
+            Assert.Contains("_messageText: Good game, you *****!", Screen(output, 2));
+            Assert.Contains("MessageText: Give 500 to Bob?", Screen(output, 3));
+            Assert.DoesNotContain("popup UIPopupDonateChips", Screen(output, 4));
+        }
     }
 }
