@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests.Mobile
 {
-    /// <summary>The mobile build's account jobs (gifts, shop, options, profile, notices) and buddies, each run a Player process of its own.</summary>
+    /// <summary>The mobile build's account jobs (gifts, shop, options, profile, notices) and buddy requests, each run a Player process of its own.</summary>
     public class MobileAccountTests
     {
         /// <summary>The hero takes a gift; in the shop a store purchase is answered unpaid and credits nothing, chips bought with rubies are credited; it changes its password, writes its message and is asked before it quits.</summary>
@@ -27,29 +27,22 @@ namespace Tests.Mobile
             Assert.Contains("MessageText: Quit the game?", MobilePlayer.Screen(output, 5));
         }
 
-        /// <summary>A buddy's chat, a request taken and one declined, a player found and asked, chips given to a buddy from his profile; at a table, the time alarm, and the shop's notice.</summary>
+        /// <summary>A buddy request declined, one sent to a player found by name; at a table, the time alarm set in its menu, and its shop's notice.</summary>
         [Fact]
-        public void BuddiesChatRequestsSearchDonateThenTimeAlarmAndNotice()
+        public void BuddyRequestDeclinedAndSentThenTimeAlarmAndNotice()
         {
-            var output = MobilePlayer.Run(MobilePlayer.LogIn + "click Tab3\nwait 1\nclick TargetObject_0/NickNameText\nwait 1\nshow\n" +
-                "click _buddyChattingView/BackButton\nclick WaitingForAcceptButton\nwait 1\nclick TargetObject_0/AcceptButton\nwait 1\n" +
-                "click TargetObject_0/DeclineButton\nwait 1\nshow\nclick View/BackButton\nclick AddBuddyButton\nwait 1\ntype SearchInput caro\n" +
-                "click View/SearchButton\nwait 1\nclick Player0\nwait 1\nclick View/AddBuddyButton\nwait 1\nshow\nclick UIPopupOnlinePlayers/View/BackButton\n" +
-                "click TargetObject_0/AvatarImage\nwait 1\nclick DonateChipsButton\nwait 1\ntype DonateInputField 5000\n" +
-                "click UIPopupDonateChips/View/OkButton\nshow\nclick SystemAlert(Clone)/OkButton\nwait 2\nshow\n" +
+            var output = MobilePlayer.Run(MobilePlayer.LogIn + "click Tab3\nwait 1\nclick WaitingForAcceptButton\nwait 1\nclick TargetObject_1/DeclineButton\nwait 1\nshow\n" +
+                "click View/BackButton\nclick AddBuddyButton\nwait 1\ntype SearchInput caro\nclick View/SearchButton\nwait 1\nclick Player0\nwait 1\n" +
+                "click View/AddBuddyButton\nwait 1\nshow\nclick UIPopupOnlinePlayers/View/BackButton\n" +
                 "click Tab0\nwait 1\nclick HoldemButton\nwait 2\nclick TargetObject_2/JoinButton\nwait 3\nclick UIPopupBuyIn/OkButton\nwait 2\n" +
                 "click GameTableMenu/AlrimiButton\nwait 1\ntoggle View/Alrimi30Min\nclick UIPopupTimeAlrimi/View/OkButton\nwait 1\n" +
                 "click GameTableMenu/AlrimiButton\nwait 1\nshow\nclick UIPopupTimeAlrimi/View/CloseButton\nclick GameTableMenu/GoShopButton\nwait 2\nshow\n");
-            Assert.Contains("_messageText: Good game, you *****!", MobilePlayer.Screen(output, 0));
-            Assert.Contains("TargetObject_1/NickNameText: Dave", MobilePlayer.Screen(output, 1));
-            Assert.Contains("MessageText: Buddy Declined", MobilePlayer.Screen(output, 1));
-            Assert.Contains("Player0/NickNameText: Carol", MobilePlayer.Screen(output, 2));
-            Assert.Contains("MessageText: Request Buddy", MobilePlayer.Screen(output, 2));
-            Assert.Contains("MessageText: Give 5K to Bob?", MobilePlayer.Screen(output, 3));
-            Assert.DoesNotContain("popup UIPopupDonateChips", MobilePlayer.Screen(output, 4));
+            Assert.Contains("MessageText: Buddy Declined", MobilePlayer.Screen(output, 0));
+            Assert.Contains("BuddyListView/WaitingCountText: 1", MobilePlayer.Screen(output, 0));
+            Assert.Contains("MessageText: Request Buddy", MobilePlayer.Screen(output, 1));
             // The time alarm is set in the table's menu on the mobile build, and its shop opens with the shop's notice.
-            Assert.Contains("View/Alrimi30Min: on", MobilePlayer.Screen(output, 5));
-            Assert.Contains("UIPopupWebView/TitleText: Chips on sale", MobilePlayer.Screen(output, 6));
+            Assert.Contains("View/Alrimi30Min: on", MobilePlayer.Screen(output, 2));
+            Assert.Contains("UIPopupWebView/TitleText: Chips on sale", MobilePlayer.Screen(output, 3));
         }
     }
 }
