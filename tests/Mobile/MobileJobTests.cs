@@ -87,26 +87,29 @@ namespace Tests.Mobile
         }
 
         /// <summary>
-        /// Private tables: one created, a search (typed with Return, then the button: the first reply comes before the page
+        /// Private tables: one created (its cover's camera cell opens the take-picture popup, which the stand-in's camera never
+        /// answers), a search (typed with Return, then the button: the first reply comes before the page
         /// has switched to search and is dropped), a table's detail from its row, entered, and its host settings beside the table; then the
         /// practice table with its buy-in.
         /// </summary>
         [Fact]
         public void PrivateTablesCreateSearchDetailHostSettingsAndPractice()
         {
-            var output = Run(LogIn + "click Tab4\nwait 2\nclick PrivateListView/CreateButton\nwait 2\ntype PrivateTableSetting(Clone)/TitleInput Friday Club\n"
+            var output = Run(LogIn + "click Tab4\nwait 2\nclick PrivateListView/CreateButton\nwait 2\nclick PrivateTableSetting(Clone)/CameraButton\nwait 2\n"
+                             + "click ImageReuseComponent/TargetObject_0\nwait 1\nshow\nclick UIPopupTakePicture/View/CancelButton\nclick UIPopupCustomImageSelect/View/ApplyButton\nwait 1\ntype PrivateTableSetting(Clone)/TitleInput Friday Club\n"
                              + "click PrivateTableSetting(Clone)/CloseAndCreateButton\nwait 3\nshow\ntype PrivateListView/SearchInput Invite\nwait 1\nclick PrivateListView/SearchButton\nwait 2\nshow\n"
                              + "click PrivateListView/SearchCancelButton\nwait 2\nclick NormalListView/TargetObject_4\nwait 2\nshow\nclick View/BlueButton\nwait 4\n"
                              + "click GameTableScrollButtonView/LeftMenuButton\nwait 2\nshow\nclick GameTableMenu/GoHomeButton\nwait 2\nclick Tab0\nwait 1\nclick Home/DumpTableButton\nwait 6\nshow\n");
-            Assert.Contains("TableNameText: Friday Club", Screen(output, 0));
-            Assert.Contains("TargetObject_0/TableNameText: Bob Invite Table", Screen(output, 1));
-            Assert.DoesNotContain("TableNameText: Friday Club", Screen(output, 1));
-            Assert.Contains("popup UIPopupPrivateTableDetail", Screen(output, 2));
-            Assert.Contains("View/TitleText: Alice Home Game", Screen(output, 2));
-            Assert.Contains("Table/_titleText: Alice Home Game", Screen(output, 3));
-            Assert.Contains("PrivateTableSetting(Clone)/TitleInput: Alice Home Game", Screen(output, 3));
-            Assert.Contains("Table/_titleText: DumpTableName", Screen(output, 4));
-            Assert.Contains("popup UIPopupBuyIn", Screen(output, 4));
+            Assert.Contains("popup UIPopupTakePicture", Screen(output, 0));
+            Assert.Contains("TableNameText: Friday Club", Screen(output, 1));
+            Assert.Contains("TargetObject_0/TableNameText: Bob Invite Table", Screen(output, 2));
+            Assert.DoesNotContain("TableNameText: Friday Club", Screen(output, 2));
+            Assert.Contains("popup UIPopupPrivateTableDetail", Screen(output, 3));
+            Assert.Contains("View/TitleText: Alice Home Game", Screen(output, 3));
+            Assert.Contains("Table/_titleText: Alice Home Game", Screen(output, 4));
+            Assert.Contains("PrivateTableSetting(Clone)/TitleInput: Alice Home Game", Screen(output, 4));
+            Assert.Contains("Table/_titleText: DumpTableName", Screen(output, 5));
+            Assert.Contains("popup UIPopupBuyIn", Screen(output, 5));
         }
 
         /// <summary>
