@@ -1,0 +1,162 @@
+using System;
+using Xunit;
+using static Tests.Mobile.MobilePlayer;
+
+namespace Tests.Mobile
+{
+    /// <summary>The mobile build's jobs, a few to a Player process of their own, each started from the login as a user does.</summary>
+    public class MobileJobTests
+    {
+        /// <summary>The banners turn by themselves: three in a row tapped (a link's page closed), so a page banner is among them.</summary>
+        const string Banners = "click LobbyBanner/WebViewButton\nclick UIPopupWebViewBanner/CloseButton\nclick LobbyBanner/NextButton\nwait 1\n"
+                               + "click LobbyBanner/WebViewButton\nclick UIPopupWebViewBanner/CloseButton\nclick LobbyBanner/NextButton\nwait 1\n"
+                               + "click LobbyBanner/WebViewButton\nclick UIPopupWebViewBanner/CloseButton\nwait 1\n";
+
+        /// <summary>The lobby shows the hero and the balance, and its five tabs bring up the shop, tourney, buddy and private table pages.</summary>
+        [Fact]
+        public void LobbyShowsTheHeroAndEachTabItsPage()
+        {
+            var output = Run(LogIn + "show\nclick Tab1\nwait 1\nshow\nclick Tab2\nwait 1\nshow\nclick Tab3\nwait 1\nshow\nclick Tab4\nwait 1\nshow\n");
+            Assert.Contains("UserInfo/NameText: Alice", Screen(output, 0));
+            Assert.Contains("Balances/ChipText: 100K", Screen(output, 0));
+            Assert.Contains("ItemNameText: 10,000 Chips", Screen(output, 1));
+            Assert.Contains("BrandNameText: Daily Freeroll", Screen(output, 2));
+            Assert.Contains("NickNameText: Bob", Screen(output, 3));
+            Assert.Contains("TableNameText: Alice Home Game", Screen(output, 4));
+            Assert.DoesNotContain("BrandNameText", Screen(output, 4));
+        }
+
+        /// <summary>A new account signs up, logs in and is asked its nickname; once set, the lobby gets its data (the tourney list).</summary>
+        [Fact]
+        public void ANewAccountSetsItsNicknameAndGetsTheLobby()
+        {
+            var mail = "m" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            var output = Run("wait 8\nclick NewAccountButton\nwait 1\ntype EmailField " + mail + "\ntype PasswordField abc12345\ntype ConfirmPasswordField abc12345\nwait 1\nclick OkButton\nwait 3\n"
+                             + "click OkButton\nwait 1\ntype InputFieldPassword abc12345\nclick LoginButton\nwait 5\nshow\ntype NickNameField Neoman\nclick ApplyButton\nwait 3\nclick Tab2\nwait 1\nshow\n");
+            Assert.Contains("popup UIPopupPersonalSetting", Screen(output, 0));
+            Assert.Contains("NickNameField/Error: NICKNAME_LENGTH_NOT_SATISFIABLE", Screen(output, 0));
+            Assert.DoesNotContain("popup UIPopupPersonalSetting", Screen(output, 1));
+            Assert.Contains("BrandNameText: Daily Freeroll", Screen(output, 1));
+        }
+
+        /// <summary>
+        /// The cash list, a 9-seat table joined with its buy-in and a hand played (folded); the table menu's last hand and hand
+        /// rows, then a second table added from the menu: both tables open.
+        /// </summary>
+        [Fact]
+        public void CashTableBuyInHandLastHandAndASecondTable()
+        {
+            var output = Run(LogIn + "click HoldemButton\nwait 2\nshow\nclick HoldemTableMediator/MacauTableScrollView/TargetObject_1/JoinButton\nwait 3\nclick OkButton\nwait 12\nshow\n"
+                             + "click Fold\nwait 6\nclick GameTableMenu/LsstHandButton\nwait 2\nshow\nclick UIPopupHandHistory/_closeButton\nclick GameTableMenu/AddTableButton\nwait 2\n"
+                             + "click HoldemTableMediator/MacauTableScrollView/TargetObject_2/JoinButton\nwait 3\nclick OkButton\nwait 3\nshow\n");
+            Assert.Contains("TargetObject_1/TableName: NL Hold'em 5/10 1", Screen(output, 0));
+            Assert.Contains("MainHud_Hero_9/NickName: Alice", Screen(output, 1));
+            Assert.Contains("ActionButtonView/Fold", Screen(output, 1));
+            Assert.Contains("popup UIPopupHandHistory", Screen(output, 2));
+            Assert.Contains("UIPopupHandHistory/_tableName: NL Hold'em 5/10 1", Screen(output, 2));
+            Assert.Contains("HandHistorySimpleList/TargetObject_0/WinnerNickName", Screen(output, 2));
+            Assert.Contains("Tab0/OpenedTableButton(Clone)/TableName: NL Hold'em 5/10 1", Screen(output, 3));
+            Assert.Contains("Tab1/OpenedTableButton(Clone)/TableName: NL Hold'em 1/2 1", Screen(output, 3));
+        }
+
+        /// <summary>The mobile table's menu: user info, loss limits, time alarm, shop and options open their popups; leave table asks, then leaves.</summary>
+        [Fact]
+        public void TableMenuOpensItsPopupsAndLeavesTheTable()
+        {
+            var output = Run(LogIn + "click HoldemButton\nwait 2\nclick HoldemTableMediator/MacauTableScrollView/TargetObject_1/JoinButton\nwait 3\nclick OkButton\nwait 3\n"
+                             + "click GameTableMenu/UserInfoButton\nclick GameTableMenu/LossLimitsButton\nclick GameTableMenu/AlrimiButton\nclick GameTableMenu/GoShopButton\nclick GameTableMenu/OptionButton\nwait 1\nshow\n"
+                             + "click GameTableMenu/LeaveTableButton\nwait 1\nclick SystemAlert(Clone)/OkButton\nwait 3\nshow\n");
+            foreach (var popup in new[] { "UIPopupProfile", "UIPopupLossLimits", "UIPopupTimeAlrimi", "UIPopupShop", "UIPopupOption" })
+                Assert.Contains("popup " + popup, Screen(output, 0));
+            Assert.Contains("_lossLimitsView/OneDayLimitValueChargeNum: 100K", Screen(output, 0));
+            Assert.Contains("popup UIPopupGameTableMain", Screen(output, 0));
+            Assert.DoesNotContain("popup UIPopupGameTableMain", Screen(output, 1));
+        }
+
+        /// <summary>The tourney page: a tourney's info, registered with chips (its player count goes up), then unregistered.</summary>
+        [Fact]
+        public void TourneyInfoRegisterAndUnregister()
+        {
+            var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
+                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\nshow\n");
+            Assert.Contains("TourneyInfoView/NameText: Hourly Turbo", Screen(output, 0));
+            Assert.Contains("TargetObject_4/PlayersText: 1", Screen(output, 1));
+            Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 1));
+            Assert.Contains("TargetObject_4/PlayersText: 0", Screen(output, 2));
+            Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton", Screen(output, 2));
+        }
+
+        /// <summary>
+        /// Private tables: one created (its cover's camera cell opens the take-picture popup, which the stand-in's camera never
+        /// answers), a search (typed with Return, then the button: the first reply comes before the page
+        /// has switched to search and is dropped), a table's detail from its row, entered, and its host settings beside the table; then the
+        /// practice table with its buy-in.
+        /// </summary>
+        [Fact]
+        public void PrivateTablesCreateSearchDetailHostSettingsAndPractice()
+        {
+            var output = Run(LogIn + "click Tab4\nwait 2\nclick PrivateListView/CreateButton\nwait 2\nclick PrivateTableSetting(Clone)/CameraButton\nwait 2\n"
+                             + "click ImageReuseComponent/TargetObject_0\nwait 1\nshow\nclick UIPopupTakePicture/View/CancelButton\nclick UIPopupCustomImageSelect/View/ApplyButton\nwait 1\ntype PrivateTableSetting(Clone)/TitleInput Friday Club\n"
+                             + "click PrivateTableSetting(Clone)/CloseAndCreateButton\nwait 3\nshow\ntype PrivateListView/SearchInput Invite\nwait 1\nclick PrivateListView/SearchButton\nwait 2\nshow\n"
+                             + "click PrivateListView/SearchCancelButton\nwait 2\nclick NormalListView/TargetObject_4\nwait 2\nshow\nclick View/BlueButton\nwait 4\n"
+                             + "click GameTableScrollButtonView/LeftMenuButton\nwait 2\nshow\nclick GameTableMenu/GoHomeButton\nwait 2\nclick Tab0\nwait 1\nclick Home/DumpTableButton\nwait 6\nshow\n");
+            Assert.Contains("popup UIPopupTakePicture", Screen(output, 0));
+            Assert.Contains("TableNameText: Friday Club", Screen(output, 1));
+            Assert.Contains("TargetObject_0/TableNameText: Bob Invite Table", Screen(output, 2));
+            Assert.DoesNotContain("TableNameText: Friday Club", Screen(output, 2));
+            Assert.Contains("popup UIPopupPrivateTableDetail", Screen(output, 3));
+            Assert.Contains("View/TitleText: Alice Home Game", Screen(output, 3));
+            Assert.Contains("Table/_titleText: Alice Home Game", Screen(output, 4));
+            Assert.Contains("PrivateTableSetting(Clone)/TitleInput: Alice Home Game", Screen(output, 4));
+            Assert.Contains("Table/_titleText: DumpTableName", Screen(output, 5));
+            Assert.Contains("popup UIPopupBuyIn", Screen(output, 5));
+        }
+
+        /// <summary>
+        /// Buddies: a request accepted, a player found among the online players and opened, a buddy's chat from its row, and
+        /// chips donated from the buddy's profile (its avatar).
+        /// </summary>
+        [Fact]
+        public void BuddiesAcceptSearchChatAndDonate()
+        {
+            var output = Run(LogIn + "click Tab3\nwait 2\nclick BuddyListView/WaitingForAcceptButton\nwait 2\nclick TargetObject_0/AcceptButton\nwait 2\n"
+                             + "click UIPopupWaitingForAcceptBuddy/View/BackButton\nwait 1\nshow\nclick BuddyListView/AddBuddyButton\nwait 2\ntype View/SearchInput Car\nwait 2\nclick Player0\nwait 2\nshow\n"
+                             + "click UIPopupOtherProfile/View/CloseButton\nclick UIPopupOnlinePlayers/View/BackButton\nwait 1\nclick NormalListView/TargetObject_0\nwait 2\nshow\n"
+                             + "click _buddyChattingView/BackButton\nwait 1\nclick NormalListView/TargetObject_0/AvatarImage\nwait 2\nclick View/DonateChipsButton\nwait 2\n"
+                             + "type View/DonateInputField 500\nclick UIPopupDonateChips/View/OkButton\nwait 1\nshow\nclick SystemAlert(Clone)/OkButton\nwait 2\nshow\n");
+            Assert.Contains("BuddyListView/BuddyCountText: 2/100", Screen(output, 0));
+            Assert.Contains("TargetObject_1/NickNameText: Dave", Screen(output, 0));
+            Assert.Contains("Player0/NickNameText: Carol", Screen(output, 1));
+            Assert.Contains("View/UserNameText: Carol", Screen(output, 1));
+            Assert.Contains("popup UIPopupBuddyChatting", Screen(output, 2));
+            Assert.Contains("_messageText: Good game, you *****!", Screen(output, 2));
+            Assert.Contains("MessageText: Give 500 to Bob?", Screen(output, 3));
+            Assert.DoesNotContain("popup UIPopupDonateChips", Screen(output, 4));
+        }
+
+        /// <summary>
+        /// From the home page: a gift taken, a page banner opening its page (shop or tourney, the shop beside either), a ruby exchange bought there, the
+        /// profile's message set in the personal settings, the password changed in the options, and logout (the quit prompt,
+        /// confirmed: the app ends).
+        /// </summary>
+        [Fact]
+        public void HomeGiftBannerShopProfileMessageOptionsAndLogout()
+        {
+            var output = Run(LogIn + "click Home/GiftButton\nwait 2\nclick TargetObject_0/TakeoutButton\nwait 2\nshow\nclick UIPopupGift/View/ButtonClose\n"
+                             + Banners + "show\nclick ShopItem\nwait 1\nclick View/ButtonOk\nwait 2\nshow\n"
+                             + "click UIPopupPurchaseMsg/_buttonOk\nclick Tab0\nwait 1\nclick UserInfo/Button\nwait 2\nclick View/ButtonEdit\nwait 2\ntype View/SelfIntroductionField Hello tables\n"
+                             + "click View/ApplyButton\nwait 2\nclick UIPopupProfile/View/ButtonClose\nclick UserInfo/Button\nwait 2\nshow\nclick UIPopupProfile/View/ButtonClose\n"
+                             + "click Home/OptionButton\nwait 1\nclick View/ChangePasswordButton\nwait 1\ntype View/CurrentPasswordField alice123\ntype View/NewPasswordField alice456\n"
+                             + "type View/ConfirmPasswordField alice456\nwait 1\nclick UIPopupChangePassword/View/OkButton\nwait 2\nshow\nclick SystemAlert(Clone)/OkButton\nwait 1\n"
+                             + "click View/LogoutButton\nwait 1\nshow\nclick SystemAlert(Clone)/OkButton\nwait 2\nshow\n");
+            Assert.Contains("Balances/ChipText: 105K", Screen(output, 0));
+            Assert.Contains("ItemNameText: 10,000 Chips", Screen(output, 1));
+            Assert.Contains("UIPopupPurchaseMsg/_textDesc: Exchange complete.", Screen(output, 2));
+            Assert.Contains("Balances/ChipText: 155K", Screen(output, 2));
+            Assert.Contains("View/SelfIntroduction: Hello tables", Screen(output, 3));
+            Assert.Contains("SystemAlert(Clone)/MessageText: PasswordChangeComplete", Screen(output, 4));
+            Assert.Contains("SystemAlert(Clone)/MessageText: Quit the game?", Screen(output, 5));
+            Assert.Equal(7, ("\n" + output).Split("\nscene ").Length);
+        }
+    }
+}
