@@ -28,6 +28,13 @@ namespace Tests.Buddy
             return ManageObjectFacade.BuddyManager.BuddyList.Values.FirstOrDefault(b => b.NickName == nickName);
         }
 
+        /// <summary>The path of the shown row (a friend's or a request's) that holds the nickname.</summary>
+        static string RowOf(string nickName)
+        {
+            var row = Object.FindObjectsOfType<UnityEngine.UI.Text>().Last(t => t.name == "NickNameText" && t.text == nickName).transform.parent;
+            return row.parent.name + "/" + row.name;
+        }
+
         [Fact]
         public void BuddiesListChatSearchRequestAndAnswer()
         {
@@ -41,7 +48,7 @@ namespace Tests.Buddy
             Assert.True(_f.RunUntil(() => chat.UnreadCount == 1));
             _f.Do("toggle FriendToggle");
             Assert.True(_f.RunUntil(() => _f.Do("show").Contains("TargetObject_0/NickNameText: Bob")));
-            Object.FindObjectOfType<SubMainFriend>().FriendListZone.SelectChattingBuddyProperty.SetValueAndForceNotify(Find("Bob"));
+            _f.Do("click " + RowOf("Bob"));
             _f.RunUntil(() => false, 0.5f);
             var screen = _f.Do("show");
             Assert.Contains("Good game, you *****!", screen);
@@ -53,22 +60,24 @@ namespace Tests.Buddy
             _f.Do("type SearchInput caro");
             _f.Do("click SearchButton");
             Assert.True(_f.RunUntil(() => _f.Do("show").Contains("Player0/NickNameText: Carol")));
-            var carol = buddies.SearchBuddyList.Value.First(b => b.NickName == "Carol");
+            _f.Do("click Player0");
+            _f.Do("click AddBuddyButton");
+            Assert.True(_f.RunUntil(() => Find("Carol") != null && Find("Carol").BuddyStatus == BuddyStatus.SentfriendWaiting));
+            _f.Do("click Player0");
+            _f.Do("click AddBuddyButton");
+            Assert.True(_f.RunUntil(() => Find("Carol") == null));
             _f.Do("type SearchInput zzzz");
             _f.Do("click SearchButton");
             Assert.True(_f.RunUntil(() => buddies.SearchBuddyList.Value.Length == 0), "a name matching nobody lists someone");
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, carol);
-            _f.Do("click AddBuddyButton");
-            Assert.True(_f.RunUntil(() => Find("Carol") != null && Find("Carol").BuddyStatus == BuddyStatus.SentfriendWaiting));
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Carol"));
-            _f.Do("click AddBuddyButton");
-            Assert.True(_f.RunUntil(() => Find("Carol") == null));
 
             // Accept Dave's request, then remove him again.
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Dave"));
+            _f.Do("click AddFriendButton");
+            _f.RunUntil(() => false, 0.3f);
+            _f.Do("click " + RowOf("Dave"));
             _f.Do("click AddBuddyButton");
             Assert.True(_f.RunUntil(() => Find("Dave") != null && Find("Dave").BuddyStatus == BuddyStatus.Friends));
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Dave"));
+            _f.RunUntil(() => false, 0.3f);
+            _f.Do("click " + RowOf("Dave") + "/AvatarImage");
             _f.Do("click AddBuddyButton");
             Assert.True(_f.RunUntil(() => Find("Dave") == null));
             MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
@@ -78,7 +87,9 @@ namespace Tests.Buddy
         public void ChipsGoToABuddyOnlyFrom100Up()
         {
             Assert.True(_f.RunUntil(() => Find("Bob") != null));
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, Find("Bob"));
+            MessageBroker.Default.Publish(SubPageMain.SubMainTab.Friend);
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("Bob")));
+            _f.Do("click " + RowOf("Bob") + "/AvatarImage");
             _f.Do("click DonateChipsButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.DonateChips), 2));
             var view = Object.FindObjectOfType<DonateChipsView>();
@@ -105,7 +116,7 @@ namespace Tests.Buddy
             var erin = Find("Erin").UserId;
             Assert.True(_f.RunUntil(() => Object.FindObjectsOfType<UIItemWaitingBuddy>().Any(r => r.UserId == erin), 2));
             Assert.Contains("Erin", _f.Do("show"));
-            Object.FindObjectsOfType<UIItemWaitingBuddy>().First(r => r.UserId == erin).DeclineButton.onClick.Invoke();
+            _f.Do("click " + RowOf("Erin") + "/DeclineButton");
             Assert.True(_f.RunUntil(() => Find("Erin") == null && buddies.InvitedBuddyList.Value.All(b => b.NickName != "Erin"), 3));
             MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
         }

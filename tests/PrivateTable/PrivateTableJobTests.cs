@@ -62,6 +62,15 @@ namespace Tests.PrivateTable
             Assert.True(f.RunUntil(() => f.Do("show").Contains("PrivatePc0/TableNameText: Bob Home Game")));
         }
 
+        /// <summary>Clicks that table's tile on the page.</summary>
+        void ClickTile(string name)
+        {
+            OpenPage();
+            UnityEngine.Transform tile = null;
+            Assert.True(f.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().LastOrDefault(t => t.name == "TableNameText" && t.text == name)?.transform.parent) != null), name);
+            f.Do("click " + tile.parent.name + "/" + tile.name);
+        }
+
         [Fact]
         public void ListsAndSearchesPrivateTables()
         {
@@ -123,7 +132,7 @@ namespace Tests.PrivateTable
             PrivateTableViewModel table = null;
             Assert.True(f.RunUntil(() => (table = M.UserPrivateTables.FirstOrDefault(t => t.Name == name)) != null));
             Assert.Equal(PrivateTableState.Invited, table.TableState);
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PrivateTableDetail, UIPopupPrivateTableDetail.ConfirmType.Join, table);
+            ClickTile(name);
             f.Do("click " + button);
             Assert.True(f.RunUntil(() => table.TableState == expected));
             if (expected == PrivateTableState.None) return;
@@ -137,7 +146,7 @@ namespace Tests.PrivateTable
         {
             PrivateTableViewModel mine = null;
             Assert.True(f.RunUntil(() => (mine = M.OwnerPrivateTables.FirstOrDefault(t => t.Name == "Alice Home Game")) != null));
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PrivateTableDetail, UIPopupPrivateTableDetail.ConfirmType.Enter, mine);
+            ClickTile(mine.Name);
             f.Do("click BlueButton");
             var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
             Assert.True(f.RunUntil(() => tables.Any(t => t != null && t.TableViewModel.TableId == mine.Id)));

@@ -8,7 +8,6 @@ using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.SignUp;
 using Tests.Support;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -59,9 +58,7 @@ namespace Tests.Profile
             var rank = Object.FindObjectOfType<UIPopupRank>();
             Assert.True(_f.RunUntil(() => rank.GetComponentsInChildren<UIItemRank>().Any(r => r.LeaderBoardUser != null && r.LeaderBoardUser.NickName == "Bob"), 3));
             var bob = rank.GetComponentsInChildren<UIItemRank>().First(r => r.LeaderBoardUser != null && r.LeaderBoardUser.NickName == "Bob");
-            var click = new PointerEventData(EventSystem.current);
-            click.hovered.Add(bob.gameObject);
-            foreach (var handler in rank.GetComponents<Component>().OfType<IPointerClickHandler>()) handler.OnPointerClick(click);
+            _f.Do("click " + bob.transform.parent.name + "/" + bob.name);
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.OtherProfile), 2));
             Assert.Contains("Bob", _f.Do("show"));
             _f.Do("click View/CloseButton");

@@ -107,9 +107,7 @@ namespace Tests.Shop
             Assert.True(_f.RunUntil(() => Lobby.StatePurchase.Value == StatePurchase.Success, 10));
             Assert.Equal(ruby - (long)item.SalesPrice, Hero.Ruby.Value);
             Assert.Equal(balance + item.ItemAmount + item.ItemBonusAmount, Hero.Balance.Value);
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PurchaseMsg, item);
             Assert.True(_f.RunUntil(() => _f.Do("show").Contains("_textDesc: " + StringTableHelper("ShopExchangeCompleteItem")), 3));
-            _f.Do("click _buttonClose");
             _f.Do("click ConfirmOk");
             Assert.Equal(StatePurchase.None, Lobby.StatePurchase.Value);
         }
