@@ -242,14 +242,12 @@ namespace Tests.PrivateTable
             {
                 PracticeTableWithSearch();
                 var search = (UIPopupDumpTableInviteSearch)ManageObjectFacade.PopupManager.Get(PopupStyle.DumpTableInviteSearch);
-                // Nobody by that name: the refusal sends the search back to its input.
+                // Nobody by that name (its Return sends it): the refusal sends the search back to its input.
                 f.Do("type View/InputField Nobody");
-                f.Do("click View/OkButton");
                 Assert.Equal(UIPopupDumpTableInviteSearch.State.Searching, search.CurrentState);
                 Assert.True(f.RunUntil(() => search.CurrentState == UIPopupDumpTableInviteSearch.State.SearchInput));
                 // Bob is invited and waited for until the invitation is called off.
                 f.Do("type View/InputField Bob");
-                f.Do("click View/OkButton");
                 f.RunUntil(() => false, 1);
                 Assert.Equal(UIPopupDumpTableInviteSearch.State.Searching, search.CurrentState);
                 f.Do("click View/CancelButton");
@@ -292,7 +290,6 @@ namespace Tests.PrivateTable
             {
                 var table = PracticeTableWithSearch();
                 f.Do("type View/InputField Bob");
-                f.Do("click View/OkButton");
                 var invitation = bob.Ask<NotifyDumpTableInvitation>(bob.Session, (int)WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, null);
                 Assert.Equal("Alice", invitation.InviterNickName);
                 // He watches the table too, so his seat is left as he goes.
