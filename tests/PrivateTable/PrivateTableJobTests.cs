@@ -159,10 +159,12 @@ namespace Tests.PrivateTable
                 var bob = mine.JoiningMembers.Value[0].Id;
                 f.Do("click HomeGameSettingsButton");
                 Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.HostSettings)));
-                // Accept Bob's join request: he becomes a member (owner's row first, his second).
+                // Accept Bob's join request: he becomes a member (owner's row first, his second), and his lobby hears it.
+                using var lobby = new SecondClient(f, "bob", "bob123");
                 f.Do("click AcceptButton");
                 f.Do("click OkButton");
                 Assert.True(f.RunUntil(() => mine.RegisteredMembers.Value != null && mine.RegisteredMembers.Value.Length == 2));
+                Assert.Contains(lobby.Ask<GetUserTablesResponse>(lobby.Session, (int)WeltadorClientSessionEnum.GetUserTables, null).UserTables, t => t.Table.Id == mine.Id && t.State == TableMemberState.Registered);
                 // Give him member chips.
                 Click("TargetObject_1/PlusButton");
                 Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.MemberChipsPlus)));
