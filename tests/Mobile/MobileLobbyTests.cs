@@ -18,5 +18,14 @@ namespace Tests.Mobile
             Assert.Contains("PrivateListView/CreateButton", MobilePlayer.Screen(output, 4));
             Assert.DoesNotContain("BrandNameText", MobilePlayer.Screen(output, 4));
         }
+
+        /// <summary>A newer version is offered, not required: the upgrade is declined and the login comes up.</summary>
+        [Fact]
+        public void DecliningTheOfferedUpgradeGoesOnToTheLogin()
+        {
+            var output = MobilePlayer.Run("wait 8\nshow\nclick SystemAlert(Clone)/OkButton\nwait 5\nshow\n", "POKER_LATEST_APP_VERSION=1.1");
+            Assert.Contains("MessageText: A new version is available.", MobilePlayer.Screen(output, 0));
+            Assert.StartsWith("SceneLogin", MobilePlayer.Screen(output, 1));
+        }
     }
 }

@@ -10,11 +10,13 @@ namespace Tests.Mobile
     {
         public const string Login = "wait 8\ntype InputFieldId alice\ntype InputFieldPassword alice123\nclick LoginButton\nwait 5\n";
 
-        public static string Run(string script)
+        /// <summary>Runs the script; settings (NAME=VALUE) go to the process's environment, the stand-in's as well.</summary>
+        public static string Run(string script, params string[] settings)
         {
             var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" --standin --version TwoaceM")
                 { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             start.Environment["UNITY_PERSISTENT_DATA_PATH"] = Directory.CreateTempSubdirectory("poker-mobile").FullName;
+            foreach (var setting in settings) start.Environment[setting.Split('=')[0]] = setting.Split('=')[1];
             using (var p = Process.Start(start))
             {
                 var output = p.StandardOutput.ReadToEndAsync();

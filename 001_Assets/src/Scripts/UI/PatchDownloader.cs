@@ -156,6 +156,9 @@ namespace Assets.Scripts.UI
 
                             ManageObjectFacade.ClientConfigModel.VersionCheckState.Value = VersionCheckStates.Complete;
                             break;
+                        case VersionCheckStates.SkipUpgrade:
+                            ManageObjectFacade.ClientConfigModel.VersionCheckState.Value = VersionCheckStates.Complete;
+                            break;
                         case VersionCheckStates.Complete:
                             DownloadBundle();
                             break;
