@@ -6,7 +6,6 @@ using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.Lobby.SubLobby;
 using Assets.Scripts.UI.Popup.Macau;
-using Assets.Scripts.UI.Support;
 using Tests.Support;
 using Weltador.Common;
 using Xunit;
@@ -74,7 +73,7 @@ namespace Tests.CashLobby
             Tab("CashGameToggle");
             var page = Object.FindObjectOfType<SubMainCashGame>();
             Assert.True(_f.RunUntil(() => page.ReuseComponent.IsCreated.Value && page.ReuseComponent.Count == 2, 5));
-            page.ReuseComponent.GetContext<UIItemCashGameTablesColumn>(0).CashGameTables[1].ShowTableButton.onClick.Invoke();
+            _f.Do("click TargetObject_0/Table1/ShowTableButton");
 
             var detail = Object.FindObjectOfType<SubPageCashGameDetail>();
             Assert.True(_f.RunUntil(() => detail.LevelBoardText.text == "NL Hold'em 5/10", 5));
@@ -86,7 +85,7 @@ namespace Tests.CashLobby
             Assert.True(tables[0].JoinButton.gameObject.activeSelf);
             Assert.StartsWith("Robo", tables[0].GetComponentsInChildren<UIItemTablePlayerPC>().Single(p => p.TablePlayer != null).NameText.text);
 
-            detail.BackButton.onClick.Invoke();
+            _f.Do("click BackButton");
             Tab("HomeToggle");
         }
 
@@ -100,13 +99,16 @@ namespace Tests.CashLobby
             Assert.True(_f.RunUntil(() => zone.TitleText.text == "NL Hold'em 25/50", 5));
             Assert.Equal("2", zone.PlayerCountText.text);
 
-            zone.PlayHoldemButton.onClick.Invoke();
+            _f.Do("click CashGameZone/PlayHoldemButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.MacauLobby)));
             var popup = (UIPopupMacauLobby)ManageObjectFacade.PopupManager.Get(PopupStyle.MacauLobby);
             Assert.True(popup.HoldemToggle.isOn);
+            // The Macau lobby lists the tables of each game type, highest buy-in first.
             var row = popup.HoldemTableMediator.MacauTableScrollView.GetContext<MacauTableView>(0);
             Assert.True(_f.RunUntil(() => row.PreviewViewTableModel != null && row.TableName.text == "NL Hold'em 25/50 1", 5));
-            row.JoinButton.onClick.Invoke();
+            Assert.Equal(new[] { "Kyoto", "Oslo", "Lisbon" }, Enumerable.Range(0, 3).Select(i => popup.HoldemTableMediator.GetTable(i).Name.Id));
+            Assert.Equal("Quito", popup.OmahaTableMediator.GetTable(0).Name.Id);
+            _f.Do("click HoldemTableMediator/MacauTableScrollView/TargetObject_0/JoinButton");
             var kyoto = Model.OriginTableForLobbyFromServer.Values.Single(t => t.Name.Id == "Kyoto");
             var tables = ManageObjectFacade.MultiTableManager;
             Assert.True(_f.RunUntil(() => tables.FindTableByTableId(kyoto.Id) != null, 5));
@@ -115,21 +117,7 @@ namespace Tests.CashLobby
             Assert.True(_f.RunUntil(() => tables.FindTableByTableId(kyoto.Id).TableViewModel.IsCatchingUp.Value == false && tables.FindTableByTableId(kyoto.Id).TableViewModel.IsConnectTable.Value, 5));
             tables.LeaveTable(kyoto.Id);
             Assert.True(_f.RunUntil(() => tables.OpenedTableList.Count == 0, 5));
-            if (_f.IsOpen(PopupStyle.MacauLobby)) popup.CloseButton.onClick.Invoke();
-        }
-
-        [Fact]
-        public void MacauLobbyListsTheTablesOfTheGameTypeHighestBuyInFirst()
-        {
-            WaitForLobbyData();
-            var type = Model.GetTableTypes(GameBuyInType.Normal, GameType.Holdem).First();
-            SupportCashGame.DoAutoJoin(type);
-            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.MacauLobby)));
-            var popup = (UIPopupMacauLobby)ManageObjectFacade.PopupManager.Get(PopupStyle.MacauLobby);
-            Assert.Equal(new[] { "Kyoto", "Oslo", "Lisbon" }, Enumerable.Range(0, 3).Select(i => popup.HoldemTableMediator.GetTable(i).Name.Id));
-            Assert.Equal("Quito", popup.OmahaTableMediator.GetTable(0).Name.Id);
-            popup.CloseButton.onClick.Invoke();
-            Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.MacauLobby), 3));
+            if (_f.IsOpen(PopupStyle.MacauLobby)) _f.Do("click UIPopupMacauLobby/CloseButton");
         }
     }
 }
