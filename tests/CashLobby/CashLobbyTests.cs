@@ -85,8 +85,11 @@ namespace Tests.CashLobby
             Assert.True(tables[0].JoinButton.gameObject.activeSelf);
             Assert.StartsWith("Robo", tables[0].GetComponentsInChildren<UIItemTablePlayerPC>().Single(p => p.TablePlayer != null).NameText.text);
 
-            _f.Do("click BackButton");
-            Tab("HomeToggle");
+            // A click on an empty seat of the preview opens that table with its buy-in.
+            _f.Do("click Table0/Seat0/UIItemTablePlayerPC/SeatEmptyButton");
+            var oslo = Model.OriginTableForLobbyFromServer.Values.Single(t => t.Name.Id == "Oslo");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(oslo.Id) != null && Object.FindObjectsOfType<UIPopupBuyIn>().Any(p => p.IsActive)));
+            _f.Home();
         }
 
         [Fact]
