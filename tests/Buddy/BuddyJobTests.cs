@@ -13,7 +13,6 @@ using Xunit;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.UI.Popup.PopupView;
 using Assets.Scripts.UI.Item;
-using UnityEngine.EventSystems;
 
 namespace Tests.Buddy
 {
@@ -97,8 +96,8 @@ namespace Tests.Buddy
             Assert.False(view.OkButton.interactable);
             _f.Do("type DonateInputField 500");
             Assert.True(view.OkButton.interactable);
-            view.OkButton.OnPointerClick(new PointerEventData(EventSystem.current));
-            SystemAlert.LastAlert().OkButton.OnPointerClick(new PointerEventData(EventSystem.current));
+            _f.Do("click UIPopupDonateChips/View/OkButton");
+            _f.Do("click SystemAlert(Clone)/OkButton");
             Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.DonateChips), 3));
             if (_f.IsOpen(PopupStyle.OtherProfile)) _f.Do("click View/CloseButton");
             Assert.False(_f.IsOpen(PopupStyle.OtherProfile));
