@@ -87,7 +87,7 @@ namespace Tests.Buddy
         {
             Assert.True(_f.RunUntil(() => Find("Bob") != null));
             MessageBroker.Default.Publish(SubPageMain.SubMainTab.Friend);
-            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("Bob")));
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("NickNameText: Bob")));
             _f.Do("click " + RowOf("Bob") + "/AvatarImage");
             _f.Do("click DonateChipsButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.DonateChips), 2));
@@ -101,6 +101,7 @@ namespace Tests.Buddy
             Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.DonateChips), 3));
             if (_f.IsOpen(PopupStyle.OtherProfile)) _f.Do("click View/CloseButton");
             Assert.False(_f.IsOpen(PopupStyle.OtherProfile));
+            MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
         }
     
 
