@@ -90,6 +90,8 @@ namespace Tests.CashLobby
             var oslo = Model.OriginTableForLobbyFromServer.Values.Single(t => t.Name.Id == "Oslo");
             Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(oslo.Id) != null && Object.FindObjectsOfType<UIPopupBuyIn>().Any(p => p.IsActive)));
             _f.Home();
+            _f.Do("click BackButton");
+            Tab("HomeToggle");
         }
 
         [Fact]
