@@ -154,9 +154,18 @@ namespace Tests.Mobile
             Assert.Contains("UIPopupPurchaseMsg/_textDesc: Exchange complete.", Screen(output, 2));
             Assert.Contains("Balances/ChipText: 155K", Screen(output, 2));
             Assert.Contains("View/SelfIntroduction: Hello tables", Screen(output, 3));
-            Assert.Contains("SystemAlert(Clone)/MessageText: PasswordChangeComplete", Screen(output, 4));
+            Assert.Contains("SystemAlert(Clone)/MessageText: Your password has been changed.", Screen(output, 4));
             Assert.Contains("SystemAlert(Clone)/MessageText: Quit the game?", Screen(output, 5));
             Assert.Equal(7, ("\n" + output).Split("\nscene ").Length);
+        }
+
+        /// <summary>A newer version is offered, not required: the upgrade is declined and the login comes up.</summary>
+        [Fact]
+        public void DecliningTheOfferedUpgradeGoesOnToTheLogin()
+        {
+            var output = Run("wait 8\nshow\nclick SystemAlert(Clone)/OkButton\nwait 5\nshow\n", "", "POKER_LATEST_APP_VERSION=1.1");
+            Assert.Contains("MessageText: A new version is available.", Screen(output, 0));
+            Assert.StartsWith("SceneLogin", Screen(output, 1));
         }
     }
 }

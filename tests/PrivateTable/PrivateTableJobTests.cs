@@ -62,6 +62,15 @@ namespace Tests.PrivateTable
             Assert.True(f.RunUntil(() => f.Do("show").Contains("PrivatePc0/TableNameText: Bob Home Game")));
         }
 
+        /// <summary>Clicks that table's tile on the page.</summary>
+        void ClickTile(string name)
+        {
+            OpenPage();
+            UnityEngine.Transform tile = null;
+            Assert.True(f.RunUntil(() => (tile = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().LastOrDefault(t => t.name == "TableNameText" && t.text == name)?.transform.parent) != null), name);
+            f.Do("click " + tile.parent.name + "/" + tile.name);
+        }
+
         [Fact]
         public void ListsAndSearchesPrivateTables()
         {
@@ -123,7 +132,7 @@ namespace Tests.PrivateTable
             PrivateTableViewModel table = null;
             Assert.True(f.RunUntil(() => (table = M.UserPrivateTables.FirstOrDefault(t => t.Name == name)) != null));
             Assert.Equal(PrivateTableState.Invited, table.TableState);
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PrivateTableDetail, UIPopupPrivateTableDetail.ConfirmType.Join, table);
+            ClickTile(name);
             f.Do("click " + button);
             Assert.True(f.RunUntil(() => table.TableState == expected));
             if (expected == PrivateTableState.None) return;
@@ -137,7 +146,7 @@ namespace Tests.PrivateTable
         {
             PrivateTableViewModel mine = null;
             Assert.True(f.RunUntil(() => (mine = M.OwnerPrivateTables.FirstOrDefault(t => t.Name == "Alice Home Game")) != null));
-            ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.PrivateTableDetail, UIPopupPrivateTableDetail.ConfirmType.Enter, mine);
+            ClickTile(mine.Name);
             f.Do("click BlueButton");
             var tables = ManageObjectFacade.MultiTableManager.OpenedTableList;
             Assert.True(f.RunUntil(() => tables.Any(t => t != null && t.TableViewModel.TableId == mine.Id)));
@@ -150,10 +159,12 @@ namespace Tests.PrivateTable
                 var bob = mine.JoiningMembers.Value[0].Id;
                 f.Do("click HomeGameSettingsButton");
                 Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.HostSettings)));
-                // Accept Bob's join request: he becomes a member (owner's row first, his second).
+                // Accept Bob's join request: he becomes a member (owner's row first, his second), and his lobby hears it.
+                using var lobby = new SecondClient(f, "bob", "bob123");
                 f.Do("click AcceptButton");
                 f.Do("click OkButton");
                 Assert.True(f.RunUntil(() => mine.RegisteredMembers.Value != null && mine.RegisteredMembers.Value.Length == 2));
+                Assert.Contains(lobby.Ask<GetUserTablesResponse>(lobby.Session, (int)WeltadorClientSessionEnum.GetUserTables, null).UserTables, t => t.Table.Id == mine.Id && t.State == TableMemberState.Registered);
                 // Give him member chips.
                 Click("TargetObject_1/PlusButton");
                 Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.MemberChipsPlus)));
@@ -233,14 +244,12 @@ namespace Tests.PrivateTable
             {
                 PracticeTableWithSearch();
                 var search = (UIPopupDumpTableInviteSearch)ManageObjectFacade.PopupManager.Get(PopupStyle.DumpTableInviteSearch);
-                // Nobody by that name: the refusal sends the search back to its input.
+                // Nobody by that name (its Return sends it): the refusal sends the search back to its input.
                 f.Do("type View/InputField Nobody");
-                f.Do("click View/OkButton");
                 Assert.Equal(UIPopupDumpTableInviteSearch.State.Searching, search.CurrentState);
                 Assert.True(f.RunUntil(() => search.CurrentState == UIPopupDumpTableInviteSearch.State.SearchInput));
                 // Bob is invited and waited for until the invitation is called off.
                 f.Do("type View/InputField Bob");
-                f.Do("click View/OkButton");
                 f.RunUntil(() => false, 1);
                 Assert.Equal(UIPopupDumpTableInviteSearch.State.Searching, search.CurrentState);
                 f.Do("click View/CancelButton");
@@ -283,7 +292,6 @@ namespace Tests.PrivateTable
             {
                 var table = PracticeTableWithSearch();
                 f.Do("type View/InputField Bob");
-                f.Do("click View/OkButton");
                 var invitation = bob.Ask<NotifyDumpTableInvitation>(bob.Session, (int)WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, null);
                 Assert.Equal("Alice", invitation.InviterNickName);
                 // He watches the table too, so his seat is left as he goes.
