@@ -158,5 +158,22 @@ namespace Tests.Mobile
             Assert.Contains("SystemAlert(Clone)/MessageText: Quit the game?", Screen(output, 5));
             Assert.Equal(7, ("\n" + output).Split("\nscene ").Length);
         }
+
+        /// <summary>Four tables open (watched), then a tourney that starts at once: the max-table popup asks which to close, and the tourney takes its place.</summary>
+        [Fact]
+        public void ATourneyAtTheTableLimitAsksWhichTableToClose()
+        {
+            var join = "click CancelButton\nwait 1\nclick GameTableMenu/AddTableButton\nwait 2\n";
+            var output = Run(LogIn + "click HoldemButton\nwait 2\nclick HoldemTableMediator/MacauTableScrollView/TargetObject_0/JoinButton\nwait 2\n" + join
+                             + "click HoldemTableMediator/MacauTableScrollView/TargetObject_1/JoinButton\nwait 2\n" + join + "click HoldemTableMediator/MacauTableScrollView/TargetObject_2/JoinButton\nwait 2\n" + join
+                             + "click OmahaToggle\nwait 1\nclick OmahaTableMediator/MacauTableScrollView/TargetObject_0/JoinButton\nwait 2\nclick CancelButton\nwait 1\nclick GameTableMenu/GoHomeButton\nwait 2\n"
+                             + "click UIPopupMacauLobby/CloseButton\nclick Tab2\nwait 1\nclick TargetObject_2/DetailButton\nwait 2\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
+                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\nshow\nclick View/Table0\nwait 5\nshow\n");
+            Assert.Contains("popup UIPopupMaxTable", Screen(output, 0));
+            Assert.Contains("Table0/Label: 25/50 Holdem", Screen(output, 0));
+            Assert.Contains("Table3/Label: 10/20 Omaha", Screen(output, 0));
+            Assert.Contains("OpenedTableButton(Clone)/TableName: Heads-Up Sprint", Screen(output, 1));
+            Assert.DoesNotContain("TableName: NL Hold'em 25/50 1", Screen(output, 1));
+        }
     }
 }
