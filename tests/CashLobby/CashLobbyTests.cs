@@ -84,7 +84,13 @@ namespace Tests.CashLobby
             var tables = Enumerable.Range(0, 6).Select(i => preview.CashGameDetailScrollView.GetContext<UIItemCashGameDetailTableColumn>(0).GetPreviewTable(i)).ToArray();
             Assert.True(_f.RunUntil(() => tables[0].TablePlayerCount.Value == 1, 5));
             Assert.True(tables[0].JoinButton.gameObject.activeSelf);
-            Assert.StartsWith("Robo", tables[0].GetComponentsInChildren<UIItemTablePlayerPC>().Single(p => p.TablePlayer != null).NameText.text);
+            var bot = tables[0].GetComponentsInChildren<UIItemTablePlayerPC>().Single(p => p.TablePlayer != null).NameText.text;
+            Assert.StartsWith("Robo", bot);
+            // The 1/2 stake's table (Lisbon) has its bot in another seat: the 5/10 bot's seat shows empty, without him.
+            _f.Do("click BackButton");
+            _f.Do("click TargetObject_0/Table0/ShowTableButton");
+            Assert.True(_f.RunUntil(() => detail.LevelBoardText.text == "NL Hold'em 1/2" && tables[0].GetComponentsInChildren<UIItemTablePlayerPC>().Any(p => p.TablePlayer != null && p.NameText.text != bot), 5));
+            Assert.DoesNotContain(bot, _f.Do("show"));
 
             detail.BackButton.onClick.Invoke();
             Tab("HomeToggle");
