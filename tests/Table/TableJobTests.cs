@@ -12,6 +12,10 @@ using Assets.Scripts.UI.Popup.GameTable;
 using Assets.Scripts.UI.Popup.HandHistory;
 using Weltador.Holdem.Utility;
 using Assets.TableData;
+using Norsatix.Services.Protocol.GameTable;
+using Weltador.Client.Protocol.Enum;
+using Weltador.Common;
+using UniRx;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -202,6 +206,13 @@ namespace Tests.Table
         [Fact]
         public void HandHistoryListAndReplay()
         {
+            // Bob sits in too and folds when asked: a button who folds first ends the hand with 0.
+            using var bob = new SecondClient(_f, "bob", "bob123");
+            bob.Enter(ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer.Values.First(t => t.Name.Id == "Oslo"));
+            bob.Table.BindProtocol<NotifyTableAskActionParameter>((int)WeltadorClientTableCallbackEnum.NotifyAskAction, a =>
+            { if (a.SeatIndex == 7) bob.Table.Send((int)WeltadorClientTableEnum.DoAction, new DoActionRequest { GameId = a.GameId, ActionId = a.ActionId, ActionType = ActionType.Fold }); }, true);
+            using var pump = Observable.EveryUpdate().Subscribe(_ => { while (bob.Table.DispatchNext()) { } });
+            bob.Ask<TakeSeatResponse>(bob.Table, (int)WeltadorClientTableEnum.TakeSeat, new TakeSeatRequest { SeatIndex = 7, BuyInAmount = 200 });
             _f.Join("Oslo", 3).BuyinInpuField.OnDone.Invoke("200");
             _f.Do("click OkButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
@@ -214,7 +225,13 @@ namespace Tests.Table
             _f.Do("click ShowMuckButton");
             var hero = table.LocalPlayerViewModel.Value;
             Assert.True(_f.RunUntil(() => hero.PocketCardViewModels[0].ShowCard.Value == CardViewModel.ShowCardStyle.ShowMuck));
-            Assert.True(_f.RunUntil(() => ManageObjectFacade.HandHistoryManager.Count(table.TableId) > 0, 15));
+            // The hero folds when asked till the last hand has a 0 result.
+            bool Zero() => ManageObjectFacade.HandHistoryManager.ListHandHistoryInformation.Where(h => h.TableId == table.TableId).OrderBy(h => h.HandId).LastOrDefault()?.Players.Any(p => p.TotalEarnedAmount == 0) == true;
+            while (!Zero())
+            {
+                Assert.True(_f.RunUntil(() => act.LocalTurnToAct.Value || Zero(), 15));
+                if (!Zero()) _f.Do("click Fold");
+            }
             _f.Do("click HandHistory");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.HandHistoryList)));
             var item = Object.FindObjectsOfType<UIItemHandHistory>().First(i => i.gameObject.activeInHierarchy);
@@ -225,6 +242,8 @@ namespace Tests.Table
             Assert.Contains(replayed.HandHistoryPlayerViewModels, p => p.NickName == ManageObjectFacade.HeroModel.NickName);
             // Each result is the player's net of the hand, so the results add up to nothing.
             Assert.Equal(0, replayed.HandHistoryPlayerViewModels.Sum(p => p.TotalEarnedAmount));
+            // Every player has a seat, the one whose result is 0 too.
+            Assert.Equal(replayed.HandHistoryPlayerViewModels.Count, Object.FindObjectOfType<HandHistoryTableView>().HandPlayers.GetComponentsInChildren<HandHistoryPlayerView>().Length);
             ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistory).Hide();
             _f.Do("click _closeButton");
             Assert.False(_f.IsOpen(PopupStyle.HandHistoryList));
