@@ -206,13 +206,13 @@ namespace Tests.Table
         [Fact]
         public void HandHistoryListAndReplay()
         {
-            // Bob sits in too and folds when asked: a button who folds first ends the hand with 0.
-            using var bob = new SecondClient(_f, "bob", "bob123");
-            bob.Enter(ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer.Values.First(t => t.Name.Id == "Oslo"));
-            bob.Table.BindProtocol<NotifyTableAskActionParameter>((int)WeltadorClientTableCallbackEnum.NotifyAskAction, a =>
-            { if (a.SeatIndex == 7) bob.Table.Send((int)WeltadorClientTableEnum.DoAction, new DoActionRequest { GameId = a.GameId, ActionId = a.ActionId, ActionType = ActionType.Fold }); }, true);
-            using var pump = Observable.EveryUpdate().Subscribe(_ => { while (bob.Table.DispatchNext()) { } });
-            bob.Ask<TakeSeatResponse>(bob.Table, (int)WeltadorClientTableEnum.TakeSeat, new TakeSeatRequest { SeatIndex = 7, BuyInAmount = 200 });
+            // Carol sits in too and folds when asked: a button who folds first ends the hand with 0.
+            using var carol = new SecondClient(_f, "carol", "carol123");
+            carol.Enter(ManageObjectFacade.LobbyTableListModel.OriginTableForLobbyFromServer.Values.First(t => t.Name.Id == "Oslo"));
+            carol.Table.BindProtocol<NotifyTableAskActionParameter>((int)WeltadorClientTableCallbackEnum.NotifyAskAction, a =>
+            { if (a.SeatIndex == 7) carol.Table.Send((int)WeltadorClientTableEnum.DoAction, new DoActionRequest { GameId = a.GameId, ActionId = a.ActionId, ActionType = ActionType.Fold }); }, true);
+            using var pump = Observable.EveryUpdate().Subscribe(_ => { while (carol.Table.DispatchNext()) { } });
+            carol.Ask<TakeSeatResponse>(carol.Table, (int)WeltadorClientTableEnum.TakeSeat, new TakeSeatRequest { SeatIndex = 7, BuyInAmount = 200 });
             _f.Join("Oslo", 3).BuyinInpuField.OnDone.Invoke("200");
             _f.Do("click OkButton");
             var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
