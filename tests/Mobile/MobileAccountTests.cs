@@ -19,10 +19,10 @@ namespace Tests.Mobile
                 "click Tab0\nwait 1\nclick HoldemButton\nwait 2\nclick TargetObject_2/JoinButton\nwait 3\nclick UIPopupBuyIn/OkButton\nwait 2\n" +
                 "click GameTableMenu/AlrimiButton\nwait 1\ntoggle View/Alrimi30Min\nclick UIPopupTimeAlrimi/View/OkButton\nwait 1\n" +
                 "click GameTableMenu/AlrimiButton\nwait 1\nshow\nclick UIPopupTimeAlrimi/View/CloseButton\nclick GameTableMenu/GoShopButton\nwait 2\nshow\n", "--brand calmevik_glb");
-            Assert.Contains("MessageText: Buddy Declined", MobilePlayer.Screen(output, 0));
+            Assert.Contains("MessageText: Buddy request declined.", MobilePlayer.Screen(output, 0));
             Assert.Contains("BuddyListView/WaitingCountText: 1", MobilePlayer.Screen(output, 0));
-            Assert.Contains("MessageText: Request Buddy", MobilePlayer.Screen(output, 1));
-            Assert.Contains("MessageText: BILLING_RESPONSE_RESULT_USER_CANCELED", MobilePlayer.Screen(output, 2));
+            Assert.Contains("MessageText: Buddy request sent to Carol.", MobilePlayer.Screen(output, 1));
+            Assert.Contains("MessageText: The purchase was cancelled.", MobilePlayer.Screen(output, 2));
             Assert.Contains("Balances/ChipText: 100K", MobilePlayer.Screen(output, 2));
             // The time alarm is set in the table's menu on the mobile build, and its shop opens with the shop's notice.
             Assert.Contains("View/Alrimi30Min: on", MobilePlayer.Screen(output, 3));

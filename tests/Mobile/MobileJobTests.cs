@@ -34,7 +34,7 @@ namespace Tests.Mobile
             var output = Run("wait 8\nclick NewAccountButton\nwait 1\ntype EmailField " + mail + "\ntype PasswordField abc12345\ntype ConfirmPasswordField abc12345\nwait 1\nclick OkButton\nwait 3\n"
                              + "click OkButton\nwait 1\ntype InputFieldPassword abc12345\nclick LoginButton\nwait 5\nshow\ntype NickNameField Neoman\nclick ApplyButton\nwait 3\nclick Tab2\nwait 1\nshow\n");
             Assert.Contains("popup UIPopupPersonalSetting", Screen(output, 0));
-            Assert.Contains("NickNameField/Error: NICKNAME_LENGTH_NOT_SATISFIABLE", Screen(output, 0));
+            Assert.Contains("NickNameField/Error: The nickname must be 4 to 12 characters long.", Screen(output, 0));
             Assert.DoesNotContain("popup UIPopupPersonalSetting", Screen(output, 1));
             Assert.Contains("BrandNameText: Daily Freeroll", Screen(output, 1));
         }
@@ -108,7 +108,7 @@ namespace Tests.Mobile
             Assert.Contains("View/TitleText: Alice Home Game", Screen(output, 3));
             Assert.Contains("Table/_titleText: Alice Home Game", Screen(output, 4));
             Assert.Contains("PrivateTableSetting(Clone)/TitleInput: Alice Home Game", Screen(output, 4));
-            Assert.Contains("Table/_titleText: DumpTableName", Screen(output, 5));
+            Assert.Contains("Table/_titleText: Practice table", Screen(output, 5));
             Assert.Contains("popup UIPopupBuyIn", Screen(output, 5));
         }
 
@@ -179,7 +179,7 @@ namespace Tests.Mobile
                              + "click UIPopupMacauLobby/CloseButton\nclick Tab2\nwait 1\nclick TargetObject_2/DetailButton\nwait 2\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
                              + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\nshow\nclick View/Table0\nwait 5\nshow\n");
             Assert.Contains("popup UIPopupMaxTable", Screen(output, 0));
-            Assert.Contains("Table0/Label: 25/50 Holdem", Screen(output, 0));
+            Assert.Contains("Table0/Label: 25/50 Hold'em", Screen(output, 0));
             Assert.Contains("Table3/Label: 10/20 Omaha", Screen(output, 0));
             Assert.Contains("OpenedTableButton(Clone)/TableName: Heads-Up Sprint", Screen(output, 1));
             Assert.DoesNotContain("TableName: NL Hold'em 25/50 1", Screen(output, 1));
