@@ -210,7 +210,7 @@ namespace Player
                 if (a[0] == "quit") return true;
                 float seconds;
                 if (a[0] == "wait" && a.Length > 1 && float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) resume = Time.realtimeSinceStartup + seconds;
-                else Console.Write(Do(line));
+                else try { Console.Write(Do(line)); } catch (Exception e) { UnityEngine.Debug.LogException(e); } // as Unity logs a throw in an input handler and goes on
                 return false;
             });
             PlayerLoop.Quit();

@@ -173,7 +173,7 @@ namespace GameServer
                 {
                     LatestAppVersion = Environment.GetEnvironmentVariable("POKER_LATEST_APP_VERSION") ?? "1.0", MinAppVersion = Environment.GetEnvironmentVariable("POKER_MIN_APP_VERSION") ?? "1.0", MaxMultiTableCount = 4, EnableMultiTableView = true,
                     SignupUrl = site + "/signup", TermsUrl = site + "/terms", ForgotPasswordUrl = site + "/forgot", ChangePasswordUrl = site + "/password",
-                    EnableRegulation = false, AppDownloadUrl = site + "/download", AppArchiveUrl = site + "/archive", EnableAutoPatch = false,
+                    EnableRegulation = Environment.GetEnvironmentVariable("POKER_ENABLE_REGULATION") == "true", AppDownloadUrl = site + "/download", AppArchiveUrl = site + "/archive", EnableAutoPatch = false,
                     MaintenanceStartTime = time("POKER_MAINTENANCE_START", past), MaintenanceEndTime = time("POKER_MAINTENANCE_END", past.AddHours(2)), SystemMaintenanceStartTime = past, SystemMaintenanceEndTime = past.AddHours(2),
                     DisplayName = "Weltador Poker", AppName = "Weltador Poker", EnableAffiliateCode = true, CountryCodeSet = "en,ko",
                 },

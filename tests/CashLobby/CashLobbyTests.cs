@@ -91,10 +91,10 @@ namespace Tests.CashLobby
             Assert.True(_f.RunUntil(() => detail.LevelBoardText.text == "NL Hold'em 1/2" && tables[0].GetComponentsInChildren<UIItemTablePlayerPC>().Any(p => p.TablePlayer != null && p.NameText.text != bot), 5));
             Assert.DoesNotContain(bot, _f.Do("show"));
 
-            // A click on an empty seat of the preview opens that table with its buy-in.
+            // A click on an empty seat of the preview opens that table (Lisbon) with its buy-in.
             _f.Do("click Table0/Seat0/UIItemTablePlayerPC/SeatEmptyButton");
-            var oslo = Model.OriginTableForLobbyFromServer.Values.Single(t => t.Name.Id == "Oslo");
-            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(oslo.Id) != null && Object.FindObjectsOfType<UIPopupBuyIn>().Any(p => p.IsActive)));
+            var lisbon = Model.OriginTableForLobbyFromServer.Values.Single(t => t.Name.Id == "Lisbon");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.MultiTableManager.FindTableByTableId(lisbon.Id) != null && Object.FindObjectsOfType<UIPopupBuyIn>().Any(p => p.IsActive)));
             _f.Home();
             _f.Do("click BackButton");
             Tab("HomeToggle");

@@ -7,7 +7,7 @@ namespace Tests.Mobile
     {
         /// <summary>
         /// A buddy request declined, one sent to a player found by name; a store purchase (a brand with store billing on Android) answered
-        /// unpaid by the billing stand-in, nothing credited; at a table, the time alarm set in its menu, and its shop's notice.
+        /// unpaid by the billing stand-in, nothing credited; at a table, the time alarm set in its menu (the regulation on), and its shop's notice.
         /// </summary>
         [Fact]
         public void BuddyRequestsStorePurchaseTimeAlarmAndNotice()
@@ -17,8 +17,8 @@ namespace Tests.Mobile
                 "click View/AddBuddyButton\nwait 1\nshow\nclick UIPopupOnlinePlayers/View/BackButton\n" +
                 "click Tab1\nwait 1\nclick ShopItem/CurrencySimbolText\nwait 1\nclick View/ButtonOk\nwait 2\nshow\nclick SystemAlert(Clone)/OkButton\n" +
                 "click Tab0\nwait 1\nclick HoldemButton\nwait 2\nclick TargetObject_2/JoinButton\nwait 3\nclick UIPopupBuyIn/OkButton\nwait 2\n" +
-                "click GameTableMenu/AlrimiButton\nwait 1\ntoggle View/Alrimi30Min\nclick UIPopupTimeAlrimi/View/OkButton\nwait 1\n" +
-                "click GameTableMenu/AlrimiButton\nwait 1\nshow\nclick UIPopupTimeAlrimi/View/CloseButton\nclick GameTableMenu/GoShopButton\nwait 2\nshow\n", "--brand calmevik_glb");
+                "click RegulationButtons/AlrimiButton\nwait 1\ntoggle View/Alrimi30Min\nclick UIPopupTimeAlrimi/View/OkButton\nwait 1\n" +
+                "click RegulationButtons/AlrimiButton\nwait 1\nshow\nclick UIPopupTimeAlrimi/View/CloseButton\nclick GameTableMenu/GoShopButton\nwait 2\nshow\n", "--brand calmevik_glb", "POKER_ENABLE_REGULATION=true");
             Assert.Contains("MessageText: Buddy request declined.", MobilePlayer.Screen(output, 0));
             Assert.Contains("BuddyListView/WaitingCountText: 1", MobilePlayer.Screen(output, 0));
             Assert.Contains("MessageText: Buddy request sent to Carol.", MobilePlayer.Screen(output, 1));

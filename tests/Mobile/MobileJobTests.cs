@@ -59,13 +59,13 @@ namespace Tests.Mobile
             Assert.Contains("Tab1/OpenedTableButton(Clone)/TableName: NL Hold'em 1/2 1", Screen(output, 3));
         }
 
-        /// <summary>The mobile table's menu: user info, loss limits, time alarm, shop and options open their popups; leave table asks, then leaves.</summary>
+        /// <summary>The mobile table's menu: user info, loss limits, time alarm, shop and options open their popups; leave table asks, then leaves (the regulation on, which shows the loss-limit and time-alarm buttons).</summary>
         [Fact]
         public void TableMenuOpensItsPopupsAndLeavesTheTable()
         {
             var output = Run(LogIn + "click HoldemButton\nwait 2\nclick HoldemTableMediator/MacauTableScrollView/TargetObject_1/JoinButton\nwait 3\nclick OkButton\nwait 3\n"
-                             + "click GameTableMenu/UserInfoButton\nclick GameTableMenu/LossLimitsButton\nclick GameTableMenu/AlrimiButton\nclick GameTableMenu/GoShopButton\nclick GameTableMenu/OptionButton\nwait 1\nshow\n"
-                             + "click GameTableMenu/LeaveTableButton\nwait 1\nclick SystemAlert(Clone)/OkButton\nwait 3\nshow\n");
+                             + "click GameTableMenu/UserInfoButton\nclick RegulationButtons/LossLimitsButton\nclick RegulationButtons/AlrimiButton\nclick GameTableMenu/GoShopButton\nclick GameTableMenu/OptionButton\nwait 1\nshow\n"
+                             + "click GameTableMenu/LeaveTableButton\nwait 1\nclick SystemAlert(Clone)/OkButton\nwait 3\nshow\n", "", "POKER_ENABLE_REGULATION=true");
             foreach (var popup in new[] { "UIPopupProfile", "UIPopupLossLimits", "UIPopupTimeAlrimi", "UIPopupShop", "UIPopupOption" })
                 Assert.Contains("popup " + popup, Screen(output, 0));
             Assert.Contains("_lossLimitsView/OneDayLimitValueChargeNum: 100K", Screen(output, 0));
