@@ -159,6 +159,16 @@ namespace Tests.Mobile
             Assert.Equal(7, ("\n" + output).Split("\nscene ").Length);
         }
 
+        /// <summary>An account under 100 chips takes its free chips from the home page, and the button goes.</summary>
+        [Fact]
+        public void FreeChipsFromTheHomePage()
+        {
+            var output = Run("wait 8\ntype InputFieldId frank\ntype InputFieldPassword frank123\nclick LoginButton\nwait 5\nshow\nclick Home/FreeChipButton\nwait 3\nshow\n");
+            Assert.Contains("Home/FreeChipButton", Screen(output, 0));
+            Assert.Contains("Balances/ChipText: 1.05K", Screen(output, 1));
+            Assert.DoesNotContain("FreeChipButton", Screen(output, 1));
+        }
+
         /// <summary>A newer version is offered, not required: the upgrade is declined and the login comes up.</summary>
         [Fact]
         public void DecliningTheOfferedUpgradeGoesOnToTheLogin()

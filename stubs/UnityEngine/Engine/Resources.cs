@@ -121,7 +121,13 @@ namespace UnityEngine
                     var one = t.gameObject.GetComponents<Component>().Select(x => new { x, p = x.GetType().GetProperty(field) }).FirstOrDefault(x => x.p != null && typeof(Component).IsAssignableFrom(x.p.PropertyType));
                     if (one != null) { one.p.SetValue(one.x, (items[0].StartsWith("/") ? root.transform : t).Find(items[0]).GetComponent(one.p.PropertyType)); continue; }
                     var c = t.gameObject.GetComponents<Component>().Select(x => new { x, f = x.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) }).First(x => x.f != null);
-                    if (typeof(Component).IsAssignableFrom(c.f.FieldType)) { c.f.SetValue(c.x, (items[0].StartsWith("/") ? root.transform : t).Find(items[0]).GetComponent(c.f.FieldType)); continue; }
+                    if (typeof(Component).IsAssignableFrom(c.f.FieldType))
+                    {
+                        // The child filled in for the field goes once the recipe places the field elsewhere, as a prefab holds one.
+                        Component was = c.f.GetValue(c.x) as Component, to = (items[0].StartsWith("/") ? root.transform : t).Find(items[0]).GetComponent(c.f.FieldType);
+                        if (was != null && was != to && was.transform.parent == t && was.name == field) Object.DestroyImmediate(was.gameObject);
+                        c.f.SetValue(c.x, to); continue;
+                    }
                     var et = c.f.FieldType.IsArray ? c.f.FieldType.GetElementType() : c.f.FieldType.GetGenericArguments()[0];
                     var values = items.SelectMany(Expand).Select(n => et == typeof(GameObject) ? (object)t.Find(n).gameObject
                         : typeof(Component).IsAssignableFrom(et) ? t.Find(n).GetComponent(et) : ((Object)Activator.CreateInstance(et, true)).Named(n)).ToList();
