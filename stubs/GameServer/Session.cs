@@ -56,7 +56,7 @@ namespace GameServer
                         var image = (UploadPlayerImageRequest)q;
                         a.AvatarId = image.AvatarId;
                         a.StatusText = image.StatusText ?? a.StatusText;
-                        _s.Push(a, C.NotifyUpdatePlayerAvatarId, new NotifyUpdatePlayerAvatarIdParameter { UserId = a.Id, AvatarId = a.AvatarId, AvatarType = "DEFAULT" });
+                        _s.Push(a, (int)C.NotifyUpdatePlayerAvatarId, new NotifyUpdatePlayerAvatarIdParameter { UserId = a.Id, AvatarId = a.AvatarId, AvatarType = "DEFAULT" });
                         break;
                     case E.UpdateUserOption: a.Options = ((UpdateUserOptionRequest)q).UserOptionFlag; break;
                     case E.GetUserOption: r = new GetUserOptionResponse { UserOptionFlag = a.Options }; break;

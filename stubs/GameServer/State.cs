@@ -188,14 +188,14 @@ namespace GameServer
         /// <summary>The account's chips, ruby and level, pushed to its lobby sessions after its wallet changed.</summary>
         public void PushBalance(Account a)
         {
-            Push(a, C.NotifyBalance, new NotifyBalanceParameter { UserId = a.Id, Balance = a.Balance, Ruby = a.Ruby, CurrentLevel = a.Level, MaxLevel = 50 });
+            Push(a, (int)C.NotifyBalance, new NotifyBalanceParameter { UserId = a.Id, Balance = a.Balance, Ruby = a.Ruby, CurrentLevel = a.Level, MaxLevel = 50 });
         }
 
         /// <summary>A push to the account's lobby sessions.</summary>
-        public void Push(Account a, C id, object notify)
+        public void Push(Account a, int id, object notify)
         {
             foreach (var p in Peers.Where(p => p.Account == a && p.Table == null).ToList())
-                p.Send((int)id, notify);
+                p.Send(id, notify);
         }
 
         public string IssueToken(Account account)

@@ -995,8 +995,7 @@ namespace GameServer
                     else
                     {
                         table.Invitee = invitee.NickName;
-                        foreach (var session in _s.Peers.Where(p => p.Account == invitee && p.Table == null).ToList())
-                            session.Send((int)WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, new NotifyDumpTableInvitation { InviterNickName = peer.Account.NickName, TableId = table.Id });
+                        _s.Push(invitee, (int)WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, new NotifyDumpTableInvitation { InviterNickName = peer.Account.NickName, TableId = table.Id });
                     }
                     break;
                 case WeltadorClientTableEnum.CancelInviteDumpTable:
@@ -1037,8 +1036,7 @@ namespace GameServer
         {
             table.Broadcast(N.NotifyUpdateTableMember, new NotifyUpdateTableMemberParameter { TableMember = Member(table, userId) });
             // The member's lobby hears the new state with its tables (the client reads it from that reply only).
-            foreach (var session in _s.Peers.Where(p => p.Table == null && p.UserId == userId).ToList())
-                session.Send((int)WeltadorClientSessionEnum.GetUserTables, new GetUserTablesResponse { UserTables = _s.UserTables(userId) });
+            _s.Push(_s.Find(userId), (int)WeltadorClientSessionEnum.GetUserTables, new GetUserTablesResponse { UserTables = _s.UserTables(userId) });
         }
 
         /// <summary>The host's part in the host settings: bans, member chips, a member's seat, pause and resume.</summary>
