@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 using static Tests.Mobile.MobilePlayer;
 
@@ -73,17 +74,27 @@ namespace Tests.Mobile
             Assert.DoesNotContain("popup UIPopupGameTableMain", Screen(output, 1));
         }
 
-        /// <summary>The tourney page: a tourney's info, registered with chips (its player count goes up), then unregistered.</summary>
+        /// <summary>
+        /// The tourney page: a tourney's info, registered with chips (its player count goes up), then unregistered; then a
+        /// heads-up tourney played to its end, raising the pot at each turn (the raise bar's pot button), else calling or checking.
+        /// </summary>
         [Fact]
-        public void TourneyInfoRegisterAndUnregister()
+        public void TourneyInfoRegisterUnregisterAndOnePlayedToItsEnd()
         {
+            var play = string.Concat(Enumerable.Repeat("click ActionButtonView/Raise\nclick PotBy100PerButton\nclick ActionButtonView/Raise\nclick ActionButtonView/Call\nclick ActionButtonView/Check\nwait 2\nshow\n", 30));
             var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
-                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\nshow\n");
+                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\nshow\n"
+                             + "click UIPopupTourneyInfo/CloseButton\nclick TargetObject_2/DetailButton\nwait 2\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
+                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\n" + play + "wait 15\nshow\n");
             Assert.Contains("TourneyInfoView/NameText: Hourly Turbo", Screen(output, 0));
             Assert.Contains("TargetObject_4/PlayersText: 1", Screen(output, 1));
             Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 1));
             Assert.Contains("TargetObject_4/PlayersText: 0", Screen(output, 2));
             Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton", Screen(output, 2));
+            Assert.Contains("OpenedTableButton(Clone)/TableName: Heads-Up Sprint", Screen(output, 3));
+            Assert.Matches("MessageText: (You won the tournament|You finished 2nd)", output);
+            Assert.Contains("popup UIPopupLobby", Screen(output, 33));
+            Assert.DoesNotContain("popup UIPopupGameTableMain", Screen(output, 33));
         }
 
         /// <summary>

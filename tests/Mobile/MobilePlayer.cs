@@ -23,7 +23,7 @@ namespace Tests.Mobile
                 p.StandardError.ReadToEndAsync();
                 p.StandardInput.Write(script + "quit\n");
                 p.StandardInput.Close();
-                if (!p.WaitForExit(120000)) p.Kill(true);
+                if (!p.WaitForExit(240000)) p.Kill(true);
                 return output.Result;
             }
         }
