@@ -146,7 +146,7 @@ namespace Player
         }
 
         /// <summary>
-        /// The active scene, the active objects on screen with a text, a control or a click handler, and the open popups. Each object
+        /// The active scene, the active objects on screen with a text, a control, a click handler or an image's sprite, and the open popups. Each object
         /// goes by the end of its path (PARENT/NAME, longer where another shown object's path ends the same).
         /// </summary>
         static string Show()
@@ -157,7 +157,7 @@ namespace Player
             {
                 string text = c is Text t ? t.text : c is TMP_Text tmp ? tmp.text : c is InputField f ? f.text : c is TMP_InputField tf ? tf.text
                     : c is Toggle tg ? (tg.isOn ? "on" : "off") : c is Dropdown d ? d.value.ToString()
-                    : c is TMP_Dropdown td ? td.value.ToString() : c is IPointerClickHandler ? ""
+                    : c is TMP_Dropdown td ? td.value.ToString() : c is Image img && img.sprite != null ? img.sprite.name : c is IPointerClickHandler ? ""
                     : c is ScrollRect sr ? (sr.vertical ? 1 - sr.verticalNormalizedPosition : sr.horizontalNormalizedPosition).ToString("0.##", CultureInfo.InvariantCulture) : null;
                 if (text == null || (text == "" && !(c is IPointerClickHandler)) || Hidden(c.transform)) continue;
                 shown.Add((c, "/" + PathOf(c.transform), text));

@@ -27,17 +27,20 @@ namespace Tests.Mobile
             Assert.DoesNotContain("BrandNameText", Screen(output, 4));
         }
 
-        /// <summary>A new account signs up, logs in and is asked its nickname; once set, the lobby gets its data (the tourney list).</summary>
+        /// <summary>A new account signs up, logs in and is asked its nickname and avatar (two along the list); once set, the lobby gets its data (the tourney list) and shows the avatar.</summary>
         [Fact]
-        public void ANewAccountSetsItsNicknameAndGetsTheLobby()
+        public void ANewAccountSetsItsNicknameAndAvatarAndGetsTheLobby()
         {
             var mail = "m" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
             var output = Run("wait 8\nclick NewAccountButton\nwait 1\ntype EmailField " + mail + "\ntype PasswordField abc12345\ntype ConfirmPasswordField abc12345\nwait 1\nclick OkButton\nwait 3\n"
-                             + "click OkButton\nwait 1\ntype InputFieldPassword abc12345\nclick LoginButton\nwait 5\nshow\ntype NickNameField Neoman\nclick ApplyButton\nwait 3\nclick Tab2\nwait 1\nshow\n");
+                             + "click OkButton\nwait 1\ntype InputFieldPassword abc12345\nclick LoginButton\nwait 5\nshow\nclick AvatarScrollView/NextButton\nwait 1\nclick AvatarScrollView/NextButton\nwait 1\n"
+                             + "type NickNameField Neoman\nclick ApplyButton\nwait 3\nclick Tab2\nwait 1\nshow\nclick Tab0\nwait 1\nshow\n");
             Assert.Contains("popup UIPopupPersonalSetting", Screen(output, 0));
             Assert.Contains("NickNameField/Error: The nickname must be 4 to 12 characters long.", Screen(output, 0));
             Assert.DoesNotContain("popup UIPopupPersonalSetting", Screen(output, 1));
             Assert.Contains("BrandNameText: Daily Freeroll", Screen(output, 1));
+            Assert.Contains("UserInfo/AvatarImage: Avatar1", Screen(output, 0));
+            Assert.Contains("UserInfo/AvatarImage: Avatar3", Screen(output, 2));
         }
 
         /// <summary>
@@ -70,6 +73,7 @@ namespace Tests.Mobile
             foreach (var popup in new[] { "UIPopupProfile", "UIPopupLossLimits", "UIPopupTimeAlrimi", "UIPopupShop", "UIPopupOption" })
                 Assert.Contains("popup " + popup, Screen(output, 0));
             Assert.Contains("_lossLimitsView/OneDayLimitValueChargeNum: 100K", Screen(output, 0));
+            Assert.Single(Screen(output, 0).Split('\n'), l => l.EndsWith("ItemNameText: 10,000 Chips"));
             Assert.Contains("popup UIPopupGameTableMain", Screen(output, 0));
             Assert.DoesNotContain("popup UIPopupGameTableMain", Screen(output, 1));
         }
@@ -81,11 +85,11 @@ namespace Tests.Mobile
         [Fact]
         public void TourneyInfoRegisterUnregisterAndOnePlayedToItsEnd()
         {
-            var play = string.Concat(Enumerable.Repeat("click ActionButtonView/Raise\nclick PotBy100PerButton\nclick ActionButtonView/Raise\nclick ActionButtonView/Call\nclick ActionButtonView/Check\nwait 2\nshow\n", 30));
+            var play = string.Concat(Enumerable.Repeat("click ActionButtonView/Raise\nclick PotBy100PerButton\nclick ActionButtonView/Raise\nclick ActionButtonView/Call\nclick ActionButtonView/Check\nwait 2\nshow\n", 45));
             var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
                              + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\nshow\n"
                              + "click UIPopupTourneyInfo/CloseButton\nclick TargetObject_2/DetailButton\nwait 2\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
-                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\n" + play + "wait 15\nshow\n");
+                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\n" + play + "wait 20\nshow\n");
             Assert.Contains("TourneyInfoView/NameText: Hourly Turbo", Screen(output, 0));
             Assert.Contains("TargetObject_4/PlayersText: 1", Screen(output, 1));
             Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 1));
@@ -93,8 +97,8 @@ namespace Tests.Mobile
             Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton", Screen(output, 2));
             Assert.Contains("OpenedTableButton(Clone)/TableName: Heads-Up Sprint", Screen(output, 3));
             Assert.Matches("MessageText: (You won the tournament|You finished 2nd)", output);
-            Assert.Contains("popup UIPopupLobby", Screen(output, 33));
-            Assert.DoesNotContain("popup UIPopupGameTableMain", Screen(output, 33));
+            Assert.Contains("popup UIPopupLobby", Screen(output, 48));
+            Assert.DoesNotContain("popup UIPopupGameTableMain", Screen(output, 48));
         }
 
         /// <summary>

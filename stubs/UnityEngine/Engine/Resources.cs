@@ -11,7 +11,7 @@
 // "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components, or of
 // an asset type blank assets by those names, e.g. "Card.m_Animations: Flip Shade" gives an Animation its clips;
 // a component property or field, e.g. InputField.placeholder, gets the one child's component, or with a leading "/" the object at that
-// path from the root, "/" the root itself), and "PATH@Trigger: Event" (the Animator on PATH sends Event to its object's scripts at the
+// path from the root, "/" the root itself, and failing both the prefab at that resource path, as a template), and "PATH@Trigger: Event" (the Animator on PATH sends Event to its object's scripts at the
 // end of the clip Trigger starts; the controller is art).
 using System;
 using System.Collections.Generic;
@@ -124,7 +124,7 @@ namespace UnityEngine
                     if (typeof(Component).IsAssignableFrom(c.f.FieldType))
                     {
                         // The child filled in for the field goes once the recipe places the field elsewhere, as a prefab holds one.
-                        Component was = c.f.GetValue(c.x) as Component, to = (items[0].StartsWith("/") ? root.transform : t).Find(items[0]).GetComponent(c.f.FieldType);
+                        Component was = c.f.GetValue(c.x) as Component, to = ((items[0].StartsWith("/") ? root.transform : t).Find(items[0]) ?? Load<GameObject>(items[0]).transform).GetComponent(c.f.FieldType);
                         if (was != null && was != to && was.transform.parent == t && was.name == field) Object.DestroyImmediate(was.gameObject);
                         c.f.SetValue(c.x, to); continue;
                     }
