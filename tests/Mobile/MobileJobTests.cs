@@ -13,6 +13,9 @@ namespace Tests.Mobile
                                + "click LobbyBanner/WebViewButton\nclick UIPopupWebViewBanner/CloseButton\nclick LobbyBanner/NextButton\nwait 1\n"
                                + "click LobbyBanner/WebViewButton\nclick UIPopupWebViewBanner/CloseButton\nwait 1\n";
 
+        /// <summary>From the open tourney info: its register button, then the register popup with chips (a ticket comes picked first).</summary>
+        const string RegisterWithChips = "click UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\ntoggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\n";
+
         /// <summary>The lobby shows the hero and the balance, and its five tabs bring up the shop, tourney, buddy and private table pages.</summary>
         [Fact]
         public void LobbyShowsTheHeroAndEachTabItsPage()
@@ -85,11 +88,10 @@ namespace Tests.Mobile
         [Fact]
         public void TourneyInfoRegisterUnregisterAndOnePlayedToItsEnd()
         {
-            var play = string.Concat(Enumerable.Repeat("click ActionButtonView/Raise\nclick PotBy100PerButton\nclick ActionButtonView/Raise\nclick ActionButtonView/Call\nclick ActionButtonView/Check\nwait 2\nshow\n", 45));
-            var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
-                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\nshow\n"
-                             + "click UIPopupTourneyInfo/CloseButton\nclick TargetObject_2/DetailButton\nwait 2\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
-                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\n" + play + "wait 20\nshow\n");
+            const int turns = 45;
+            var play = string.Concat(Enumerable.Repeat("click ActionButtonView/Raise\nclick PotBy100PerButton\nclick ActionButtonView/Raise\nclick ActionButtonView/Call\nclick ActionButtonView/Check\nwait 2\nshow\n", turns));
+            var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\nshow\n" + RegisterWithChips + "wait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\nshow\n"
+                             + "click UIPopupTourneyInfo/CloseButton\nclick TargetObject_2/DetailButton\nwait 2\n" + RegisterWithChips + "wait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\n" + play + "wait 20\nshow\n");
             Assert.Contains("TourneyInfoView/NameText: Hourly Turbo", Screen(output, 0));
             Assert.Contains("TargetObject_4/PlayersText: 1", Screen(output, 1));
             Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 1));
@@ -97,8 +99,8 @@ namespace Tests.Mobile
             Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton", Screen(output, 2));
             Assert.Contains("OpenedTableButton(Clone)/TableName: Heads-Up Sprint", Screen(output, 3));
             Assert.Matches("MessageText: (You won the tournament|You finished 2nd)", output);
-            Assert.Contains("popup UIPopupLobby", Screen(output, 48));
-            Assert.DoesNotContain("popup UIPopupGameTableMain", Screen(output, 48));
+            Assert.Contains("popup UIPopupLobby", Screen(output, 3 + turns));
+            Assert.DoesNotContain("popup UIPopupGameTableMain", Screen(output, 3 + turns));
         }
 
         /// <summary>
@@ -201,8 +203,7 @@ namespace Tests.Mobile
             var output = Run(LogIn + "click HoldemButton\nwait 2\nclick HoldemTableMediator/MacauTableScrollView/TargetObject_0/JoinButton\nwait 2\n" + join
                              + "click HoldemTableMediator/MacauTableScrollView/TargetObject_1/JoinButton\nwait 2\n" + join + "click HoldemTableMediator/MacauTableScrollView/TargetObject_2/JoinButton\nwait 2\n" + join
                              + "click OmahaToggle\nwait 1\nclick OmahaTableMediator/MacauTableScrollView/TargetObject_0/JoinButton\nwait 2\nclick CancelButton\nwait 1\nclick GameTableMenu/GoHomeButton\nwait 2\n"
-                             + "click UIPopupMacauLobby/CloseButton\nclick Tab2\nwait 1\nclick TargetObject_2/DetailButton\nwait 2\nclick UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\n"
-                             + "toggle CashToggle\nclick UIPopupTourneyRegister/RegisterButton\nwait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\nshow\nclick View/Table0\nwait 5\nshow\n");
+                             + "click UIPopupMacauLobby/CloseButton\nclick Tab2\nwait 1\nclick TargetObject_2/DetailButton\nwait 2\n" + RegisterWithChips + "wait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\nshow\nclick View/Table0\nwait 5\nshow\n");
             Assert.Contains("popup UIPopupMaxTable", Screen(output, 0));
             Assert.Contains("Table0/Label: 25/50 Hold'em", Screen(output, 0));
             Assert.Contains("Table3/Label: 10/20 Omaha", Screen(output, 0));
