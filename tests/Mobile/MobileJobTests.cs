@@ -8,7 +8,7 @@ namespace Tests.Mobile
     /// <summary>The mobile build's jobs, a few to a Player process of their own, each started from the login as a user does.</summary>
     public class MobileJobTests
     {
-        /// <summary>The banners turn by themselves: three in a row tapped (a link's page closed), so a page banner is among them.</summary>
+        /// <summary>The banners turn by themselves: three in a row tapped (a link's page closed), so a page banner (the shop's or the tourneys') is among them.</summary>
         const string Banners = "click LobbyBanner/WebViewButton\nclick UIPopupWebViewBanner/CloseButton\nclick LobbyBanner/NextButton\nwait 1\n"
                                + "click LobbyBanner/WebViewButton\nclick UIPopupWebViewBanner/CloseButton\nclick LobbyBanner/NextButton\nwait 1\n"
                                + "click LobbyBanner/WebViewButton\nclick UIPopupWebViewBanner/CloseButton\nwait 1\n";
@@ -160,14 +160,15 @@ namespace Tests.Mobile
         public void HomeGiftBannerShopProfileMessageOptionsAndLogout()
         {
             var output = Run(LogIn + "click Home/GiftButton\nwait 2\nclick TargetObject_0/TakeoutButton\nwait 2\nshow\nclick UIPopupGift/View/ButtonClose\n"
-                             + Banners + "show\nclick ShopItem\nwait 1\nclick View/ButtonOk\nwait 2\nshow\n"
+                             + Banners + "show\nclick Tab1\nwait 1\nclick ShopItem\nwait 1\nclick View/ButtonOk\nwait 2\nshow\n"
                              + "click UIPopupPurchaseMsg/_buttonOk\nclick Tab0\nwait 1\nclick UserInfo/Button\nwait 2\nclick View/ButtonEdit\nwait 2\ntype View/SelfIntroductionField Hello tables\n"
                              + "click View/ApplyButton\nwait 2\nclick UIPopupProfile/View/ButtonClose\nclick UserInfo/Button\nwait 2\nshow\nclick UIPopupProfile/View/ButtonClose\n"
                              + "click Home/OptionButton\nwait 1\nclick View/ChangePasswordButton\nwait 1\ntype View/CurrentPasswordField alice123\ntype View/NewPasswordField alice456\n"
                              + "type View/ConfirmPasswordField alice456\nwait 1\nclick UIPopupChangePassword/View/OkButton\nwait 2\nshow\nclick SystemAlert(Clone)/OkButton\nwait 1\n"
                              + "click View/LogoutButton\nwait 1\nshow\nclick SystemAlert(Clone)/OkButton\nwait 2\nshow\n");
             Assert.Contains("Balances/ChipText: 105K", Screen(output, 0));
-            Assert.Contains("ItemNameText: 10,000 Chips", Screen(output, 1));
+            Assert.Matches("ItemNameText: 10,000 Chips|BrandNameText: Daily Freeroll", Screen(output, 1));
+            Assert.DoesNotContain("Home/GiftButton", Screen(output, 1));
             Assert.Contains("UIPopupPurchaseMsg/_textDesc: Exchange complete.", Screen(output, 2));
             Assert.Contains("Balances/ChipText: 155K", Screen(output, 2));
             Assert.Contains("View/SelfIntroduction: Hello tables", Screen(output, 3));

@@ -168,7 +168,8 @@ namespace Tests.Tourney
         [Fact]
         public void A_full_tourney_seats_the_player_shows_its_info_rebuy_add_on_and_elimination()
         {
-            server::GameServer.StandIn.Pace = 0.3;
+            // The first hand at the normal pace: the player's turn (the info and the rebuy looked at meanwhile) must not time out.
+            server::GameServer.StandIn.Pace = 1;
             var tourney = OpenTourneys("Heads-Up Sprint");
             var info = OpenInfo(tourney);
             Register(info, tourney, false);
