@@ -779,7 +779,7 @@ namespace GameServer
                 seat.Account.DailyWinLoss += seat.Stack - seat.StartStack;
         }
 
-        /// <summary>The hand as one viewer may see it: own hole cards and the ones shown.</summary>
+        /// <summary>The hand for one viewer: every dealt player's hole cards (the client shows its own and the ones shown; none would read as sitting out).</summary>
         private HH.HandHistoryInformation History(Guid viewer)
         {
             var players = Seats.Where(x => x.InHand).OrderBy(x => x.HandIndex).ToList();
@@ -791,7 +791,7 @@ namespace GameServer
                 {
                     Id = x.UserId, NickName = x.Nick, SeatIndex = x.Index, AvatarId = x.Account == null ? 1 : x.Account.AvatarId, AvatarType = "DEFAULT",
                     InitialBalance = x.StartStack, TotalEarnedAmount = x.Stack - x.StartStack, PostedSmallBlind = x.PostedSmallBlind, PostedBigBlind = x.PostedBigBlind,
-                    HoleCards = x.Shown || x.UserId == viewer ? x.Cards.ToArray() : null, ShowCardsIndex = x.Shown ? Enumerable.Range(0, x.Cards.Count).ToArray() : null,
+                    HoleCards = x.Cards.ToArray(), ShowCardsIndex = x.Shown ? Enumerable.Range(0, x.Cards.Count).ToArray() : null,
                     PositionType = x.Index == _button ? PlayerPositionType.Dealer : x.PostedSmallBlind > 0 ? PlayerPositionType.SmallBlind : x.PostedBigBlind > 0 ? PlayerPositionType.BigBlind : PlayerPositionType.None,
                     IsWinner = x.Won > 0, IsShowCard = x.Shown, IsDealtPlayer = true, IsFolded = x.Folded,
                 }).ToList(),

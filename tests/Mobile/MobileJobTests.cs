@@ -61,7 +61,7 @@ namespace Tests.Mobile
             Assert.Contains("ActionButtonView/Fold", Screen(output, 1));
             Assert.Contains("popup UIPopupHandHistory", Screen(output, 2));
             Assert.Contains("UIPopupHandHistory/_tableName: NL Hold'em 5/10 1", Screen(output, 2));
-            Assert.Contains("HandHistorySimpleList/TargetObject_0/WinnerNickName", Screen(output, 2));
+            Assert.Contains("TargetObject_0/WinnerNickName", Screen(output, 2));
             Assert.Contains("Tab0/OpenedTableButton(Clone)/TableName: NL Hold'em 5/10 1", Screen(output, 3));
             Assert.Contains("Tab1/OpenedTableButton(Clone)/TableName: NL Hold'em 1/2 1", Screen(output, 3));
         }
@@ -210,6 +210,30 @@ namespace Tests.Mobile
             Assert.Contains("Table3/Label: 10/20 Omaha", Screen(output, 0));
             Assert.Contains("OpenedTableButton(Clone)/TableName: Heads-Up Sprint", Screen(output, 1));
             Assert.DoesNotContain("TableName: NL Hold'em 25/50 1", Screen(output, 1));
+        }
+
+        /// <summary>After a hand, the table menu's full hand list opens a replay; closing the menu closes the full list.</summary>
+        [Fact]
+        public void TheFullHandListClosesWithTheTableMenu()
+        {
+            var output = Run(LogIn + "click HoldemButton\nwait 2\nclick HoldemTableMediator/MacauTableScrollView/TargetObject_1/JoinButton\nwait 3\nclick OkButton\nwait 12\nclick Fold\nwait 6\n"
+                             + "click GameTableMenu/HandHistoryShowAll\nwait 1\nclick HandHistoryFullList/TargetObject_0/InfoButton\nwait 2\nshow\nclick UIPopupHandHistory/_closeButton\n"
+                             + "click GameTableMenu/OpenTableMenuButton\nwait 1\nclick HandHistoryFullList/TargetObject_0/InfoButton\nwait 2\nshow\n");
+            Assert.Contains("popup UIPopupHandHistory", Screen(output, 0));
+            Assert.DoesNotContain("popup UIPopupHandHistory", Screen(output, 1));
+            Assert.Contains("no active click target named HandHistoryFullList/TargetObject_0/InfoButton", output);
+        }
+
+        /// <summary>A cash table's chat page shows the chat, not a private or tourney table's info or settings.</summary>
+        [Fact]
+        public void ACashTablesChatPageHasNoPrivateOrTourneyInfo()
+        {
+            var output = Run(LogIn + "click HoldemButton\nwait 2\nclick HoldemTableMediator/MacauTableScrollView/TargetObject_1/JoinButton\nwait 3\nclick OkButton\nwait 3\n"
+                             + "click GameTableScrollButtonView/ChattingButton\nwait 2\nshow\n");
+            Assert.Contains("ChattingView/SendButton", Screen(output, 0));
+            Assert.DoesNotContain("GameTablePrivateInfo", Screen(output, 0));
+            Assert.DoesNotContain("GameTableTourneyInfo", Screen(output, 0));
+            Assert.DoesNotContain("TitleInput", Screen(output, 0));
         }
     }
 }

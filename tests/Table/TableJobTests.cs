@@ -270,5 +270,76 @@ namespace Tests.Table
             }
             LeaveAll();
         }
+
+        /// <summary>Checked and called till the hero is asked on the river: the board's five cards show their faces.</summary>
+        [Fact]
+        public void TheDealtBoardShowsItsFaces()
+        {
+            _f.Join("Lisbon", 0).BuyinInpuField.OnDone.Invoke("100");
+            _f.Do("click OkButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            var act = table.TableActionViewModel;
+            var board = table.TableViewModel.CommunityCardViewModels;
+            bool River() => board.Count(c => HandExtension.IsValid(c.Card.Value)) == 5;
+            while (_f.RunUntil(() => act.LocalTurnToAct.Value, 15) && !River())
+            {
+                _f.Do(act.CheckVisibility ? "click Check" : "click Call");
+                _f.RunUntil(() => !act.LocalTurnToAct.Value, 5);
+            }
+            Assert.True(River());
+            _f.RunUntil(() => false, 1);
+            var screen = _f.Do("show");
+            for (int i = 0; i < 5; i++)
+                Assert.Contains($"Card{i}/FrontImage: {ManageObjectFacade.SpritePool.GetCardSprite(board[i].Card.Value.Ordinal).name}", screen);
+            LeaveAll();
+        }
+
+        /// <summary>A hand played to its end, then replayed from the table's hand list: its board and each street's actions.</summary>
+        [Fact]
+        public void TheReplayShowsTheBoardAndTheStreetsActions()
+        {
+            _f.Join("Oslo", 2).BuyinInpuField.OnDone.Invoke("200");
+            _f.Do("click OkButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            var act = table.TableActionViewModel;
+            var hands = ManageObjectFacade.HandHistoryManager.HandHistoryViewModels;
+            var before = hands.Count(h => h.TableId == table.TableId);
+            bool Ended() => hands.Count(h => h.TableId == table.TableId) > before;
+            while (_f.RunUntil(() => act.LocalTurnToAct.Value || Ended(), 15) && !Ended())
+            {
+                _f.Do(act.CheckVisibility ? "click Check" : "click Call");
+                _f.RunUntil(() => !act.LocalTurnToAct.Value, 5);
+            }
+            _f.Do("click HandHistory");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.HandHistoryList)));
+            _f.Do("click TargetObject_0/InfoButton");
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.HandHistory)));
+            var replayed = ManageObjectFacade.HandHistoryManager.GetTableList(table.TableId).Single(h => h.Selected.Value);
+            _f.RunUntil(() => false, 0.3f);
+            var screen = _f.Do("show");
+            Assert.Equal(5, replayed.CommunityCards.Count);
+            for (int i = 0; i < 5; i++)
+                Assert.Contains($"Card{i}/FrontImage: {ManageObjectFacade.SpritePool.GetCardSprite(replayed.CommunityCards[i].Ordinal).name}", screen);
+            foreach (var street in new[] { StreetType.Blinds, StreetType.PreFlop, StreetType.Flop, StreetType.Turn, StreetType.River })
+                Assert.Contains($"{street}/HandHistoryStreetPlayer_1/BettingMsg: {replayed.HandHistoryStreetViewModels[street][0].ActionMsg}", screen);
+            ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistory).Hide();
+            _f.Do("click _closeButton");
+            LeaveAll();
+        }
+
+        /// <summary>At a cash table the centre menu offers emoticons and chips, no tourney's rebuy or add-on.</summary>
+        [Fact]
+        public void ACashTablesCentreMenuHasNoRebuyOrAddOn()
+        {
+            _f.Join("Lisbon", 4).BuyinInpuField.OnDone.Invoke("100");
+            _f.Do("click OkButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            Assert.True(_f.RunUntil(() => table.LocalPlayerViewModel.Value != null && table.TableMenuMediator.TableMenuCenter.gameObject.activeInHierarchy));
+            var screen = _f.Do("show");
+            Assert.Contains("AddChipButton", screen);
+            Assert.DoesNotContain("RebuyButton", screen);
+            Assert.DoesNotContain("AddOnButton", screen);
+            LeaveAll();
+        }
     }
 }

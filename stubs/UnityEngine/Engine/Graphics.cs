@@ -148,11 +148,12 @@ namespace UnityEngine
     }
     public class TrackedReference { }
 
-    /// <summary>Legacy animation: keeps its clips; playing one finishes at once.</summary>
+    /// <summary>Legacy animation: keeps its clips; playing one finishes at once, with the objects its clip turns on and off.</summary>
     public sealed class Animation : Behaviour, IEnumerable
     {
         readonly List<AnimationState> m_States = new List<AnimationState>();
         [SerializeField] AnimationClip[] m_Animations;   // the clips set in the prefab, in their order
+        internal readonly Dictionary<string, string[]> m_EndActive = new Dictionary<string, string[]>();   // clip -> "+Path"/"-Path": the objects on or off at its end (from a recipe)
         void Awake() { foreach (var c in m_Animations) AddClip(c, c.name); }
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
@@ -165,7 +166,12 @@ namespace UnityEngine
         public AnimationClip GetClip(string name) { return this[name]?.clip; }
         public bool Play() { return clip != null; }
         public bool Play(PlayMode mode) { return Play(); }
-        public bool Play(string animation) { return this[animation] != null; }
+        public bool Play(string animation)
+        {
+            if (this[animation] != null && m_EndActive.TryGetValue(animation, out var ends))
+                foreach (var e in ends) transform.Find(e.Substring(1)).gameObject.SetActive(e[0] == '+');
+            return this[animation] != null;
+        }
         public bool Play(string animation, PlayMode mode) { return Play(animation); }
         public void CrossFade(string animation, float fadeLength = 0.3f) { Play(animation); }
         public AnimationState PlayQueued(string animation) { return this[animation]; }

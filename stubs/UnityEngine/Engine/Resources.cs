@@ -11,8 +11,9 @@
 // "PATH.Field: Name Name*3" (the list or array field of a component on PATH gets those children, or their components, or of
 // an asset type blank assets by those names, e.g. "Card.m_Animations: Flip Shade" gives an Animation its clips;
 // a component property or field, e.g. InputField.placeholder, gets the one child's component, or with a leading "/" the object at that
-// path from the root, "/" the root itself, and failing both the prefab at that resource path, as a template), and "PATH@Trigger: Event" (the Animator on PATH sends Event to its object's scripts at the
-// end of the clip Trigger starts; the controller is art).
+// path from the root, "/" the root itself, and failing both the prefab at that resource path, as a template; a plain field, e.g. an enum's, gets the value), and "PATH@Trigger: Event" (the Animator on PATH sends Event to its object's scripts at the
+// end of the clip Trigger starts; the controller is art), or "PATH@Clip: +Child -Child" (the Animation on PATH turns those objects below it on (+) or off (-) at the end of its clip).
+// A "-" before the first line's type makes a prefab whose root starts hidden.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -93,7 +94,8 @@ namespace UnityEngine
             if (file != null && file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase))
             {
                 go.m_Recipe = File.ReadAllLines(file).Select(l => l.Split('#')[0].Trim()).Where(l => l.Length > 0).ToArray();
-                type = FindComponentType(go.m_Recipe[0]);
+                type = FindComponentType(go.m_Recipe[0].TrimStart('-'));
+                if (go.m_Recipe[0].StartsWith("-")) go.SetActiveSilently(false);
             }
             go.m_RecipeType = type ?? typeof(void);
             if (type != null) go.AddComponent(type);
@@ -116,6 +118,7 @@ namespace UnityEngine
                     var t = root.transform;
                     foreach (var part in path.Split('/'))
                         t = t.Find(part) ?? new GameObject(part).transform.With(c => c.SetParent(t, false));
+                    if (trigger != null && t.gameObject.GetComponent<Animation>() is Animation clips) { clips.m_EndActive[trigger] = items; continue; }
                     if (trigger != null) { t.gameObject.GetComponent<Animator>().m_EndEvents[trigger] = items[0]; continue; }
                     if (field == null) { foreach (var n in items) if (t.gameObject.GetComponent(FindComponentType(n)) == null) t.gameObject.AddComponent(FindComponentType(n)); continue; }
                     var one = t.gameObject.GetComponents<Component>().Select(x => new { x, p = x.GetType().GetProperty(field) }).FirstOrDefault(x => x.p != null && typeof(Component).IsAssignableFrom(x.p.PropertyType));
@@ -128,6 +131,7 @@ namespace UnityEngine
                         if (was != null && was != to && was.transform.parent == t && was.name == field) Object.DestroyImmediate(was.gameObject);
                         c.f.SetValue(c.x, to); continue;
                     }
+                    if (!c.f.FieldType.IsArray && !typeof(System.Collections.IList).IsAssignableFrom(c.f.FieldType)) { c.f.SetValue(c.x, c.f.FieldType.IsEnum ? Enum.Parse(c.f.FieldType, items[0]) : Convert.ChangeType(items[0], c.f.FieldType)); continue; }
                     var et = c.f.FieldType.IsArray ? c.f.FieldType.GetElementType() : c.f.FieldType.GetGenericArguments()[0];
                     var values = items.SelectMany(Expand).Select(n => et == typeof(GameObject) ? (object)t.Find(n).gameObject
                         : typeof(Component).IsAssignableFrom(et) ? t.Find(n).GetComponent(et) : ((Object)Activator.CreateInstance(et, true)).Named(n)).ToList();

@@ -74,7 +74,7 @@ namespace Norsatix.Services.Protocol.HandHistory
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
     public class HandBoard
     {
-        public List<Card> Cards;
+        public List<Card> Cards = new List<Card>();
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
