@@ -584,7 +584,7 @@ namespace GameServer
                     table.Info.IsTableActive = false;
                     break;
                 case E.GetPrivateTableInfo:
-                    r = new GetPrivateTableInfoResponse { CoverImageId = table.Info.TableForPrivate.CoverImageId, JoinedCount = table.Members.Count(m => m.Value == TableMemberState.Joined), LastGameTime = table.Info.LastGameTime, Topic = table.Info.Topic };
+                    r = table.PrivateInfo();
                     break;
                 case E.JoinTableMember:
                     if (table.Members.ContainsKey(a.Id)) return ResultCode.ErrorAlreadyExists;

@@ -121,6 +121,11 @@ namespace GameServer
             };
         }
 
+        public GetPrivateTableInfoResponse PrivateInfo()
+        {
+            return new GetPrivateTableInfoResponse { CoverImageId = Info.TableForPrivate.CoverImageId, JoinedCount = Members.Count(m => m.Value == TableMemberState.Joined), LastGameTime = Info.LastGameTime, Topic = Info.Topic };
+        }
+
         public Seat SeatOf(Account account)
         {
             return account == null ? null : Seats.FirstOrDefault(x => x.Account == account);
@@ -986,6 +991,7 @@ namespace GameServer
                 case WeltadorClientTableEnum.LeaveSeatPrivateMember:
                 case WeltadorClientTableEnum.PausePrivateTable:
                 case WeltadorClientTableEnum.ResumePrivateTable:
+                case WeltadorClientTableEnum.ChangePrivateTableSettings:
                     code = table.Info.TableForPrivate == null || table.Info.TableForPrivate.Owner.UserId != peer.UserId ? ResultCode.ErrorDenied : Host(table, id, request, out response, out after);
                     break;
                 case WeltadorClientTableEnum.InviteDumpTable:
@@ -1039,7 +1045,7 @@ namespace GameServer
             _s.Push(_s.Find(userId), (int)WeltadorClientSessionEnum.GetUserTables, new GetUserTablesResponse { UserTables = _s.UserTables(userId) });
         }
 
-        /// <summary>The host's part in the host settings: bans, member chips, a member's seat, pause and resume.</summary>
+        /// <summary>The host's part in the host settings: bans, member chips, a member's seat, pause and resume, the table's settings.</summary>
         private ResultCode Host(GameTable table, WeltadorClientTableEnum id, object request, out Response response, out Action after)
         {
             response = null;
@@ -1067,6 +1073,14 @@ namespace GameServer
                     // A pause stops the next hand from being dealt; the hand in play ends first.
                     table.Paused = id == WeltadorClientTableEnum.PausePrivateTable;
                     after = () => table.Broadcast(N.NotifyTablePaused, new NotifyTablePausedParameter { TableId = table.Id, IsPaused = table.Paused, PauseType = table.Paused ? TablePauseType.Owner : TablePauseType.None });
+                    return ResultCode.Success;
+                case WeltadorClientTableEnum.ChangePrivateTableSettings:
+                    // The members' lobbies hear the table's new information (the private table detail reads it from that reply).
+                    var settings = (ChangePrivateTableSettingsRequest)request;
+                    table.Info.Topic = settings.Topic;
+                    table.Info.TableForPrivate.CoverImageId = settings.CoverImageId;
+                    table.Info.TableForPrivate.IsAutoRegister = settings.IsAutoRegister;
+                    after = () => table.Members.Keys.ToList().ForEach(u => _s.Push(_s.Find(u), (int)WeltadorClientSessionEnum.GetPrivateTableInfo, table.PrivateInfo()));
                     return ResultCode.Success;
             }
             var target = (Guid)request.GetType().GetField("TargetUserId").GetValue(request);

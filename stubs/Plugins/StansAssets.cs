@@ -1,5 +1,5 @@
 // Stands in for Stan's Assets (Ultimate Mobile, SA.Common): the texture loader does a real HTTP
-// load; camera and push are plain (no camera, gallery or push service on this platform); the
+// load; camera and push are plain (the camera and gallery answer a blank picture, no push service on this platform); the
 // billing stand-in has no store and ANSWERS UNPAID: every purchase finishes with isSuccess false.
 // Only a test's own call (UM_InAppPurchaseManager.AnswerNextPurchase, internal) can make it answer otherwise.
 using System;
@@ -93,14 +93,14 @@ public class UM_ImageSaveResult
     public bool IsSucceeded;
 }
 
-/// <summary>No camera or gallery here: a pick never completes; a save writes a PNG under persistentDataPath/Gallery.</summary>
+/// <summary>A plain camera and gallery: a pick answers a blank picture; a save writes a PNG under persistentDataPath/Gallery.</summary>
 public class UM_Camera : SA.Common.Pattern.Singleton<UM_Camera>
 {
     public event Action<UM_ImagePickResult> OnImagePicked = delegate { };
     public event Action<UM_ImageSaveResult> OnImageSaved = delegate { };
 
-    public void GetImageFromGallery() { }
-    public void GetImageFromCamera() { }
+    public void GetImageFromGallery() { OnImagePicked(new UM_ImagePickResult { image = new Texture2D(256, 256) }); }
+    public void GetImageFromCamera() { GetImageFromGallery(); }
 
     public void SaveImageToGalalry(Texture2D texture)
     {

@@ -104,27 +104,27 @@ namespace Tests.Mobile
         }
 
         /// <summary>
-        /// Private tables: one created (its cover's camera cell opens the take-picture popup, which the stand-in's camera never
-        /// answers), a search (typed with Return, then the button: the first reply comes before the page
-        /// has switched to search and is dropped), a table's detail from its row, entered, and its host settings beside the table; then the
-        /// practice table with its buy-in.
+        /// Private tables: one created at the default seven seats with a camera picture, cropped, as its cover, a search (typed with
+        /// Return, then the button: the first reply comes before the page has switched to search and is dropped), the new table's
+        /// detail from its row, entered (seven seats), and its host settings beside the table; then the practice table with its buy-in.
         /// </summary>
         [Fact]
         public void PrivateTablesCreateSearchDetailHostSettingsAndPractice()
         {
             var output = Run(LogIn + "click Tab4\nwait 2\nclick PrivateListView/CreateButton\nwait 2\nclick PrivateTableSetting(Clone)/CameraButton\nwait 2\n"
-                             + "click ImageReuseComponent/TargetObject_0\nwait 1\nshow\nclick UIPopupTakePicture/View/CancelButton\nclick UIPopupCustomImageSelect/View/ApplyButton\nwait 1\ntype PrivateTableSetting(Clone)/TitleInput Friday Club\n"
+                             + "click ImageReuseComponent/TargetObject_0\nwait 1\nclick UIPopupTakePicture/View/CameraButton\nwait 1\nshow\nclick _imageCroppingView/ApplyButton\nwait 1\ntype PrivateTableSetting(Clone)/TitleInput Friday Club\n"
                              + "click PrivateTableSetting(Clone)/CloseAndCreateButton\nwait 3\nshow\ntype PrivateListView/SearchInput Invite\nwait 1\nclick PrivateListView/SearchButton\nwait 2\nshow\n"
-                             + "click PrivateListView/SearchCancelButton\nwait 2\nclick NormalListView/TargetObject_4\nwait 2\nshow\nclick View/BlueButton\nwait 4\n"
+                             + "click PrivateListView/SearchCancelButton\nwait 2\nclick NormalListView/TargetObject_1\nwait 2\nshow\nclick View/BlueButton\nwait 4\n"
                              + "click GameTableScrollButtonView/LeftMenuButton\nwait 2\nshow\nclick GameTableMenu/GoHomeButton\nwait 2\nclick Tab0\nwait 1\nclick Home/DumpTableButton\nwait 6\nshow\n");
-            Assert.Contains("popup UIPopupTakePicture", Screen(output, 0));
+            Assert.Contains("popup UIPopupImageCropping", Screen(output, 0));
             Assert.Contains("TableNameText: Friday Club", Screen(output, 1));
             Assert.Contains("TargetObject_0/TableNameText: Bob Invite Table", Screen(output, 2));
             Assert.DoesNotContain("TableNameText: Friday Club", Screen(output, 2));
             Assert.Contains("popup UIPopupPrivateTableDetail", Screen(output, 3));
-            Assert.Contains("View/TitleText: Alice Home Game", Screen(output, 3));
-            Assert.Contains("Table/_titleText: Alice Home Game", Screen(output, 4));
-            Assert.Contains("PrivateTableSetting(Clone)/TitleInput: Alice Home Game", Screen(output, 4));
+            Assert.Contains("View/TitleText: Friday Club", Screen(output, 3));
+            Assert.Contains("Table/_titleText: Friday Club", Screen(output, 4));
+            Assert.Contains("Seat6/HasNotPlayer", Screen(output, 4));
+            Assert.Contains("PrivateTableSetting(Clone)/TitleInput: Friday Club", Screen(output, 4));
             Assert.Contains("Table/_titleText: Practice table", Screen(output, 5));
             Assert.Contains("popup UIPopupBuyIn", Screen(output, 5));
         }
@@ -210,6 +210,18 @@ namespace Tests.Mobile
             Assert.Contains("Table3/Label: 10/20 Omaha", Screen(output, 0));
             Assert.Contains("OpenedTableButton(Clone)/TableName: Heads-Up Sprint", Screen(output, 1));
             Assert.DoesNotContain("TableName: NL Hold'em 25/50 1", Screen(output, 1));
+        }
+
+        /// <summary>An invitation accepted from the table's detail, then the table entered as a member: the side menu lists the members.</summary>
+        [Fact]
+        public void AMemberEntersAPrivateTable()
+        {
+            var output = Run(LogIn + "click Tab4\nwait 2\nclick NormalListView/TargetObject_2\nwait 2\nclick View/BlueButton\nwait 2\nclick NormalListView/TargetObject_2\nwait 2\n"
+                             + "click View/BlueButton\nwait 4\nclick GameTableScrollButtonView/LeftMenuButton\nwait 2\nshow\n");
+            Assert.Contains("Table/_titleText: Bob Friday Game", Screen(output, 0));
+            Assert.Contains("GameTablePrivateInfo/TitleText: Bob Friday Game(2 players)", Screen(output, 0));
+            Assert.Contains("Profile0/NickNameText: Bob", Screen(output, 0));
+            Assert.Contains("Profile1/NickNameText: Alice", Screen(output, 0));
         }
     }
 }

@@ -308,5 +308,75 @@ namespace Tests.PrivateTable
                 Leave(t => t.TableViewModel.IsDumpTable);
             }
         }
+    
+
+        /// <summary>A private table made at the form's default of seven seats opens with its seven seats.</summary>
+        [Fact]
+        public void OpensASevenSeatPrivateTable()
+        {
+            Assert.True(f.RunUntil(() => M.Config != null));
+            OpenPage();
+            f.Do("click SubMainPrivateTable(Clone)/CreateButton");
+            Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.PurchaseTable)));
+            f.Do("type TitleInput Alice Seven");
+            f.Do("click PrivateTableSetting(Clone)/CreateButton");
+            var mine = Listed("Alice Seven");
+            try
+            {
+                ClickTile(mine.Name);
+                f.Do("click BlueButton");
+                Assert.True(f.RunUntil(() => f.Do("show").Contains("Seat6/HasNotPlayer")));
+                Assert.DoesNotContain("Seat7/", f.Do("show"));
+            }
+            finally
+            {
+                Leave(t => t.TableViewModel.TableId == mine.Id);
+                SocketClientProtocolSender.Instance.ClosePrivateTable(mine.Id);
+            }
+        }
+
+        /// <summary>A topic applied in the host settings is the table's: the host's detail shows it, and the member's lobby hears it.</summary>
+        [Fact]
+        public void HostSettingsApplyATopic()
+        {
+            var mine = M.OwnerPrivateTables.First(t => t.Name == "Alice Home Game");
+            ClickTile(mine.Name);
+            f.Do("click BlueButton");
+            try
+            {
+                Assert.True(f.RunUntil(() => mine.JoiningMembers.Value != null && mine.RegisteredMembers.Value != null));
+                Click("HomeGameSettingsButton");
+                Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.HostSettings)));
+                using var bob = new SecondClient(f, "bob", "bob123");
+                f.Do("type TopicInput Friday night poker");
+                f.Do("click PrivateTableSetting(Clone)/ApplyButton");
+                Assert.Equal("Friday night poker", bob.Ask<GetPrivateTableInfoResponse>(bob.Session, (int)WeltadorClientSessionEnum.GetPrivateTableInfo, null).Topic);
+                Assert.True(f.RunUntil(() => f.Do("show").Contains("View/TopicText: Friday night poker")));
+            }
+            finally { Leave(t => t.TableViewModel.TableId == mine.Id); }
+        }
+
+        /// <summary>At a practice table All-in sends the hero's stack; Bob's turn then runs out and the hand ends.</summary>
+        [Fact]
+        public void AllInAtThePracticeTable()
+        {
+            server::GameServer.StandIn.Pace = 0.2;
+            using (var bob = new SecondClient(f, "bob", "bob123"))
+            try
+            {
+                PracticeTableWithSearch();
+                f.Do("type View/InputField Bob");
+                var invitation = bob.Ask<NotifyDumpTableInvitation>(bob.Session, (int)WeltadorClientSessionCallbackEnum.NotifyDumpTableInvitation, null);
+                bob.Enter(bob.Ask<DecideDumpTableInvitationResponse>(bob.Session, (int)WeltadorClientSessionEnum.DecideDumpTableInvitation, new DecideDumpTableInvitationRequest { IsAccept = true, TableId = invitation.TableId }).Table);
+                Click("ActionButtonView/AllIn");
+                Assert.Equal(0, bob.Ask<NotifyTableActionParameter>(bob.Table, (int)WeltadorClientTableCallbackEnum.NotifyAction, null).Balance);
+                Assert.NotEmpty(bob.Ask<NotifyTableWinnersParameter>(bob.Table, (int)WeltadorClientTableCallbackEnum.NotifyWinners, null).Winners);
+            }
+            finally
+            {
+                server::GameServer.StandIn.Pace = 1;
+                Leave(t => t.TableViewModel.IsDumpTable);
+            }
+        }
     }
 }

@@ -873,8 +873,9 @@ namespace Assets.TableData
 		private void ActionAllinButton()
 		{
 			// On PC, all-in only snaps the slider to the maximum. The amount is sent when raise is
-			// confirmed through the RaiseBar action wired in Awake.
-			if (ServiceProvider.Instance.ProjectVersion.Equals(ProjectVersion.TwoacePc))
+			// confirmed through the RaiseBar action wired in Awake. A practice table offers no
+			// raise to confirm (its raise bar is fixed at the all-in): there all-in sends it.
+			if (ServiceProvider.Instance.ProjectVersion.Equals(ProjectVersion.TwoacePc) && !this.TableViewModel.IsDumpTable)
 			{
 				this.ActionButtonView.RaiseBar.SnapRaiseSlide.value = (float)this.TableActionViewModel.MaxBetAmount;
 				return;

@@ -223,7 +223,7 @@ namespace Norsatix.Services.Protocol.GameTable
     public class PrivateTableMaxPlayer
     {
         public int Id;
-        public int Value;
+        public uint Value;
     }
 
     [ProtoContract(ImplicitFields = ImplicitFields.AllPublic)]
