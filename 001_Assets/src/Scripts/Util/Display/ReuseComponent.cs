@@ -14,7 +14,8 @@ namespace Assets.Scripts.Util.Display
     /// A scroll list of Count rows drawn with a few recycled copies of TargetObject: enough to
     /// fill the view plus one on each side (AutoCreateCount), made once the layout is known
     /// (IsCreated). Row i sits in copy i % AutoCreateCount, and UpdateItem fills a copy whenever it
-    /// takes another row. With IsSuffixView, SuffixObject (a "more" row) follows the last row.
+    /// takes another row. SetCount refills the rows at the frame's LateUpdate, after the caller has kept
+    /// the data they show. With IsSuffixView, SuffixObject (a "more" row) follows the last row.
     /// </summary>
     [RequireComponent(typeof(RectTransform))]
     public class ReuseComponent : MonoBehaviour
@@ -37,6 +38,7 @@ namespace Assets.Scripts.Util.Display
         private readonly List<GameObject> _items = new List<GameObject>();
         private readonly List<int> _itemIndexes = new List<int>();
         private ScrollRect _scrollRect;
+        private bool _isDirty;
 
         public int AutoCreateCount { get; private set; }
 
@@ -117,6 +119,16 @@ namespace Assets.Scripts.Util.Display
         public void SetCount(int count)
         {
             Count = Mathf.Max(count, 0);
+            _isDirty = true;
+            Refresh(true);
+        }
+
+        private void LateUpdate()
+        {
+            if (!_isDirty)
+                return;
+
+            _isDirty = false;
             Refresh(true);
         }
 
@@ -148,7 +160,7 @@ namespace Assets.Scripts.Util.Display
 
         /// <summary>
         /// Puts every copy on its row for the current scroll position; force refills copies that
-        /// kept their row.
+        /// kept their row. After SetCount only the content is sized until LateUpdate refills the rows.
         /// </summary>
         private void Refresh(bool force)
         {
@@ -166,7 +178,7 @@ namespace Assets.Scripts.Util.Display
                 SuffixObject.transform.localPosition = RowPosition(Count);
             }
 
-            if (!IsCreated.Value)
+            if (!IsCreated.Value || _isDirty)
                 return;
 
             // Scrolling down moves the content up (positive y); scrolling right moves it left.
