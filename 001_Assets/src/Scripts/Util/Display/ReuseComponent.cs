@@ -14,7 +14,8 @@ namespace Assets.Scripts.Util.Display
     /// A scroll list of Count rows drawn with a few recycled copies of TargetObject: enough to
     /// fill the view plus one on each side (AutoCreateCount), made once the layout is known
     /// (IsCreated). Row i sits in copy i % AutoCreateCount, and UpdateItem fills a copy whenever it
-    /// takes another row. With IsSuffixView, SuffixObject (a "more" row) follows the last row.
+    /// takes another row. SetCount refills the rows on the next Update, after the caller has kept
+    /// the data they show. With IsSuffixView, SuffixObject (a "more" row) follows the last row.
     /// </summary>
     [RequireComponent(typeof(RectTransform))]
     public class ReuseComponent : MonoBehaviour
@@ -37,6 +38,7 @@ namespace Assets.Scripts.Util.Display
         private readonly List<GameObject> _items = new List<GameObject>();
         private readonly List<int> _itemIndexes = new List<int>();
         private ScrollRect _scrollRect;
+        private bool _isDirty;
 
         public int AutoCreateCount { get; private set; }
 
@@ -117,6 +119,15 @@ namespace Assets.Scripts.Util.Display
         public void SetCount(int count)
         {
             Count = Mathf.Max(count, 0);
+            _isDirty = true;
+        }
+
+        private void Update()
+        {
+            if (!_isDirty)
+                return;
+
+            _isDirty = false;
             Refresh(true);
         }
 
