@@ -14,7 +14,7 @@ namespace Assets.Scripts.Util.Display
     /// A scroll list of Count rows drawn with a few recycled copies of TargetObject: enough to
     /// fill the view plus one on each side (AutoCreateCount), made once the layout is known
     /// (IsCreated). Row i sits in copy i % AutoCreateCount, and UpdateItem fills a copy whenever it
-    /// takes another row. SetCount refills the rows on the next Update, after the caller has kept
+    /// takes another row. SetCount refills the rows at the frame's LateUpdate, after the caller has kept
     /// the data they show. With IsSuffixView, SuffixObject (a "more" row) follows the last row.
     /// </summary>
     [RequireComponent(typeof(RectTransform))]
@@ -120,9 +120,10 @@ namespace Assets.Scripts.Util.Display
         {
             Count = Mathf.Max(count, 0);
             _isDirty = true;
+            Refresh(true);
         }
 
-        private void Update()
+        private void LateUpdate()
         {
             if (!_isDirty)
                 return;
@@ -159,7 +160,7 @@ namespace Assets.Scripts.Util.Display
 
         /// <summary>
         /// Puts every copy on its row for the current scroll position; force refills copies that
-        /// kept their row.
+        /// kept their row. After SetCount only the content is sized until LateUpdate refills the rows.
         /// </summary>
         private void Refresh(bool force)
         {
@@ -177,7 +178,7 @@ namespace Assets.Scripts.Util.Display
                 SuffixObject.transform.localPosition = RowPosition(Count);
             }
 
-            if (!IsCreated.Value)
+            if (!IsCreated.Value || _isDirty)
                 return;
 
             // Scrolling down moves the content up (positive y); scrolling right moves it left.
