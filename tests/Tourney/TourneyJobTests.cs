@@ -7,6 +7,7 @@ using Assets.Scripts.GameDataModels;
 using Assets.Scripts.GameDataModels.Tourney;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI;
+using Assets.Scripts.UI.Item;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.Lobby.SubLobby;
@@ -283,6 +284,33 @@ namespace Tests.Tourney
                 config.MaxMultiTableCount = limit;
                 _f.Home();
             }
+        }
+
+        /// <summary>
+        /// The rows after the completed filter goes on and off show the list at their scroll position, each tourney once;
+        /// a row's click picks the tourney it shows; scrolled to its end, the list shows its last tourney.
+        /// </summary>
+        [Fact]
+        public void The_rows_follow_the_filter_and_the_scroll_to_the_last_tourney()
+        {
+            OpenTourneys("Hourly Turbo");
+            var list = Find<SimpleTourneyList>();
+            var reuse = list.TourneyListReuseComponent;
+            Func<UIItemSimpleTourney[]> rows = () => Enumerable.Range(0, reuse.AutoCreateCount).Select(i => reuse.GetContext<UIItemSimpleTourney>(i)).Where(r => r.gameObject.activeSelf).ToArray();
+            Func<string[]> shown = () => ManageObjectFacade.TourneyService.SortedTourneys.Value.Skip(reuse.Index).Take(reuse.AutoCreateCount).Select(t => t.TourneyName).OrderBy(n => n).ToArray();
+            for (var i = 0; i < 2; i++)
+            {
+                _f.Do("click SimpleTourneyList/InteractionButton");
+                _f.RunUntil(() => false, 0.5f);
+                Assert.Equal(shown(), rows().Select(r => r.TitleText.text).OrderBy(n => n));
+            }
+            var row = rows().Last();
+            _f.Do("click " + row.name + "/FocusToggle");
+            Assert.Equal(row.TitleText.text, list.SelectTourneyViewModel.Value.TourneyName);
+
+            _f.Do("scroll TourneyListReuseComponent 1");
+            _f.RunUntil(() => false, 0.3f);
+            Assert.Contains(ManageObjectFacade.TourneyService.SortedTourneys.Value.Last().TourneyName, rows().Select(r => r.TitleText.text));
         }
     }
 }

@@ -93,6 +93,15 @@ namespace Assets.Scripts.Util.Display
             OnePointSize = itemTransform != null ? itemTransform.rect.size : Vector2.zero;
 
             var axis = IsVertical ? 1 : 0;
+            // A scrolled content is laid from its top (or left) edge, where Refresh counts the
+            // scroll offset and the rows from.
+            if (ScrollRect != null && ScrollRect.content != null)
+            {
+                var edge = new Vector2(0.5f, 0.5f);
+                edge[axis] = axis;
+                Content.anchorMin = Content.anchorMax = Content.pivot = edge;
+            }
+
             var viewport = ScrollRect != null && ScrollRect.viewport != null ? ScrollRect.viewport : (RectTransform)transform;
             MaxViewItemCount = OnePointSize[axis] > 0f && viewport.rect.size[axis] > 0f
                 ? Mathf.CeilToInt(viewport.rect.size[axis] / OnePointSize[axis])
