@@ -211,5 +211,19 @@ namespace Tests.Mobile
             Assert.Contains("OpenedTableButton(Clone)/TableName: Heads-Up Sprint", Screen(output, 1));
             Assert.DoesNotContain("TableName: NL Hold'em 25/50 1", Screen(output, 1));
         }
+
+        /// <summary>Register with chips pays the fee (Hourly Turbo, 100 + 10), unregistering gives it back, and with the ticket (picked first) no chips go.</summary>
+        [Fact]
+        public void RegisterWithChipsPaysTheFeeAndWithTheTicketNone()
+        {
+            var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\n" + RegisterWithChips + "wait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\n"
+                             + "click UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\nshow\nclick UIPopupTourneyRegister/RegisterButton\nwait 2\nshow\n");
+            Assert.Contains("Balances/ChipText: 99.89K", Screen(output, 0));
+            Assert.Contains("UIPopupTourneyRegister/TicketToggle: on", Screen(output, 1));
+            Assert.Contains("UIPopupTourneyRegister/CashToggle: off", Screen(output, 1));
+            Assert.Contains("Balances/ChipText: 100K", Screen(output, 2));
+            Assert.Contains("Button UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 2));
+        }
+
     }
 }
