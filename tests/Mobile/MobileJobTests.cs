@@ -225,5 +225,17 @@ namespace Tests.Mobile
             Assert.Contains("Button UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 2));
         }
 
+        /// <summary>The tourney info's tabs, one at a time: the payouts, the players (the bot in Heads-Up Sprint) and the levels.</summary>
+        [Fact]
+        public void TourneyInfoTabsListPayoutsPlayersAndLevels()
+        {
+            var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_2/DetailButton\nwait 2\ntoggle TogglePayouts\nwait 1\nshow\ntoggle TogglePlayers\nwait 1\nshow\ntoggle ToggleStructure\nwait 1\nshow\n");
+            Assert.Contains("UIPopupTourneyInfo/ToggleDescription: off", Screen(output, 0));
+            Assert.Contains("TargetObject_0/Rank: 1", Screen(output, 0));
+            Assert.Contains("TargetObject_0/Player: Robo", Screen(output, 1));
+            Assert.Contains("UIPopupTourneyInfo/TogglePayouts: off", Screen(output, 1));
+            Assert.Contains("TargetObject_0/Blinds: 10/20", Screen(output, 2));
+        }
+
     }
 }
