@@ -237,5 +237,21 @@ namespace Tests.Mobile
             Assert.Contains("TargetObject_0/Blinds: 10/20", Screen(output, 2));
         }
 
+        /// <summary>Registered, then a new login (a second run on the same stand-in): the tourney shows Unregister, which gives the fee back.</summary>
+        [Fact]
+        public void ARegistrationOutlivesANewLoginAndIsUnregistered()
+        {
+            string server, platform;
+            using (Player.Host.StartStandIn(out server, out platform))
+            {
+                var options = "--server " + server + " --platform " + platform;
+                var open = LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\n";
+                Run(open + RegisterWithChips + "wait 2\n", options);
+                var output = Run(open + "show\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\nshow\n", options);
+                Assert.Contains("Button UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 0));
+                Assert.Contains("Balances/ChipText: 99.89K", Screen(output, 0));
+                Assert.Contains("Balances/ChipText: 100K", Screen(output, 1));
+            }
+        }
     }
 }

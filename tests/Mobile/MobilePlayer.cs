@@ -10,10 +10,10 @@ namespace Tests.Mobile
     {
         public const string LogIn = "wait 8\ntype InputFieldId alice\ntype InputFieldPassword alice123\nclick LoginButton\nwait 5\n";
 
-        /// <summary>Runs the script with the Player's options; settings (NAME=VALUE) go to the process's environment, the stand-in's as well.</summary>
+        /// <summary>Runs the script with the Player's options (its own stand-in, unless they name a --server); settings (NAME=VALUE) go to the process's environment, the stand-in's as well.</summary>
         public static string Run(string script, string options = "", params string[] settings)
         {
-            var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" --standin --version TwoaceM " + options)
+            var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" " + (options.Contains("--server") ? "" : "--standin ") + "--version TwoaceM " + options)
                 { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             start.Environment["UNITY_PERSISTENT_DATA_PATH"] = Directory.CreateTempSubdirectory("poker-mobile").FullName;
             foreach (var setting in settings) start.Environment[setting.Split('=')[0]] = setting.Split('=')[1];

@@ -103,9 +103,15 @@ namespace Assets.Scripts.Lobby
             SocketClientProtocolSender.Instance.GetBuddyList();
             SocketClientProtocolSender.Instance.GetTables(TableInformationType.Ring, null, 1, null);
             SocketClientProtocolSender.Instance.GetTables(TableInformationType.Ring, null, 1, 10, true, TableListSort.PlayerCount);
-            SocketClientProtocolSender.Instance.GetTourneyReconnectInformation();
-            SocketClientProtocolSender.Instance.GetTourneyList(false);
+            // As the PC lobby: the reconnect information once the tourney count first changes (an
+            // unknown tourney's id is skipped), and the list after the brands (an entry of an
+            // unknown brand is dropped).
+            ManageObjectFacade.TourneyService.Tourneys.ObserveCountChanged().ThrottleFrame(1).Take(1).Subscribe(_ =>
+            {
+                SocketClientProtocolSender.Instance.GetTourneyReconnectInformation();
+            }).AddTo(gameObject);
             SocketClientProtocolSender.Instance.GetTourneyBrandList();
+            SocketClientProtocolSender.Instance.GetTourneyList(false);
             SocketClientProtocolSender.Instance.GetPrivateTableTemplate();
             SocketClientProtocolSender.Instance.GetUserTables();
             SocketClientProtocolSender.Instance.GetGiftList();

@@ -338,7 +338,12 @@ namespace Assets.Scripts.Login
             SocketClientProtocolSender.Instance.GetTables(TableInformationType.Ring, null, 1, 10, true, TableListSort.PlayerCount);
 
             ManageObjectFacade.TourneyService.ResetTourneys();
-            SocketClientProtocolSender.Instance.GetTourneyReconnectInformation();
+            // Asked once the tourney count first changes, as the lobbies do: the reply's ids of
+            // tourneys not yet listed again would be skipped.
+            ManageObjectFacade.TourneyService.Tourneys.ObserveCountChanged().ThrottleFrame(1).Take(1).Subscribe(_ =>
+            {
+                SocketClientProtocolSender.Instance.GetTourneyReconnectInformation();
+            }).AddTo(MonoInstance<ConnectSystemManager>.Instance.gameObject);
             SocketClientProtocolSender.Instance.GetTourneyList(false);
             SocketClientProtocolSender.Instance.GetTourneyBrandList();
             SocketClientProtocolSender.Instance.GetPrivateTableTemplate();
