@@ -150,7 +150,8 @@ namespace Tests.Table
             Assert.True(_f.RunUntil(() => centre.EmoticonButton.gameObject.activeInHierarchy && centre.AddChip.gameObject.activeInHierarchy));
             _f.Do("click EmoticonButton");
             Assert.True(table.TableActionMediator.EmoticonView.IsOpen);
-            // The first emoticon of the first page, clicked through its own button.
+            // The first emoticon of the first page (filled at the list's next frame), clicked through its own button.
+            Assert.True(_f.RunUntil(() => table.TableActionMediator.EmoticonView.GetComponentInChildren<UIItemEmoticonCategory>() != null, 1));
             table.TableActionMediator.EmoticonView.GetComponentInChildren<UIItemEmoticonCategory>().Emoticons.Keys.First().Button.onClick.Invoke();
             Assert.True(_f.RunUntil(() => hero.BubbleMessage.Value != null && hero.BubbleMessage.Value.SendBubbleType == SendBubbleType.Emoticon));
             _f.Do("type ChattingView/InputFieldExtension hello table");
