@@ -94,7 +94,7 @@ namespace Tests.Mobile
                              + "click UIPopupTourneyInfo/CloseButton\nclick TargetObject_2/DetailButton\nwait 2\n" + RegisterWithChips + "wait 1\nclick UIPopupTourneyInfo/CloseButton\nwait 8\n" + play + "wait 20\nshow\n");
             Assert.Contains("TourneyInfoView/NameText: Hourly Turbo", Screen(output, 0));
             Assert.Contains("TargetObject_4/PlayersText: 1", Screen(output, 1));
-            Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 1));
+            Assert.Contains("Button UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 1));
             Assert.Contains("TargetObject_4/PlayersText: 0", Screen(output, 2));
             Assert.Contains("UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton", Screen(output, 2));
             Assert.Contains("OpenedTableButton(Clone)/TableName: Heads-Up Sprint", Screen(output, 3));
@@ -246,6 +246,48 @@ namespace Tests.Mobile
             Assert.Contains("GameTablePrivateInfo/TitleText: Bob Friday Game(2 players)", Screen(output, 0));
             Assert.Contains("Profile0/NickNameText: Bob", Screen(output, 0));
             Assert.Contains("Profile1/NickNameText: Alice", Screen(output, 0));
+        }
+
+        /// <summary>Register with chips pays the fee (Hourly Turbo, 100 + 10), unregistering gives it back, and with the ticket (picked first) no chips go.</summary>
+        [Fact]
+        public void RegisterWithChipsPaysTheFeeAndWithTheTicketNone()
+        {
+            var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\n" + RegisterWithChips + "wait 2\nshow\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\n"
+                             + "click UIPopupTourneyInfo/TourneyRegistrationView/RegistrationButton\nwait 2\nshow\nclick UIPopupTourneyRegister/RegisterButton\nwait 2\nshow\n");
+            Assert.Contains("Balances/ChipText: 99.89K", Screen(output, 0));
+            Assert.Contains("UIPopupTourneyRegister/TicketToggle: on", Screen(output, 1));
+            Assert.Contains("UIPopupTourneyRegister/CashToggle: off", Screen(output, 1));
+            Assert.Contains("Balances/ChipText: 100K", Screen(output, 2));
+            Assert.Contains("Button UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 2));
+        }
+
+        /// <summary>The tourney info's tabs, one at a time: the payouts, the players (the bot in Heads-Up Sprint) and the levels.</summary>
+        [Fact]
+        public void TourneyInfoTabsListPayoutsPlayersAndLevels()
+        {
+            var output = Run(LogIn + "click Tab2\nwait 1\nclick TargetObject_2/DetailButton\nwait 2\ntoggle TogglePayouts\nwait 1\nshow\ntoggle TogglePlayers\nwait 1\nshow\ntoggle ToggleStructure\nwait 1\nshow\n");
+            Assert.Contains("UIPopupTourneyInfo/ToggleDescription: off", Screen(output, 0));
+            Assert.Contains("TargetObject_0/Rank: 1", Screen(output, 0));
+            Assert.Contains("TargetObject_0/Player: Robo", Screen(output, 1));
+            Assert.Contains("UIPopupTourneyInfo/TogglePayouts: off", Screen(output, 1));
+            Assert.Contains("TargetObject_0/Blinds: 10/20", Screen(output, 2));
+        }
+
+        /// <summary>Registered, then a new login (a second run on the same stand-in): the tourney shows Unregister, which gives the fee back.</summary>
+        [Fact]
+        public void ARegistrationOutlivesANewLoginAndIsUnregistered()
+        {
+            string server, platform;
+            using (Player.Host.StartStandIn(out server, out platform))
+            {
+                var options = "--server " + server + " --platform " + platform;
+                var open = LogIn + "click Tab2\nwait 1\nclick TargetObject_4/DetailButton\nwait 2\n";
+                Run(open + RegisterWithChips + "wait 2\n", options);
+                var output = Run(open + "show\nclick UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton\nwait 2\nshow\n", options);
+                Assert.Contains("Button UIPopupTourneyInfo/TourneyRegistrationView/UnregistrationButton", Screen(output, 0));
+                Assert.Contains("Balances/ChipText: 99.89K", Screen(output, 0));
+                Assert.Contains("Balances/ChipText: 100K", Screen(output, 1));
+            }
         }
     }
 }
