@@ -217,5 +217,18 @@ namespace Tests.Login
                 ABFactorySupport.ClearBundleNames();
             }
         }
+
+        [Fact]
+        public void ForgotPasswordShowsAMalformedAddressesErrorThenSendsAGoodOne()
+        {
+            LoginForm.ForgotPasswordButton.onClick.Invoke();
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.ForgotPassword), 3));
+            _f.Do("type EmailField nomail");
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("EmailField/Error: " + StringTableHelper.FromStringTable("ErrorEmailInvalid")), 2));
+            _f.Do("type EmailField alice@example.com");
+            Assert.True(_f.RunUntil(() => UnityEngine.Object.FindObjectOfType<ForgotPasswordView>().OkButton.interactable, 3));
+            _f.Do("click OkButton");
+            ExpectAlert("ForgotPasswordSendEmailComplete").DestroyDialog();
+        }
     }
 }

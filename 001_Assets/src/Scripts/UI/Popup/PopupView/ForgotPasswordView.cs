@@ -71,7 +71,7 @@ namespace Assets.Scripts.UI.Popup.PopupView
 
 		private Text GetErrorText(GameObject inputField)
 		{
-			return (inputField.GetComponentInChildren<Text>());
+			return (inputField.GetComponentInChildren<Text>(true));
 		}
 
 		public void SetErrorText(InputFieldEx inputField, string errorMsg)
