@@ -62,7 +62,7 @@ namespace Tests.Login
 
         [Theory]
         [InlineData("1.1", "1.1", "SystemForceUpgrade", VersionCheckStates.Download)]
-        [InlineData("1.0", "1.0.1", "SystemUpgrade", VersionCheckStates.SkipUpgrade)]
+        [InlineData("1.0", "1.0.1", "SystemUpgrade", VersionCheckStates.Download)]
         [InlineData("1", "1.0.0.0", null, VersionCheckStates.Complete)]
         [InlineData("0.9", "0.9.9", null, VersionCheckStates.Complete)]
         public void MobileVersionBelowTheConfigAsksForTheUpgrade(string min, string latest, string alert, VersionCheckStates afterOk)

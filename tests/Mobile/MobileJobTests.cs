@@ -187,13 +187,16 @@ namespace Tests.Mobile
             Assert.DoesNotContain("FreeChipButton", Screen(output, 1));
         }
 
-        /// <summary>A newer version is offered, not required: the upgrade is declined and the login comes up.</summary>
-        [Fact]
-        public void DecliningTheOfferedUpgradeGoesOnToTheLogin()
+        /// <summary>A newer version is offered, not required: its Download (OK) goes to the download, its No (Cancel) on to the login.</summary>
+        [Theory]
+        [InlineData("OkButton", "SceneSplash", "_patchDownloader/ButtonInstall")]
+        [InlineData("CancelButton", "SceneLogin", "LoginScene/LoginButton")]
+        public void TheOfferedUpgradesDownloadGoesToTheDownloadAndNoToTheLogin(string button, string scene, string shown)
         {
-            var output = Run("wait 8\nshow\nclick SystemAlert(Clone)/OkButton\nwait 5\nshow\n", "", "POKER_LATEST_APP_VERSION=1.1");
+            var output = Run("wait 8\nshow\nclick SystemAlert(Clone)/" + button + "\nwait 5\nshow\n", "", "POKER_LATEST_APP_VERSION=1.1");
             Assert.Contains("MessageText: A new version is available.", Screen(output, 0));
-            Assert.StartsWith("SceneLogin", Screen(output, 1));
+            Assert.StartsWith(scene, Screen(output, 1));
+            Assert.Contains(shown, Screen(output, 1));
         }
 
         /// <summary>Four tables open (watched), then a tourney that starts at once: the max-table popup asks which to close, and the tourney takes its place.</summary>

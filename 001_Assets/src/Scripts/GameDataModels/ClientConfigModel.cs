@@ -166,8 +166,8 @@ namespace Assets.Scripts.GameDataModels{
                     SystemAlert.SetMessage("AlertLabel", "SystemUpgrade", ButtonType.All,
                         new[] { "ButtonNo", "ButtonDownload" }, (type, isTimeOut) =>
                         {
-                            // ButtonType.Ok maps to skipping. Every other result means Download.
-                            VersionCheckState.Value = ((type == ButtonType.Ok) ? VersionCheckStates.SkipUpgrade : VersionCheckStates.Download);
+                            // ButtonType.Ok (Download) maps to Download. Every other result means skipping.
+                            VersionCheckState.Value = ((type == ButtonType.Ok) ? VersionCheckStates.Download : VersionCheckStates.SkipUpgrade);
                         }).SetDialog(DialogType.Modal);
                 }
                 else
