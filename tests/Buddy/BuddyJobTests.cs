@@ -13,6 +13,10 @@ using Xunit;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.UI.Popup.PopupView;
 using Assets.Scripts.UI.Item;
+using Assets.Scripts.Common;
+using Assets.Scripts.Login;
+using Assets.Scripts.Util;
+using Weltador.Client.Protocol.Enum;
 
 namespace Tests.Buddy
 {
@@ -119,6 +123,42 @@ namespace Tests.Buddy
             _f.Do("click " + RowOf("Erin") + "/DeclineButton");
             Assert.True(_f.RunUntil(() => Find("Erin") == null && buddies.InvitedBuddyList.Value.All(b => b.NickName != "Erin"), 3));
             MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
+        }
+
+        /// <summary>
+        /// Frank, Carol's new buddy, writes to her; at her login only his last message is held, and opening his chat loads the
+        /// rest, which reads in the order sent. Alice logs in again after.
+        /// </summary>
+        [Fact]
+        public void AFriendsHistoryReadsInTheOrderSentAtTheNextLogin()
+        {
+            using (var frank = new SecondClient(_f, "frank", "frank123"))
+            using (var carol = new SecondClient(_f, "carol", "carol123"))
+            {
+                var carolId = frank.Ask<SearchBuddyResponse>(frank.Session, (int)WeltadorClientSessionEnum.SearchBuddy, new SearchBuddyRequest { Keyword = "Carol" }).SearchList[0].UserId;
+                var frankId = carol.Ask<SearchBuddyResponse>(carol.Session, (int)WeltadorClientSessionEnum.SearchBuddy, new SearchBuddyRequest { Keyword = "Frank" }).SearchList[0].UserId;
+                frank.Ask<RequestAddBuddyResponse>(frank.Session, (int)WeltadorClientSessionEnum.RequestAddBuddy, new RequestAddBuddyRequest { TargetUserId = carolId });
+                carol.Ask<AcceptAddBuddyResponse>(carol.Session, (int)WeltadorClientSessionEnum.AcceptAddBuddy, new AcceptAddBuddyRequest { TargetUserId = frankId });
+                foreach (var text in new[] { "first", "second", "third" })
+                    frank.Ask<SendBuddyMessageResponse>(frank.Session, (int)WeltadorClientSessionEnum.SendBuddyMessage, new SendBuddyMessageRequest { ReceiveUserId = carolId, Message = text });
+            }
+            LogIn("carol", "Carol");
+            _f.Do("toggle FriendToggle");
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("TargetObject_0/NickNameText: Frank")));
+            _f.Do("click " + RowOf("Frank"));
+            var chat = Object.FindObjectOfType<ChattingZone>().ChattingView.VLayoutTransform;
+            _f.RunUntil(() => chat.GetComponentsInChildren<UIItemChatMessage>().Length == 3);
+            var texts = chat.GetComponentsInChildren<UIItemChatMessage>().Select(m => m.GetComponentsInChildren<UnityEngine.UI.Text>().Last().text).ToArray();
+            MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
+            LogIn("alice", "Alice");
+            Assert.Equal(new[] { "first", "second", "third" }, texts);
+        }
+
+        void LogIn(string name, string nickName)
+        {
+            ManageObjectFacade.HeroModel.LoginState = LoginState.Logout;
+            LoginSceneManager.Instance.BrandLogin(ServiceProvider.Instance.LoginBrandType, name, name + "123");
+            Assert.True(_f.RunUntil(() => ManageObjectFacade.HeroModel.LoginState == LoginState.LoggedIntoGame && ManageObjectFacade.HeroModel.HeroAccountInfo.Value.Account.NickName == nickName, 20));
         }
     }
 }

@@ -114,7 +114,8 @@ namespace Assets.Scripts.GameDataModels.Buddy
         }
 
         /// <summary>
-        /// Older messages of one chat, found by its channel or by the buddy who wrote in it.
+        /// Older messages of one chat, found by its channel or by the buddy who wrote in it; added newest
+        /// first, as an open chat puts each one above those it shows.
         /// </summary>
         public void AddMessageHistory(BuddyMessageHistoryResponse history)
         {
@@ -126,7 +127,7 @@ namespace Assets.Scripts.GameDataModels.Buddy
             if (messageModel == null)
                 return;
             _chatChannels[history.ChannelId] = buddyId;
-            foreach (var message in history.ChatHistory)
+            foreach (var message in history.ChatHistory.OrderByDescending(older => older.ChatSeq))
                 messageModel.AddMessage(ToBubbleMessage(message));
         }
 
