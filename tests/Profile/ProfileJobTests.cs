@@ -6,6 +6,7 @@ using Assets.Scripts.UI.Item;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.SignUp;
+using Assets.Scripts.Util;
 using Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -52,7 +53,7 @@ namespace Tests.Profile
             Assert.False(_f.IsOpen(PopupStyle.PersonalSetting));
             _f.Do("click View/CloseButton");
 
-            // The rank: the leaderboard's reply fills the places; a click on Bob's opens his profile.
+            // The rank: the leaderboard's reply fills the places; a click on Bob's opens his profile, a buddy's.
             _f.Do("click RankButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Rank), 2));
             var rank = Object.FindObjectOfType<UIPopupRank>();
@@ -61,6 +62,7 @@ namespace Tests.Profile
             _f.Do("click " + bob.transform.parent.name + "/" + bob.name);
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.OtherProfile), 2));
             Assert.Contains("Bob", _f.Do("show"));
+            Assert.Contains("AddBuddyButton/Label: " + StringTableHelper.FromStringTable("Hang Out Buddy"), _f.Do("show"));
             _f.Do("click View/CloseButton");
             _f.Do("click _rankView/ButtonClose");
             Assert.False(_f.IsOpen(PopupStyle.OtherProfile) || _f.IsOpen(PopupStyle.Rank) || _f.IsOpen(PopupStyle.Profile));

@@ -38,7 +38,7 @@ namespace Assets.Scripts.UI.Popup
                 var user = found == null ? null : found.GetComponent<UIItemRank>().LeaderBoardUser;
                 if (user != null)
                 {
-                    ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, user.GetBuddyInformation());
+                    ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.OtherProfile, ManageObjectFacade.BuddyManager.GetBuddyInformation(user.UserId) ?? user.GetBuddyInformation());
                 }
             }).AddTo(gameObject);
         }
