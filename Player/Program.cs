@@ -28,7 +28,7 @@ namespace Player
     public static class Host
     {
         const string Usage = "usage: Player (--standin | --server IP:PORT --platform http://IP:PORT/api/v2) [--version TwoacePc|TwoaceM] [--brand NAME] [--log]\n" +
-                             "commands: click NAME | type NAME TEXT | toggle NAME | select NAME INDEX | scroll NAME POSITION | show | wait SECONDS | quit";
+                             "commands: click NAME [PLACE] | type NAME TEXT | toggle NAME | select NAME INDEX | scroll NAME POSITION | show | wait SECONDS | quit";
         static string s_Server, s_PlatformApiUrl;
         static ProjectVersion s_Version;
         static LoginBrandType? s_Brand;
@@ -87,10 +87,25 @@ namespace Player
             return false;
         }
 
-        /// <summary>The newest active component on screen of that type whose object is named NAME, or whose path ends in NAME (A/B/C).</summary>
-        static T Find<T>(string name) where T : Component
+        /// <summary>
+        /// The newest active component on screen of that type whose object is named NAME, or whose path ends in NAME (A/B/C);
+        /// with a place, the one at that place (from 0) among them, in the order show lists them.
+        /// </summary>
+        static T Find<T>(string name, int place = -1) where T : Component
         {
-            return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(c => ("/" + PathOf(c.transform)).EndsWith("/" + name) && !Hidden(c.transform));
+            var found = UnityEngine.Object.FindObjectsOfType<T>().Where(c => ("/" + PathOf(c.transform)).EndsWith("/" + name) && !Hidden(c.transform));
+            if (place < 0) return found.LastOrDefault();
+            var order = Order();
+            return found.OrderBy(c => order(c.transform), StringComparer.Ordinal).ElementAtOrDefault(place);
+        }
+
+        /// <summary>An object's place in the hierarchy, as on screen (ordinal): the roots in theirs, each object's children in theirs.</summary>
+        static Func<Transform, string> Order()
+        {
+            var roots = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToList();
+            Func<Transform, string> key = null;
+            key = t => t.parent == null ? roots.IndexOf(t).ToString("D6") : key(t.parent) + "/" + t.GetSiblingIndex().ToString("D6");
+            return key;
         }
 
         /// <summary>Runs one command; returns what it prints.</summary>
@@ -103,8 +118,10 @@ namespace Player
             {
                 case "click":
                     // As a mouse click: to the named button, else to the first object from the named one upwards that takes a click
-                    // (`is null`: the object that took it may be destroyed by now).
-                    var target = Find<Button>(name)?.gameObject ?? Find<Transform>(name)?.gameObject;
+                    // (`is null`: the object that took it may be destroyed by now); a place after the name picks one of several so named.
+                    int place;
+                    if (!int.TryParse(arg, out place)) place = -1;
+                    var target = Find<Button>(name, place)?.gameObject ?? Find<Transform>(name, place)?.gameObject;
                     // Under the pointer (hovered): the named object and its parents, as a row's list reads it.
                     var pointer = new PointerEventData(EventSystem.current) { hovered = target == null ? new List<GameObject>() : target.GetComponentsInParent<Transform>(true).Select(t => t.gameObject).ToList() };
                     if (ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerClickHandler) is null) break;
@@ -146,7 +163,7 @@ namespace Player
         }
 
         /// <summary>
-        /// The active scene, the active objects on screen with a text, a control, a click handler or an image's sprite, and the open popups. Each object
+        /// The active scene, the active objects on screen (in the hierarchy's order) with a text, a control, a click handler or an image's sprite, and the open popups. Each object
         /// goes by the end of its path (PARENT/NAME, longer where another shown object's path ends the same).
         /// </summary>
         static string Show()
@@ -162,7 +179,8 @@ namespace Player
                 if (text == null || (text == "" && !(c is IPointerClickHandler)) || Hidden(c.transform)) continue;
                 shown.Add((c, "/" + PathOf(c.transform), text));
             }
-            foreach (var (c, path, text) in shown)
+            var order = Order();
+            foreach (var (c, path, text) in shown.OrderBy(o => order(o.c.transform), StringComparer.Ordinal))
             {
                 int i = path.LastIndexOf('/', Math.Max(path.LastIndexOf('/') - 1, 0));
                 while (i > 0 && shown.Any(o => o.path != path && o.path.EndsWith(path.Substring(i)))) i = path.LastIndexOf('/', i - 1);

@@ -234,5 +234,28 @@ namespace Tests.Shop
                 UnityEngine.Object.Destroy(owner);
             }
         }
+
+        /// <summary>The PC shop's first tile, a store item picked by its place among the tiles: its Stripe checkout's address is opened (and printed); nothing is credited.</summary>
+        [Fact]
+        public void StoreTileOpensItsCheckoutAndCreditsNothing()
+        {
+            var balance = Hero.Balance.Value;
+            var console = Console.Out;
+            var printed = new System.IO.StringWriter();
+            _f.Do("click ChipAddButton");
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("ItemNameText: " + Config.Items[ItemMarketType.Stripe][0].Name), 2));
+            _f.Do("click m_Content/ShopItem/ShopItem 0");
+            _f.RunUntil(() => false, 0.6f);
+            Console.SetOut(printed);
+            try
+            {
+                _f.Do("click _buttonOk");
+                Assert.True(_f.RunUntil(() => printed.ToString().Contains("/stripe/"), 5));
+            }
+            finally { Console.SetOut(console); }
+            Assert.Contains("open " + Application.OpenedUrls.Last(), printed.ToString());
+            _f.RunUntil(() => false, 1);
+            Assert.Equal(balance, Hero.Balance.Value);
+        }
     }
 }

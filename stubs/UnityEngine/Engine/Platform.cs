@@ -46,9 +46,9 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static ThreadPriority backgroundLoadingPriority { get; set; }
 
-        /// <summary>Every URL asked to open, in order (nothing is opened).</summary>
+        /// <summary>Every URL asked to open, in order, each also printed (nothing is opened).</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
-        public static void OpenURL(string url) { lock (OpenedUrls) OpenedUrls.Add(url); }
+        public static void OpenURL(string url) { lock (OpenedUrls) OpenedUrls.Add(url); Console.WriteLine("open " + url); }
         public static void Quit() { PlayerLoop.Quit(); }
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);

@@ -14,7 +14,7 @@
 //   Input.PressKey(key)                   a key pressed between frames: Input.GetKeyDown reports it until the next frame ends.
 //   Settings (settable statics): Application.persistentDataPath (default env UNITY_PERSISTENT_DATA_PATH, else a temp folder;
 //   PlayerPrefs live there), Application.platform (WindowsPlayer), .version, .internetReachability, .targetFrameRate,
-//   Screen.width/height (1280x720), Resources.Roots (text asset folders), Debug.WriteToConsole; Application.OpenedUrls records OpenURL.
+//   Screen.width/height (1280x720), Resources.Roots (text asset folders), Debug.WriteToConsole; Application.OpenedUrls records OpenURL, which prints the address.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
