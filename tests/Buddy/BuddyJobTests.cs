@@ -13,9 +13,6 @@ using Xunit;
 using Assets.Scripts.PrefabsSource;
 using Assets.Scripts.UI.Popup.PopupView;
 using Assets.Scripts.UI.Item;
-using Assets.Scripts.Common;
-using Assets.Scripts.Login;
-using Assets.Scripts.Util;
 using Weltador.Client.Protocol.Enum;
 
 namespace Tests.Buddy
@@ -142,7 +139,7 @@ namespace Tests.Buddy
                 foreach (var text in new[] { "first", "second", "third" })
                     frank.Ask<SendBuddyMessageResponse>(frank.Session, (int)WeltadorClientSessionEnum.SendBuddyMessage, new SendBuddyMessageRequest { ReceiveUserId = carolId, Message = text });
             }
-            LogIn("carol", "Carol");
+            _f.LogIn("carol", "carol123", "Carol");
             _f.Do("toggle FriendToggle");
             Assert.True(_f.RunUntil(() => _f.Do("show").Contains("TargetObject_0/NickNameText: Frank")));
             _f.Do("click " + RowOf("Frank"));
@@ -150,15 +147,8 @@ namespace Tests.Buddy
             _f.RunUntil(() => chat.GetComponentsInChildren<UIItemChatMessage>().Length == 3);
             var texts = chat.GetComponentsInChildren<UIItemChatMessage>().Select(m => m.GetComponentsInChildren<UnityEngine.UI.Text>().Last().text).ToArray();
             MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
-            LogIn("alice", "Alice");
+            _f.LogIn("alice", "alice123", "Alice");
             Assert.Equal(new[] { "first", "second", "third" }, texts);
-        }
-
-        void LogIn(string name, string nickName)
-        {
-            ManageObjectFacade.HeroModel.LoginState = LoginState.Logout;
-            LoginSceneManager.Instance.BrandLogin(ServiceProvider.Instance.LoginBrandType, name, name + "123");
-            Assert.True(_f.RunUntil(() => ManageObjectFacade.HeroModel.LoginState == LoginState.LoggedIntoGame && ManageObjectFacade.HeroModel.HeroAccountInfo.Value.Account.NickName == nickName, 20));
         }
     }
 }

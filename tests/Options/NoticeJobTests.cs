@@ -33,5 +33,19 @@ namespace Tests.Options
             Assert.Contains("Chips on sale", _f.Do("show"));
             _f.Home();
         }
+
+        /// <summary>The home page's image notice opens where the lobby has loaded; its Today toggle keeps it shut at the next login.</summary>
+        [Fact]
+        public void TheHomeImageNoticeOpensAtLoginAndTodayKeepsItShut()
+        {
+            ManageObjectFacade.NoticeImageViewManager.DeleteKey();
+            _f.LogIn("alice", "alice123", "Alice");
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("_noticeImageView/TitleText: Welcome to the tables"), 5));
+            _f.Do("toggle _noticeImageView/TodayToggle");
+            _f.Do("click _noticeImageView/CloseButton");
+            _f.LogIn("alice", "alice123", "Alice");
+            _f.RunUntil(() => false, 1);
+            Assert.DoesNotContain("_noticeImageView", _f.Do("show"));
+        }
     }
 }

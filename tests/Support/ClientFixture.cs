@@ -38,6 +38,20 @@ namespace Tests.Support
             Do("click LoginButton");
             if (!RunUntil(() => ManageObjectFacade.HeroModel.LoginState == LoginState.LoggedIntoGame, 30))
                 throw new InvalidOperationException("the login did not finish");
+            // The home page's image notice opens with the lobby: kept shut for the day, as a user would.
+            if (RunUntil(() => UnityEngine.Object.FindObjectOfType<Assets.Scripts.UI.Popup.UIPopupNotice>() != null, 10))
+            {
+                Do("toggle _noticeImageView/TodayToggle");
+                Do("click _noticeImageView/CloseButton");
+            }
+        }
+
+        /// <summary>A new login of the account, as the first one; its lobby is entered again.</summary>
+        public void LogIn(string name, string password, string nickName)
+        {
+            ManageObjectFacade.HeroModel.LoginState = LoginState.Logout;
+            Assets.Scripts.Login.LoginSceneManager.Instance.BrandLogin(Assets.Scripts.Common.ServiceProvider.Instance.LoginBrandType, name, password);
+            Assert.True(RunUntil(() => ManageObjectFacade.HeroModel.LoginState == LoginState.LoggedIntoGame && ManageObjectFacade.HeroModel.HeroAccountInfo.Value.Account.NickName == nickName, 20));
         }
 
         /// <summary>

@@ -127,10 +127,15 @@ namespace Assets.Scripts.Lobby
         {
             Bind<CreateTokenResponse>(WeltadorClientSessionEnum.CreateToken, OnCreateToken);
 
-            // The lobby's own data: entering it opens the PC lobby's pages; the cash table types and
-            // tables fill LobbyTableListModel; a table's players go to the Macau lobby; a quick join
-            // opens the table the server picked (no seat chosen: the table reserves one).
-            Bind<EnterLobbyResponse>(WeltadorClientSessionEnum.EnterLobby, r => ManageObjectFacade.LobbyViewModel.IsInitializedLobby.Value = r.Result == ResultCode.Success);
+            // The lobby's own data: entering it opens the PC lobby's pages and the home page's image
+            // notices; the cash table types and tables fill LobbyTableListModel; a table's players go
+            // to the Macau lobby; a quick join opens the table the server picked (no seat chosen: the
+            // table reserves one).
+            Bind<EnterLobbyResponse>(WeltadorClientSessionEnum.EnterLobby, r =>
+            {
+                ManageObjectFacade.LobbyViewModel.IsInitializedLobby.Value = r.Result == ResultCode.Success;
+                ManageObjectFacade.NoticeImageViewManager.CheckNotice(OpenType.Page, OpenPageType.Home);
+            });
             Bind<GetTableTypesResponse>(WeltadorClientSessionEnum.GetTableTypes, r => ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value = r.TableTypes == null ? new TableType[0] : r.TableTypes.ToArray());
             Bind<GetTablePlayersResponse>(WeltadorClientSessionEnum.GetTablePlayers, OnGetTablePlayers);
             Bind<JoinCashGameResponse>(WeltadorClientSessionEnum.JoinCashGame, r =>
