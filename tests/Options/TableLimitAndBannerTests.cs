@@ -50,11 +50,16 @@ namespace Tests.Options
         public void ABannersTapOpensItsPageOrItsLink()
         {
             Assert.Equal(3, ManageObjectFacade.ClientConfigModel.Banners.Length);
-            // The first banner (its dot picked) opens the shop page; the third opens its link.
+            // The first banner (its dot picked) opens the shop; the second the main page's tourney tab; the third its link.
+            _f.Home();
             _f.Do("click DotPrefab_0/DotButton");
             _f.Do("click Banner/WebViewButton");
-            Assert.Equal(LobbyName.Shop, ManageObjectFacade.LobbyViewModel.CurrentLobby.Value);
-            ManageObjectFacade.LobbyViewModel.CurrentLobby.Value = LobbyName.Home;
+            Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.Shop), 2));
+            _f.Home();
+            _f.Do("click DotPrefab_1/DotButton");
+            _f.Do("click Banner/WebViewButton");
+            Assert.True(_f.RunUntil(() => _f.Do("show").Contains("TourneyToggle: on"), 2));
+            _f.Home();
             _f.Do("click DotPrefab_2/DotButton");
             _f.Do("click Banner/WebViewButton");
             Assert.EndsWith("/news", Application.OpenedUrls.Last());

@@ -164,6 +164,18 @@ namespace Assets.Scripts.UI.Popup
             // 선물 알림
             ManageObjectFacade.LobbyViewModel.GiftBoxItems.ObserveCountChanged()
                 .Subscribe(count => this._lobbyView.NotifyGiftObject.SetActive(count > 0)).AddTo(this.gameObject);
+
+            // A page banner's choice (CurrentLobby): the shop opens as its popup, the other pages are the main page's tabs. The
+            // choice goes back to Home, the banners' page, so the same banner is taken again.
+            ManageObjectFacade.LobbyViewModel.CurrentLobby.Skip(1).Subscribe(lobby =>
+            {
+                ManageObjectFacade.LobbyViewModel.CurrentLobby.Value = LobbyName.Home;
+                if (lobby == LobbyName.Shop)
+                    ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.Shop);
+                else
+                    MessageBroker.Default.Publish(lobby == LobbyName.Tourney ? SubPageMain.SubMainTab.Tourney : lobby == LobbyName.Buddy ? SubPageMain.SubMainTab.Friend
+                        : lobby == LobbyName.PrivateList ? SubPageMain.SubMainTab.PrivateTable : SubPageMain.SubMainTab.Home);
+            }).AddTo(this.gameObject);
         }
 
         /// <summary>
