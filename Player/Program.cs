@@ -41,7 +41,8 @@ namespace Player
             SceneManager.Register(SceneNames.SceneLogin.ToString(), () =>
             {
                 Environment();
-                Root("WeChatManager", typeof(WeChatManager));
+                // The Android build's WeChat manager talks to the WeChat plug-in.
+                Root("WeChatManager", s_Version == ProjectVersion.TwoaceM ? typeof(AndroidWeChatManager) : typeof(WeChatManager));
                 Root("LoginScene", typeof(LoginSceneManager), typeof(LoginSceneUIMediator));
             });
             SceneManager.Register(SceneNames.SceneLobby.ToString(), () => Root("LobbyScene", typeof(LobbySceneManager)));

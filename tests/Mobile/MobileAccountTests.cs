@@ -28,5 +28,15 @@ namespace Tests.Mobile
             Assert.Contains("View/Alrimi30Min: on", MobilePlayer.Screen(output, 3));
             Assert.Contains("UIPopupWebView/TitleText: Chips on sale", MobilePlayer.Screen(output, 4));
         }
+
+        /// <summary>WeChat sign-in under the apl brand, by the plug-in's answer: its auth code signs a new user in (the nickname popup), none cancels.</summary>
+        [Theory]
+        [InlineData("wx-new-1", "popup UIPopupPersonalSetting")]
+        [InlineData("", "MessageText: WeChat login was cancelled.")]
+        public void WeChatSignsInWithThePlugInsCodeOrIsCancelled(string code, string shown)
+        {
+            var output = MobilePlayer.Run("wait 8\nclick LoginWeChatButton\nwait 6\nshow\n", "--brand apl", "WECHAT_STANDIN_CODE=" + code);
+            Assert.Contains(shown, MobilePlayer.Screen(output, 0));
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not served by any registry): Application, Screen, Input, Handheld, TouchScreenKeyboard, SystemInfo, PlayerPrefs, AndroidJavaObject/Class.
+// Stand-in for the Unity engine (not served by any registry): Application, Screen, Input, Handheld, TouchScreenKeyboard, SystemInfo, PlayerPrefs, AndroidJavaObject/Class (a plug-in stand-in of the Java class's name answers).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -246,18 +246,37 @@ namespace UnityEngine
     }
 
     /// <summary>The Java bridge exists only on Android: here calls do nothing and answer default values.</summary>
+    /// <summary>
+    /// A Java class or object: a plug-in's stand-in where a loaded or referenced assembly has a type of the class's name
+    /// (the package as its namespace, e.g. com.plugin.wechat.WeChatPlugin), whose public members answer; else nothing answers.
+    /// </summary>
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
+        readonly Type m_Type;
+        readonly object m_Object;
+        public AndroidJavaObject(string className, params object[] args) { ClassName = className; m_Type = JavaType(className); }
+        AndroidJavaObject(object instance) { m_Object = instance; m_Type = instance.GetType(); ClassName = m_Type.FullName; }
         public string ClassName { get; private set; }
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+        public void Call(string methodName, params object[] args) { Invoke(methodName, false, args); }
+        public T Call<T>(string methodName, params object[] args) { return Answer<T>(Invoke(methodName, false, args)); }
+        public void CallStatic(string methodName, params object[] args) { Invoke(methodName, true, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(Invoke(methodName, true, args)); }
         public T Get<T>(string fieldName) { return default(T); }
         public void Set<T>(string fieldName, T val) { }
-        public T GetStatic<T>(string fieldName) { return default(T); }
+        public T GetStatic<T>(string fieldName) { return Answer<T>(m_Type?.GetField(fieldName, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)?.GetValue(null)); }
         public void SetStatic<T>(string fieldName, T val) { }
+
+        static Type JavaType(string className)
+        {
+            var loaded = AppDomain.CurrentDomain.GetAssemblies();
+            return loaded.Concat(loaded.SelectMany(a => a.GetReferencedAssemblies()).Select(n => { try { return System.Reflection.Assembly.Load(n); } catch (Exception) { return null; } }))
+                .Select(a => a?.GetType(className)).FirstOrDefault(t => t != null);
+        }
+        object Invoke(string methodName, bool isStatic, object[] args)
+        {
+            return m_Type?.GetMethod(methodName, System.Reflection.BindingFlags.Public | (isStatic ? System.Reflection.BindingFlags.Static : System.Reflection.BindingFlags.Instance))?.Invoke(m_Object, args);
+        }
+        static T Answer<T>(object value) { return value == null ? default(T) : typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(value) : (T)value; }
         public IntPtr GetRawObject() { return IntPtr.Zero; }
         public void Dispose() { }
     }
