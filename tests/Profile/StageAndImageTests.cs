@@ -40,7 +40,7 @@ namespace Tests.Profile
         }
 
         [Fact]
-        public void TheCameraCellPicksNothingHereAndACoverIsAppliedInstead()
+        public void TheCameraCellsCancelKeepsTheChoiceAndACoverIsApplied()
         {
             // Opened as the table cover setting opens it: the cover sprites, the callback, the current cover.
             var covers = ResourceManager.LoadSpriteAtlas(AtlasName.PrivateTableCover);
@@ -56,13 +56,9 @@ namespace Tests.Profile
             };
             Assert.True(_f.RunUntil(() => select.GetComponentsInChildren<UIItemImage>().Any(i => i.Index == covers.Length), 2));
 
-            // The camera cell: album and camera start a pick the stand-in never answers; cancel leaves the choice as it was.
+            // The camera cell: cancel leaves the choice as it was.
             tap(0);
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.TakePicture), 2));
-            _f.Do("click AlbumButton");
-            _f.Do("click CameraButton");
-            _f.RunUntil(() => false, 0.3f);
-            Assert.False(_f.IsOpen(PopupStyle.ImageCropping));
             _f.Do("click View/CancelButton");
             Assert.False(_f.IsOpen(PopupStyle.TakePicture));
             Assert.Equal(-1, chosen);

@@ -245,7 +245,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The Java bridge exists only on Android: here calls do nothing and answer default values.</summary>
     /// <summary>
     /// A Java class or object: a plug-in's stand-in where a loaded or referenced assembly has a type of the class's name
     /// (the package as its namespace, e.g. com.plugin.wechat.WeChatPlugin), whose public members answer; else nothing answers.
