@@ -130,6 +130,7 @@ namespace GameServer
                         {
                             a.Buddies[wanted.Id] = BuddyStatus.SentfriendWaiting;
                             wanted.Buddies[a.Id] = BuddyStatus.WaitingYouFriend;
+                            PushBuddies(wanted);
                             r = new RequestAddBuddyResponse { TargetNickName = wanted.NickName, TargetAvatarId = wanted.AvatarId, TargetAvatarType = "DEFAULT" };
                         }
                         break;
@@ -140,6 +141,7 @@ namespace GameServer
                         else
                         {
                             a.Buddies[asker.Id] = asker.Buddies[a.Id] = BuddyStatus.Friends;
+                            PushBuddies(asker);
                             r = new AcceptAddBuddyResponse { TargetNickName = asker.NickName, TargetAvatarId = asker.AvatarId, TargetAvatarType = "DEFAULT" };
                         }
                         break;
@@ -155,6 +157,7 @@ namespace GameServer
                             var channel = Channel(a.Id, send.ReceiveUserId);
                             var seq = _s.Messages.Count(m => m.ChannelId == channel) + 1;
                             _s.Messages.Add(new BuddyMessageInfo { ChannelId = channel, ChatSeq = seq, SenderUserId = a.Id, Message = send.Message, ChatTime = DateTime.UtcNow });
+                            PushBuddies(_s.Find(send.ReceiveUserId));
                             r = new SendBuddyMessageResponse { ChatSeq = seq };
                         }
                         break;
@@ -279,7 +282,17 @@ namespace GameServer
             var b = _s.Find(other);
             a.Buddies.Remove(other);
             if (b != null)
+            {
                 b.Buddies.Remove(a.Id);
+                PushBuddies(b);
+            }
+        }
+
+        /// <summary>The account's GetBuddyList reply, pushed to its lobby sessions when a request, answer, removal or chat line concerns it.</summary>
+        private void PushBuddies(Account b)
+        {
+            _s.Push(b, (int)E.GetBuddyList, new GetBuddyListResponse { MaxBuddyCount = 100, BuddyList = Provide(b, typeof(BuddyInformation), null).Cast<BuddyInformation>().ToList(),
+                BuddyChatList = Provide(b, typeof(BuddyChatInformation), null).Cast<BuddyChatInformation>().ToList() });
         }
 
         public static long Channel(Guid one, Guid two)

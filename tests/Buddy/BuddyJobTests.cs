@@ -150,5 +150,47 @@ namespace Tests.Buddy
             _f.LogIn("alice", "alice123", "Alice");
             Assert.Equal(new[] { "first", "second", "third" }, texts);
         }
+
+        /// <summary>
+        /// Carol, online beside Alice, asks her and takes it back, accepts her request and writes to her: each shows on her screen
+        /// at once (the request count, the search's button, the open chat), without a new login. She removes her after.
+        /// </summary>
+        [Fact]
+        public void AnOnlineBuddysRequestAnswerAndLineShowAtOnce()
+        {
+            using (var carol = new SecondClient(_f, "carol", "carol123"))
+            {
+                var alice = ManageObjectFacade.HeroModel.UserId;
+                MessageBroker.Default.Publish(SubPageMain.SubMainTab.Friend);
+                Assert.True(_f.RunUntil(() => _f.Do("show").Contains("FriendListZone/WaitingCountText")));
+                var waiting = ManageObjectFacade.BuddyManager.InvitedBuddyList.Value.Length;
+                carol.Ask<RequestAddBuddyResponse>(carol.Session, (int)WeltadorClientSessionEnum.RequestAddBuddy, new RequestAddBuddyRequest { TargetUserId = alice });
+                Assert.True(_f.RunUntil(() => _f.Do("show").Contains("FriendListZone/WaitingCountText: " + (waiting + 1)), 3));
+                carol.Ask<CancelAddBuddyResponse>(carol.Session, (int)WeltadorClientSessionEnum.CancelAddBuddy, new CancelAddBuddyRequest { TargetUserId = alice });
+                Assert.True(_f.RunUntil(() => _f.Do("show").Contains("FriendListZone/WaitingCountText: " + waiting), 3));
+
+                _f.Do("click OnlinePlayerButton");
+                _f.Do("type SearchInput Car");
+                _f.Do("click SearchButton");
+                Assert.True(_f.RunUntil(() => _f.Do("show").Contains("Player0/NickNameText: Carol")));
+                _f.Do("click Player0");
+                _f.Do("click AddBuddyButton");
+                Assert.True(_f.RunUntil(() => Find("Carol") != null && Find("Carol").BuddyStatus == BuddyStatus.SentfriendWaiting));
+                carol.Ask<AcceptAddBuddyResponse>(carol.Session, (int)WeltadorClientSessionEnum.AcceptAddBuddy, new AcceptAddBuddyRequest { TargetUserId = alice });
+                _f.RunUntil(() => false, 0.5f);
+                _f.Do("click Player0");
+                Assert.Contains("AddBuddyButton/Label: Remove buddy", _f.Do("show"));
+                _f.Do("click View/CloseButton");
+
+                MessageBroker.Default.Publish(SubPageMain.SubMainTab.Friend);
+                Assert.True(_f.RunUntil(() => _f.Do("show").Contains("NickNameText: Carol")));
+                _f.Do("click " + RowOf("Carol"));
+                carol.Ask<SendBuddyMessageResponse>(carol.Session, (int)WeltadorClientSessionEnum.SendBuddyMessage, new SendBuddyMessageRequest { ReceiveUserId = alice, Message = "Still there?" });
+                Assert.True(_f.RunUntil(() => _f.Do("show").Contains("_messageItemOther(Clone)/_messageText: Still there?"), 3));
+                carol.Ask<UnsubscribeBuddyResponse>(carol.Session, (int)WeltadorClientSessionEnum.UnsubscribeBuddy, new UnsubscribeBuddyRequest { TargetUserId = alice });
+                Assert.True(_f.RunUntil(() => Find("Carol") == null, 3));
+            }
+            MessageBroker.Default.Publish(SubPageMain.SubMainTab.Home);
+        }
     }
 }
