@@ -779,6 +779,8 @@ namespace GameServer
             }
             foreach (var winner in winners)
                 winner.Balance = Seats.First(x => x.InHand && x.UserId == winner.UserId).Stack;
+            if (live.Count > 1)
+                _sequences.Add(new HH.HandSequence { State = GameHoldemState.Showdown, Actions = live.Select(x => new HH.HandAction { PlayerIndex = x.HandIndex, PlayerId = x.UserId, AfterAction = AfterAction.Show, ActionAmount = x.Won }).ToList() });
             Broadcast(N.NotifyWinners, new NotifyTableWinnersParameter { Winners = winners, JackpotRecipients = new List<JackpotRecipientInfo>(), Pots = gamePots });
             foreach (var seat in Seats.Where(x => x.InHand && x.Account != null && !x.Bot))
                 seat.Account.DailyWinLoss += seat.Stack - seat.StartStack;

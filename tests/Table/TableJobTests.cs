@@ -305,7 +305,7 @@ namespace Tests.Table
             var act = table.TableActionViewModel;
             var hands = ManageObjectFacade.HandHistoryManager.HandHistoryViewModels;
             var before = hands.Count(h => h.TableId == table.TableId);
-            bool Ended() => hands.Count(h => h.TableId == table.TableId) > before;
+            bool Ended() => hands.Count(h => h.TableId == table.TableId) > before + 1;
             while (_f.RunUntil(() => act.LocalTurnToAct.Value || Ended(), 15) && !Ended())
             {
                 _f.Do(act.CheckVisibility ? "click Check" : "click Call");
@@ -323,6 +323,14 @@ namespace Tests.Table
                 Assert.Contains($"Card{i}/FrontImage: {ManageObjectFacade.SpritePool.GetCardSprite(replayed.CommunityCards[i].Ordinal).name}", screen);
             foreach (var street in new[] { StreetType.Blinds, StreetType.PreFlop, StreetType.Flop, StreetType.Turn, StreetType.River })
                 Assert.Contains($"{street}/HandHistoryStreetPlayer_1/BettingMsg: {replayed.HandHistoryStreetViewModels[street][0].ActionMsg}", screen);
+            // The showdown's End rows: each shown hand's best five cards and what it won.
+            Assert.Contains("End/HandHistoryStreetPlayer_1/BettingMsg: +", screen);
+            Assert.Contains("ShowBestObject/Card4: Card", screen);
+            // The older hand in the same rows: each row shows one name.
+            _f.Do("click _nextButton");
+            _f.RunUntil(() => false, 0.3f);
+            var older = _f.Do("show");
+            Assert.Equal(older.Split("/BettingMsg: ").Length, older.Split("/NameHero: ").Length + older.Split("/NameOther: ").Length - 1);
             ManageObjectFacade.PopupManager.Get(PopupStyle.HandHistory).Hide();
             _f.Do("click _closeButton");
             LeaveAll();
