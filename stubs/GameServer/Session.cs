@@ -660,7 +660,7 @@ namespace GameServer
             if (type == typeof(PrivateTableConfig))
                 return new[] { _s.PrivateConfig };
             if (type == typeof(LeaderBoardUser))
-                return _s.Accounts.Where(x => !x.Bot).OrderByDescending(x => x.Balance).Take(50).Select(x => new LeaderBoardUser { UserId = x.Id, NickName = x.NickName, AvatarId = x.AvatarId, Level = x.Level, Balance = x.Balance, StatusText = x.StatusText, BestHand = new List<Weltador.Holdem.Elements.Cards.Card>() });
+                return _s.Accounts.Where(x => !x.Bot && !string.IsNullOrEmpty(x.NickName)).OrderByDescending(x => x.Balance).Take(50).Select(x => new LeaderBoardUser { UserId = x.Id, NickName = x.NickName, AvatarId = x.AvatarId, Level = x.Level, Balance = x.Balance, StatusText = x.StatusText, BestHand = new List<Weltador.Holdem.Elements.Cards.Card>() });
             if (type == typeof(AvatarItem))
                 return Enumerable.Range(1, 6).Select(i => new AvatarItem { AvatarId = i, ExpiredAt = DateTime.UtcNow.AddYears(1) });
             return null;

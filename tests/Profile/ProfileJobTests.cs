@@ -7,6 +7,7 @@ using Assets.Scripts.UI.Popup;
 using Assets.Scripts.UI.Popup.Lobby;
 using Assets.Scripts.UI.Popup.SignUp;
 using Assets.Scripts.Util;
+using Assets.Scripts.Util.Display;
 using Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -64,6 +65,12 @@ namespace Tests.Profile
             Assert.Contains("Bob", _f.Do("show"));
             Assert.Contains("AddBuddyButton/Label: " + StringTableHelper.FromStringTable("Hang Out Buddy"), _f.Do("show"));
             _f.Do("click View/CloseButton");
+            // Scrolled to its end, the list shows the last place, and each row there has a name.
+            _f.Do("scroll RankListReuseComponent 1");
+            _f.RunUntil(() => false, 0.2f);
+            var shown = rank.GetComponentsInChildren<UIItemRank>().Where(r => r.LeaderBoardUser != null).ToList();
+            Assert.Contains(shown, r => r.RankText.text == (rank.GetComponentInChildren<ReuseComponent>().Count + 3).ToString());
+            Assert.DoesNotContain(shown, r => string.IsNullOrEmpty(r.NickNameText.text));
             _f.Do("click _rankView/ButtonClose");
             Assert.False(_f.IsOpen(PopupStyle.OtherProfile) || _f.IsOpen(PopupStyle.Rank) || _f.IsOpen(PopupStyle.Profile));
         }
