@@ -344,7 +344,7 @@ namespace Assets.Scripts.Login
             {
                 SocketClientProtocolSender.Instance.GetTourneyReconnectInformation();
             }).AddTo(MonoInstance<ConnectSystemManager>.Instance.gameObject);
-            SocketClientProtocolSender.Instance.GetTourneyList(false);
+            SocketClientProtocolSender.Instance.GetTourneyList(ManageObjectFacade.TourneyService.IncludeCompletedTourney.Value);
             SocketClientProtocolSender.Instance.GetTourneyBrandList();
             SocketClientProtocolSender.Instance.GetPrivateTableTemplate();
             SocketClientProtocolSender.Instance.GetUserTables();
