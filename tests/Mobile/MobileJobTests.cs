@@ -292,5 +292,20 @@ namespace Tests.Mobile
                 Assert.Contains("Balances/ChipText: 100K", Screen(output, 1));
             }
         }
+
+        /// <summary>The session drops (a second login of the account) and the client logs in again by itself: the completed tourney is still listed.</summary>
+        [Fact]
+        public void ACompletedTourneyIsListedAfterTheSessionLogsInAgain()
+        {
+            string server, platform;
+            using (Player.Host.StartStandIn(out server, out platform))
+            {
+                var options = "--server " + server + " --platform " + platform;
+                var first = System.Threading.Tasks.Task.Run(() => Run(LogIn + "click Tab2\nwait 40\nshow\n", options));
+                System.Threading.Thread.Sleep(20000);
+                Run(LogIn, options);
+                Assert.Contains("BrandNameText: Saturday Deepstack", Screen(first.Result, 0));
+            }
+        }
     }
 }
