@@ -1075,12 +1075,10 @@ namespace GameServer
                     after = () => table.Broadcast(N.NotifyTablePaused, new NotifyTablePausedParameter { TableId = table.Id, IsPaused = table.Paused, PauseType = table.Paused ? TablePauseType.Owner : TablePauseType.None });
                     return ResultCode.Success;
                 case WeltadorClientTableEnum.ChangePrivateTableSettings:
-                    // The members' lobbies hear the table's new information (the private table detail reads it from that reply).
                     var settings = (ChangePrivateTableSettingsRequest)request;
                     table.Info.Topic = settings.Topic;
                     table.Info.TableForPrivate.CoverImageId = settings.CoverImageId;
                     table.Info.TableForPrivate.IsAutoRegister = settings.IsAutoRegister;
-                    after = () => table.Members.Keys.ToList().ForEach(u => _s.Push(_s.Find(u), (int)WeltadorClientSessionEnum.GetPrivateTableInfo, table.PrivateInfo()));
                     return ResultCode.Success;
             }
             var target = (Guid)request.GetType().GetField("TargetUserId").GetValue(request);

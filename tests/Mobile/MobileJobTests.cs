@@ -292,5 +292,15 @@ namespace Tests.Mobile
                 Assert.Contains("Balances/ChipText: 100K", Screen(output, 1));
             }
         }
+
+        /// <summary>The host leaves her own private table and enters it again: the host settings beside it show her table again, and nothing fails.</summary>
+        [Fact]
+        public void TheHostLeavesHerPrivateTableAndEntersItAgain()
+        {
+            const string enter = "click Tab4\nwait 2\nclick NormalListView/TargetObject_3\nwait 2\nclick View/BlueButton\nwait 4\nclick GameTableScrollButtonView/LeftMenuButton\nwait 2\n";
+            var output = Run(LogIn + enter + "click GameTableMenu/LeaveTableButton\nwait 3\n" + enter + "show\n");
+            Assert.Contains("PrivateTableSetting(Clone)/TitleInput: Alice Home Game", Screen(output, 0));
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }

@@ -1,5 +1,5 @@
 // The mobile build (TwoaceM) runs in a Player process of its own (the engine stand-in holds one world a process):
-// the commands go to its standard input, and what it printed comes back.
+// the commands go to its standard input, and what it printed comes back (its standard output, then its standard error).
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -20,11 +20,11 @@ namespace Tests.Mobile
             using (var p = Process.Start(start))
             {
                 var output = p.StandardOutput.ReadToEndAsync();
-                p.StandardError.ReadToEndAsync();
+                var errors = p.StandardError.ReadToEndAsync();
                 p.StandardInput.Write(script + "quit\n");
                 p.StandardInput.Close();
                 if (!p.WaitForExit(240000)) p.Kill(true);
-                return output.Result;
+                return output.Result + errors.Result;
             }
         }
 

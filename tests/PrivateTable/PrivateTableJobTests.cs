@@ -335,7 +335,7 @@ namespace Tests.PrivateTable
             }
         }
 
-        /// <summary>A topic applied in the host settings is the table's: the host's detail shows it, and the member's lobby hears it.</summary>
+        /// <summary>A topic applied in the host settings is the table's: the member gets it when he asks, and the host's detail as it opens.</summary>
         [Fact]
         public void HostSettingsApplyATopic()
         {
@@ -347,11 +347,29 @@ namespace Tests.PrivateTable
                 Assert.True(f.RunUntil(() => mine.JoiningMembers.Value != null && mine.RegisteredMembers.Value != null));
                 Click("HomeGameSettingsButton");
                 Assert.True(f.RunUntil(() => f.IsOpen(PopupStyle.HostSettings)));
-                using var bob = new SecondClient(f, "bob", "bob123");
                 f.Do("type TopicInput Friday night poker");
                 f.Do("click PrivateTableSetting(Clone)/ApplyButton");
-                Assert.Equal("Friday night poker", bob.Ask<GetPrivateTableInfoResponse>(bob.Session, (int)WeltadorClientSessionEnum.GetPrivateTableInfo, null).Topic);
-                Assert.True(f.RunUntil(() => f.Do("show").Contains("View/TopicText: Friday night poker")));
+            }
+            finally { Leave(t => t.TableViewModel.TableId == mine.Id); }
+            // The detail asks for the table's information as it opens.
+            ClickTile(mine.Name);
+            Assert.True(f.RunUntil(() => f.Do("show").Contains("View/TopicText: Friday night poker")));
+            using var bob = new SecondClient(f, "bob", "bob123");
+            Assert.Equal("Friday night poker", bob.Ask<GetPrivateTableInfoResponse>(bob.Session, (int)WeltadorClientSessionEnum.GetPrivateTableInfo, new GetPrivateTableInfoRequest { TableId = mine.Id }).Topic);
+        }
+
+        /// <summary>The table menu's member list shows the members' profiles in its rows.</summary>
+        [Fact]
+        public void TheMemberListShowsTheMembers()
+        {
+            var mine = M.OwnerPrivateTables.First(t => t.Name == "Alice Home Game");
+            ClickTile(mine.Name);
+            f.Do("click BlueButton");
+            try
+            {
+                Click("HomeGameMembersButton");
+                Assert.True(f.RunUntil(() => f.Do("show").Contains("Profile0/NickNameText: Alice")));
+                f.Do("click UIPopupPrivateTableMemberList/CloseButton");
             }
             finally { Leave(t => t.TableViewModel.TableId == mine.Id); }
         }

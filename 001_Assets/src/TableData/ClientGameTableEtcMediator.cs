@@ -528,6 +528,7 @@ namespace Assets.TableData
         /// </summary>
         public void LeaveTable()
         {
+            this.Dispose();
             if (this.TableChat != null)
             {
                 this.TableChat.ClearChat();

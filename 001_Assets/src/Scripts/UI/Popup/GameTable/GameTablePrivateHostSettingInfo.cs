@@ -11,9 +11,24 @@ namespace Assets.Scripts.UI.Popup.GameTable
     /// </summary>
     public class GameTablePrivateHostSettingInfo : UIPopupHostSettings
     {
+        private bool _awoken;
+        private object[] _waiting;
+
+        protected override void Awake()
+        {
+            base.Awake();
+            _awoken = true;
+            if (_waiting != null)
+                Show(_waiting);
+        }
+
         public void SetData(Guid tableId, SocketClientProtocolTableSender sender, List<TablePlayerViewModel> playerViewModels)
         {
-            Show(tableId, sender, playerViewModels);
+            // Until the panel first wakes (its side panel hidden), the data waits for it.
+            if (!_awoken)
+                _waiting = new object[] { tableId, sender, playerViewModels };
+            else
+                Show(tableId, sender, playerViewModels);
         }
 
         public void Dispose()
