@@ -143,6 +143,7 @@ namespace ABFactory
                     catch (Exception e)
                     {
                         Debug.Log("[test] Exception " + e);
+                        DownLoadState = ABDownloadState.Failed;
                     }
                    
                 }
@@ -206,7 +207,8 @@ namespace ABFactory
                 if (w.isDone && string.IsNullOrEmpty(w.error))
                 {
                     SaveBytesAsFile("platformData", w.bytes, _abPatch[_patchCur].Revision);
-                    StartCoroutine(Downloads());
+                    if (DownLoadState != ABDownloadState.Failed)
+                        StartCoroutine(Downloads());
                 }
                 else
                 {
@@ -219,6 +221,7 @@ namespace ABFactory
         private IEnumerator Downloads()
         {
             InfoDownload.Value = "Data Downloading...";
+            _sendTime = 0;
             var patchFileName = _abPatch[_patchCur].AssetBundle;
             var url = $"{_rootPath}{"out"}/{_abPatch[_patchCur].Version}/{patchFileName}{(_abPatch[_patchCur].IsZip == true ? ExtZip : string.Empty)}";
 
@@ -243,7 +246,8 @@ namespace ABFactory
                 if (w.isDone && string.IsNullOrEmpty(w.error))
                 {
                     SaveBytesAsFile(patchFileName, w.bytes, _abPatch[_patchCur].Revision, true);
-                    NextDownload();
+                    if (DownLoadState != ABDownloadState.Failed)
+                        NextDownload();
                 }
                 else
                 {
@@ -311,6 +315,7 @@ namespace ABFactory
             catch (Exception e)
             {
                 Debug.Log("SaveBytesAsFile error " + e);
+                DownLoadState = ABDownloadState.Failed;
             }
         }
 
@@ -339,6 +344,7 @@ namespace ABFactory
             catch (Exception e)
             {
                 Debug.Log("Unzip Error : " + e);
+                throw;
             }
         }
     }
