@@ -95,7 +95,10 @@ public class BettingTimeBar : MonoBehaviour
 			timeGauge.Value = -1;
 		}
 
-		progressBar.gameObject.SetActive(value);
+		if (progressBar != null)
+		{
+			progressBar.gameObject.SetActive(value);
+		}
 	}
 
 	public void Reset()
