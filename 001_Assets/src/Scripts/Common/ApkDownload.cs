@@ -74,6 +74,8 @@ namespace Assets.Scripts.Common
             else
             {
                 Debug.Log("Error " + error);
+                InfoDownload.Value = "Download failed: " + error;
+                IsDone = true;
             }
         }
 
