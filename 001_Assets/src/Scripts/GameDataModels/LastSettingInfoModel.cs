@@ -136,7 +136,7 @@ namespace Assets.Scripts.GameDataModels {
             get { return _volume; }
             set
             {
-                if (System.Math.Abs(_volume - value) > 0.05f)
+                if (_volume != value)
                 {
                     PlayerPrefs.SetFloat(_volumeKey, value);
                 }
