@@ -904,6 +904,9 @@ namespace Assets.Scripts.GameDataModels.Tourney
             tourneyViewModel.CanRegister.Value = true;
             tourneyViewModel.CanRegisterByServer.Value = true;
             tourneyViewModel.TourneyEntryStatus.Value = TourneyEntryStatus.RegistrationStarted;
+
+            ResetSortedTourneys();
+            UpdateCanRegistrationTourney();
         }
 
         public void OnNotifyTourneyStopRegistration(NotifyTourneyStopRegistration notify)
