@@ -642,6 +642,8 @@ namespace Assets.Scripts.Login
                                     case PlatformResultCode.WECHAT_ACCESS_TOKEN_INVALID:
                                     case PlatformResultCode.WECHAT_REFRESH_TOKEN_INVALID:
                                     case PlatformResultCode.WECHAT_TOKEN_TIMEOUT:
+                                        if (_apiUri == null || _request == null)
+                                            break;
                                         ManageObjectFacade.HeroModel.LoginState = LoginState.Logout;
                                         WWWPost(_apiUri, _request, isReconnect);
                                         return;
