@@ -12,7 +12,7 @@ namespace Assets.Scripts.Network.Http
     {
       // The field is static, so the Awake of any later instance replaces the name, and all logs go
       // to that newest file.
-      _logfileName = string.Format("CrashReporter_{0}", DateTime.Now.ToString("HH:mm:ss") + ".log");
+      _logfileName = string.Format("CrashReporter_{0}", DateTime.Now.ToString("HH-mm-ss") + ".log");
 
       Application.logMessageReceived += CaptureLog;
     }
