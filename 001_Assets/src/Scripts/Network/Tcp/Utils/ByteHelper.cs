@@ -15,7 +15,7 @@ namespace Assets.Scripts.Network.Tcp.Utils
         /// </summary>
         public static byte[] MergeBytes(byte[] firstBytes, byte[] secondBytes)
         {
-            var totalLength = 24 + secondBytes.Length;
+            var totalLength = firstBytes.Length + secondBytes.Length;
             var resultArray = new byte[totalLength];
             Buffer.BlockCopy(firstBytes, 0, resultArray, 0, firstBytes.Length);
             Buffer.BlockCopy(secondBytes, 0, resultArray, firstBytes.Length, secondBytes.Length);
