@@ -1030,8 +1030,12 @@ namespace Assets.Scripts.Platform
 										// A WWW error body is parsed as an ApiException and its
 										// message is shown. Any other exception shows its own
 										// message.
-										var response = ApiException.CreateFromJson (wwwException.WWW.text);
-										errorMessage = response.message;
+										ApiException response = null;
+										try {
+												response = ApiException.CreateFromJson (wwwException.WWW.text);
+										} catch (Exception) {
+										}
+										errorMessage = response != null ? response.message : ex.Message;
 								} else {
 										errorMessage = ex.Message;
 								}
@@ -1079,8 +1083,12 @@ namespace Assets.Scripts.Platform
 								string errorMessage;
 								var wwwException = ex as WWWErrorException;
 								if (wwwException != null) {
-										var response = ApiException.CreateFromJson (wwwException.WWW.text);
-										errorMessage = response.message;
+										ApiException response = null;
+										try {
+												response = ApiException.CreateFromJson (wwwException.WWW.text);
+										} catch (Exception) {
+										}
+										errorMessage = response != null ? response.message : ex.Message;
 								} else {
 										errorMessage = ex.Message;
 								}
