@@ -145,10 +145,16 @@ namespace Assets.Scripts.Platform
                 }
             }, ex =>
             {
-                var wwwException = (WWWErrorException)ex;
-                var apiException = ApiException.CreateFromJson(wwwException.WWW.text);
-                string message = apiException.message;
-                Debug.Log(message);
+                try
+                {
+                    var wwwException = (WWWErrorException)ex;
+                    var apiException = ApiException.CreateFromJson(wwwException.WWW.text);
+                    string message = apiException.message;
+                    Debug.Log(message);
+                }
+                catch (System.Exception)
+                {
+                }
                 observer.OnError(ex);
             }, () =>
             {

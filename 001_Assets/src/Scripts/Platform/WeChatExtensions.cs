@@ -129,10 +129,15 @@ namespace Assets.Scripts.Platform
 
             }, ex => {
                 // Any HTTP error ends the whole login with OnError rather than retrying.
-                var responseException = (WWWErrorException) ex;
-                var responseContent = ApiException.CreateFromJson(responseException.WWW.text);
-                var message = responseContent.message;
-                UnityEngine.Debug.Log(message);
+                try
+                {
+                    var responseException = (WWWErrorException) ex;
+                    var responseContent = ApiException.CreateFromJson(responseException.WWW.text);
+                    var message = responseContent.message;
+                    UnityEngine.Debug.Log(message);
+                }
+                catch (Exception)
+                { }
                 observer.OnError(ex);
             }, () => {
                 UnityEngine.Debug.Log("complete");
