@@ -55,9 +55,9 @@ namespace Assets.Scripts.Services
         }   
         
         /// <summary>
-        /// Every request passes through here. The packet is written to the local log before the
-        /// socket is checked. While Socket is null, requests are still logged but never sent, and
-        /// the caller gets no sign of it.
+        /// Every request but ChangePassword passes through here. The packet is written to the local
+        /// log before the socket is checked. While Socket is null, requests are still logged but
+        /// never sent, and the caller gets no sign of it.
         /// </summary>
         private void Send<T>(WeltadorClientSessionEnum protocol,T requestObject) where T : class
         {
@@ -153,15 +153,16 @@ namespace Assets.Scripts.Services
         public void ChangePassword(string currentPassword,string newPassword)
         {
             WeltadorClientSessionEnum protocol = WeltadorClientSessionEnum.ChangePassword;
-            // Both passwords are placed in the request as given. Since Send logs every request,
-            // they also reach the local packet log.
+            // Both passwords are placed in the request as given. The request goes straight to the
+            // socket, so it is not written to the local packet log.
             ChangePasswordRequest request = new ChangePasswordRequest()
             {
                 UserId = this.UserId,
                 CurrentPassword = currentPassword,
                 NewPassword = newPassword
             };
-            Send(protocol, request);
+            if(Socket != null)
+                Socket.Send<ChangePasswordRequest>((int)protocol, request);
         }
 
         /// <summary>
