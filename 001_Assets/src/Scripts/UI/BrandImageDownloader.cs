@@ -232,7 +232,7 @@ namespace Assets.Scripts.UI
                 // not v2) is deleted, which forces a download.
                 string findLastPath = string.Format("_{0}", brandImage.ImageName.Split('_').Last());
                 string findFileNameReplacingLastPath = string.Format("*{0}*", brandImage.ImageName.Replace(findLastPath, string.Empty));
-                foreach (FileInfo fileInfo in dirInfo.GetFiles(findFileNameReplacingLastPath))
+                foreach (FileInfo fileInfo in dirInfo.Exists ? dirInfo.GetFiles(findFileNameReplacingLastPath) : new FileInfo[0])
                 {
                     var compare1 = brandImage.ImageName.Split('_').Last().Split('.').First();
                     var compare2 = fileInfo.Name.Split('_').Last().Split('.').First();
