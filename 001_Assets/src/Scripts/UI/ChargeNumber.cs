@@ -51,8 +51,8 @@ namespace Assets.Scripts.UI
         private string _comment;
         public bool UseSignText;
 
-        private TextExtension TextExtension { get { return _textExtension ?? (_textExtension = GetComponent<TextExtension>()); } }
-        private Text Text { get { return _text ?? (_text = GetComponent<Text>()); } }
+        private TextExtension TextExtension { get { if (_textExtension == null) _textExtension = GetComponent<TextExtension>(); return _textExtension; } }
+        private Text Text { get { if (_text == null) _text = GetComponent<Text>(); return _text; } }
         public Color Color
         {
             get
