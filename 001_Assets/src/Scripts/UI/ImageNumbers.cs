@@ -122,7 +122,7 @@ namespace Assets.Scripts.UI
                 {
                     var createNumber=CreateNumber(_transAlign);
 
-                    if (createNumber.sprite != null)
+                    if (createNumber != null)
                     {
                         _listNumbers.Add(createNumber);
                     }
