@@ -13,7 +13,7 @@ namespace Assets.Scripts.UI.Item
         public void Awake()
         {
             // With no list assigned, every direct child becomes a radio, in sibling order.
-            if (RadioList == null)
+            if (RadioList == null || RadioList.Count == 0)
             {
                 RadioList = new List<GameObject>();
 
