@@ -257,7 +257,7 @@ namespace Assets.Scripts.UI.Item
         }
 
         /// <summary>
-        /// Keeps the icon at index if it is already showing and hides every other active icon.
+        /// Shows the icon at index and hides every other active icon.
         /// </summary>
         private void ShowDealerAt(int index)
         {
@@ -271,8 +271,9 @@ namespace Assets.Scripts.UI.Item
             {
                 var image = DealerImageList[j];
 
-                if (image.gameObject.activeSelf && j.Equals(index))
+                if (j.Equals(index))
                 {
+                    image.gameObject.SetActive(true);
                     continue;
                 }
 
