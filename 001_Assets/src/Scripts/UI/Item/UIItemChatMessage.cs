@@ -61,6 +61,11 @@ namespace Assets.Scripts.UI.Item
                 _emoticonObject.SetActive(false);
             }
 
+            if (_messageObject != null)
+            {
+                _messageObject.SetActive(true);
+            }
+
             _messageText.text = message;
 
             // On TwoacePc the nickname is formatted through the "ChattingViewNickName"
@@ -91,6 +96,16 @@ namespace Assets.Scripts.UI.Item
 
         public void SetEmoticon(string nickName, Emoticon emoticon, Sprite avatarSprite = null)
         {
+            // Emoticon mode hides the text message.
+            if (_messageObject != null)
+            {
+                _messageObject.SetActive(false);
+            }
+
+            if (_emoticonObject != null)
+            {
+                _emoticonObject.SetActive(true);
+            }
 
             _emoticonSpriteAni.Sprites = emoticon.Sprites;
             // The emoticon plays for three seconds, and a click replays it.
