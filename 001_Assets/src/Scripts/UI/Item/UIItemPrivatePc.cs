@@ -134,6 +134,11 @@ namespace Assets.Scripts.UI.Item
         /// </summary>
         private static readonly Dictionary<UIItemPrivatePc, string> WaitCoverLoad = new Dictionary<UIItemPrivatePc, string>();
 
+        private void OnDestroy()
+        {
+            WaitCoverLoad.Remove(this);
+        }
+
         private void Awake()
         {
             // The click stream is disposed with the GameObject. Clicks that arrive before SetData
