@@ -65,10 +65,10 @@ namespace Assets.Scripts.UI.Item
 
         private void UpdateItem()
         {
-            // A null model hides the occupant view.
+            // A null model hides the occupant view and shows the empty-seat button.
             if (_previewPlayerModel.Value == null)
             {
-                SeatOn.SetActive(false);
+                SetSeat(false);
                 return;
             }
             NickName.text = _previewPlayerModel.Value.NickName;
