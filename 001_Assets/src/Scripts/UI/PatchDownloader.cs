@@ -66,9 +66,14 @@ namespace Assets.Scripts.UI
                 .AsObservable()
                 .Subscribe(_ =>
                 {
-                    // Opens the downloaded package only once ApkDownload reports done and an
-                    // install link has been recorded.
-                    if (ApkDownload.IsDone && !string.IsNullOrEmpty(_installLink))
+                    // Reopens the recorded store link on the store-link path; otherwise opens the
+                    // downloaded package only once ApkDownload reports done and an install link
+                    // has been recorded.
+                    if (_patchStyle == PatchStyle.OpenURL && !string.IsNullOrEmpty(_installLink))
+                    {
+                        Application.OpenURL(_installLink);
+                    }
+                    else if (ApkDownload.IsDone && !string.IsNullOrEmpty(_installLink))
                     {
                         Application.OpenURL(ApkDownload.InstallFile);
                     }
