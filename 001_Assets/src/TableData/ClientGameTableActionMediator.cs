@@ -549,16 +549,16 @@ namespace Assets.TableData
 		}
 
 		/// <summary>
-		/// Each frame moves the table a fraction (10 × deltaTime) of the way to the target,
-		/// truncated to whole units. It snaps and stops once within 0.5. For example, going from 0
-		/// to 350 at deltaTime 0.016 gives a factor of 0.16, so y becomes 56.
+		/// Each frame moves the table a fraction (10 × deltaTime) of the way to the target. It
+		/// snaps and stops once within 0.5. For example, going from 0 to 350 at deltaTime 0.016
+		/// gives a factor of 0.16, so y becomes 56.
 		/// </summary>
 		private void LerpToObject(float position)
 		{
 			Vector2 anchoredPosition = this.GameTableRectTransform.anchoredPosition;
 			if (Math.Abs(this.GameTableRectTransform.anchoredPosition.y - position) > 0.5)
 			{
-				anchoredPosition.y = (float)((int)Mathf.Lerp(this.GameTableRectTransform.anchoredPosition.y, position, Time.deltaTime * 10f));
+				anchoredPosition.y = Mathf.Lerp(this.GameTableRectTransform.anchoredPosition.y, position, Time.deltaTime * 10f);
 			}
 			else
 			{

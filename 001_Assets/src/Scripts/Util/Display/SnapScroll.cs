@@ -148,9 +148,8 @@ namespace Assets.Scripts.Util.Display {
 			if ( OnlyOneScroll == false ) {
 				_startPosition = _scrollRect.content.anchoredPosition;
 			}
-			// Closes deltaTime*TentionSpeed of the gap each frame, for example 0.016*10 = 16%. The
-			// int cast truncates, so the content settles on whole units.
-			var x = (int)Mathf.Lerp( _scrollRect.content.anchoredPosition[_positionValue], position, Time.deltaTime * TentionSpeed );
+			// Closes deltaTime*TentionSpeed of the gap each frame, for example 0.016*10 = 16%.
+			var x = Mathf.Lerp( _scrollRect.content.anchoredPosition[_positionValue], position, Time.deltaTime * TentionSpeed );
 			var pos = _scrollRect.content.anchoredPosition;
 			pos[_positionValue] = x;
 			_scrollRect.content.anchoredPosition = pos;

@@ -88,7 +88,7 @@ namespace Assets.Scripts.UI.Popup.GameTable
 			}
 			else
 			{
-				movedPosition.x = (int)Mathf.Lerp(content.anchoredPosition.x, position, Time.deltaTime * TentionSpeed);
+				movedPosition.x = Mathf.Lerp(content.anchoredPosition.x, position, Time.deltaTime * TentionSpeed);
 				IsMoving.Value = true;
 			}
 
