@@ -202,17 +202,20 @@ namespace Assets.Scripts.UI.Popup.Lobby
             {
                 return;
             }
-            this._currentIndex = this._selectIndex;
             // Wraps backwards: from index 0 to the last banner.
-            this._nextIndex.Value = this._nextIndex.Value - 1 < 0 ? this._bannerCount.Value - 1 : this._nextIndex.Value - 1;
-            this._selectIndex = this._selectIndex == 0 ? this._selectIndex + 1 : 0;
-            // The image must already be loaded for that index. Textures arrive asynchronously,
-            // keyed by banner index.
-            if (this._webBannerTextureList.Count.Equals(0) || this._webBannerTextureList.Count <= this._nextIndex.Value  || !this._webBannerTextureList.ContainsKey(this._nextIndex.Value))
+            int nextIndex = this._nextIndex.Value;
+            do nextIndex = nextIndex - 1 < 0 ? this._bannerCount.Value - 1 : nextIndex - 1;
+            while (nextIndex != this._nextIndex.Value && !this._webBannerTextureList.ContainsKey(nextIndex));
+            // The image must already be loaded for that index; banners whose image isn't loaded are
+            // passed over. Textures arrive asynchronously, keyed by banner index.
+            if (nextIndex == this._nextIndex.Value || this._webBannerTextureList.Count.Equals(0) || !this._webBannerTextureList.ContainsKey(nextIndex))
             {
                 Debug.LogWarning("Invalid WebBanner Image");
                 return;
             }
+            this._currentIndex = this._selectIndex;
+            this._nextIndex.Value = nextIndex;
+            this._selectIndex = this._selectIndex == 0 ? this._selectIndex + 1 : 0;
 
             // The arrows stay disabled until the incoming slide finishes. The auto-scroll timer is
             // not blocked by this.
@@ -243,15 +246,18 @@ namespace Assets.Scripts.UI.Popup.Lobby
             {
                 return;
             }
-            this._currentIndex = this._selectIndex;
             // Wraps forwards: from the last banner back to 0.
-            this._nextIndex.Value = this._nextIndex.Value + 1 == this._bannerCount.Value ? 0 : this._nextIndex.Value + 1;
-            this._selectIndex = this._selectIndex == 0 ? this._selectIndex + 1 : 0;
-            if (this._webBannerTextureList.Count.Equals(0) || this._webBannerTextureList.Count <= this._nextIndex.Value || !this._webBannerTextureList.ContainsKey(this._nextIndex.Value))
+            int nextIndex = this._nextIndex.Value;
+            do nextIndex = nextIndex + 1 == this._bannerCount.Value ? 0 : nextIndex + 1;
+            while (nextIndex != this._nextIndex.Value && !this._webBannerTextureList.ContainsKey(nextIndex));
+            if (nextIndex == this._nextIndex.Value || this._webBannerTextureList.Count.Equals(0) || !this._webBannerTextureList.ContainsKey(nextIndex))
             {
                 Debug.LogWarning("Invalid WebBanner Image");
                 return;
             }
+            this._currentIndex = this._selectIndex;
+            this._nextIndex.Value = nextIndex;
+            this._selectIndex = this._selectIndex == 0 ? this._selectIndex + 1 : 0;
             this.PrevButton.enabled = false;
             this.NextButton.enabled = false;
             this.BannerList[this._selectIndex].sprite = this._webBannerTextureList[this._nextIndex.Value].ToSprite();
