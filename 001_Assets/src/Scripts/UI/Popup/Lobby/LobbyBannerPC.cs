@@ -180,7 +180,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
 
             // If the target texture is not loaded yet, there is no animation, but both indices
             // have already changed.
-            if (_webBannerTextureList.Count.Equals(0) || _webBannerTextureList.Count <= _nextIndex.Value ||
+            if (_webBannerTextureList.Count.Equals(0) ||
                 !_webBannerTextureList.ContainsKey(_nextIndex.Value))
                 return;
 
@@ -211,7 +211,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
                 _selectIndex = _selectIndex == 0 ? _selectIndex + 1 : 0;
             }
 
-            if (_webBannerTextureList.Count.Equals(0) || _webBannerTextureList.Count <= _nextIndex.Value ||
+            if (_webBannerTextureList.Count.Equals(0) ||
                 !_webBannerTextureList.ContainsKey(_nextIndex.Value))
                 return;
 
