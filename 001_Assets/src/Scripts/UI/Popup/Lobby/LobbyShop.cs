@@ -148,9 +148,8 @@ namespace Assets.Scripts.UI.Popup.Lobby
                         .AddTo(this.gameObject);
                 }
 
-                // A category with no items returns from the whole method, so later categories and
-                // the content height are not set.
-                if (itemRectTransform == null) return;
+                // A category with no items adds no rows, and layout moves on to the next category.
+                if (itemRectTransform == null) continue;
                 // Rounds up to full rows. Example: 7 items, 3 per row gives 9, so 3 rows of height
                 // are added.
                 var restItems = itemsPerLine % ShopPosition.ItemWidth;
