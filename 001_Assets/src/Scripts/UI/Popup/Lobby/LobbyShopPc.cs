@@ -8,7 +8,7 @@ using UnityEngine.UI.Extensions;
 namespace Assets.Scripts.UI.Popup.Lobby
 {
     /// <summary>
-    /// PC shop layout driven by inspector spacing. Titles use a closed formula, and items use the
+    /// PC shop layout driven by inspector spacing. Titles after the first and items use the
     /// running _lastItemYpos.
     /// </summary>
     public class LobbyShopPc : LobbyBase
@@ -112,19 +112,9 @@ namespace Assets.Scripts.UI.Popup.Lobby
                 return new Vector3(0, StartTitleYpos, 0);
             }
 
-            // Example: 7 items at 5 per row gives 2 rows. Every term is scaled by titleOrderIndex
-            // using only the preceding category's row count.
-            int lineCount = Mathf.CeilToInt(beforeItemCount / (float)HorizontalItemCount);
-
-            float titleTotalHeight = _titleRectTransform.rect.height * titleOrderIndex;
-            float itemTotalHeight = lineCount * _itemRectTransform.rect.height * titleOrderIndex;
-
-            float between2Title = TitleBetweenItemSize * titleOrderIndex;
-            float between2Item = (lineCount - 1) * ItemBetweenItemSize * titleOrderIndex;
-
-            float between2TitleItem = ItemBetweenTitleSize * titleOrderIndex;
-
-            float ypos = titleTotalHeight + between2Title + itemTotalHeight + between2Item + between2TitleItem;
+            // The title goes below the last item row placed so far, plus one item height and the
+            // gap before a title.
+            float ypos = _lastItemYpos + _itemRectTransform.rect.height + ItemBetweenTitleSize;
 
             return new Vector3(0, -ypos, 0);
         }
