@@ -108,7 +108,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
             _recommendationBlindChanger.Where(v => v.Equals(true)).ThrottleFrame(5).Subscribe(_ =>
             {
                 RecommendationBlind(ManageObjectFacade.HeroModel.Balance.Value);
-            }).AddTo(gameObject);
+            }).AddTo(_disposable);
             // ObserveEveryValueChanged also emits the current value on subscribe, so activation
             // always schedules a first recommendation.
             ManageObjectFacade.HeroModel.Balance.ObserveEveryValueChanged(v => v.Value).Subscribe(_ =>
