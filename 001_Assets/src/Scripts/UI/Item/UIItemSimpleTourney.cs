@@ -129,9 +129,7 @@ namespace Assets.Scripts.UI.Item
             {
                 case TourneyEntryStatus.Announced:
                     TourneyStatusImage.sprite = TourneyStatusAnnounceSprite;
-                    // Under this format a count of 0 renders as "-", while the other states use
-                    // "##,##0" and show "0".
-                    PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##-");
+                    PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##0");
                     if (fromCallTick)
                     {
                         return;

@@ -144,7 +144,7 @@ namespace Assets.Scripts.UI.Item
             switch (TourneyViewModel.TourneyEntryStatus.Value)
             {
                 case TourneyEntryStatus.Announced:
-                    PlayersText.text = TourneyViewModel.PlayerCount.Value.ToString("##,##-");
+                    PlayersText.text = TourneyViewModel.PlayerCount.Value.ToString("##,##0");
                     break;
                 case TourneyEntryStatus.RegistrationStarted:
                     PlayersText.text = TourneyViewModel.PlayerCount.Value.ToString("##,##0");

@@ -147,7 +147,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                 case TourneyEntryStatus.Announced:
 
                     PlayersTitleText.text = StringTableHelper.FromStringTable("Tourney_Players_Reg");
-                    PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##-");
+                    PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##0");
 
                     if (fromCallTick)
                         break;

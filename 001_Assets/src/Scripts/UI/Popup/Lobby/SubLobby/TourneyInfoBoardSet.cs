@@ -102,7 +102,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
             switch (tourneyViewModel.TourneyEntryStatus.Value)
             {
                 case TourneyEntryStatus.Announced:
-                    PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##-");
+                    PlayersText.text = tourneyViewModel.PlayerCount.Value.ToString("##,##0");
                     break;
                 // "##,##0" always prints at least one digit, for example 12345 gives "12,345" and
                 // 0 gives "0".
