@@ -244,9 +244,10 @@ namespace Assets.Scripts.UI.Popup.Lobby
 							this._privateTableDisposable = null;
 						}
 
-						// Skip(1) drops the first value delivered on subscribing, so only a later
-						// result fills the list.
-						this._searchTablesDisposable = ManageObjectFacade.PrivateTableManager.SearchedTables.Skip(1).Subscribe(
+						// When search mode starts after Show, the first value delivered on
+						// subscribing is dropped, so only a later result fills the list; on Show
+						// the existing result is kept.
+						this._searchTablesDisposable = ManageObjectFacade.PrivateTableManager.SearchedTables.Skip(this._firstLoaded ? 0 : 1).Subscribe(
 							tables =>
 							{
 								var size = tables == null ? 0 : tables.Length;
@@ -262,6 +263,8 @@ namespace Assets.Scripts.UI.Popup.Lobby
 								{
 									this.NothingText.text = StringTableHelper.FromStringTable("LobbyNotHaveSearchList");
 								}
+
+								this._isLoading.Value = false;
 							}).AddTo(this._disposable);
 
 						// Refresh always reloads page 1 of the normal list, so it is disabled
@@ -270,7 +273,15 @@ namespace Assets.Scripts.UI.Popup.Lobby
 					}
 				}).AddTo(this._disposable);
 
-			this.Refresh();
+			// Refresh reloads the normal list only; a search result kept on Show stays as it is.
+			if (this._searchMode.Value)
+			{
+				this._firstLoaded = false;
+			}
+			else
+			{
+				this.Refresh();
+			}
 		}
 
 		/// <summary>
