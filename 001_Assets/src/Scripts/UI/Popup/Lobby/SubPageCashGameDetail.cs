@@ -119,10 +119,17 @@ namespace Assets.Scripts.UI.Popup.Lobby
                         return;
                     }
 
-                    SetTableName(ManageObjectFacade.LobbyViewModel.SelectedTableType);
-                    SetTableTypeStakeInformation(ManageObjectFacade.LobbyViewModel.SelectedTableType);
+                    var selectedTableType = ManageObjectFacade.LobbyViewModel.SelectedTableType;
+                    var tableTypes = ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.Value;
+                    _holdemTableType = tableTypes.FirstOrDefault(type => type.StageId.Equals(selectedTableType.StageId) && type.GameType.Equals(GameType.Holdem));
+                    _omahaTableType = tableTypes.FirstOrDefault(type => type.StageId.Equals(selectedTableType.StageId) && type.GameType.Equals(GameType.Omaha));
+                    tableType = tableTypes.FirstOrDefault(type => type.StageId.Equals(selectedTableType.StageId) && type.GameType.Equals(selectedTableType.GameType)) ?? tableType;
+                    ManageObjectFacade.LobbyViewModel.SelectedTableType = tableType;
+
+                    SetTableName(tableType);
+                    SetTableTypeStakeInformation(tableType);
                     UpdateGameTypeToggleButton();
-                    UpdatePreviewTable(_currentPreviewTableType, ManageObjectFacade.LobbyViewModel.SelectedTableType);
+                    UpdatePreviewTable(_currentPreviewTableType, tableType);
                 }).AddTo(this);
         }
 
