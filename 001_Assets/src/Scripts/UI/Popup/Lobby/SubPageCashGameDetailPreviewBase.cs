@@ -479,7 +479,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
             }
 
             var tableForLobbyKey = GetTableForLobbyKey(tableForLobby.Name.Suffix);
-            if (!_previewTableList.ContainsKey(tableForLobbyKey))
+            if (!_previewTableList.ContainsKey(tableForLobbyKey) || _previewTableList[tableForLobbyKey].Id != tableId)
             {
                 return;
             }
