@@ -198,7 +198,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
                 return;
             }
             _blockImage.gameObject.SetActive(true);
-            _difference.y = _originBox.y;
+            _difference.y = 0f;
             if (!OnlySwipe)
             {
                 _boxRect.anchoredPosition = newOrigin;
