@@ -78,26 +78,28 @@ namespace Assets.Scripts.UI.Popup.Macau
 
 			// Buffering Update over 10 seconds emits once per 10 s, which caps refreshes of the
 			// shared player count.
-			_disposable = PlayerGroupObject.UpdateAsObservable()
+			var disposables = new CompositeDisposable();
+			_disposable = disposables;
+			PlayerGroupObject.UpdateAsObservable()
 					.Buffer(TimeSpan.FromSeconds(10))
 					.Subscribe(_ => UpdatePlayerCount())
-					.AddTo(gameObject);
+					.AddTo(gameObject).AddTo(disposables);
 
 			if (_listSeat == null)
 			{
-				_disposable = _previewTablesModel.ObserveEveryValueChanged(v => v.Value)
+				_previewTablesModel.ObserveEveryValueChanged(v => v.Value)
 						.Subscribe(_ => OnUpdatePreviewTableModel())
-						.AddTo(gameObject);
+						.AddTo(gameObject).AddTo(disposables);
 
-				_disposable = TablePlayersModel.ObserveEveryValueChanged(v => v.Value)
+				TablePlayersModel.ObserveEveryValueChanged(v => v.Value)
 						.Subscribe(playerModel =>
 						{
 						})
-						.AddTo(gameObject);
+						.AddTo(gameObject).AddTo(disposables);
 
 				if (JoinButton != null)
 				{
-					_disposable = JoinButton.onClick.AsObservable().Subscribe(_ =>
+					JoinButton.onClick.AsObservable().Subscribe(_ =>
 					{
 						// Blocks repeat join clicks until the row is rebound through
 						// PreviewViewTableModel.
@@ -107,15 +109,15 @@ namespace Assets.Scripts.UI.Popup.Macau
 						}
 						_loadTable = true;
 						TakeSeatIndex.Value = -1;
-					}).AddTo(gameObject);
+					}).AddTo(gameObject).AddTo(disposables);
 				}
 
 				if (AutoButton != null)
 				{
-					_disposable = AutoButton.onClick.AsObservable().Subscribe(_ =>
+					AutoButton.onClick.AsObservable().Subscribe(_ =>
 					{
 						ManageObjectFacade.MultiTableManager.AutoJoinButtonClick(PreviewViewTableModel.TableType.Id, PreviewViewTableModel.TableType.Stake, PreviewViewTableModel.TableId);
-					}).AddTo(gameObject);
+					}).AddTo(gameObject).AddTo(disposables);
 				}
 			}
 		}
