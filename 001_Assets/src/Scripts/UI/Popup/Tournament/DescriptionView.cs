@@ -238,13 +238,14 @@ namespace Assets.Scripts.UI.Popup.Tournament
             var breakInformation = tourneyViewModel.BlindStructureInformation.Value.BreakInformation;
             var totalGameTime = 0;
 
-            // This branch counts breaks over the length of all levels, not only those up to
-            // LateRegistration. Partial break periods count proportionally, e.g. 300 minutes with
+            // This branch counts breaks over the length of the levels up to LateRegistration.
+            // Partial break periods count proportionally, e.g. 300 minutes with
             // Term 60 and Duration 5 adds 25.
-            if (breakInformation.Type == TourneyBreakType.GameTime)
+            if (breakInformation != null && breakInformation.Type == TourneyBreakType.GameTime)
             {
                 var totalTime = 0;
-                tourneyViewModel.BlindStructureInformation.Value.Items.ForEach(item =>
+                tourneyViewModel.BlindStructureInformation.Value.Items
+                    .Where(v => v.Level <= tourneyViewModel.LateRegistration).ToList().ForEach(item =>
                 {
                     // Each level is truncated to whole minutes before summing.
                     totalTime += (int)item.Duration.TotalMinutes;
@@ -253,7 +254,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                 if (breakInformation.Term.HasValue)
                     totalGameTime = (int)((totalTime / breakInformation.Term.Value.TotalMinutes) * breakInformation.Duration.TotalMinutes);
             }
-            else
+            else if (breakInformation != null)
             {
                 var durationSum = (int)(tourneyViewModel.BlindStructureInformation.Value.Items
                                     .Where(v => v.Level <= tourneyViewModel.LateRegistration)
