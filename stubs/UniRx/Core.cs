@@ -1,4 +1,4 @@
-// Stands in for UniRx's core types (Unit, Subject, CompositeDisposable, CancellationToken,
+// Stands in for UniRx's core types (Unit, Subject, CompositeDisposable, SerialDisposable, CancellationToken,
 // FrameCountType, the Subscribe extensions). Written from the project's callers; the work is
 // handed on to System.Reactive, which consumers don't see (PrivateAssets="compile").
 using System;
@@ -52,6 +52,13 @@ namespace UniRx
         public void Dispose() { _inner.Dispose(); }
         public IEnumerator<IDisposable> GetEnumerator() { return _inner.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    public sealed class SerialDisposable : IDisposable
+    {
+        readonly Rx.Disposables.SerialDisposable _inner = new Rx.Disposables.SerialDisposable();
+        public IDisposable Disposable { get { return _inner.Disposable; } set { _inner.Disposable = value; } }
+        public void Dispose() { _inner.Dispose(); }
     }
 
     public static class ObserverExtensions

@@ -63,10 +63,11 @@ namespace Assets.Scripts.UI.Popup.Tournament
 
         private CompositeDisposable _disposable;
         private TourneyViewModel _tourneyViewModel;
+        private SerialDisposable _localPlayerDisposable;
 
         /// <summary>
         /// Summed blind durations up to the next break. It is only summed while the value is zero
-        /// or less; once positive it is reused on later ticks and never cleared here.
+        /// or less; once positive it is reused on later ticks until a break or a tournament switch clears it.
         /// </summary>
         private TimeSpan _remainNextBreakTime = TimeSpan.Zero;
 
@@ -101,6 +102,9 @@ namespace Assets.Scripts.UI.Popup.Tournament
             // tournaments never write to the same texts.
             this.Dispose();
             _disposable = new CompositeDisposable();
+            _localPlayerDisposable = new SerialDisposable();
+            _disposable.Add(_localPlayerDisposable);
+            _remainNextBreakTime = TimeSpan.Zero;
 
             this._tourneyViewModel = tourneyViewModel;
             {
@@ -215,6 +219,8 @@ namespace Assets.Scripts.UI.Popup.Tournament
 
         private void OnLocalTourneyPlayerChanged(TourneyPlayerViewModel tourneyPlayer)
         {
+            var playerDisposable = new CompositeDisposable();
+            _localPlayerDisposable.Disposable = playerDisposable;
             this.UpdateMyPlace(0);
             if (tourneyPlayer == null)
                 return;
@@ -226,7 +232,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                 // Check Place Changed.
                 tourneyPlayer.Place.ObserveEveryValueChanged(v => v.Value)
                     .Subscribe(place => { this.UpdateMyPlace(place, tourneyPlayer.IsDroppedOut.Value); })
-                    .AddTo(gameObject);
+                    .AddTo(playerDisposable);
             }
 
             // Check DroppedOut
@@ -238,7 +244,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                     .ObserveEveryValueChanged(v => v.Value)
                     .Where(x => x)
                     .Subscribe(OnDroppedOut)
-                    .AddTo(gameObject);
+                    .AddTo(playerDisposable);
             }
         }
 
@@ -312,6 +318,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
             if (nextBreakTime > localeNow)
             {
                 this.BreakTimeTitleText.text = StringTableHelper.FromStringTable("TourneyLobbyNextBreak");
+                _remainNextBreakTime = TimeSpan.Zero;
                 int min = (int)(nextBreakTime - localeNow).TotalMinutes;
                 if (min > 0)
                 {
@@ -334,6 +341,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                 if (betweenTime >= TimeSpan.Zero)
                 {
                     this.BreakTimeTitleText.text = StringTableHelper.FromStringTable("TourneyLobbyBreakTime");
+                    _remainNextBreakTime = TimeSpan.Zero;
                     var min = (int)(betweenTime).TotalMinutes;
                     if (min > 0)
                     {
@@ -366,9 +374,9 @@ namespace Assets.Scripts.UI.Popup.Tournament
                     if (_remainNextBreakTime <= System.TimeSpan.Zero)
                     {
                         int start = currentItem.Level;
-                        // For example, start 5 with breakLevel 4 gives end 6. The loop then adds
-                        // Items[4] and Items[5], and any j at or beyond the item count is skipped.
-                        int end = start + (start % breakLevel);
+                        // For example, start 5 with breakLevel 4 gives end 8. The loop then adds
+                        // Items[4] to Items[7], and any j at or beyond the item count is skipped.
+                        int end = start + (breakLevel - start % breakLevel) % breakLevel;
                         int itemCount = blindInformation.Items.Count;
 
                         for (int j = start; j <= end; j++)
