@@ -15,7 +15,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
 
         private TourneyViewModel _tourneyViewModel;
         /// <summary>
-        /// SetData does not set this, so the first UpdateData with a non-empty list always calls
+        /// SetData resets this to 0, so the first UpdateData with a non-empty list always calls
         /// SetCount again.
         /// </summary>
         private int _count = 0;
@@ -26,6 +26,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                 return;
 
             this.ListView.Clear();
+            this._count = 0;
             this._tourneyViewModel = tourneyViewModel;
 
             if (this._tourneyViewModel.BlindStructureInformation.Value == null ||
