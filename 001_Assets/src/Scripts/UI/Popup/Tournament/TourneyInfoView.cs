@@ -55,6 +55,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
         public TextExtension WinnerPlayerPrize;
 
         private TimeSpan _remainNextBreakTime = TimeSpan.Zero;
+        private CompositeDisposable _playerDisposable;
         
         public void SetData(TourneyViewModel tourneyViewModel, Action<Guid> onClickCallback)
         {
@@ -64,6 +65,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
             // UpdateData later reads it. A null argument returns early and keeps the previous
             // model and subscriptions.
             this._tourneyViewModel = tourneyViewModel;
+            _remainNextBreakTime = TimeSpan.Zero;
             // Disposing first keeps a repeated SetData from stacking subscriptions on the same
             // view.
             DisposeTourney();
@@ -177,16 +179,18 @@ namespace Assets.Scripts.UI.Popup.Tournament
             // Resets the rank to "-" first, so a null player or a player without a place leaves a
             // dash rather than the previous player's rank.
             UpdateMyPlace(0, false);
+            _playerDisposable?.Dispose();
+            _playerDisposable = new CompositeDisposable().AddTo(gameObject);
             if (tourneyPlayer == null) return;
-            // The place subscription and the drop-out one below are tied to the GameObject, not to
-            // _disposable. They outlive DisposeTourney and stop only when the GameObject is
+            // The place subscription and the drop-out one below belong to _playerDisposable, not
+            // to _disposable. They stop on the next player change or when the GameObject is
             // destroyed. On the TwoacePc project version the place is never observed.
             if (!NonMonoInstance<ServiceProvider>.Instance.ProjectVersion.Equals(ProjectVersion.TwoacePc))
                 tourneyPlayer.Place.ObserveEveryValueChanged(v => v.Value)
                     .Subscribe(place =>
                     {
                         UpdateMyPlace(place, tourneyPlayer.IsDroppedOut.Value);
-                    }).AddTo(gameObject);
+                    }).AddTo(_playerDisposable);
             // Subscribes only while the flag is still false, and the filter passes only true.
             // OnDroppedOut therefore runs only for a change to dropped out.
             if (!tourneyPlayer.IsDroppedOutByNotify.Value)
@@ -194,7 +198,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                 tourneyPlayer.IsDroppedOutByNotify.ObserveEveryValueChanged(v => v.Value)
                     .Where(x => x)
                     .Subscribe(OnDroppedOut)
-                    .AddTo(gameObject);
+                    .AddTo(_playerDisposable);
             }
         }
 
@@ -420,6 +424,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
             var nextBreakTime = ManageObjectFacade.TimeZoneService.GetServerToLocaleTime(tourneyViewModel.BreakStartTime.Value);
             if (nextBreakTime > timeDisplay)
             {
+                _remainNextBreakTime = TimeSpan.Zero;
                 BreakTimeTitleText.text = StringTableHelper.FromStringTable("TourneyLobbyNextBreak");
                 var minutes = (int)(nextBreakTime - timeDisplay).TotalMinutes;
                 if (minutes > 0)
@@ -443,6 +448,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                 var breakTimeRemaining = tourneyViewModel.BreakDuration.Value + pastTime;
                 if (breakTimeRemaining >= TimeSpan.Zero)
                 {
+                    _remainNextBreakTime = TimeSpan.Zero;
                     BreakTimeTitleText.text = StringTableHelper.FromStringTable("TourneyLobbyBreakTime");
                     var minutes = (int)breakTimeRemaining.TotalMinutes;
                     if (minutes > 0)
@@ -471,15 +477,15 @@ namespace Assets.Scripts.UI.Popup.Tournament
                         return;
                     }
                     // _remainNextBreakTime is summed only while it is zero or less, then reused on
-                    // later ticks. Neither SetData nor any other method here resets it, so it
-                    // carries over to the next view model shown in this component.
+                    // later ticks. SetData and every tick before or during a break reset it, so it
+                    // is summed once after each break.
                     if (_remainNextBreakTime <= TimeSpan.Zero)
                     {
                         var current = currentBlindStructure.Level;
-                        // The range runs from the current level to current + (current %
-                        // breakLevel). With breakLevel 4 and level 6, next is 8, so the loop adds
+                        // The range runs from the current level to the next multiple of
+                        // breakLevel. With breakLevel 4 and level 6, next is 8, so the loop adds
                         // the durations of Items[5], Items[6] and Items[7].
-                        var next = current + (current % breakLevel);
+                        var next = current + (breakLevel - current % breakLevel) % breakLevel;
                         var currentLevel = blindStructureInformation.Items.Count;
                         for (int i = current; i <= next; i++)
                         {
