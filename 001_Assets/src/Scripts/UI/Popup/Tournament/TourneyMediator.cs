@@ -40,7 +40,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
         private readonly HashSet<object> _observables = new HashSet<object>();
         private readonly List<IDisposable> _disposables = new List<IDisposable>();
 
-        private void OnDestory()
+        private void OnDestroy()
         {
             OnHide();
         }
@@ -108,8 +108,15 @@ namespace Assets.Scripts.UI.Popup.Tournament
             var newTourney = SortedTourneys.Value[index];
             item.SetData(newTourney);
 
-            // Maps each tournament to the row that showed it last. Live updates resolve the row
+            // Maps each tournament to the row currently showing it. Live updates resolve the row
             // through this map, so they reach the row currently bound.
+            foreach (var key in new List<Guid>(_uiItemTourneys.Keys))
+            {
+                if (_uiItemTourneys[key] == item)
+                {
+                    _uiItemTourneys.Remove(key);
+                }
+            }
             _uiItemTourneys[newTourney.TourneyId] = item;
 
             if (!_observables.Contains(item))
