@@ -304,7 +304,7 @@ namespace Assets.Scripts.UI.Popup
             // Example: 750 of 1500 gives 50.
             var buyIn = (int)((value / BuyInSlider.maxValue) * 100);
 
-            if (value > _buyInrequest.MaxValue)
+            if (_buyInrequest.MaxValue != -1 && value > _buyInrequest.MaxValue)
             {
                 value = _buyInrequest.MaxValue;
             }
@@ -320,7 +320,7 @@ namespace Assets.Scripts.UI.Popup
             var value = Math.Min((long)BuyInSlider.value, _buyInrequest.UserBalance);
 
             // At the slider maximum, the request's MaxValue is sent instead of the slider amount.
-            if (BuyInSlider.value.Equals(BuyInSlider.maxValue))
+            if (_buyInrequest.MaxValue != -1 && BuyInSlider.value.Equals(BuyInSlider.maxValue))
             {
                 value = _buyInrequest.MaxValue;
             }
