@@ -35,9 +35,9 @@ namespace Assets.Scripts.UI.Popup
             SetHideCheckTransform(_hideCheckTransform);
             _customImageSelectView = GetComponentInChildren<CustomImageSelectView>();
 
-            // Apply is ignored while the index is 0. With the camera cell present, sprites are
-            // shifted by one, so index 3 maps to sprite 2.
-            _customImageSelectView.ApplyButton.onClick.AsObservable().Where(_ => _selectIndex > 0).Subscribe(
+            // Apply is ignored while the camera cell, index 0, is selected. With the camera cell
+            // present, sprites are shifted by one, so index 3 maps to sprite 2.
+            _customImageSelectView.ApplyButton.onClick.AsObservable().Where(_ => _selectIndex > 0 || !_isCameraUse).Subscribe(
                 _ =>
                 {
                     ApplySelect(_selectIndex, _customImageSprites[_isCameraUse ? _selectIndex - 1 : _selectIndex ]);
@@ -65,9 +65,9 @@ namespace Assets.Scripts.UI.Popup
 
         private void SelectIndex(int index )
         {
-            // Index 0 opens the take-picture popup instead of selecting, and the photo is applied
-            // with id 0.
-            if (index == 0)
+            // With the camera cell, index 0 opens the take-picture popup instead of selecting, and
+            // the photo is applied with id 0.
+            if (index == 0 && _isCameraUse)
             {
                 ManageObjectFacade.FlowManager.AddSubPopup(PopupStyle.TakePicture, new Action<Texture2D>(TakePictureComplete));
             }
