@@ -115,7 +115,7 @@ namespace Assets.Scripts.UI.Popup
 					{
 						// Force notify so SetCost reformats the field even when the value did not
 						// change.
-						_donateChips.SetValueAndForceNotify(charge);
+						_donateChips.SetValueAndForceNotify(Math.Min(ManageObjectFacade.HeroModel.Balance.Value, charge));
 					}
 					else
 					{
@@ -131,7 +131,7 @@ namespace Assets.Scripts.UI.Popup
 					long charge;
 					if (long.TryParse(cost, out charge))
 					{
-						_donateChips.SetValueAndForceNotify(charge);
+						_donateChips.SetValueAndForceNotify(Math.Min(ManageObjectFacade.HeroModel.Balance.Value, charge));
 					}
 					else
 					{
