@@ -280,8 +280,8 @@ namespace Assets.Scripts.UI.Popup
                 view.PotGameObject.SetActive(player.IsWinner);
                 view.PotAmount.gameObject.SetActive(false);
 
-                // The hero's own hole cards are always shown, even when not revealed at showdown.
-                var isShowCard = player.IsShowCard || ManageObjectFacade.HeroModel.UserId.Equals(player.PlayerId);
+                // The hero's own hole cards are always shown when recorded, even when not revealed at showdown.
+                var isShowCard = (player.IsShowCard || ManageObjectFacade.HeroModel.UserId.Equals(player.PlayerId)) && player.HoleCards != null;
                 view.ShowCard.gameObject.SetActive(isShowCard);
                 if (isShowCard)
                 {
@@ -524,17 +524,22 @@ namespace Assets.Scripts.UI.Popup
             {
                 // On mobile the popup closes only from the OnImageSaved callback, not right after
                 // the save call.
-                Singleton<UM_Camera>.Instance.SaveImageToGalalry(texture);
-                Singleton<UM_Camera>.Instance.OnImageSaved += result =>
+                Action<UM_ImageSaveResult> onImageSaved = null;
+                onImageSaved = result =>
                {
+                   Singleton<UM_Camera>.Instance.OnImageSaved -= onImageSaved;
+                   Destroy(texture);
                    SystemLoading.Hide(this);
                    PeriodMessage.SetMessage("HandHistorySaveComplete");
                    Hide();
                };
+                Singleton<UM_Camera>.Instance.OnImageSaved += onImageSaved;
+                Singleton<UM_Camera>.Instance.SaveImageToGalalry(texture);
             }
             else
             {
                 var imageByte = texture.EncodeToPNG();
+                Destroy(texture);
 
                 var localFolder = string.Empty;
 
