@@ -847,10 +847,11 @@ namespace Assets.Scripts.UI.Popup
                 UnityEngine.GameObject.Destroy(valueImage);
 
             } //기존 로비이미지
+            _coverImageId = _tableSetting.SelectCoverIndex;
 
             Boolean publicOn = _tableSetting.CurrentPublic.Value;
 
-            // Sends the cover id captured at Show, together with the edited name and visibility.
+            // Sends the selected cover id, together with the edited name and visibility.
             _sender.ChangePrivateTableSettings(_privateTable.Id, ManageObjectFacade.HeroModel.UserId, 
                 _coverImageId, coverImage, tableName, publicOn);
 
