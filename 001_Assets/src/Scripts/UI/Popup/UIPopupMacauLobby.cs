@@ -60,7 +60,7 @@ namespace Assets.Scripts.UI.Popup
             ManageObjectFacade.LobbyTableListModel.OriginTableTypesFromServer.ObserveEveryValueChanged(v => v.Value).Where(v => v != null).Subscribe(_ => _checkTableUpdater.SetValueAndForceNotify(true)).AddTo(gameObject);
 
             // A burst of change signals becomes one rebuild, run after 5 frames without a new
-            // signal. Only the game type of _selectBlind is rebuilt here.
+            // signal. Both game types are rebuilt here.
             _checkTableUpdater.Where(v => v).ThrottleFrame(5).Subscribe(_ => CheckTableUpdate()).AddTo(gameObject);
 
             // Only switching a toggle on moves the content, since turning one off is paired with
@@ -136,10 +136,12 @@ namespace Assets.Scripts.UI.Popup
 
         private void CheckTableUpdate()
         {
-            // _selectBlind starts as a new view model, so before any Show this rebuilds for that
-            // model's default GameType.
+            // Both lists are rebuilt, so whichever page is shown stays current.
             if (_selectBlind != null)
-                SetTableMediator(_selectBlind.GameType);
+            {
+                SetTableMediator(GameType.Holdem);
+                SetTableMediator(GameType.Omaha);
+            }
         }
 
         /// <summary>
