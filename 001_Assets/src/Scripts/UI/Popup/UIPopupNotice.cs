@@ -21,6 +21,8 @@ namespace Assets.Scripts.UI.Popup
 
         Notice _notice;
 
+        System.IDisposable _linkSubscription;
+
         void Awake()
         {
             BindView();
@@ -77,7 +79,8 @@ namespace Assets.Scripts.UI.Popup
 
             _noticeImageView.LoadFullScreenImage(_notice.ImageUrl);
 
-            _noticeImageView.LinkButton.OnClickAsObservable().Subscribe(_ =>
+            if (_linkSubscription != null) _linkSubscription.Dispose();
+            _linkSubscription = _noticeImageView.LinkButton.OnClickAsObservable().Subscribe(_ =>
             {
                 Debug.Log("[test] _notice.ActionType : " + _notice.ActionType);
                 switch (_notice.ActionType)
