@@ -122,7 +122,12 @@ namespace Assets.Scripts.UI.Popup
                 {
                     if (!BadWordTableHelper.CheckBadWord(_personalSettingView.NickNameField.text))
                     {
-                        SocketClientProtocolSender.Instance.SetNickName(_personalSettingView.NickNameField.text, _personalSettingView.AffiliateCodeField.text);
+                        string affiliateCode = _personalSettingView.AffiliateCodeField.text.Trim();
+                        if (affiliateCode.Equals(string.Empty))
+                        {
+                            affiliateCode = ManageObjectFacade.ClientConfigModel.DefaultAffiliateCode;
+                        }
+                        SocketClientProtocolSender.Instance.SetNickName(_personalSettingView.NickNameField.text, affiliateCode);
                         SocketClientProtocolSender.Instance.UpdatePlayerImage(avatarId, _personalSettingView.SelfIntroductionField.text);
                     }
                     else

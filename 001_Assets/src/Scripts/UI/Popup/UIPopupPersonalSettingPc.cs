@@ -302,7 +302,12 @@ namespace Assets.Scripts.UI.Popup
                 {
                     if (!BadWordTableHelper.CheckBadWord(NickNameField.text))
                     {
-                        SocketClientProtocolSender.Instance.SetNickName(NickNameField.text, AffiliateCodeField.text);
+                        string affiliateCode = AffiliateCodeField.text.Trim();
+                        if (affiliateCode.Equals(string.Empty))
+                        {
+                            affiliateCode = ManageObjectFacade.ClientConfigModel.DefaultAffiliateCode;
+                        }
+                        SocketClientProtocolSender.Instance.SetNickName(NickNameField.text, affiliateCode);
                         SocketClientProtocolSender.Instance.UpdatePlayerImage(_selectAvatarId.Value,
                             ManageObjectFacade.HeroModel.AccountViewModel.Value.SelfIntroduction);
                         Hide();
