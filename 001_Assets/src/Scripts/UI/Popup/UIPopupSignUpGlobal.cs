@@ -86,12 +86,15 @@ namespace Assets.Scripts.UI.Popup
         void RequestSignUp()
         {
             // The argument order must match the RequestSignUp overload: email, password, the
-            // locale derived from the saved country code, then the affiliate code field text.
+            // locale derived from the saved country code, then the trimmed affiliate code field
+            // text, or the default affiliate code when the field is empty.
             var request = new RequestSignUp(
                 _signUpView.EmailField.text,
                 _signUpView.PasswordField.text,
                 LocaleInfo.LocaleCodeByCountryCode(ManageObjectFacade.LastSettingInfoModel.GameOption.CountryCode),
-                _signUpView.AffiliateCode.text);
+                string.IsNullOrEmpty(_signUpView.AffiliateCode.text.Trim())
+                    ? ManageObjectFacade.ClientConfigModel.DefaultAffiliateCode
+                    : _signUpView.AffiliateCode.text.Trim());
 
             var signUpApiUrl = PlatformApiDefine.AccountApi(AccountApiMethod.signup, ServiceProvider.Instance.LoginBrandType);
 
