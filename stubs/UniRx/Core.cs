@@ -61,6 +61,11 @@ namespace UniRx
         public void Dispose() { _inner.Dispose(); }
     }
 
+    public static class Disposable
+    {
+        public static IDisposable Create(Action dispose) { return Rx.Disposables.Disposable.Create(dispose); }
+    }
+
     public static class ObserverExtensions
     {
         public static IDisposable Subscribe<T>(this IObservable<T> source) { return System.ObservableExtensions.Subscribe(source); }

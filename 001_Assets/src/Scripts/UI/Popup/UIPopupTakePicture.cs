@@ -50,7 +50,9 @@ namespace Assets.Scripts.UI.Popup
                 .AddTo(gameObject);
 
             // Both buttons only start the pick; the result arrives later through this event.
-            Singleton<UM_Camera>.Instance.OnImagePicked += OnImagePicked;
+            var umCamera = Singleton<UM_Camera>.Instance;
+            umCamera.OnImagePicked += OnImagePicked;
+            Disposable.Create(() => { umCamera.OnImagePicked -= OnImagePicked; }).AddTo(gameObject);
         }
 
         private void OnImagePicked(UM_ImagePickResult result)
