@@ -184,7 +184,7 @@ namespace Assets.Scripts.UI
 		{
 			Index = index;
 			var pos = _content.anchoredPosition;
-			pos[PositionValue] = -_distance * PositionIndex;
+			pos[PositionValue] = (Direction.Equals(ScrollDirection.Vertical) ? _distance : -_distance) * PositionIndex;
 			_content.anchoredPosition = pos;
 		}
 
@@ -408,7 +408,7 @@ namespace Assets.Scripts.UI
 			}
 			PositionIndex = Index;
 			var pos = _content.anchoredPosition;
-			pos[PositionValue] = -_distance * PositionIndex;
+			pos[PositionValue] = (Direction.Equals(ScrollDirection.Vertical) ? _distance : -_distance) * PositionIndex;
 			_content.anchoredPosition = pos;
 			RatioUpdate();
 		}
@@ -565,7 +565,7 @@ namespace Assets.Scripts.UI
 				.Select(rectTransform => rectTransform.anchoredPosition))
 			{
 				// Truncates toward zero rather than rounding as GetIndexByPosition does.
-				PositionIndex = (int)(itemPosition[PositionValue] / _distance);
+				PositionIndex = (int)((Direction.Equals(ScrollDirection.Vertical) ? -itemPosition[PositionValue] : itemPosition[PositionValue]) / _distance);
 				break;
 			}
 		}
