@@ -60,7 +60,9 @@ namespace Assets.Scripts.Util
 		/// </summary>
 		private static IEnumerator CheckResize(System.IObserver<Vector2> observer, CancellationToken cancellationToken)
 		{
-			bool isPublish = false;
+			bool isPublish;
+			CheckLoop:
+			isPublish = false;
 			try
 			{
 				Vector2 vector = new Vector2(Screen.width, Screen.height);
@@ -83,7 +85,7 @@ namespace Assets.Scripts.Util
 			{
 				observer.OnNext(_prevScreenSize);
 			}
-			yield return CheckResize(observer, cancellationToken);
+			goto CheckLoop;
 		}
 	}
 }
