@@ -18,6 +18,17 @@ namespace Assets.Scripts.Util.Display
 
         public RectTransform CanvasRectTransform;
 
+        private Action<float> pinchHandler;
+
+        void OnDestroy()
+        {
+            if (pinchHandler != null)
+            {
+                LeanTouch.OnPinch -= pinchHandler;
+                pinchHandler = null;
+            }
+        }
+
         void Start()
         {
             // Converts the crop area from canvas units to screen pixels using the canvas's y
@@ -29,7 +40,7 @@ namespace Assets.Scripts.Util.Display
 
             // LeanTouch.TouchArea is static, so the last PinchZoom to start sets it for all.
             LeanTouch.TouchArea = rect;
-            LeanTouch.OnPinch += (Action<float>)(pinchScale =>
+            LeanTouch.OnPinch += pinchHandler = (Action<float>)(pinchScale =>
             {
                 var scale = transform.localScale * pinchScale;
 
