@@ -145,11 +145,13 @@ namespace Assets.Scripts.Util.Display
             if (!_isMultiValue || MaxSlider.value < min)
             {
                 MaxSlider.value = min;
+                max = min;
             }
 
             if (_isMultiValue && MinSlider.value > max)
             {
                 MinSlider.value = max;
+                min = max;
             }
             RangeValue.Value = new Vector2(min, max);
         }
