@@ -33,6 +33,7 @@ namespace Assets.Scripts.Util.Display {
 				})
 				.AddTo( gameObject );
 			_scrollRect.OnEndDragAsObservable()
+				.Where( _ => enabled )
 				.Subscribe( _ => {
 					EndRefreshCheck();
 				} )
