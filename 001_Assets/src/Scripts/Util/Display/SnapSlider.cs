@@ -31,7 +31,7 @@ namespace Assets.Scripts.Util.Display
 			{
 				_snapValue = value;
 				// Re-applies the current position so the value snaps to the new step at once.
-				Set(normalizedValue, true);
+				Set(this.value, true);
 				CalSizeImage();
 			}
 		}
