@@ -631,7 +631,7 @@ namespace Assets.Scripts.Util
                     var showDowns = streets[StreetType.End].FindAll(streetHand => streetHand.AfterAction.Equals(AfterAction.Show));
                     foreach (var showDown in showDowns)
                     {
-                        if (streets.ContainsKey(StreetType.River))
+                        if (streets.ContainsKey(StreetType.River) && !streets[StreetType.River].Contains(showDown))
                         {
                             Debug.Log("[test] hand " + showDown.BestHandCards.Count);
                             showDown.State = StreetType.River;
