@@ -172,12 +172,14 @@ namespace Assets.Scripts.Util
 
         private TextMeshProUGUI GetTextMeshProUGUI()
         {
-            return _textMeshProUGUI ?? (_textMeshProUGUI = GetComponent<TextMeshProUGUI>());
+            if (_textMeshProUGUI == null) _textMeshProUGUI = GetComponent<TextMeshProUGUI>();
+            return _textMeshProUGUI;
         }
 
         private Text GetText()
         {
-            return _text ?? (_text = GetComponent<Text>());
+            if (_text == null) _text = GetComponent<Text>();
+            return _text;
         }
 
         /// <summary>
