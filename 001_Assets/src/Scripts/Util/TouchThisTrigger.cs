@@ -47,13 +47,12 @@ namespace Assets.Scripts.Util
             var mouseButtonDown  = Input.GetMouseButtonUp(0);
             var touchStart       = Input.touchCount > 0;
 
-            // Both checks run in the same frame, so one frame can emit twice.
+            // The mouse check takes precedence, so one frame emits at most once.
             if (mouseButtonDown)
             {
                 this.CheckPosition(Input.mousePosition);
             }
-
-            if (touchStart)
+            else if (touchStart)
             {
                 // Only touch index 0 is examined; other fingers are ignored.
                 if (Input.GetTouch(0).phase == TouchPhase.Ended)
