@@ -706,12 +706,15 @@ namespace Assets.TableData.ChipManager
                     {
                         //Model(WinnerPotViewModel) から Model(TablePlayerViewModel) を探して
                         //elm.UserId から elm.SeatIndex を求める
-                        potViewModel.WinnerPotList.ForEach(winnerPot =>
+                        var winnerPotList = potViewModel.WinnerPotList
+                            .Where(winnerPot => PlayerViewModels.Any(model => model.UserId.Value.Equals(winnerPot.UserId)))
+                            .ToList();
+                        winnerPotList.ForEach(winnerPot =>
                         {
                             winnerPot.SeatIndex = PlayerViewModels.Find(model => model.UserId.Value.Equals(winnerPot.UserId)).SeatViewIndex.Value;
                         });
 
-                        SetWinnerTablePot(tablePot.Index, potViewModel.WinnerPotList, potViewModel.AmountTextValue, false);
+                        SetWinnerTablePot(tablePot.Index, winnerPotList, potViewModel.AmountTextValue, false);
 
                         if (potViewModel.StartTablePotCollectChips.Value)
                         {
