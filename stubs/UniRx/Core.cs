@@ -1,4 +1,5 @@
-// Stands in for UniRx's core types (Unit, Subject, CompositeDisposable, SerialDisposable, CancellationToken,
+// Stands in for UniRx's core types (Unit, Subject, CompositeDisposable, SerialDisposable,
+// SingleAssignmentDisposable, Disposable.Create, CancellationToken,
 // FrameCountType, the Subscribe extensions). Written from the project's callers; the work is
 // handed on to System.Reactive, which consumers don't see (PrivateAssets="compile").
 using System;
@@ -57,6 +58,13 @@ namespace UniRx
     public sealed class SerialDisposable : IDisposable
     {
         readonly Rx.Disposables.SerialDisposable _inner = new Rx.Disposables.SerialDisposable();
+        public IDisposable Disposable { get { return _inner.Disposable; } set { _inner.Disposable = value; } }
+        public void Dispose() { _inner.Dispose(); }
+    }
+
+    public sealed class SingleAssignmentDisposable : IDisposable
+    {
+        readonly Rx.Disposables.SingleAssignmentDisposable _inner = new Rx.Disposables.SingleAssignmentDisposable();
         public IDisposable Disposable { get { return _inner.Disposable; } set { _inner.Disposable = value; } }
         public void Dispose() { _inner.Dispose(); }
     }

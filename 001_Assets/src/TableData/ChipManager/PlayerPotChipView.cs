@@ -183,14 +183,21 @@ namespace Assets.TableData.ChipManager
             {
                 // Waits 0.3 s after a chip lands. The first tick disposes the interval, so it acts
                 // only once.
-                _bettingChipsStackTimeDisposable = Observable
+                var stackTimer = new SingleAssignmentDisposable();
+                _bettingChipsStackTimeDisposable = stackTimer;
+                stackTimer.Disposable = Observable
                 .Interval(TimeSpan.FromSeconds(0.3f))
                 .Subscribe(_ =>
                 {
-                    if (_bettingChipsStackTimeDisposable != null)
+                    stackTimer.Dispose();
+                    if (_bettingChipsStackTimeDisposable == stackTimer)
                     {
-                        _bettingChipsStackTimeDisposable.Dispose();
                         _bettingChipsStackTimeDisposable = null;
+                    }
+                    // A chip no longer tracked was cleaned up and must stay destroyed.
+                    if (!_disposableChipViews.ContainsKey(chipView))
+                    {
+                        return;
                     }
                     // A new chip replaces an existing stack through StackChange; otherwise it
                     // becomes a fresh Stack.
