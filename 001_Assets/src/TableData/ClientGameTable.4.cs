@@ -173,7 +173,8 @@ namespace Assets.TableData
 			{
 				// A winner's seat is not cleared at once. It waits until ShowWinner turns true,
 				// then 1.6 seconds more, so the win can be shown before the seat empties.
-				playerViewModel.ShowWinner.AsObservable().Where(v => v == true).Subscribe(
+				IDisposable showWinnerSubscription = null;
+				showWinnerSubscription = playerViewModel.ShowWinner.AsObservable().Where(v => v == true).Subscribe(
 					v =>
 					{
 						Observable.Timer(TimeSpan.FromSeconds(1.6f))
@@ -188,13 +189,10 @@ namespace Assets.TableData
 										LocalPlayerViewModel.Value = null;
 									}
 									
-									// Disposing the shared container also drops every other
-									// deferred leave still waiting on it, including another
-									// winner's. A fresh container is made so later leaves can
-									// register.
-									_leaveSeatDisposable?.Dispose();
-									_leaveSeatDisposable = null;
-									_leaveSeatDisposable = new CompositeDisposable();
+									// Only this leave's subscription is removed and disposed, so
+									// other deferred leaves still waiting in the shared container
+									// are kept.
+									_leaveSeatDisposable?.Remove(showWinnerSubscription);
 								}).AddTo(_leaveSeatDisposable);
 					}
 				).AddTo(_leaveSeatDisposable);
@@ -366,7 +364,7 @@ namespace Assets.TableData
 							SeatId = new SeatId(player.SeatIndex),
 							Name = player.NickName,
 							StackValue = player.Balance,
-							BetChipsValue = player.Balance,
+							BetChipsValue = 0L,
 							Rank = player.Rank,
 							SittingIn = (player.PlayerStatus != GamePlayerStatus.SittingOut) &&
 							            (player.PlayerStatus != GamePlayerStatus.Observing) &&
