@@ -21,6 +21,8 @@ namespace Assets.TableData
     {
         public Camera TableCamera { get; private set; }
 
+        private bool _enterTableRetried;
+
         /// <summary>
         /// Maps each server reply id to its handler on the table socket. Ids are not listed in
         /// numeric order (3436 sits before 3421, and 3134 and 3118 sit near the end), so search for
@@ -95,6 +97,7 @@ namespace Assets.TableData
 
             // IsTourneyStart is read here, before it is cleared below, so it goes out only with
             // this first enter request. Clearing it before this call would always send false.
+            _enterTableRetried = false;
             _tableProtocolSender.EnterTable(TableId, response.UserId, TableViewModel.IsTourneyStart);
 
             if (TableViewModel.IsPrivate)
@@ -108,8 +111,9 @@ namespace Assets.TableData
         }
 
         /// <summary>
-        /// Handles the enter-table reply. On failure, or when no Table is sent, it asks to enter
-        /// again with the current IsTourneyStart and returns, so none of the view model updates
+        /// Handles the enter-table reply. On failure, or when no Table is sent, it asks once to
+        /// enter again with the current IsTourneyStart (until the next login or successful enter)
+        /// and returns, so none of the view model updates
         /// below run. After a login reply that flag has already been cleared, so the retry sends
         /// false.
         /// </summary>
@@ -117,10 +121,15 @@ namespace Assets.TableData
         {
             if (response.Result != ResultCode.Success || response.Table == null)
             {
-                _tableProtocolSender.EnterTable(TableId, LocalPlayerUserId, TableViewModel.IsTourneyStart);
+                if (!_enterTableRetried)
+                {
+                    _enterTableRetried = true;
+                    _tableProtocolSender.EnterTable(TableId, LocalPlayerUserId, TableViewModel.IsTourneyStart);
+                }
                 return;
             }
 
+            _enterTableRetried = false;
             TableViewModel.TableForLobby = response.Table.GetTableForLobby();
             TableViewModel.RubyBackGauge.Value = response.RubyBackGauge;
 
