@@ -173,9 +173,8 @@ namespace Assets.TableData
                 UpdateMultiView(viewOrder);
             }
 
-            // The order is shifted by viewOrder, not replaced: an order of 1 with viewOrder 2
-            // becomes 3.
-            this.TableViewOrder += viewOrder;
+            // The order is replaced by viewOrder: an order of 1 with viewOrder 2 becomes 2.
+            this.TableViewOrder = viewOrder;
         }
 
         private void UpdateFullView()
