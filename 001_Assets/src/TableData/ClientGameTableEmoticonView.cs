@@ -42,11 +42,6 @@ namespace Assets.TableData
 
             foreach (Emoticon emoticon in _emoticonses[index])
                 item.AddEmoticon(emoticon.Id, emoticon.Sprites[0]);
-
-            // After the item for page index 1 is filled, the callback is removed, so later reuse
-            // calls do not fill any more items.
-            if (index == 1)
-                ReuseComponent.UpdateItem = null;
         }
 
         /// <summary>
