@@ -630,8 +630,8 @@ namespace Assets.TableData
                         TableChat.AddNoti(StringTableHelper.FromStringTable("NotiTableJoining", player.Value.NickName));
                     }).AddTo(_disposable);
 
-                // The flag is cleared straight away so rebinds never queue the alert again. The
-                // alert itself waits for loading to finish and fires once.
+                // The flag is cleared when the alert fires, so later rebinds never queue it again.
+                // The alert itself waits for loading to finish and fires once.
                 if (PrivateTableViewModel.IsCreaterFirstJoin)
                 {
                     // Loading 완료 후 1회성 Noti
@@ -640,10 +640,9 @@ namespace Assets.TableData
                         .Take(1)
                         .Subscribe(_ =>
                         {
+                            PrivateTableViewModel.IsCreaterFirstJoin = false;
                             SystemAlert.SetMessage("AlertLabel", StringTableHelper.FromStringTable("PrivateTableCreateFirstMessage", StringTableHelper.FromStringTable(TimeSpan.FromMinutes(ManageObjectFacade.PrivateTableManager.Config.DecayTime), false)), ButtonType.Ok).SetDialog(DialogType.Modal, gameObject);
                         }).AddTo(_disposable);
-
-                    PrivateTableViewModel.IsCreaterFirstJoin = false;
                 }
 
                 // ThrottleFrame(2) waits until the value has held for two frames. The resume
@@ -786,6 +785,8 @@ namespace Assets.TableData
 
             _localPlayerViewModelDisposable = new CompositeDisposable();
 
+            var turnSubscription = new SerialDisposable().AddTo(_localPlayerViewModelDisposable);
+
             // Each change of local player resets the ruby-back system and the turn highlight,
             // including a change to null.
             this.LocalPlayerViewModel
@@ -803,11 +804,13 @@ namespace Assets.TableData
                         this.MyTurnHighlight.SetActive(false);
                     }
 
+                    turnSubscription.Disposable = null;
+
                     if (this.MyTurnHighlight != null && localPlayerViewModel != null)
                     {
-                        localPlayerViewModel.IsTurnToAct
+                        turnSubscription.Disposable = localPlayerViewModel.IsTurnToAct
                             .ObserveEveryValueChanged(v => v.Value)
-                            .Subscribe(MyTurnHighlight.SetActive).AddTo(_localPlayerViewModelDisposable);
+                            .Subscribe(MyTurnHighlight.SetActive);
                     }
                 }).AddTo(_localPlayerViewModelDisposable);
         }
