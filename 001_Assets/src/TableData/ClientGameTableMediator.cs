@@ -120,6 +120,7 @@ namespace Assets.TableData
      
         private void OnDestroy()
         {
+            this.DisposeAll();
             this.Clear();
         }
 
