@@ -67,6 +67,7 @@ namespace Assets.TableData
             Dispose();
             DisposeTourneyViewModel();
             DisposePrivateTableViewModel();
+            BreakTimeDispose();
         }
 
         private void Dispose()
