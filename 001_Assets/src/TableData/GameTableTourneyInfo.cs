@@ -107,6 +107,7 @@ namespace Assets.TableData
 			_disposable = new CompositeDisposable();
 			
 			_tourneyViewModel = tourneyViewModel;
+			_remainNextBreakTime = TimeSpan.Zero;
 			// The timer keeps running while the panel is hidden, but ticks are skipped until it is
 			// active in the hierarchy.
 			_disposable.Add(
@@ -333,6 +334,7 @@ namespace Assets.TableData
 			if(time > now)
 			{
 				NextBreakTimeView.TitleText.text = StringTableHelper.FromStringTable("GameTableTourneyInfoNextBreak");
+				_remainNextBreakTime = TimeSpan.Zero;
 				var min = (int)(time - now).TotalMinutes;
 				if (min > 0)
 				{
@@ -350,6 +352,7 @@ namespace Assets.TableData
 			if (totalTime >= TimeSpan.Zero)
 			{
 				NextBreakTimeView.TitleText.text = StringTableHelper.FromStringTable("GameTableTourneyInfoOnBreakResumes");
+				_remainNextBreakTime = TimeSpan.Zero;
 				
 				// totalTime is the time left in the break, rounded up the same way as the blind
 				// countdown.
@@ -376,14 +379,14 @@ namespace Assets.TableData
 					return;
 				}
 
-				// The sum is cached and recomputed only while it is zero or negative. It adds
-				// Items[idx-1].Duration for idx from currentLevel to currentLevel + currentLevel %
-				// breakLevel, skipping idx ≥ Items.Count. For level 5 with break level 4 it adds
-				// Items[4] and Items[5].
+				// The sum is cached and recomputed only while it is zero or negative; it is cleared
+				// before and during each break and on every bind. It adds Items[idx-1].Duration for
+				// idx from currentLevel up to the next multiple of breakLevel, skipping idx ≥ Items.Count.
+				// For level 5 with break level 4 it adds Items[4] through Items[7].
 				if (_remainNextBreakTime <= TimeSpan.Zero)
 				{
 					var currentLevel = currentBlind.Level;
-					var temp = currentLevel + (currentLevel % breakLevel);
+					var temp = currentLevel + (breakLevel - currentLevel % breakLevel) % breakLevel;
 					var maxLoop = prevBlindStructureInformation.Items.Count;
 					for (var idx = currentLevel; idx <= temp; idx++)
 					{
