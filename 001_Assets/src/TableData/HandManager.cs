@@ -46,7 +46,8 @@ namespace Assets.TableData
 
             get
             {
-                return GetDescription().OrderedCards;
+                var description = GetDescription();
+                return description == null ? new Card[0] : description.OrderedCards;
             }
         }
 
