@@ -841,7 +841,7 @@ namespace Assets.TableData
         /// </summary>
         private void AllInAniOff()
         {
-            if (PlayerViewModel.Stack.Value == 0)
+            if (HasHudView && PlayerViewModel.Stack.Value == 0)
                 CurrentHudView.Balance.text = "0";
 
             if (HasHudView)
