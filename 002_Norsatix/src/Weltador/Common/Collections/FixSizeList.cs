@@ -47,6 +47,7 @@ namespace Weltador.Common.Collections
                 _items = new T[capacity];
                 ((ICollection<T>)collection).CopyTo(_items, 0);
                 _size = count;
+                _cursor = count == capacity ? 0 : count;
             }
             else
             {
