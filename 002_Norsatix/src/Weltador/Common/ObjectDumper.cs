@@ -18,6 +18,7 @@ namespace Weltador.Common
 	{
 		private readonly int _indentSize;
 		private readonly StringBuilder _stringBuilder;
+		private readonly List<object> _visited = new List<object>();
 
 	
 		private ObjectDumper(int indentSize, StringBuilder sb)
@@ -115,6 +116,12 @@ namespace Weltador.Common
 			}
 			else
 			{
+				if (_visited.Any(v => ReferenceEquals(v, element)))
+				{
+					Write("...");
+					return _stringBuilder.ToString();
+				}
+				_visited.Add(element);
 				var type = element.GetType();
 				// Sequences get no type name; for items inside a sequence, "-" takes the place of
 				// the type name.
@@ -203,6 +210,7 @@ namespace Weltador.Common
 						}
 					}
 				}
+				_visited.RemoveAt(_visited.Count - 1);
 			}
 			return _stringBuilder.ToString();
 		}
