@@ -137,7 +137,9 @@ namespace Weltador.Holdem.Elements.Hands
                 {
                     // Board bits 0 and 13 both map back to the ace, and any other bit i maps back
                     // to ordinal i minus one, the reverse of the layout in DecisionStraight.
-                    Card card = list.FirstOrDefault(e => e.Rank.Ordinal == (i != 0 && i != 13 ? i - 1 : Rank.ACE.Ordinal));
+                    int ordinal = i != 0 && i != 13 ? i - 1 : Rank.ACE.Ordinal;
+                    Card card = list.FirstOrDefault(e => e.Rank.Ordinal == ordinal && list.Count(x => x.Suit == e.Suit) >= 4)
+                        ?? list.FirstOrDefault(e => e.Rank.Ordinal == ordinal);
                     if (card != null)
                     {
                         if (suit != card.Suit)
