@@ -35,7 +35,7 @@ namespace Weltador.Holdem.Elements.Player
 			get
 			{
 				// Returns a copy, so callers cannot change the stored cards.
-				return new List<Card>(_cards);
+				return _cards == null ? new List<Card>() : new List<Card>(_cards);
 			}
 		}
 
@@ -45,8 +45,9 @@ namespace Weltador.Holdem.Elements.Player
 			{
 				// A new set on each call. Repeated cards collapse into one entry.
 				var hands = new HashSet<Card>();
-				foreach (var card in _handCards)
-					hands.Add(card);
+				if (_handCards != null)
+					foreach (var card in _handCards)
+						hands.Add(card);
 
 				return hands;
 			}
