@@ -34,9 +34,8 @@ namespace Weltador.Holdem.Event.Table
             // ArgumentNullException.
             _players = new List<SeatedPlayer>(players);
             _dealerId = dealerId;
-            // Shifting left and then arithmetically right by 24 keeps the low 40 bits,
-            // sign-extended from bit 39. Example: 2^40 + 5 becomes 5.
-            _handId = (handId << 24) >> 24;
+            // The hand id is stored as given.
+            _handId = handId;
             TableId = tableId;
         }
 
