@@ -218,6 +218,26 @@ namespace Tests.Login
             }
         }
 
+        /// <summary>A bundle's revision file left empty (the app stopped while writing it): the startup patch still ends.</summary>
+        [Fact]
+        public void PatchDownloaderEndsWithAnEmptyRevisionFile()
+        {
+            var revision = ABFactorySupport.GetSavePath("common_patch") + ".txt";
+            Directory.CreateDirectory(Path.GetDirectoryName(revision));
+            File.WriteAllText(revision, string.Empty);
+            var patch = new UnityEngine.GameObject("PatchDownloader").AddComponent<PatchDownloader>();
+            try
+            {
+                Assert.True(_f.RunUntil(() => patch.IsDone.Value, 10));
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(patch.gameObject);
+                ABFactorySupport.ClearBundleNames();
+                File.Delete(revision);
+            }
+        }
+
         [Fact]
         public void ForgotPasswordShowsAMalformedAddressesErrorThenSendsAGoodOne()
         {
