@@ -199,6 +199,16 @@ namespace Tests.Mobile
             Assert.Contains(shown, Screen(output, 1));
         }
 
+        /// <summary>The offered upgrade's Download opens the store page; the install button then shown opens it again.</summary>
+        [Fact]
+        public void TheInstallButtonOpensTheStorePageAgain()
+        {
+            var output = Run("wait 8\nclick SystemAlert(Clone)/OkButton\nwait 5\nclick _patchDownloader/ButtonInstall\nwait 1\n", "", "POKER_LATEST_APP_VERSION=1.1");
+            var opened = output.Split('\n').Where(l => l.StartsWith("open ")).ToList();
+            Assert.Equal(2, opened.Count);
+            Assert.EndsWith("/download", opened[1]);
+        }
+
         /// <summary>Four tables open (watched), then a tourney that starts at once: the max-table popup asks which to close, and the tourney takes its place.</summary>
         [Fact]
         public void ATourneyAtTheTableLimitAsksWhichTableToClose()
