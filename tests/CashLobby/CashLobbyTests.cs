@@ -101,6 +101,33 @@ namespace Tests.CashLobby
         }
 
         [Fact]
+        public void DetailPageMarksTheDealerOfATableWithAHandDealt()
+        {
+            WaitForLobbyData();
+            // alice sits at the 1/2 stake's table (Lisbon) beside its bot, and a hand is dealt.
+            _f.Join("Lisbon", 4).BuyinInpuField.OnDone.Invoke("150");
+            _f.Do("click OkButton");
+            var table = ManageObjectFacade.MultiTableManager.OpenedTableList.Single();
+            Assert.True(_f.RunUntil(() => table.TableActionViewModel.IsPlaying, 15));
+
+            // Back to the lobby (its tab beside the table's), to the stake's detail page.
+            ManageObjectFacade.FlowManager.Change(PopupStyle.Lobby);
+            Tab("CashGameToggle");
+            var page = Object.FindObjectOfType<SubMainCashGame>();
+            Assert.True(_f.RunUntil(() => page.ReuseComponent.IsCreated.Value && page.ReuseComponent.Count == 2, 5));
+            _f.Do("click TargetObject_0/Table0/ShowTableButton");
+            // The preview of Lisbon shows both players and one dealer icon, at one of their seats.
+            var preview = Object.FindObjectOfType<SubPageCashGameHoldemDetail>();
+            var lisbon = preview.CashGameDetailScrollView.GetContext<UIItemCashGameDetailTableColumn>(0).GetPreviewTable(0);
+            Assert.True(_f.RunUntil(() => lisbon.TablePlayerCount.Value == 2 && lisbon.DealerImageList.Count(d => d.gameObject.activeSelf) == 1, 5));
+            var dealer = lisbon.DealerImageList.FindIndex(d => d.gameObject.activeSelf);
+            Assert.NotNull(lisbon.ListSeat[dealer].GetComponentInChildren<UIItemTablePlayerPC>().TablePlayer);
+            _f.Home();
+            _f.Do("click BackButton");
+            Tab("HomeToggle");
+        }
+
+        [Fact]
         public void CashZoneQuickJoinPicksATableOfTheSuggestedStake()
         {
             WaitForLobbyData();
