@@ -85,6 +85,24 @@ namespace Tests.PrivateTable
             f.Do("click SearchCancelButton");
         }
 
+        /// <summary>A search still on when the page is left and opened again keeps its result, with no loading left on.</summary>
+        [Fact]
+        public void ASearchShownAgainKeepsItsResult()
+        {
+            OpenPage();
+            f.Do("type SearchInput Invite");
+            f.Do("click SubMainPrivateTable(Clone)/SearchButton");
+            Assert.True(f.RunUntil(() => !f.Do("show").Contains("Bob Home Game")));
+            try
+            {
+                f.Home();
+                f.Do("toggle HomeGameToggle");
+                Assert.True(f.RunUntil(() => f.Do("show").Contains("PrivatePc0/TableNameText: Bob Invite Table"), 3));
+                Assert.DoesNotContain("LoadingGameObject", f.Do("show"));
+            }
+            finally { f.Do("click SearchCancelButton"); }
+        }
+
         [Fact]
         public void CreatesPrivateTablesUpToTheLimitFromThePage()
         {
