@@ -95,6 +95,12 @@ namespace Tests.Buddy
             var view = Object.FindObjectOfType<DonateChipsView>();
             _f.Do("type DonateInputField 99");
             Assert.False(view.OkButton.interactable);
+            // An amount above the balance is cut to the balance, in what is asked and sent.
+            var balance = ManageObjectFacade.HeroModel.Balance.Value;
+            _f.Do("type DonateInputField " + (balance + 1000));
+            _f.Do("click UIPopupDonateChips/View/OkButton");
+            Assert.Contains("Give " + Assets.Scripts.Util.StringTableHelper.CurrencyFormatString(balance, Assets.Scripts.Util.CurrencyFormat.Contraction) + " to Bob?", _f.Do("show"));
+            SystemAlert.LastClose();
             _f.Do("type DonateInputField 500");
             Assert.True(view.OkButton.interactable);
             _f.Do("click UIPopupDonateChips/View/OkButton");
