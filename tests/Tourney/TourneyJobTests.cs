@@ -132,6 +132,22 @@ namespace Tests.Tourney
             Assert.True(_f.RunUntil(() => !tourney.IsSubscribing), "still subscribed");
         }
 
+        [Fact]
+        public void The_status_board_counts_down_to_the_next_break_over_the_levels_left_before_it()
+        {
+            var tourney = OpenTourneys("Daily Freeroll");
+            var info = OpenInfo(tourney);
+            var board = info.GetComponentInChildren<TourneyInfoViewPc>().StatusBoardView;
+            // A break every 4 levels of 10 minutes; level 5 is the first after the break, which ended 1.5 minutes ago:
+            // levels 5 to 8 (40 minutes) are left, 38.5 of them still to come.
+            tourney.BlindStructureInformation.Value.BreakInformation.Level = 4;
+            tourney.CurrentBlindStructure.Value = tourney.BlindStructureInformation.Value.Items[4];
+            tourney.BreakStartTime.Value = DateTime.UtcNow.AddMinutes(-6.5);
+            var expected = StringTableHelper.FromStringTable("GameTableTourneyInfoNextBreakInfo", 39);
+            Assert.True(_f.RunUntil(() => board.BreakTimeRemainingText.text == expected, 3), board.BreakTimeRemainingText.text);
+            Click(info.CloseButton);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

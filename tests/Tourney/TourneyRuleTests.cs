@@ -229,6 +229,18 @@ namespace Tests.Tourney
             Assert.Equal(new[] { "late", "soon" }, service.CanRegistrationTourneys.Value.Select(t => t.TourneyName));
         }
 
+        [Fact]
+        public void A_tourney_whose_registration_opens_joins_the_registrable_list()
+        {
+            var soon = Entry("soon", TourneyEntryStatus.Announced, DateTime.UtcNow.AddHours(2));
+            var service = Service(soon);
+            service.UpdateCanRegistrationTourney();
+            Assert.Empty(service.CanRegistrationTourneys.Value);
+
+            service.OnNotifyTourneyRegistration(new NotifyTourneyRegistration { TourneyId = soon.Id });
+            Assert.Equal(new[] { "soon" }, service.CanRegistrationTourneys.Value.Select(t => t.TourneyName));
+        }
+
         [Theory]
         [InlineData(CountryCode.KR, 1, "Freeroll-Ticket KO")]
         [InlineData(CountryCode.EN, 1, "Freeroll Ticket")]
