@@ -79,6 +79,26 @@ namespace Tests.Table
             hand.Pots.Add(new HandHistoryPot { Amount = 40, WinnerIndex = new List<int> { 0 } });
             Assert.Equal(new long[] { 90, 50, 0 }, hand.GetHandHistoryPlayers().Select(p => p.UserPot));
         }
+
+        // The showdown (a Finish state after it) is listed on the river once per shown hand, not once per later state.
+        [Fact]
+        public void EachShownHandIsListedOnTheRiverOnce()
+        {
+            var hand = Hand(6, ("a", 0, 20, 100), ("b", 1, 0, 100));
+            List<Weltador.Holdem.Elements.Cards.Card> Cards(params int[] ordinals) => ordinals.Select(Weltador.Holdem.Elements.Cards.Card.FromOrdinal).ToList();
+            hand.Players[0].HoleCards = Cards(51, 47).ToArray();
+            hand.Players[1].HoleCards = Cards(0, 5).ToArray();
+            hand.Summary.Board.Add(new HandBoard { Cards = Cards(10, 14, 22, 30, 38) });
+            HandAction Check(int i) => new HandAction { PlayerIndex = i, PlayerId = hand.Players[i].Id, TurnActionType = ActionType.Check };
+            HandAction Show(int i) => new HandAction { PlayerIndex = i, PlayerId = hand.Players[i].Id, AfterAction = AfterAction.Show };
+            hand.HandInformation = new HandInformation { Sequences = new List<HandSequence>
+            {
+                new HandSequence { State = GameHoldemState.River, Actions = new List<HandAction> { Check(0), Check(1) } },
+                new HandSequence { State = GameHoldemState.Showdown, Actions = new List<HandAction> { Show(0), Show(1) } },
+                new HandSequence { State = GameHoldemState.Finish, Actions = new List<HandAction>() },
+            } };
+            Assert.Equal(2, hand.GetHandHistoryStreets()[Assets.Scripts.UI.Popup.HandHistory.StreetType.River].Count(s => s.AfterAction == AfterAction.Show));
+        }
     }
 
     /// <summary>A table of its own (not the lobby's pool) with the hero in seat 2, fed the server's notices directly.</summary>
