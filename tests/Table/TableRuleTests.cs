@@ -207,5 +207,26 @@ namespace Tests.Table
             Assert.True(_f.RunUntil(() => _t.PlayerViewModels[0].ShowWinner.Value && _t.PlayerViewModels[2].ShowWinner.Value, 5));
             Assert.False(_t.PlayerViewModels[1].ShowWinner.Value);
         }
+
+        // Both winners of a split pot leave before their win has been shown: each seat empties after its win.
+        [Fact]
+        public void SplitPotWinnersWhoLeaveBothFreeTheirSeats()
+        {
+            _t.TableViewModel.PotViewModels[0].Amount.Value = 300;
+            Guid Id(int seat) => _t.PlayerViewModels[seat].UserId.Value;
+            Guid first = Id(0), second = Id(1);
+            Notify("NotifyWinners", new NotifyTableWinnersParameter
+            {
+                Pots = new List<GamePot> { new GamePot { Amount = 300 } },
+                Winners = new List<GameWinner>
+                {
+                    new GameWinner { UserId = first, EarnedAmount = 150, Balance = 1150, PotIndex = 0 },
+                    new GameWinner { UserId = second, EarnedAmount = 150, Balance = 1150, PotIndex = 0 },
+                },
+            });
+            Notify("NotifyLeaveSeat", new NotifyTableLeaveSeatParameter { PlayerId = first, Reason = LeaveSeatReason.ByUser });
+            Notify("NotifyLeaveSeat", new NotifyTableLeaveSeatParameter { PlayerId = second, Reason = LeaveSeatReason.ByUser });
+            Assert.True(_f.RunUntil(() => !_t.PlayerViewModels[0].HasPlayer && !_t.PlayerViewModels[1].HasPlayer, 8));
+        }
     }
 }
