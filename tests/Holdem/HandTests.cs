@@ -74,5 +74,11 @@ namespace Tests.Holdem
             Assert.Equal(HandValue.GutshotStraightDraw, draws.GetHandDraw(Cards("5c 6d 8h 9s Kc")));
             Assert.Equal(HandValue.None, draws.GetHandDraw(Cards("2c 6d 9h Js Kc")));
         }
+
+        [Fact]
+        public void AStraightFlushDrawIsFoundWhenOneOfItsRanksIsAlsoHeldInAnotherSuit()
+        {
+            Assert.Equal(HandValue.StraightFlushDraw, new HandDraws().GetHandDraw(Cards("6c 5h 6h 7h 8h")));
+        }
     }
 }
