@@ -1,4 +1,4 @@
-// Issue 10 job 6 / issue 13 jobs 3-4: a cash table over the table limit, and the lobby banner's tap.
+// A cash table over the table limit, and the lobby banner's tap.
 using System.Linq;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;

@@ -1,4 +1,4 @@
-// Issue 21: the hero's balance and avatar follow the server's session pushes.
+// The hero's balance and avatar follow the server's session pushes.
 using System.Linq;
 using Assets.Scripts.ManageObject;
 using Assets.Scripts.UI;

@@ -1,4 +1,4 @@
-// Issue 13 job 2: the stage info from the lobby's user info, and the custom image popups as far as the camera stand-in goes.
+// The stage info from the lobby's user info, and the custom image popups as far as the camera stand-in goes.
 using System;
 using System.Linq;
 using Assets.Scripts.Common;

@@ -1,4 +1,4 @@
-// Issue 10 jobs at the table, through the client's own join path against the stand-in.
+// The jobs at the table, through the client's own join path against the stand-in.
 extern alias server;
 using System.Linq;
 using Assets.Scripts.ManageObject;

@@ -1,4 +1,4 @@
-// Issue 10: the rules the table jobs rest on — hole cards by game type, the hand history's winners,
+// The rules the table jobs rest on — hole cards by game type, the hand history's winners,
 // seats and pot shares (ProtocolDataExtentions), and a table's AskAction, amounts sent and winners.
 using System;
 using System.Collections.Generic;
