@@ -30,8 +30,8 @@ namespace Assets.Scripts.Util
 			original = original.Replace("\n", string.Empty);
 			for (int i = 0; i < original.Length; i++)
 			{
-				int num = Match(original.Substring(i, original.Length - i));
-				if (num > 0)
+				int matchLength = Match(original.Substring(i, original.Length - i));
+				if (matchLength > 0)
 				{
 					return true;
 				}
@@ -46,23 +46,23 @@ namespace Assets.Scripts.Util
 		public string Filter(string original)
 		{
 			string text = original;
-			int num = 0;
-			while (num < original.Length)
+			int start = 0;
+			while (start < original.Length)
 			{
-				int num2 = Match(original.Substring(num, original.Length - num));
-				if (num2 > 0)
+				int matchLength = Match(original.Substring(start, original.Length - start));
+				if (matchLength > 0)
 				{
-					string text2 = "*";
-					for (int i = 1; i < num2; i++)
+					string mask = "*";
+					for (int i = 1; i < matchLength; i++)
 					{
-						text2 += "*";
+						mask += "*";
 					}
-					text = string.Format("{0}{1}{2}", text.Substring(0, num), text2, text.Substring(num + num2));
-					num += num2;
+					text = string.Format("{0}{1}{2}", text.Substring(0, start), mask, text.Substring(start + matchLength));
+					start += matchLength;
 				}
 				else
 				{
-					num++;
+					start++;
 				}
 			}
 			return text;
@@ -72,8 +72,8 @@ namespace Assets.Scripts.Util
 		{
 			for (int i = 0; i < text.Length; i++)
 			{
-				int num = Match(text.Substring(i, text.Length - i));
-				if (num > 0)
+				int matchLength = Match(text.Substring(i, text.Length - i));
+				if (matchLength > 0)
 				{
 					return true;
 				}
