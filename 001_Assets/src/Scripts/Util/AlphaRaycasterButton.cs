@@ -43,25 +43,25 @@ namespace Assets.Scripts.Util
 		/// </summary>
 		public bool PixelAlphaChecking(PointerEventData _PointerEventData)
 		{
-			Image component = GetComponent<Image>();
-			if (component.sprite == null)
+			Image image = GetComponent<Image>();
+			if (image.sprite == null)
 			{
 				return true;
 			}
-			RectTransform component2 = GetComponent<RectTransform>();
-			if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(component2, _PointerEventData.position, null, out var localPoint))
+			RectTransform rectTransform = GetComponent<RectTransform>();
+			if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, _PointerEventData.position, null, out var localPoint))
 			{
 				return true;
 			}
-			int num = (int)localPoint.x;
-			int num2 = (int)localPoint.y;
+			int localX = (int)localPoint.x;
+			int localY = (int)localPoint.y;
 			// Moves the origin from the rect centre to its corner. For example, on a 200×100 rect
 			// (-50, 25) becomes (50, 75), which maps to (0.25, 0.75).
-			num = ((num >= 0) ? (num + (int)component2.rect.width / 2) : (num + (int)component2.rect.width / 2));
-			num2 = ((num2 <= 0) ? (num2 + (int)component2.rect.height / 2) : (num2 + (int)component2.rect.height / 2));
-			float x = Mathf.Clamp01(num / component2.rect.width);
-			float y = Mathf.Clamp01(num2 / component2.rect.height);
-			if (component.sprite.texture.GetPixelBilinear(x, y).a > 0f)
+			localX = ((localX >= 0) ? (localX + (int)rectTransform.rect.width / 2) : (localX + (int)rectTransform.rect.width / 2));
+			localY = ((localY <= 0) ? (localY + (int)rectTransform.rect.height / 2) : (localY + (int)rectTransform.rect.height / 2));
+			float x = Mathf.Clamp01(localX / rectTransform.rect.width);
+			float y = Mathf.Clamp01(localY / rectTransform.rect.height);
+			if (image.sprite.texture.GetPixelBilinear(x, y).a > 0f)
 			{
 				return true;
 			}
