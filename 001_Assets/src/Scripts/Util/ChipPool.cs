@@ -57,14 +57,14 @@ namespace Assets.Scripts.Util
 		/// </summary>
 		public List<int> GetPrices(long amount, long smallBlind)
 		{
-			long num = smallBlind * 2;
-			long num2 = num * 1000;
-			bool flag = false;
-			List<int> list = new List<int>();
-			if (amount > num2)
+			long bigBlind = smallBlind * 2;
+			long maxAmount = bigBlind * 1000;
+			bool isCapped = false;
+			List<int> chipIndexes = new List<int>();
+			if (amount > maxAmount)
 			{
-				flag = true;
-				amount = num2;
+				isCapped = true;
+				amount = maxAmount;
 			}
 			for (int i = 0; i < _chipPriceList.Length; i++)
 			{
@@ -72,27 +72,27 @@ namespace Assets.Scripts.Util
 				{
 					break;
 				}
-				long num3 = (long)_chipPriceList[i] * smallBlind;
-				if (num3 > amount)
+				long chipValue = (long)_chipPriceList[i] * smallBlind;
+				if (chipValue > amount)
 				{
 					continue;
 				}
-				long num4 = amount / num3;
-				for (int j = 0; j < num4; j++)
+				long chipCount = amount / chipValue;
+				for (int j = 0; j < chipCount; j++)
 				{
-					list.Add(i);
+					chipIndexes.Add(i);
 				}
-				amount -= num3 * num4;
+				amount -= chipValue * chipCount;
 			}
-			if (flag)
+			if (isCapped)
 			{
-				list.Add(_chipPriceList.Length);
+				chipIndexes.Add(_chipPriceList.Length);
 			}
-			else if (list.Count == 0)
+			else if (chipIndexes.Count == 0)
 			{
-				list.Add(_chipPriceList.Length + 1);
+				chipIndexes.Add(_chipPriceList.Length + 1);
 			}
-			return list;
+			return chipIndexes;
 		}
 
 		public Image SetChip(Image chip, int chipPriceIndex, bool isVirtualChip = false)
