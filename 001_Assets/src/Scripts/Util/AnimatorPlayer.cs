@@ -157,7 +157,7 @@ namespace Assets.Scripts.Util
 		/// </summary>
 		private void SetPlayList(List<AnimatorData> animatorDatas)
 		{
-			float num = 0f;
+			float seconds = 0f;
 			for (int i = 0; i < animatorDatas.Count; i++)
 			{
 				AnimatorData animatorData = animatorDatas[i];
@@ -169,10 +169,10 @@ namespace Assets.Scripts.Util
 				{
 					// For example, a DelayRandomRange of 3 adds 0 to 4 seconds. With 2 s of clips,
 					// the animator then hides 2 s after it shows.
-					num += UnityEngine.Random.Range(0f, animatorData.DelayRandomRange + 1f);
+					seconds += UnityEngine.Random.Range(0f, animatorData.DelayRandomRange + 1f);
 				}
 				// The interval disposes itself on its first tick, so it acts as a one-shot timer.
-				animatorData.StartDisposable = Observable.Interval(TimeSpan.FromSeconds(num)).Subscribe(delegate
+				animatorData.StartDisposable = Observable.Interval(TimeSpan.FromSeconds(seconds)).Subscribe(delegate
 				{
 					if (animatorData.StartDisposable != null)
 					{
@@ -181,8 +181,8 @@ namespace Assets.Scripts.Util
 					}
 					animatorData.TargetAnimator.gameObject.SetActive(true);
 				});
-				num += GetInterval(animatorData.TargetAnimator.runtimeAnimatorController.animationClips);
-				animatorData.StopDisposable = Observable.Interval(TimeSpan.FromSeconds(num)).Subscribe(delegate
+				seconds += GetInterval(animatorData.TargetAnimator.runtimeAnimatorController.animationClips);
+				animatorData.StopDisposable = Observable.Interval(TimeSpan.FromSeconds(seconds)).Subscribe(delegate
 				{
 					if (animatorData.StopDisposable != null)
 					{
@@ -221,12 +221,12 @@ namespace Assets.Scripts.Util
 
 		private float GetInterval(AnimationClip[] clips)
 		{
-			float num = 0f;
+			float length = 0f;
 			foreach (AnimationClip animationClip in clips)
 			{
-				num += animationClip.length;
+				length += animationClip.length;
 			}
-			return num;
+			return length;
 		}
 	}
 }
