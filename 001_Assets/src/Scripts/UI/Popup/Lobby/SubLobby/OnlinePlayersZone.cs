@@ -176,13 +176,13 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
         {
             // The index is a row, so row 2 covers players 8 to 11. Slots past the end of the array
             // are hidden.
-            int num = 4 * index;
+            int firstIndex = 4 * index;
             UIItemPlayerProfilesColumn defineComponent = go.GetComponent<UIItemPlayerProfilesColumn>();
             for (int i = 0; i < 4; i++)
             {
                 UIItemPlayerProfile profile = defineComponent.PlayerProfiles[i];
-                int num3 = num + i;
-                if (num3 >= _searchPlayers.Length)
+                int playerIndex = firstIndex + i;
+                if (playerIndex >= _searchPlayers.Length)
                 {
                     profile.gameObject.SetActive(false);
                 }
@@ -190,7 +190,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
                 {
                     profile.gameObject.SetActive(true);
 
-                    var info = _searchPlayers[num3];
+                    var info = _searchPlayers[playerIndex];
                     profile.UpdateOnline(IsBuddyOnline(info));
                     profile.UserId = info.UserId;
                     profile.NickNameText.text = info.NickName;
