@@ -26,7 +26,7 @@ namespace Assets.Scripts.Util
 			if (!PixelAlphaChecking(_PointerEventData))
 			{
 				Animator component = GetComponent<Animator>();
-				if ((bool)component)
+				if (component)
 				{
 					component.SetTrigger("Normal");
 				}

@@ -72,7 +72,7 @@ namespace Assets.Scripts.Util
 				{
 					break;
 				}
-				long chipValue = (long)_chipPriceList[i] * smallBlind;
+				long chipValue = _chipPriceList[i] * smallBlind;
 				if (chipValue > amount)
 				{
 					continue;

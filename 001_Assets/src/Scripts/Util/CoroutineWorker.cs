@@ -24,8 +24,8 @@ namespace Assets.Scripts.Util
 		public static Coroutine StartCoroutineWorker(IEnumerator coroutine)
 		{
 			GameObject obj = new GameObject("CoroutineWorker");
-			Component component = (Component)obj.AddComponent(typeof(CoroutineWorker));
-			if ((bool)component)
+			Component component = obj.AddComponent(typeof(CoroutineWorker));
+			if (component)
 			{
 				CoroutineWorker coroutineWorker = (CoroutineWorker)component;
 				return coroutineWorker.ProcessWork(coroutine);
