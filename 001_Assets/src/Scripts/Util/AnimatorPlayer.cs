@@ -139,10 +139,9 @@ namespace Assets.Scripts.Util
 		{
 			List<AnimatorData> list = Enumerable.ToList(AnimatorData);
 			int count = AnimatorData.Count;
-			int count2 = AnimatorData.Count;
 			for (int i = 0; i < count; i++)
 			{
-				int index = UnityEngine.Random.Range(i, count2);
+				int index = UnityEngine.Random.Range(i, count);
 				AnimatorData value = list[index];
 				list[index] = list[i];
 				list[i] = value;
