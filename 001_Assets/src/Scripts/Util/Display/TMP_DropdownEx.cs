@@ -16,14 +16,14 @@ namespace Assets.Scripts.Util.Display
 			{
 				return;
 			}
-			ScrollRect componentInChildren = GetComponentInChildren<ScrollRect>();
-			if (!(componentInChildren == null))
+			ScrollRect scrollRect = GetComponentInChildren<ScrollRect>();
+			if (!(scrollRect == null))
 			{
-				double num = Math.Ceiling((double)options.Count) - 1.0;
+				double lastIndex = Math.Ceiling((double)options.Count) - 1.0;
 				// Brings the selected item into view. With 5 options and value 2, y = 1 - 2/4 =
 				// 0.5. A single option stays at the top.
-				float y = (num > 0.0) ? (1f - (float)((double)value / num)) : 1f;
-				componentInChildren.normalizedPosition = new Vector2(componentInChildren.normalizedPosition.x, y);
+				float y = (lastIndex > 0.0) ? (1f - (float)((double)value / lastIndex)) : 1f;
+				scrollRect.normalizedPosition = new Vector2(scrollRect.normalizedPosition.x, y);
 			}
 		}
 	}
