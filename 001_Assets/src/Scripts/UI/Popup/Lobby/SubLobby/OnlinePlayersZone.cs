@@ -124,7 +124,7 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
                                                     select buddy).ThenBy(buddy => buddy.NickName, new NickNameCompare()));
                     // One row holds four players, so rows = ceil(length / 4). For example, 9
                     // players give 3 rows, and the last row shows one profile.
-                    int count = (int) Math.Ceiling((double) (((float) length) / 4f));
+                    int count = (int) Math.Ceiling((double) (((float) length) / ColumnCount));
                     this.SearchPlayerReuseComponent.SetCount(count);
                     this.SearchCancelButton.gameObject.SetActive(true);
                     this.DefaultObject.SetActive(false);
@@ -176,9 +176,9 @@ namespace Assets.Scripts.UI.Popup.Lobby.SubLobby
         {
             // The index is a row, so row 2 covers players 8 to 11. Slots past the end of the array
             // are hidden.
-            int firstIndex = 4 * index;
+            int firstIndex = ColumnCount * index;
             UIItemPlayerProfilesColumn defineComponent = go.GetComponent<UIItemPlayerProfilesColumn>();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < ColumnCount; i++)
             {
                 UIItemPlayerProfile profile = defineComponent.PlayerProfiles[i];
                 int playerIndex = firstIndex + i;
