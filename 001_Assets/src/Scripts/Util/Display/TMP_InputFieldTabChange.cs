@@ -34,19 +34,19 @@ namespace Assets.Scripts.Util.Display
 				if (Input.GetKeyDown(KeyCode.Tab))
 				{
 					// With no field selected yet, Tab goes to the first field.
-					int num = 0;
+					int index = 0;
 					if (_currentSelectedInputField != null)
 					{
-						int num2 = Array.IndexOf(inputFields, _currentSelectedInputField);
+						int currentIndex = Array.IndexOf(inputFields, _currentSelectedInputField);
 						// Adding Length keeps the index non-negative. With 3 fields at index 0,
 						// Shift+Tab gives (3+0-1)%3 = 2.
-						num = (inputFields.Length + num2 + ((!Input.GetKey(KeyCode.LeftShift)) ? 1 : (-1))) % inputFields.Length;
+						index = (inputFields.Length + currentIndex + ((!Input.GetKey(KeyCode.LeftShift)) ? 1 : (-1))) % inputFields.Length;
 					}
-					TMP_InputField tMP_InputField = inputFields[num];
+					TMP_InputField inputField = inputFields[index];
 					// A synthetic click starts editing, in addition to selecting the field in the
 					// event system.
-					tMP_InputField.OnPointerClick(new PointerEventData(system));
-					system.SetSelectedGameObject(tMP_InputField.gameObject, new BaseEventData(system));
+					inputField.OnPointerClick(new PointerEventData(system));
+					system.SetSelectedGameObject(inputField.gameObject, new BaseEventData(system));
 				}
 			}).AddTo(base.gameObject);
 		}
