@@ -20,8 +20,7 @@ namespace Assets.Scripts.Util.Display
 			EventSystem system = EventSystem.current;
 			// Fields are collected once here, so fields added later are not part of the cycle.
 			TMP_InputField[] inputFields = GetComponentsInChildren<TMP_InputField>();
-			TMP_InputField[] array = inputFields;
-			foreach (TMP_InputField tmp_InputField in array)
+			foreach (TMP_InputField tmp_InputField in inputFields)
 			{
 				TMP_InputField field = tmp_InputField;
 				tmp_InputField.OnSelectAsObservable().Subscribe(delegate
