@@ -76,28 +76,28 @@ namespace Assets.Scripts.Util.Display
 		{
 			if (!m_ReadOnly)
 			{
-				int num = 0;
-				// Positions may lie past the end of the text. num is the overshoot, for example 2
+				int overshoot = 0;
+				// Positions may lie past the end of the text. overshoot is by how much, for example 2
 				// with text length 5 and position 7, and is subtracted so Substring stays in
 				// range.
 				if (stringPositionInternal > text.Length)
 				{
-					num = stringPositionInternal - text.Length;
+					overshoot = stringPositionInternal - text.Length;
 				}
 				else if (stringSelectPositionInternal > text.Length)
 				{
-					num = stringSelectPositionInternal - text.Length;
+					overshoot = stringSelectPositionInternal - text.Length;
 				}
 				if (stringPositionInternal != stringSelectPositionInternal)
 				{
 					if (stringPositionInternal < stringSelectPositionInternal)
 					{
-						m_Text = text.Substring(0, stringPositionInternal) + text.Substring(stringSelectPositionInternal - num, text.Length - (stringSelectPositionInternal - num));
+						m_Text = text.Substring(0, stringPositionInternal) + text.Substring(stringSelectPositionInternal - overshoot, text.Length - (stringSelectPositionInternal - overshoot));
 						stringSelectPositionInternal = stringPositionInternal;
 					}
 					else
 					{
-						m_Text = text.Substring(0, stringSelectPositionInternal - num) + text.Substring(stringPositionInternal - num, text.Length - (stringPositionInternal - num));
+						m_Text = text.Substring(0, stringSelectPositionInternal - overshoot) + text.Substring(stringPositionInternal - overshoot, text.Length - (stringPositionInternal - overshoot));
 						stringPositionInternal = stringSelectPositionInternal;
 					}
 				}
