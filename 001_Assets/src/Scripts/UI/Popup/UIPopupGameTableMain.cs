@@ -272,8 +272,8 @@ namespace Assets.Scripts.UI.Popup
             var prefab = ("UI/GameTable/OpenedTableButton").Load() as GameObject;
             // One tab item per slot, capped by MaxGameTableCount. With 6 slots and a cap of 4,
             // only 4 items are made and slots 4-5 stay empty.
-            var num = Math.Min(OpenedTableButtonPos.Length, MultiTableManager.MaxGameTableCount);
-            for (var index = 0; index < num; index++)
+            var tabCount = Math.Min(OpenedTableButtonPos.Length, MultiTableManager.MaxGameTableCount);
+            for (var index = 0; index < tabCount; index++)
             {
                 var pos = OpenedTableButtonPos[index];
                 var obj = UnityEngine.Object.Instantiate(prefab);
