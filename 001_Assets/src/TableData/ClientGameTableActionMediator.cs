@@ -420,10 +420,10 @@ namespace Assets.TableData
 		{
 			// The seat UI is updated before the old player's bindings are dropped. A null player
 			// leaves nothing bound.
-			bool flag = localPlayerViewModel != null;
-			this.SeatInToggleSet(flag);
+			bool hasLocalPlayer = localPlayerViewModel != null;
+			this.SeatInToggleSet(hasLocalPlayer);
 			this.DisposeLocalPlayer();
-			if (!flag)
+			if (!hasLocalPlayer)
 			{
 				return;
 			}
