@@ -148,8 +148,8 @@ namespace Weltador.Holdem.Event.Table
             // that prints as an empty string makes Substring throw ArgumentOutOfRangeException.
             foreach (Winner winner in _winners)
             {
-                String str1 = winner.ToString();
-                str += str1.Substring(0, str1.Length - 1);
+                String winnerText = winner.ToString();
+                str += winnerText.Substring(0, winnerText.Length - 1);
                 str += ", ";
             }
 
