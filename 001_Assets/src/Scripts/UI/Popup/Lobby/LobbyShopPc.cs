@@ -45,14 +45,11 @@ namespace Assets.Scripts.UI.Popup.Lobby
             _titleRectTransform = ShopTitle.GetComponent<RectTransform>();
 
             int titleOrderIndex = 0;
-            int beforeItemCount = 0;
 
             foreach (ItemMarketType itemMarketType in _dictShopItem.Keys)
             {
                 var titleInstance = GetInstantiateObject(ShopTitle);
-                // beforeItemCount is still the previous category's count at this point.
-                Vector3 titlePosition = GetTitleLocalPosition(titleOrderIndex, beforeItemCount);
-                beforeItemCount = _dictShopItem[itemMarketType].Length;
+                Vector3 titlePosition = GetTitleLocalPosition(titleOrderIndex);
                 titleInstance.transform.localPosition = titlePosition;
                 titleInstance.GetComponent<UIItemShopTitlePc>().SetData(itemMarketType);
 
@@ -60,7 +57,6 @@ namespace Assets.Scripts.UI.Popup.Lobby
                 // _itemCount is the index where the next row starts, reset for each category.
                 _itemCount = HorizontalItemCount;
 
-                beforeItemCount = _dictShopItem[itemMarketType].Length;
                 for (int i = 0; i < _dictShopItem[itemMarketType].Length; i++)
                 {
                     var itemInstance = GetInstantiateObject(ShopItem);
@@ -105,7 +101,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
             return new Vector3(xpos, -_lastItemYpos, 0);
         }
 
-        private Vector3 GetTitleLocalPosition(int titleOrderIndex, int beforeItemCount)
+        private Vector3 GetTitleLocalPosition(int titleOrderIndex)
         {
             if (titleOrderIndex == 0)
             {
