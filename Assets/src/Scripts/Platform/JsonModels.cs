@@ -742,6 +742,18 @@ namespace Assets.Scripts.Platform
 				{
 						return JsonConvert.DeserializeObject<ApiException> (jsonString);
 				}
+
+				/// <summary>
+				/// Creates from json, or null when the body is empty or no json (e.g. no network).
+				/// </summary>
+				internal static ApiException TryCreateFromJson (string jsonString)
+				{
+						try {
+								return CreateFromJson (jsonString);
+						} catch (Exception) {
+								return null;
+						}
+				}
 		
 				public override string ToString ()
 				{
@@ -1030,11 +1042,7 @@ namespace Assets.Scripts.Platform
 										// A WWW error body is parsed as an ApiException and its
 										// message is shown. Any other exception shows its own
 										// message.
-										ApiException response = null;
-										try {
-												response = ApiException.CreateFromJson (wwwException.WWW.text);
-										} catch (Exception) {
-										}
+										var response = ApiException.TryCreateFromJson (wwwException.WWW.text);
 										errorMessage = response != null ? response.message : ex.Message;
 								} else {
 										errorMessage = ex.Message;
@@ -1083,11 +1091,7 @@ namespace Assets.Scripts.Platform
 								string errorMessage;
 								var wwwException = ex as WWWErrorException;
 								if (wwwException != null) {
-										ApiException response = null;
-										try {
-												response = ApiException.CreateFromJson (wwwException.WWW.text);
-										} catch (Exception) {
-										}
+										var response = ApiException.TryCreateFromJson (wwwException.WWW.text);
 										errorMessage = response != null ? response.message : ex.Message;
 								} else {
 										errorMessage = ex.Message;
