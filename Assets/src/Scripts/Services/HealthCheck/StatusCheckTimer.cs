@@ -36,6 +36,7 @@ namespace Assets.Scripts.Services.HealthCheck
             {
                 if (_timer != null)
                 {
+                    _timer.Change(Timeout.Infinite, Timeout.Infinite);
                     using (var handle = new ManualResetEvent(false))
                     {
                         if (_timer.Dispose(handle) && !handle.WaitOne(TimeSpan.FromMinutes(1)))
@@ -43,7 +44,6 @@ namespace Assets.Scripts.Services.HealthCheck
                             throw new TimeoutException("Timeout waiting for timer to stop");
                         }
                     }
-                    _timer.Change(Timeout.Infinite, Timeout.Infinite);
                     _timer = null;
                 }
                 TimerEvent = null;
