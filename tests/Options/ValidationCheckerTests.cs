@@ -16,7 +16,8 @@ namespace Tests.Options
         [InlineData("김철", ValidationCheckType.Success)]              // Hangul: 2 to 6
         [InlineData("김", ValidationCheckType.LengthNotSatisfiable)]
         [InlineData("김철수김철수김", ValidationCheckType.LengthNotSatisfiable)]
-        [InlineData("ab 김", ValidationCheckType.Success)]             // the Hangul branch lets spaces through
+        [InlineData("ab 김", ValidationCheckType.PatternNotSatisfiable)]
+        [InlineData("!?#$%", ValidationCheckType.PatternNotSatisfiable)]
         public void NickName(string nickName, ValidationCheckType expected)
         {
             Assert.Equal(expected, ValidationChecker.NickNameCheck(nickName));

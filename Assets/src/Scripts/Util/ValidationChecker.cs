@@ -1,5 +1,6 @@
 using Assets.Scripts.Common;
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Assets.Scripts.Util
@@ -23,8 +24,7 @@ namespace Assets.Scripts.Util
 
             var koreanRegex = new Regex(".*[ㄱ-ㅎㅏ-ㅣ가-힣]+.*");
 
-            // A single Hangul character switches the string to the 2 to 6 length rule. That branch
-            // does not reject whitespace, so "ab 김" passes.
+            // A single Hangul character switches the string to the 2 to 6 length rule.
             if (koreanRegex.Match(str).Success)
             {
                 if (str.Length < 2 || str.Length > 6) return ValidationCheckType.LengthNotSatisfiable;
@@ -37,6 +37,10 @@ namespace Assets.Scripts.Util
                 var r1 = new Regex(@"\s");
                 if (r1.Match(str).Success) return ValidationCheckType.PatternNotSatisfiable;
             }
+
+            // Each character must be one that the nickname fields let through (NickNameRegex), so
+            // spaces, symbols and punctuation fail.
+            if (str.Any(c => !NickNameRegex.IsMatch(c.ToString()))) return ValidationCheckType.PatternNotSatisfiable;
 
             return ValidationCheckType.Success;
         }
