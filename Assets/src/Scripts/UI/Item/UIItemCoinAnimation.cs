@@ -27,7 +27,7 @@ namespace Assets.Scripts.UI.Item
         // Class Member
         private List<CoinItem> _listCoinPool = new List<CoinItem>(); // 存放 Coin Objects
         public ReactiveCollection<CoinItem> AnimationList; // 只存放正在動畫的 Item
-        private IDisposable _disposableUpdate;
+        private CompositeDisposable _disposableUpdate; // 生成與移動的計時器
 
         /// <summary>
         /// Unity creates MonoBehaviours itself, so the pool parent normally comes from the
@@ -43,6 +43,7 @@ namespace Assets.Scripts.UI.Item
         /// </summary>
         public void Init()
         {
+            _disposableUpdate = new CompositeDisposable();
             // Without a coin template, no pool is built and AnimationList stays null.
             if (_imgCoin == null)
             {
@@ -118,9 +119,9 @@ namespace Assets.Scripts.UI.Item
                         {
                             MoveCoin(coin, type.Equals(Norsatix.Services.Protocol.Account.PlatformItemType.Chips) ? _targetCoin :
                                 _targetRuby);
-                        }).AddTo(gameObject);
+                        }).AddTo(gameObject).AddTo(_disposableUpdate);
                     }
-                }).AddTo(gameObject);
+                }).AddTo(gameObject).AddTo(_disposableUpdate);
         }
 
         private CoinItem CreateCoin(Norsatix.Services.Protocol.Account.PlatformItemType type, Vector3 from)
@@ -163,10 +164,11 @@ namespace Assets.Scripts.UI.Item
         }
 
         /// <summary>
-        /// Stops every coin in flight and returns it to the pool.
+        /// Stops the coins still to come and every coin in flight, and returns them to the pool.
         /// </summary>
         public void Reset()
         {
+            _disposableUpdate.Clear();
             if (_listCoinPool != null)
             {
                 int count = _listCoinPool.Count;
