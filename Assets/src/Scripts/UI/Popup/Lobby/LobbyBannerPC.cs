@@ -170,6 +170,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
             // The slot on screen becomes the outgoing one. With a single banner, neither index
             // changes.
             _currentIndex = _selectIndex;
+            var shownIndex = _nextIndex.Value;
 
             if (_bannerCount > 1)
             {
@@ -178,11 +179,15 @@ namespace Assets.Scripts.UI.Popup.Lobby
                 _selectIndex = _selectIndex == 0 ? _selectIndex + 1 : 0;
             }
 
-            // If the target texture is not loaded yet, there is no animation, but both indices
-            // have already changed.
+            // If the target texture is not loaded yet, there is no animation, and both indices go
+            // back to the banner still on screen.
             if (_webBannerTextureList.Count.Equals(0) ||
                 !_webBannerTextureList.ContainsKey(_nextIndex.Value))
+            {
+                _nextIndex.Value = shownIndex;
+                _selectIndex = _currentIndex;
                 return;
+            }
 
             // The arrows stay off until the incoming tween's callback runs, so a press can't start
             // overlapping tweens.
@@ -203,6 +208,7 @@ namespace Assets.Scripts.UI.Popup.Lobby
         void MoveNext()
         {
             _currentIndex = _selectIndex;
+            var shownIndex = _nextIndex.Value;
 
             if (_bannerCount > 1)
             {
@@ -213,7 +219,11 @@ namespace Assets.Scripts.UI.Popup.Lobby
 
             if (_webBannerTextureList.Count.Equals(0) ||
                 !_webBannerTextureList.ContainsKey(_nextIndex.Value))
+            {
+                _nextIndex.Value = shownIndex;
+                _selectIndex = _currentIndex;
                 return;
+            }
 
             PrevButton.enabled = false;
             NextButton.enabled = false;
