@@ -27,11 +27,17 @@ namespace Tests.Options
             _f.RunUntil(() => false, 0.5f);
             Assert.False(_f.IsOpen(PopupStyle.WebView));
 
-            // The shop's own notice shows as the shop opens.
+            // The shop's own notice shows as the shop opens; its answer keeps the home notice's choice.
             _f.Do("click ChipAddButton");
             Assert.True(_f.RunUntil(() => _f.IsOpen(PopupStyle.WebView), 2));
             Assert.Contains("Chips on sale", _f.Do("show"));
+            _f.Do("toggle TodayToggle");
+            _f.Do("click CloseButton");
+            Assert.True(_f.RunUntil(() => !_f.IsOpen(PopupStyle.WebView), 2));
             _f.Home();
+            ManageObjectFacade.NoticeWebViewManager.CheckNotice(OpenType.Page, OpenPageType.Home);
+            _f.RunUntil(() => false, 0.5f);
+            Assert.False(_f.IsOpen(PopupStyle.WebView));
         }
 
         /// <summary>The home page's image notice opens where the lobby has loaded; its Today toggle keeps it shut at the next login.</summary>

@@ -5,11 +5,14 @@ using Assets.Scripts.Services;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Util;
+using System.Linq;
+using Tests.Support;
 using UnityEngine;
 using Xunit;
 
 namespace Tests.Options
 {
+    [Collection("client")]
     public class OptionRuleTests
     {
         /// <summary>The notice manager with its popup replaced by a list of what it opened.</summary>
@@ -47,12 +50,14 @@ namespace Tests.Options
             finally { ManageObjectFacade.NoticeImageViewManager = before; images.DeleteKey(); }
         }
 
-        static readonly Notice Daily = new Notice { Id = 1, Url = "http://notice/1", Attribute = AttributeType.Today, AttrPeriod = AttrPeriod.Today };
-        static readonly Notice Once = new Notice { Id = 2, Url = "http://notice/2", Attribute = AttributeType.Once, AttrRepeat = AttrRepeat.Once };
-        static readonly Notice Plain = new Notice { Id = 3, Url = "http://notice/3" };
+        /// <summary>The config's notices 1 (daily) and 2 (once), and one at notice 3's address without either rule.</summary>
+        readonly Notice Daily, Once, Plain;
 
-        public OptionRuleTests()
+        public OptionRuleTests(ClientFixture f)
         {
+            Daily = ManageObjectFacade.ClientConfigModel.Notices.Single(notice => notice.Id == 1);
+            Once = ManageObjectFacade.ClientConfigModel.Notices.Single(notice => notice.Id == 2);
+            Plain = new Notice { Id = 3, Url = ManageObjectFacade.ClientConfigModel.Notices.Single(notice => notice.Id == 3).Url };
             if (ManageObjectFacade.TimeZoneService == null)
             {
                 ManageObjectFacade.TimeZoneService = new TimeZoneService();
@@ -94,24 +99,26 @@ namespace Tests.Options
         public void ADayOfAnotherDateDoesNotHideADailyNotice()
         {
             var day = ManageObjectFacade.TimeZoneService.GetLocalToTimeZoneTime().Day % 28 + 1;
-            PlayerPrefs.SetString("NoticeManagerData", "[{\"Url\":\"http://notice/1\",\"Day\":" + day + ",\"Once\":true}]");
+            PlayerPrefs.SetString("NoticeManagerData", "[{\"Url\":\"" + Daily.Url + "\",\"Day\":" + day + ",\"Once\":true}]");
             var notices = new Notices();
             notices.Check(Daily);
             Assert.Single(notices.Opened);
         }
 
         [Fact]
-        public void ChoicesOfNoticesNoLongerListedAreDroppedAtTheNextSave()
+        public void AChoiceOfANoticeNoLongerListedIsDroppedAtTheNextSaveWhileAnotherPagesStays()
         {
+            PlayerPrefs.SetString("NoticeManagerData", "[{\"Url\":\"http://notice/gone\",\"Day\":0,\"Once\":true}]");
             var notices = new Notices();
             notices.Check(Daily);
             notices.Reply(Daily, true, false);
             notices.Check(Once);
             notices.Reply(Once, false, true);
+            Assert.DoesNotContain("http://notice/gone", PlayerPrefs.GetString("NoticeManagerData"));
 
             var restarted = new Notices();
             restarted.Check(Daily, Once);
-            Assert.Equal(new[] { Daily }, restarted.Opened);
+            Assert.Empty(restarted.Opened);
         }
 
         [Theory]

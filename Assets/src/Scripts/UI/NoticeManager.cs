@@ -78,9 +78,9 @@ namespace Assets.Scripts.UI
 
             NoticeSaveDatas = LoadPlayerPrefebs();
 
-            // Keeps only the entries that match a notice about to open. The next save overwrites
-            // storage with this reduced list.
-            NoticeSaveDatas.RemoveAll(player => player.Url == null || willOpenNotices.Any(notice => notice.Url.Equals(player.Url)) == false);
+            // Keeps only the entries that match a notice the config still lists. The next save
+            // overwrites storage with this reduced list.
+            NoticeSaveDatas.RemoveAll(player => player.Url == null || ManageObjectFacade.ClientConfigModel.Notices.Any(notice => notice.Url.Equals(player.Url)) == false);
 
             // Notices still pending from an earlier call are dropped.
             OpenNoticeQueue.Clear();

@@ -50,9 +50,9 @@ namespace Assets.Scripts.UI
             // saves last replaces the other's list.
             NoticeSaveDatas = LoadPlayerPrefebs();
 
-            // Keeps only the entries for notices about to open. The next save writes back this
-            // reduced list.
-            NoticeSaveDatas.RemoveAll(player => player.Url == null || willOpenNotices.Any(notice => notice.Url.Equals(player.Url)) == false);
+            // Keeps only the entries for notices the config still lists. The next save writes back
+            // this reduced list.
+            NoticeSaveDatas.RemoveAll(player => player.Url == null || ManageObjectFacade.ClientConfigModel.Notices.Any(notice => notice.Url.Equals(player.Url)) == false);
 
             // Pending notices from an earlier call are dropped.
             OpenNoticeQueue.Clear();
