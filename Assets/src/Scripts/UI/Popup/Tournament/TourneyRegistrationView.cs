@@ -240,9 +240,10 @@ namespace Assets.Scripts.UI.Popup.Tournament
 
         /// <summary>
         /// Shared click handler. In REGISTRATION, a registered player sends the unregister request
-        /// at once with no popup, and anyone else gets the register popup. In PLAYING, a registered
-        /// player who has not dropped out takes a seat; an unregistered player with CanRegister
-        /// gets the register popup. Other statuses do nothing.
+        /// at once with no popup, and anyone else gets the register popup. In PLAYING, a player
+        /// taking part (registered, or with a known LocalTourneyPlayer) who has not dropped out
+        /// takes a seat; anyone else with CanRegister gets the register popup. Other statuses do
+        /// nothing.
         /// </summary>
         private void OnTourneyRegistration(TourneyViewModel tourneyViewModel)
         {
@@ -265,7 +266,7 @@ namespace Assets.Scripts.UI.Popup.Tournament
                     break;
 
                 case TourneyEntryStatus.Running:
-                    if (tourneyViewModel.IsRegistered.Value)
+                    if (tourneyViewModel.IsRegistered.Value || tourneyViewModel.LocalTourneyPlayer.Value != null)
                     {
                         if (!tourneyViewModel.IsDroppedOut.Value)
                         {
