@@ -177,6 +177,8 @@ namespace Assets.Scripts.UI.Popup.Lobby
 
 			this.GuideButton.gameObject.SetActive(!string.IsNullOrEmpty(string.Empty));
 
+			// A Show without a Hide between drops the previous subscriptions first.
+			this.Disposeable();
 			this._disposable = new CompositeDisposable();
 
 			ManageObjectFacade.PrivateTableManager.LastUpdatePrivateTable.Subscribe(
