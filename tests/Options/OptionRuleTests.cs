@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.GameDataModels;
 using Assets.Scripts.ManageObject;
-using Assets.Scripts.Services;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Popup;
 using Assets.Scripts.Util;
@@ -58,11 +57,6 @@ namespace Tests.Options
             Daily = ManageObjectFacade.ClientConfigModel.Notices.Single(notice => notice.Id == 1);
             Once = ManageObjectFacade.ClientConfigModel.Notices.Single(notice => notice.Id == 2);
             Plain = new Notice { Id = 3, Url = ManageObjectFacade.ClientConfigModel.Notices.Single(notice => notice.Id == 3).Url };
-            if (ManageObjectFacade.TimeZoneService == null)
-            {
-                ManageObjectFacade.TimeZoneService = new TimeZoneService();
-                ManageObjectFacade.TimeZoneService.Initialize();
-            }
             new Notices().DeleteKey();
         }
 
